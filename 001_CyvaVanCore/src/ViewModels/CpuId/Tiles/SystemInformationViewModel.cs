@@ -1,0 +1,26 @@
+using CyvaVan.Common.DevicesDefinitions.CpuId;
+using CyvaVan.Common.Shared.DevicesData;
+using CyvaVan.Core.Services;
+using CyvaVan.Core.ViewModels.Sensors.Factories;
+
+namespace CyvaVan.Core.ViewModels.CpuId.Tiles
+{
+    /// <summary>
+    /// Tile that shows system information data from CpuId devices.
+    /// </summary>
+    public class SystemInformationViewModel : CpuIdComplexTileViewModel
+    {
+        public SystemInformationViewModel(IAppCommonServices appCommonServices, SensorViewModelFactory factory)
+            : base(appCommonServices, factory)
+        {
+            // This is a string key and not display text.
+            Title = "SystemInformationView.Title";
+        }
+
+        public override bool IsThisDeviceData(DeviceCommunicationData data)
+        {
+            // Accepts data only for the UniformSkyriver device of type SystemInformation.
+            return CheckThisDeviceinfo(data, CpuIdDeviceType.UniformSkyriver, CpuIdDeviceType.SystemInformation);
+        }
+    }
+}

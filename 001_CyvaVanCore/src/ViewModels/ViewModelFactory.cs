@@ -1,0 +1,275 @@
+namespace CyvaVan.Core.ViewModels
+{
+    using CyvaVan.Common.DevicesDefinitions.Common;
+    using CyvaVan.Common.DevicesDefinitions.CpuId;
+    using CyvaVan.Common.Shared.DataSerialization.CpuId;
+    using CyvaVan.Common.Shared.DevicesData;
+    using CyvaVan.Common.Shared.Extensions;
+    using CyvaVan.Common.Shared.Logger;
+    using CyvaVan.Core.Services;
+    using CyvaVan.Core.ViewModels.BarbudaAntigua.Antigua;
+    using CyvaVan.Core.ViewModels.BarbudaAntigua.Barbuda;
+    using CyvaVan.Core.ViewModels.BarbudaAntigua.Jotun;
+    using CyvaVan.Core.ViewModels.Coolit;
+    using CyvaVan.Core.ViewModels.CpuId.Tiles;
+    using CyvaVan.Core.ViewModels.Dram;
+    using CyvaVan.Core.ViewModels.DisplayAdapter;
+    using CyvaVan.Core.ViewModels.ProDevices.Crystal;
+    using CyvaVan.Core.ViewModels.ProDevices.Revenant;
+    using CyvaVan.Core.ViewModels.ProDevices.Snark;
+    using CyvaVan.Core.ViewModels.ProDevices.SpecOmega;
+    using CyvaVan.Core.ViewModels.ProDevices.Surtur;
+    using CyvaVan.Core.ViewModels.PSU;
+    using CyvaVan.Core.ViewModels.IxsavoPSU;
+    using CyvaVan.Core.ViewModels.Sensors.Factories;
+    using System.Diagnostics;
+
+    /// <summary>
+    /// Chooses and builds the screen model for one detected device from its detected device type.
+    /// An unrecognised type yields null, except when creating unsupported devices has been switched
+    /// on.
+    /// </summary>
+    public class ViewModelFactory : IViewModelFactory
+    {
+        #region ==== Fields ================================================================
+
+        private readonly IAppCommonServices commonServices;
+        /// <summary>
+        /// Stays false unless SetupCreatingUnsupportedDevice runs. Only then do unrecognised device
+        /// types produce an UnsupportedDeviceViewModel instead of null.
+        /// </summary>
+        private bool doCreateUnsupportedDevice;
+        private SensorViewModelFactory sensorFactory;
+        private ILog logger;
+        #endregion Fields
+
+        #region ==== Constructors ==========================================================
+
+        public ViewModelFactory(IAppCommonServices appCommonServices, SensorViewModelFactory factory)
+        {
+            // The logger is created first so that the constructor's own trace lines have somewhere
+            // to go.
+            this.logger = this.CreateLogger();
+            this.logger.Trace("ViewModelFactory.ctor+");
+
+            this.commonServices = appCommonServices;
+            this.sensorFactory = factory;
+
+            this.logger.Trace("ViewModelFactory.ctor-");
+        }
+        #endregion Constructors
+
+        #region ==== DeviceViewModelBase Create() ===========================================
+
+        /// <summary>
+        /// Returns null for any device type not listed below while unsupported-device creation is
+        /// off. Callers must be ready to skip a null result.
+        /// </summary>
+        public DeviceViewModelBase Create(DeviceCommunicationData communicationData)
+        {
+            var instance = communicationData.DeviceInfo;
+            DeviceType deviceType = DeviceTypeDetector.GetDeviceType(instance);
+            this.logger.Trace("Create, type = {0}", deviceType.ToString());
+
+            switch (deviceType)
+            {
+                case DeviceType.PowerSupply_Flextro_1200:
+                    return new FlextronicsDeviceViewModel(instance, this.commonServices);
+
+                case DeviceType.Cooler_AsetekHelios:
+                    var asetekVmh = new AsetekCoolerViewModel(instance, this.commonServices);
+                    return asetekVmh;
+
+                case DeviceType.Cooler_AsetekProH150i:
+                    var asetekVmph = new AsetekCoolerV2ViewModel(instance, this.commonServices);
+                    return asetekVmph;
+
+                case DeviceType.PowerSupply_Ixsavo_RM1000:
+                    return new CyvaVan.Core.ViewModels.PSU.PowerSupplyUnitViewModel(instance, this.commonServices);
+
+                // Coolit devices share one detected type, so the product id string chooses the
+                // model. Ids are compared exactly, so case or padding differences fall through to
+                // CoolitCoolerViewModel.
+                case DeviceType.Cooler_Coolit:
+                    DeviceDistinguishInfo to = instance.DeviceTypeInfo;
+                    if (to.Pid == "0c043d")
+                    {
+                        return new WhiptailViewModel(instance, this.commonServices, this.sensorFactory);
+                    }
+                    else
+                    {
+                        DeviceDistinguishInfo distinguishInfo = instance.DeviceTypeInfo;
+                        if (distinguishInfo.Pid == "0c0439")
+                        {
+                            return new LightingNodeViewModel(instance, this.commonServices, this.sensorFactory);
+                        }
+                        else
+                        {
+                            DeviceDistinguishInfo distinguishInfoPython = instance.DeviceTypeInfo;
+                            // Three product ids share the cooling node model. Any other Coolit id
+                            // falls back to the generic Coolit cooler model.
+                            if (distinguishInfoPython.Pid == "0c0438" ||
+                                distinguishInfoPython.Pid == "0c0437" ||
+                                instance.DeviceTypeInfo.Pid == "0c043a")
+                            {
+                                return new CoolingNodeViewModel(instance, this.commonServices, this.sensorFactory);
+                            }
+                            else
+                            {
+                                return new CoolitCoolerViewModel(instance, this.commonServices, this.sensorFactory);
+                            }
+                        }
+                    }
+
+                // CpuId sources need a second lookup based on the device path token, not on the
+                // device info alone.
+                case DeviceType.CpuId:
+                    return this.CreateCpuIdDeviceViewModel(communicationData);
+
+                case DeviceType.PowerSupply_Ixsavo:
+                    return new IxsavoPsuViewModel(instance, this.commonServices, this.sensorFactory);
+
+                case DeviceType.MotherboardUsbHub_Barbuda:
+                    return new CyvaVan.Core.ViewModels.BarbudaAntigua.Barbuda.BarbudaDeviceViewModel(instance, this.commonServices, this.sensorFactory);
+
+                case DeviceType.MotherboardUsbHub_BarbudaBootloader:
+                    return new BarbudaBootloaderDeviceViewModel(instance, this.commonServices);
+
+                case DeviceType.Led_Barbuda:
+                    return new BarbudaLedDeviceViewModel(instance, this.commonServices, this.sensorFactory);
+
+                case DeviceType.MotherboardUsbHub_Revenant:
+                    return new RevenantDeviceViewModel(instance, this.commonServices, this.sensorFactory);
+
+                case DeviceType.MotherboardUsbHub_RevenantBootloader:
+                    return new RevenantBootloaderDeviceViewModel(instance, this.commonServices);
+
+                case DeviceType.Led_Revenant:
+                    return new RevenantLedDeviceViewModel(instance, this.commonServices, this.sensorFactory);
+
+                case DeviceType.Led_Antigua:
+                    return new AntiguaLedDeviceViewModel(instance, this.commonServices, this.sensorFactory);
+
+                case DeviceType.MotherboardUsbHub_AntiguaBootloader:
+                    return new AntiguaBootloaderDeviceViewModel(instance, this.commonServices);
+
+                // These memory and display cases ignore the device instance. Each call gives a
+                // model that is not tied to the device that triggered it.
+                case DeviceType.Led_Overmap_Elmetec:
+                    return new DramLedsViewModel(this.commonServices, this.sensorFactory);
+
+                case DeviceType.Ram_Vengeance_Pro:
+                case DeviceType.Ram_Dominator_Platinum:
+                    return new DramsViewModel(this.commonServices, this.sensorFactory);
+
+                case DeviceType.DisplayAdapter:
+                    return new DisplayAdaptersViewModel(this.commonServices, this.sensorFactory);
+
+                case DeviceType.MotherboardUsbHub_Jotun:
+                    return new JotunDeviceViewModel(instance, this.commonServices, this.sensorFactory);
+
+                case DeviceType.MotherboardUsbHub_Crystal:
+                    return new CrystalDeviceViewModel(instance, this.commonServices, this.sensorFactory);
+
+                case DeviceType.MotherboardUsbHub_JotunBootloader:
+                    return new JotunBootloaderDeviceViewModel(instance, this.commonServices);
+
+                case DeviceType.MotherboardUsbHub_CrystalBootloader:
+                    return new CrystalBootloaderDeviceViewModel(instance, this.commonServices);
+
+                case DeviceType.Led_Jotun:
+                    return new JotunLedDeviceViewModel(instance, this.commonServices, this.sensorFactory);
+
+                case DeviceType.Led_Crystal:
+                    return new CrystalLedDeviceViewModel(instance, this.commonServices, this.sensorFactory);
+
+                case DeviceType.KrakenX3:
+                    return new AsetekCoolerProViewModel(instance, this.commonServices, this.sensorFactory);
+
+                case DeviceType.Led_SpecOmega:
+                    return new SpecOmegaLedDeviceViewModel(instance, this.commonServices, this.sensorFactory);
+
+                case DeviceType.MotherboardUsbHub_SpecOmegaBootloader:
+                    return new SpecOmegaBootloaderDeviceViewModel(instance, this.commonServices);
+
+                case DeviceType.MotherboardUsbHub_Surtur:
+                    return new SurturDeviceViewModel(instance, this.commonServices, this.sensorFactory);
+
+                case DeviceType.MotherboardUsbHub_SurturBootloader:
+                    return new SurturBootloaderDeviceViewModel(instance, this.commonServices);
+
+                case DeviceType.Led_Surtur:
+                    return new SurturLedDeviceViewModel(instance, this.commonServices, this.sensorFactory);
+
+                case DeviceType.Led_Snark:
+                    return new SnarkLedDeviceViewModel(instance, this.commonServices, this.sensorFactory);
+
+                case DeviceType.MotherboardUsbHub_SnarkBootloader:
+                    return new SnarkBootloaderDeviceViewModel(instance, this.commonServices);
+
+                // This is the only case that also hands the raw communication data to the model.
+                case DeviceType.ElmetecUsbHost:
+                    return new CueDeviceViewModel(instance, this.commonServices, communicationData.Data);
+
+                // Unlisted types break out of the switch and reach the final return null.
+                default:
+                    if (this.doCreateUnsupportedDevice)
+                    {
+                        return new UnsupportedDeviceViewModel(instance, this.commonServices);
+                    }
+
+                    break;
+            }
+
+            return null;
+        }
+        #endregion DeviceViewModelBase Create()
+
+        #region Private Methods ============================================================
+
+        /// <summary>
+        /// Because of the Conditional attribute, the compiler drops calls to this method unless
+        /// DEBUG is defined. Release builds therefore always return null for unknown types.
+        /// </summary>
+        [Conditional("DEBUG")]
+        private void SetupCreatingUnsupportedDevice()
+        {
+            this.doCreateUnsupportedDevice = true;
+        }
+
+        /// <summary>
+        /// The device path token is parsed into a CpuIdDeviceType. SystemInformation and AMD share
+        /// one model, and Drives has its own. Any other value gives null unless unsupported-device
+        /// creation is on.
+        /// </summary>
+        private DeviceViewModelBase CreateCpuIdDeviceViewModel(DeviceCommunicationData communicationData)
+        {
+            var instance = communicationData.DeviceInfo;
+            var cpuDevicePathToken = communicationData.DevicePathToken;
+            var cpuIdParser = CpuIdDevicePathTokenParser.Instance;
+            CpuIdDeviceType deviceType = cpuIdParser.GetEnumValue<CpuIdDeviceType>(cpuDevicePathToken);
+            this.logger.Trace("CreateCpuIdDeviceViewModel, type = {0}", deviceType.ToString());
+
+            switch (deviceType)
+            {
+                case CpuIdDeviceType.SystemInformation:
+                case CpuIdDeviceType.AMD:
+                    return new SystemInformationViewModel(this.commonServices, this.sensorFactory);
+
+                case CpuIdDeviceType.Drives:
+                    return new DrivesTileViewModel(this.commonServices, this.sensorFactory);
+
+                default:
+                    if (this.doCreateUnsupportedDevice)
+                    {
+                        return new UnsupportedDeviceViewModel(instance, this.commonServices);
+                    }
+
+                    break;
+            }
+
+            return null;
+        }
+        #endregion Private Methods
+    }
+}

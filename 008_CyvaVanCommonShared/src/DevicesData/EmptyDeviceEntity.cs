@@ -1,0 +1,12 @@
+namespace CyvaVan.Common.Shared.DevicesData
+{
+    using System;
+
+    /// <summary>
+    /// Dummy value for device entities.
+    /// </summary>
+    [Serializable]
+    public class EmptyDeviceEntity : BaseDeviceEntity
+    {
+    }
+}

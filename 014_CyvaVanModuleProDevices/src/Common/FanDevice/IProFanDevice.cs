@@ -1,0 +1,16 @@
+using CyvaVan.Common.DevicesDefinitions.ProDevices.Enums;
+using CyvaVan.Common.XPLink;
+using CyvaVan.Module.ProDevices.Common.BarbudaDevice;
+using CyvaVan.Module.ProDevices.Common.LedStrip;
+using System;
+
+namespace CyvaVan.Module.ProDevices.Common.FanDevice
+{
+    /// <summary>
+    /// Disposable because an implementation may hold an open device connection.
+    /// </summary>
+    internal interface IProFanDevice : IProDevice, IDisposable
+    {
+        void SetAllFans100Percents();
+    }
+}

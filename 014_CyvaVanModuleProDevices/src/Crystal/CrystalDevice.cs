@@ -1,0 +1,433 @@
+using HidSharp;
+
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+using CyvaVan.Common.DevicesDefinitions.Common;
+using CyvaVan.Common.DevicesDefinitions.ProDevices;
+using CyvaVan.Common.DevicesDefinitions.ProDevices.Enums;
+using CyvaVan.Common.Shared;
+using CyvaVan.Common.Shared.DataSerialization.ProDevices;
+using CyvaVan.Common.Shared.DevicesData;
+using CyvaVan.Common.Shared.Enums;
+using CyvaVan.Common.Shared.Settings;
+using CyvaVan.Common.Shared.Settings.CachedSettings;
+using CyvaVan.Common.Shared.Settings.Led;
+using CyvaVan.Module.ProDevices.Common;
+using CyvaVan.Module.ProDevices.Common.DataReader;
+using CyvaVan.Module.ProDevices.Common.DataWriter;
+using CyvaVan.Module.ProDevices.Common.FanDevice;
+
+namespace CyvaVan.Module.ProDevices.Crystal
+{
+    /// <summary>
+    ///   Defines <see cref="ICrystalDevice"/> interface implementation class.
+    /// </summary>
+    internal sealed class CrystalDevice : ProFanDevice, ICrystalDevice
+    {
+        #region Constructors and destructor
+
+        /// <summary>
+        ///   <para>Constructor.</para>
+        ///   <para>Creates new instance of <see cref="CrystalDevice"/> class.</para>
+        /// </summary>
+        /// <param name="hidDevice">
+        ///   HidDevice used by device.
+        /// </param>
+        /// <param name="provider">
+        ///   Instance of current provider.
+        /// </param>
+        /// <param name="communicator">
+        /// The communicator.
+        /// </param>
+        internal CrystalDevice(HidDevice hidDevice, IProDevicesProviderBase provider, IProDeviceCommunicationProvider communicator)
+            : base(provider, new CrystalDataProcessor(new ProDeviceHidCommunicationHandler(hidDevice)), communicator)
+        {
+            InstanceKey = new DeviceInstance(CrystalDeviceDefinition.DistinguishInfo, Serial);
+            LedInstanceKey = new DeviceInstance(CrystalDeviceDefinition.LedDistinguishInfo, Serial);
+
+            this.ledDataFactory = new DeviceCommunicationDataFactory(LedInstanceKey, ProDevicePathTokenParser.Instance);
+            this.dataFactory = new DeviceCommunicationDataFactory(InstanceKey, ProDevicePathTokenParser.Instance);
+
+            // Set device protocol
+            this.ReadProtocol(InstanceKey.DeviceTypeInfo);
+        }
+
+        #endregion Constructors and destructor
+
+        #region Protected methods
+
+        /// <summary>
+        /// Get device data.
+        /// </summary>
+        /// <param name="groupsService"> Group service. </param>
+        /// <returns> List of device data. </returns>
+        protected override IEnumerable<DeviceCommunicationData> GetDeviceData(IGroupsService groupsService)
+        {
+            // Each state code is sorted by its byte value and cast to the matching index type.
+            // Distinct drops repeats, so an index that several codes share is requested only once.
+            foreach (var tempIndex in ((ProDeviceTempStateCode[])Enum.GetValues(typeof(ProDeviceTempStateCode))).OrderBy(Convert.ToByte).Cast<ProDeviceTempIndexType>().Distinct())
+            {
+                yield return this.dataFactory.GetData(ProDeviceSensorType.TempState, tempIndex);
+            }
+
+            // Fan state is only read on protocols newer than Version_1. The User fan index is
+            // requested after the per-code indexes.
+            if (this.protocol > ProDeviceProtocolType.Version_1)
+            {
+                foreach (var fanIndex in ((ProDeviceFanStateCode[])Enum.GetValues(typeof(ProDeviceFanStateCode))).OrderBy(Convert.ToByte).Cast<ProDeviceFanIndexType>().Distinct())
+                {
+                    yield return this.dataFactory.GetData(ProDeviceSensorType.FanState, fanIndex);
+                }
+
+                yield return this.dataFactory.GetData(ProDeviceSensorType.FanState, ProDeviceFanIndexType.User);
+            }
+
+            // Each byte of the firmware version is requested as an info byte, in the order
+            // BitConverter returns them.
+            foreach (var b in BitConverter.GetBytes(DataReader.ReadFirmwareVersion()))
+            {
+                yield return this.dataFactory.GetData(ProDeviceSensorType.InfoByte, b);
+            }
+
+            yield return this.dataFactory.GetData(ProDeviceSensorType.InfoByte, 6);
+            yield return this.dataFactory.GetData(ProDeviceSensorType.InfoByte, 7);
+
+            yield return this.dataFactory.GetData(ProDeviceSensorType.InfoByte, ProDeviceInfoByteType.UniqueId0);
+            yield return this.dataFactory.GetData(ProDeviceSensorType.InfoByte, ProDeviceInfoByteType.UniqueId1);
+            yield return this.dataFactory.GetData(ProDeviceSensorType.InfoByte, ProDeviceInfoByteType.UniqueId2);
+            yield return this.dataFactory.GetData(ProDeviceSensorType.InfoByte, ProDeviceInfoByteType.UniqueId3);
+            yield return this.dataFactory.GetData(ProDeviceSensorType.InfoByte, ProDeviceInfoByteType.UniqueId4);
+
+            // Voltage state is read only from Version_3 on.
+            if (this.protocol >= ProDeviceProtocolType.Version_3)
+            {
+                foreach (var voltageIndex in ((ProDeviceVoltageStateCode[])Enum.GetValues(typeof(ProDeviceVoltageStateCode))).OrderBy(Convert.ToByte).Cast<ProDeviceVoltageIndexType>().Distinct())
+                {
+                    yield return this.dataFactory.GetData(ProDeviceSensorType.VoltageState, voltageIndex);
+                }
+            }
+
+            // Without a groups service, no LED data is produced at all; only sensor and info data
+            // is returned.
+            if (groupsService != null)
+            {
+                foreach (var ledIndex in new[] { ProDeviceLedStripIndexType.First, ProDeviceLedStripIndexType.Extrenal })
+                {
+                    // The external strip is only addressed from Version_4. On older protocols only
+                    // the first strip is cleared and coloured.
+                    if (ledIndex == ProDeviceLedStripIndexType.Extrenal && this.protocol < ProDeviceProtocolType.Version_4)
+                    {
+                        continue;
+                    }
+
+                    // Colour and LED clears are yielded before that strip's ColorSet entries, so
+                    // the clears come ahead of the new colours in the sequence.
+                    yield return this.ledDataFactory.GetData(ProDeviceSensorType.ColorClear, ledIndex);
+                    yield return this.ledDataFactory.GetData(ProDeviceSensorType.LedClear, ledIndex);
+
+                    foreach (var colorContainer in this.GetColorContainerData(groupsService, ledIndex))
+                    {
+                        yield return this.ledDataFactory.GetData(ProDeviceSensorType.ColorSet, colorContainer);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets all defult values for led.
+        /// </summary>
+        /// <param name="settings">The settings.</param>
+        /// <param name="color">The color.</param>
+        /// <param name="groups">The groups.</param>
+        /// <param name="brightness">The brightness.</param>
+        /// <param name="ledIndex">Index of the led.</param>
+        protected override void GetAllLeds(IReadableSettings settings, RgbColor color, ProDeviceLedStripIndexType ledIndex, out List<LedStripGroup> groups, out byte brightness, out LedStripMode mode)
+        {
+            // The base groups are built first, then the ring and illumination groups are put in
+            // front of them. The crystal groups therefore always lead the list for the first
+            // strip.
+            base.GetAllLeds(settings, color, ledIndex, out groups, out brightness, out mode);
+
+            if (ledIndex == ProDeviceLedStripIndexType.First)
+            {
+                // Add Ring
+                var ring = new LedStripGroup
+                                {
+                                    ColorFirst = color,
+                                    Mode = LedStripGroupMode.Single,
+                                    Type = LedStripGroupType.Ring,
+                                };
+
+                var illumination = new LedStripGroup
+                                       {
+                                           ColorFirst = color,
+                                           Mode = LedStripGroupMode.Single,
+                                           Type = LedStripGroupType.Illumination
+                                       };
+
+                // The order ring, illumination, then base groups matters to the preset commands,
+                // which count the first two groups as crystal groups.
+                var crystals = new List<LedStripGroup> { ring, illumination };
+
+                crystals.AddRange(groups);
+
+                groups = crystals;
+            }
+        }
+
+        /// <summary>
+        /// Gets the default preset mode results.
+        /// </summary>
+        /// <param name="ledStripIndex">Index of the led.</param>
+        /// <param name="mode">The mode.</param>
+        /// <param name="groupCount">The group count.</param>
+        /// <returns>Default data for device.</returns>
+        protected override IEnumerable<ProDeviceGroupLedCommand> GetDefaultPresetModeCommand(ProDeviceLedStripIndexType ledStripIndex, LedStripMode mode, int groupCount)
+        {
+            // On the first strip the layout is: the ring group at index 0 with length 1, then the
+            // illumination group at indexes 1 to 5, then any other groups from index 6.
+            if (ledStripIndex == ProDeviceLedStripIndexType.First)
+            {
+                yield return new ProDeviceGroupLedCommand(LedStripGroupMode.RainbowCycle)
+                    {
+                        Index = 0,
+                        Length = 1,
+                        Speed = LedStripGroupSpeed.Medium,
+                        Direction = LedStripGroupDirection.Clockwise
+                    };
+
+                yield return new ProDeviceGroupLedCommand(LedStripGroupMode.RainbowCycle)
+                    {
+                        Index = 1,
+                        Length = 5,
+                        Speed = LedStripGroupSpeed.Medium,
+                        Direction = LedStripGroupDirection.Clockwise
+                    };
+
+                // The two leading groups are the ring and illumination, so they are left out of
+                // this count. For example, with 4 groups and 8 LEDs per group for the mode, the
+                // result is 2 × 8 = 16 LEDs starting at index 6. The byte cast wraps if the
+                // product goes above 255.
+                var crystalsCount = groupCount - 2;
+                // When only the two crystal groups exist, nothing follows them.
+                if (crystalsCount > 0)
+                {
+                    yield return new ProDeviceGroupLedCommand(LedStripGroupMode.Rainbow)
+                        {
+                            Index = 6,
+                            Length = (byte)(mode.GetLedCount() * crystalsCount),
+                            Direction = LedStripGroupDirection.Clockwise,
+                            Speed = LedStripGroupSpeed.Medium
+                        };
+                }
+
+                // This stops the base defaults from being appended for the first strip.
+                yield break;
+            }
+
+            // Other strips get only the base defaults.
+            foreach (var command in base.GetDefaultPresetModeCommand(ledStripIndex, mode, groupCount))
+            {
+                yield return command;
+            }
+        }
+
+        /// <summary>
+        /// Writes the preset.
+        /// </summary>
+        /// <param name="ledStripIndex">Index of the led.</param>
+        /// <param name="parts">The strip parts.</param>
+        /// <param name="brightness">The brightness.</param>
+        protected override void WritePreset(ProDeviceLedStripIndexType ledStripIndex, List<LedStripGroup> parts, byte brightness, LedStripMode mode)
+        {
+            // Crystal mode is on when any ring or illumination group is present.
+            var isCrystalMode =
+                parts.Any(p => p.Type == LedStripGroupType.Ring || p.Type == LedStripGroupType.Illumination);
+
+            var illumination = parts.FirstOrDefault(p => p.Type == LedStripGroupType.Illumination);
+            var ring = parts.FirstOrDefault(p => p.Type == LedStripGroupType.Ring);
+
+            // Order of writes: groups are cleared, then LEDs, then brightness, port type and mode
+            // are set. Group data comes only after all of these.
+            DataWriter.WriteLedGroupsClear(ledStripIndex);
+            DataWriter.WriteLedClear(ledStripIndex);
+            DataWriter.WriteLedBrightness(ledStripIndex, brightness);
+            // Port type is only written from Version_2 on.
+            if (this.protocol >= ProDeviceProtocolType.Version_2)
+            {
+                DataWriter.WritePortType(ledStripIndex, mode);
+            }
+
+            DataWriter.WriteLedMode(ledStripIndex, ProDeviceLedMode.Preset);
+
+            // The running LED offset starts at 0 and grows with each group written.
+            byte lenghtSummary = 0;
+            byte groupsSummary = 0;
+            if (isCrystalMode)
+            {
+                // The ring takes 5 LEDs starting at offset 0, and the illumination takes 1. The
+                // remaining groups therefore start at offset 6.
+                this.WriteLedGroup(ledStripIndex, ring, 5, ref lenghtSummary, ref groupsSummary);
+                this.WriteLedGroup(ledStripIndex, illumination, 1, ref lenghtSummary, ref groupsSummary);
+            }
+
+            // The crystal groups were already written above, so they are removed from the rest.
+            var preset = parts.Where(p => !p.Type.IsCrystal()).ToList();
+
+            // Set Led port chanel black out for Pro
+            var black = preset.Where(p => p.Mode.IsChannelMode()).Take(1).ToList();
+            // If any group uses a channel mode, only the first such group is written. It spans the
+            // full length of the preset, and the other groups are not written.
+            if (black.Any())
+            {
+                this.WriteLedGroup(ledStripIndex, black[0], this.GetLength(preset, mode), ref lenghtSummary, ref groupsSummary);
+            }
+            else
+            {
+                // Writing in GroupId order makes each group's LED offset follow its group number.
+                foreach (var p in preset.OrderBy(p => p.GroupId))
+                {
+                    this.WriteLedGroup(ledStripIndex, p, this.GetLength(p, mode), ref lenghtSummary, ref groupsSummary);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Updates external temperature led.
+        /// </summary>
+        /// <param name="ledIndex">Index of the led.</param>
+        protected override void UpdateExternalTemperatureLed(ProDeviceLedStripIndexType ledIndex)
+        {
+            var groupsService = GroupsServiceProvider.Instance.GroupsService;
+            // With no groups service nothing is done. Before Version_4, updates also wait until
+            // the first LED initialisation has happened.
+            if (groupsService == null || (this.protocol < ProDeviceProtocolType.Version_4 && !this.firstTimeLedInitialized))
+            {
+                return;
+            }
+
+            var ledInstanceKey = this.LedInstanceKey;
+            var tempInstanceKey = new SensorInstance(ledInstanceKey, ProDeviceUtils.GetSensorName(ProDeviceSensorType.TempState, tempIndex: ProDeviceTempIndexType.External, ledIndex: ledIndex));
+            var data = groupsService.Settings.GetLedStripGeneralSettings(tempInstanceKey);
+            // With no general settings for the external temperature sensor, nothing is updated.
+            if (data != null)
+            {
+                // The group count is passed through every call, so each group carries on from the
+                // one before.
+                byte groupCount = 0;
+                if (ledIndex == ProDeviceLedStripIndexType.First)
+                {
+                    // On the first strip the "Front" 1 and 2 groups are handled before the strip's
+                    // own groups. These are the same names GetColorContainerDataForJotun looks up.
+                    groupCount = this.UpdateExternalTemperatureLedGroup(groupsService, ledIndex, groupCount, LedStripNamingRule.GetName("Front", 1), "1", data.LedStripMode);
+                    groupCount = this.UpdateExternalTemperatureLedGroup(groupsService, ledIndex, groupCount, LedStripNamingRule.GetName("Front", 2), "2", data.LedStripMode);
+                }
+
+                // Strip groups are numbered from 1 in the order of StripGroupIdentifiers.
+                for (int i = 0; i < data.StripGroupIdentifiers.Count; ++i)
+                {
+                    groupCount = this.UpdateExternalTemperatureLedGroup(groupsService, ledIndex, groupCount, LedStripNamingRule.GetName(ProDeviceUtils.GetSensorName(ProDeviceSensorType.TempState, tempIndex: ProDeviceTempIndexType.External, ledIndex: ledIndex), i + 1), data.StripGroupIdentifiers[i], data.LedStripMode);
+                }
+            }
+        }
+
+        protected override IEnumerable<ProDeviceLedColorContainer> GetColorContainerData(IGroupsService groupsService, ProDeviceLedStripIndexType ledIndex)
+        {
+            var sensorInstance = new SensorInstance(this.LedInstanceKey, ProDeviceUtils.GetSensorName(ProDeviceSensorType.TempState, tempIndex: ProDeviceTempIndexType.External, ledIndex: ledIndex));
+            var data = groupsService.Settings.GetLedStripGeneralSettings(sensorInstance);
+            // Without general settings nothing is yielded, including the base containers.
+            if (data != null)
+            {
+                if (ledIndex == ProDeviceLedStripIndexType.First)
+                {
+                    // The ring and illumination containers come before the base containers. A null
+                    // result means that group has no graph colour, and it is skipped.
+                    var ringColorContainer = this.GetColorContainerDataForJotun(groupsService, ledIndex, ProDeviceLedGroupIndexType.JotunRing);
+                    var illuminationColorContainer = this.GetColorContainerDataForJotun(groupsService, ledIndex, ProDeviceLedGroupIndexType.JotunIllumination);
+
+                    if (ringColorContainer != null)
+                    {
+                        yield return ringColorContainer;
+                    }
+
+                    if (illuminationColorContainer != null)
+                    {
+                        yield return illuminationColorContainer;
+                    }
+                }
+
+                foreach (var container in base.GetColorContainerData(groupsService, ledIndex))
+                {
+                    yield return container;
+                }
+            }
+        }
+
+        #endregion Protected methods
+
+        #region Private methods
+
+        /// <summary>
+        /// Writes the led group.
+        /// </summary>
+        /// <param name="ledStripIndex"> Index of the led. </param>
+        /// <param name="part"> The part. </param>
+        /// <param name="length"> The length. </param>
+        /// <param name="ledIndex"> Index of the led. </param>
+        /// <param name="ledGroupIndex"> Index of the led group. </param>
+        private void WriteLedGroup(ProDeviceLedStripIndexType ledStripIndex, LedStripGroup part, byte length, ref byte ledIndex, ref byte ledGroupIndex)
+        {
+            // The command takes the group's own settings, placed at the current offset with the
+            // given length.
+            var fanLedData = new ProDeviceGroupLedCommand(part)
+            {
+                Index = ledIndex,
+                Length = length,
+            };
+
+            // This moves the caller's offset past this group. It is a byte, so it wraps past 255.
+            ledIndex += length;
+
+            DataWriter.WriteLedGroupSet(ledStripIndex, fanLedData);
+        }
+
+        /// <summary>
+        /// Gets the color container data for Jotun.
+        /// </summary>
+        /// <param name="ledIndex">Index of the led.</param>
+        /// <param name="type">The group index.</param>
+        /// <returns>Returns the color container data for Jotun.</returns>
+        private ProDeviceLedColorContainer GetColorContainerDataForJotun(
+            IGroupsService groupsService,
+            ProDeviceLedStripIndexType ledIndex,
+            ProDeviceLedGroupIndexType type)
+        {
+            // Illumination maps to "Front" 1 and the ring to "Front" 2, matching the names used in
+            // UpdateExternalTemperatureLed.
+            var tempValue = type == ProDeviceLedGroupIndexType.JotunIllumination ? 1 : 2;
+
+            var sensorInstance = new SensorInstance(this.LedInstanceKey, LedStripNamingRule.GetName("Front", tempValue), tempValue.ToString());
+
+            var currnetGroupSettings = groupsService.Settings.GetLedStripGroupSettings(sensorInstance);
+
+            // Only groups in Graph mode are coloured from temperature. Any other mode, or missing
+            // settings, gives null.
+            if (currnetGroupSettings != null && currnetGroupSettings.StripGroup.Mode == LedStripGroupMode.Graph)
+            {
+                var groupSettings = groupsService.GetGroupSetting(sensorInstance);
+                if (groupSettings != null)
+                {
+                    var temp = groupsService.GetGroupTemperature(groupSettings.Temp);
+                    // The colour is interpolated along the group's graph at the temperature of the
+                    // group's chosen sensor.
+                    return new ProDeviceLedColorContainer(ledIndex, type, ProDeviceLedColorInterpolator.Interpolate(currnetGroupSettings.StripGroup, temp));
+                }
+            }
+
+            return null;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,9 @@
+using CyvaVan.Common.Shared.DevicesData;
+
+namespace CyvaVan.Module.PlatinumDevices.Common
+{
+    public interface IPlatinumDeviceCommunicator
+    {
+        void SendVisitData(DeviceCommunicationData[] data);
+    }
+}

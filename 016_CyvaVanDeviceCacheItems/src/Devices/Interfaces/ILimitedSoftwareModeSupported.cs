@@ -1,0 +1,7 @@
+namespace CyvaVan.DeviceCache.Items.Devices.Interfaces
+{
+    public interface ILimitedSoftwareModeSupported
+    {
+        bool LimitedSoftwareMode { get; set; }
+    }
+}

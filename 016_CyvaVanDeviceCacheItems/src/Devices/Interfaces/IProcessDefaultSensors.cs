@@ -1,0 +1,7 @@
+namespace CyvaVan.DeviceCache.Items.Devices.Interfaces
+{
+    internal interface IProcessDefaultSensors
+    {
+        void InitDefaultSensors();
+    }
+}

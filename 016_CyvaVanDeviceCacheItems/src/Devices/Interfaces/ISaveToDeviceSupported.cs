@@ -1,0 +1,8 @@
+namespace CyvaVan.DeviceCache.Items.Devices.Interfaces
+{
+    public interface ISaveToDeviceSupported
+    {
+        bool CanSaveToDevice();
+        void SaveSettingsToDevice();
+    }
+}

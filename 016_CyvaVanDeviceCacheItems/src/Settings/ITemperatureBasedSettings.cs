@@ -1,0 +1,11 @@
+namespace CyvaVan.DeviceCache.Items.Settings
+{
+    using CyvaVan.DeviceCache.Items.Devices;
+
+    public interface ITemperatureBasedSettings
+    {
+        bool HasExternalTemperatureSensor();
+
+        byte[] GetExternalTemperatureBytes(BaseDevice parentDevice);
+    }
+}

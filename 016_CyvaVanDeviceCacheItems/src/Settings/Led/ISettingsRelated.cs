@@ -1,0 +1,7 @@
+namespace CyvaVan.DeviceCache.Items.Settings.Led
+{
+    public interface ISettingsRelated
+    {
+        bool IsRelated(BaseSettings settings);
+    }
+}

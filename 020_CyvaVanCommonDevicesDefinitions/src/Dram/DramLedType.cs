@@ -1,0 +1,14 @@
+namespace CyvaVan.Common.DevicesDefinitions.Dram
+{
+    /// <summary>
+    /// None is 0, so the default means no LED.
+    /// </summary>
+    public enum DramLedType
+    {
+        None,
+        SingleColor,
+        Rgb,
+        Falcata,
+        Kopis
+    }
+}

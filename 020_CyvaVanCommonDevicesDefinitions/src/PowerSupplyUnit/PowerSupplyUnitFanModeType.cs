@@ -1,0 +1,13 @@
+namespace CyvaVan.Common.DevicesDefinitions.PowerSupplyUnit
+{
+    /// <summary>
+    /// Default is 0. The members mirror ZalvivoFanModeType.
+    /// </summary>
+    public enum PowerSupplyUnitFanModeType
+    {
+        Default,
+        Fixed,
+        Custom,
+        Max
+    }
+}

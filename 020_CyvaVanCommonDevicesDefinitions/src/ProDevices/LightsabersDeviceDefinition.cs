@@ -1,0 +1,16 @@
+using CyvaVan.Common.DevicesDefinitions.Common;
+
+namespace CyvaVan.Common.DevicesDefinitions.ProDevices
+{
+    public class LightsabersDeviceDefinition : ProDeviceDefinition
+    {
+        public static readonly DeviceDistinguishInfo DistinguishInfo = new DeviceDistinguishInfo("0c23", "1b1c");
+
+        public static readonly DeviceDistinguishInfo BootloaderDistinguishInfo = new DeviceDistinguishInfo("0c24", "1b1c");
+
+        /// <summary>
+        /// Payload length of one report written to the device.
+        /// </summary>
+        public const int OutputBufferSize = 63;
+    }
+}

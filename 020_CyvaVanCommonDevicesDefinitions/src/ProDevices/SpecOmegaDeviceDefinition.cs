@@ -1,0 +1,16 @@
+using CyvaVan.Common.DevicesDefinitions.Common;
+
+namespace CyvaVan.Common.DevicesDefinitions.ProDevices
+{
+    public sealed class SpecOmegaDeviceDefinition : ProDeviceDefinition
+    {
+        public static readonly DeviceDistinguishInfo DistinguishInfo = new DeviceDistinguishInfo("1d04", "1b1c");
+
+        public static readonly DeviceDistinguishInfo BootloaderDistinguishInfo = new DeviceDistinguishInfo("1d05", "1b1c");
+
+        /// <summary>
+        /// Payload length of one report written to the device.
+        /// </summary>
+        public const int OutputBufferSize = 63;
+    }
+}
