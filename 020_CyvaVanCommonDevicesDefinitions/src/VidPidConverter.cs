@@ -59,17 +59,17 @@ namespace CyvaVan.Common.DevicesDefinitions
                 // For hex ids, the text is the enum value in lowercase hex without leading zeros.
                 // For example, "0c02" is 0x0c02, which is 3074.
                 case "0c02":
-                    return (Int32)Pids.CalvelinH80iGT;
+                    return (Int32)Pids.AsetekH80iGT;
                 case "0c08":
-                    return (Int32)Pids.CalvelinH80iGTv2;
+                    return (Int32)Pids.AsetekH80iGTv2;
                 case "0c03":
-                    return (Int32)Pids.CalvelinH100iGTX;
+                    return (Int32)Pids.AsetekH100iGTX;
                 case "0c09":
-                    return (Int32)Pids.CalvelinH100iGTv2;
+                    return (Int32)Pids.AsetekH100iGTv2;
                 case "0c07":
-                    return (Int32)Pids.CalvelinH110iGTX;
+                    return (Int32)Pids.AsetekH110iGTX;
                 case "0c0a":
-                    return (Int32)Pids.CalvelinH110iGTv2;
+                    return (Int32)Pids.AsetekH110iGTv2;
 
                 case "1c00":
                     return (Int32)Pids.PsuAxiAll;
@@ -147,34 +147,34 @@ namespace CyvaVan.Common.DevicesDefinitions
                 // These ids have six digits. For example, "0c0437" is 0x000c0437, which is 787511,
                 // and it needs no special parsing.
                 case "0c0437":
-                    return (Int32)Pids.IxritixH80;
+                    return (Int32)Pids.CoolitH80;
                 case "0c0438":
-                    return (Int32)Pids.IxritixCoolingNode;
+                    return (Int32)Pids.CoolitCoolingNode;
                 case "0c0439":
-                    return (Int32)Pids.IxritixLightingNode;
+                    return (Int32)Pids.CoolitLightingNode;
                 case "0c043a":
-                    return (Int32)Pids.IxritixH100;
+                    return (Int32)Pids.CoolitH100;
                 case "0c043b":
-                    return (Int32)Pids.IxritixH80i;
+                    return (Int32)Pids.CoolitH80i;
                 case "0c043c":
-                    return (Int32)Pids.IxritixH100i;
+                    return (Int32)Pids.CoolitH100i;
                 case "0c043d":
-                    return (Int32)Pids.IxritixWhiptail;
+                    return (Int32)Pids.CoolitWhiptail;
                 case "0c0440":
-                    return (Int32)Pids.IxritixH100iGT;
+                    return (Int32)Pids.CoolitH100iGT;
                 case "0c0441":
-                    return (Int32)Pids.IxritixH110iGT;
+                    return (Int32)Pids.CoolitH110iGT;
                 case "0c0442":
-                    return (Int32)Pids.IxritixH110i;
+                    return (Int32)Pids.CoolitH110i;
 
                 case "0c12":
-                    return (Int32)Pids.CalvelinProH150iPro;
+                    return (Int32)Pids.AsetekProH150iPro;
                 case "0c13":
-                    return (Int32)Pids.CalvelinProH115iPro;
+                    return (Int32)Pids.AsetekProH115iPro;
                 case "0c15":
-                    return (Int32)Pids.CalvelinProH100iPro;
+                    return (Int32)Pids.AsetekProH100iPro;
                 case "0c16":
-                    return (Int32)Pids.CalvelinProH80iPro;
+                    return (Int32)Pids.AsetekProH80iPro;
                 case "0c18":
                     return (Int32)Pids.H100iPlatinum;
                 case "0c17":
@@ -280,17 +280,17 @@ namespace CyvaVan.Common.DevicesDefinitions
                 case Pids.CpuIdDramTimings:
                     return "dramtimings";
 
-                case Pids.CalvelinH80iGT:
+                case Pids.AsetekH80iGT:
                     return "0c02";
-                case Pids.CalvelinH80iGTv2:
+                case Pids.AsetekH80iGTv2:
                     return "0c08";
-                case Pids.CalvelinH100iGTX:
+                case Pids.AsetekH100iGTX:
                     return "0c03";
-                case Pids.CalvelinH100iGTv2:
+                case Pids.AsetekH100iGTv2:
                     return "0c09";
-                case Pids.CalvelinH110iGTX:
+                case Pids.AsetekH110iGTX:
                     return "0c07";
-                case Pids.CalvelinH110iGTv2:
+                case Pids.AsetekH110iGTv2:
                     return "0c0a";
 
                 case Pids.PsuAxiAll:
@@ -364,34 +364,34 @@ namespace CyvaVan.Common.DevicesDefinitions
                 case Pids.KauaiBootloader:
                     return "0c1b";
 
-                case Pids.IxritixH80:
+                case Pids.CoolitH80:
                     return "0c0437";
-                case Pids.IxritixCoolingNode:
+                case Pids.CoolitCoolingNode:
                     return "0c0438";
-                case Pids.IxritixLightingNode:
+                case Pids.CoolitLightingNode:
                     return "0c0439";
-                case Pids.IxritixH100:
+                case Pids.CoolitH100:
                     return "0c043a";
-                case Pids.IxritixH80i:
+                case Pids.CoolitH80i:
                     return "0c043b";
-                case Pids.IxritixH100i:
+                case Pids.CoolitH100i:
                     return "0c043c";
-                case Pids.IxritixWhiptail:
+                case Pids.CoolitWhiptail:
                     return "0c043d";
-                case Pids.IxritixH100iGT:
+                case Pids.CoolitH100iGT:
                     return "0c0440";
-                case Pids.IxritixH110iGT:
+                case Pids.CoolitH110iGT:
                     return "0c0441";
-                case Pids.IxritixH110i:
+                case Pids.CoolitH110i:
                     return "0c0442";
 
-                case Pids.CalvelinProH150iPro:
+                case Pids.AsetekProH150iPro:
                     return "0c12";
-                case Pids.CalvelinProH115iPro:
+                case Pids.AsetekProH115iPro:
                     return "0c13";
-                case Pids.CalvelinProH100iPro:
+                case Pids.AsetekProH100iPro:
                     return "0c15";
-                case Pids.CalvelinProH80iPro:
+                case Pids.AsetekProH80iPro:
                     return "0c16";
                 case Pids.H100iPlatinum:
                     return "0c18";

@@ -1,7 +1,7 @@
 namespace CyvaVan.Common.DevicesDefinitions.PowerSupplyUnit
 {
     /// <summary>
-    /// Default is 0. The members mirror ZalvivoFanModeType.
+    /// Default is 0. The members mirror FlextronicsFanModeType.
     /// </summary>
     public enum PowerSupplyUnitFanModeType
     {
