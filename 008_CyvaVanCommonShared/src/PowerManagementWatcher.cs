@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using CyvaVan.Common.Shared.Extensions;
 using CyvaVan.Common.Shared.Logger;
-using CyvaVan.Common.Shared.Properties;
 
 namespace CyvaVan.Common.Shared
 {

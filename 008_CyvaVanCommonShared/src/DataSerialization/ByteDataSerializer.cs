@@ -23,7 +23,7 @@ namespace CyvaVan.Common.Shared.DataSerialization
             return valueData.Concat(nameData).ToArray();
         }
 
-        public static byte[] ConvertToBytes<T>(T value)
+        public static byte[] ConvertToBytes<T>(this T value)
         {
             var val = (object)value;
             var type = typeof(T);
@@ -68,7 +68,7 @@ namespace CyvaVan.Common.Shared.DataSerialization
             }
         }
 
-        public static byte[] ConvertStructToBytes<T>(T value)
+        public static byte[] ConvertStructToBytes<T>(this T value)
             where T : struct
         {
             var size = Marshal.SizeOf(value);

@@ -20,20 +20,20 @@ namespace CyvaVan.Common.Shared.DevicesData
         public static DeviceCommunicationData CreateInitialCommunicationDataFromSettings(LiquidCoolerSettings settings)
         {
             var value = settings.ToBytes();
-            return new DeviceCommunicationData(settings.Sensor.ParentDevice, TokenParser.CreateToken(AsetekCoolerControllerType.InitialMessage), value);
+            return new DeviceCommunicationData(settings.Sensor.ParentDevice, TokenParser.CreateToken(AsetekCoolerControllerType.InitialSettings), value);
         }
 
         public static DeviceCommunicationData CreateLedCommunicationDataFromSettings(LiquidCoolerSettings settings)
         {
             var data = settings.ToBytes();
-            return new DeviceCommunicationData(settings.Sensor.ParentDevice, TokenParser.CreateToken(AsetekCoolerControllerType.SetLedsColor), data);
+            return new DeviceCommunicationData(settings.Sensor.ParentDevice, TokenParser.CreateToken(AsetekCoolerControllerType.Led), data);
         }
 
         public static DeviceCommunicationData CreatePumpCommunicationDataFromSettings(ConfigurableFanSetting settings)
         {
             var pumpMode = ConfigurableFanModeHelper.ConvertToAsetekCoolerPumpMode(settings.FanMode);
             var value = pumpMode.ConvertToBytes();
-            return new DeviceCommunicationData(settings.Sensor.ParentDevice, TokenParser.CreateToken(AsetekCoolerControllerType.SetPumpMode), value);
+            return new DeviceCommunicationData(settings.Sensor.ParentDevice, TokenParser.CreateToken(AsetekCoolerControllerType.PumpMode), value);
         }
 
         public static DeviceCommunicationData CreateFanCommunicationDataFromSettings(ConfigurableFanSetting settings)
@@ -49,11 +49,11 @@ namespace CyvaVan.Common.Shared.DevicesData
                 // value above 255 keeps only its low byte.
                 value = value.Concat(setPoints.Temp).Concat(setPoints.Fan.Select(p => (byte)p)).ToArray();
             }
-            if (fanMode == AsetekCoolerFanMode.FixedPercentage)
+            if (fanMode == AsetekCoolerFanMode.Fixed)
             {
                 value = value.Concat(settings.Percentage.ConvertToBytes()).ToArray();
             }
-            return new DeviceCommunicationData(settings.Sensor.ParentDevice, TokenParser.CreateToken(AsetekCoolerControllerType.SetFanMode), value.ToArray());
+            return new DeviceCommunicationData(settings.Sensor.ParentDevice, TokenParser.CreateToken(AsetekCoolerControllerType.FanMode), value.ToArray());
         }
 
         /// <summary>
@@ -69,14 +69,14 @@ namespace CyvaVan.Common.Shared.DevicesData
 			byte[] value = { (byte)speed };
 
             return new DeviceCommunicationData(instance,
-                TokenParser.CreateToken(AsetekCoolerControllerType.SetFanAreTruePerSpeed), value);
+                TokenParser.CreateToken(AsetekCoolerControllerType.FanRpm), value);
         }
 
         public static DeviceCommunicationData CreateStoreSettingsData(DeviceInstance instance)
         {
             // Storing to NVRAM needs no arguments, so the payload is empty rather than null.
             var value = new byte[0];
-            return new DeviceCommunicationData(instance, TokenParser.CreateToken(AsetekCoolerControllerType.SetSettingNvRam), value);
+            return new DeviceCommunicationData(instance, TokenParser.CreateToken(AsetekCoolerControllerType.StoreSettings), value);
         }
 
         #endregion

@@ -318,11 +318,11 @@ namespace CyvaVan.Common.Shared.DevicesData
         {
             switch (speedMode)
             {
-                case AsetekCoolerProSpeedMode.LowSpeed:
+                case AsetekCoolerProSpeedMode.Slow:
                     return 30;
-                case AsetekCoolerProSpeedMode.MidSpeed:
+                case AsetekCoolerProSpeedMode.Medium:
                     return 55;
-                case AsetekCoolerProSpeedMode.HighSpeed:
+                case AsetekCoolerProSpeedMode.Fast:
                 default:
                     return 80;
             }
@@ -331,11 +331,11 @@ namespace CyvaVan.Common.Shared.DevicesData
         {
             switch (speedMode)
             {
-                case AsetekCoolerProSpeedMode.LowSpeed:
+                case AsetekCoolerProSpeedMode.Slow:
                     return 15;
-                case AsetekCoolerProSpeedMode.MidSpeed:
+                case AsetekCoolerProSpeedMode.Medium:
                     return 40;
-                case AsetekCoolerProSpeedMode.HighSpeed:
+                case AsetekCoolerProSpeedMode.Fast:
                 default:
                     return 70;
             }
@@ -344,11 +344,11 @@ namespace CyvaVan.Common.Shared.DevicesData
         {
             switch (speedMode)
             {
-                case AsetekCoolerProSpeedMode.LowSpeed:
+                case AsetekCoolerProSpeedMode.Slow:
                     return 12;
-                case AsetekCoolerProSpeedMode.MidSpeed:
+                case AsetekCoolerProSpeedMode.Medium:
                     return 24;
-                case AsetekCoolerProSpeedMode.HighSpeed:
+                case AsetekCoolerProSpeedMode.Fast:
                 default:
                     return 48;
             }
@@ -357,11 +357,11 @@ namespace CyvaVan.Common.Shared.DevicesData
         {
             switch (speedMode)
             {
-                case AsetekCoolerProSpeedMode.LowSpeed:
+                case AsetekCoolerProSpeedMode.Slow:
                     return 5;
-                case AsetekCoolerProSpeedMode.MidSpeed:
+                case AsetekCoolerProSpeedMode.Medium:
                     return 10;
-                case AsetekCoolerProSpeedMode.HighSpeed:
+                case AsetekCoolerProSpeedMode.Fast:
                 default:
                     return 15;
             }

@@ -22,23 +22,23 @@ namespace CyvaVan.Common.Shared.DevicesData
             var device = settings.Sensor.ParentDevice;            
             var fanMode = ConfigurableFanModeHelper.ConvertToCoolitFanMode(settings.FanMode);            
 
-            if (fanMode == CoolitFanMode.ForceSpeed)
+            if (fanMode == CoolitFanMode.FixedRPM)
             {
                 // The speed goes as the bytes of settings.Speed, on the speed mode path.
                 var speedbytes = settings.Speed.ConvertToBytes();
-				return new DeviceCommunicationData(device, TokenParser.CreateToken(sensorAddress, CoolitControllerType.SpeedMode), speedbytes);
+				return new DeviceCommunicationData(device, TokenParser.CreateToken(sensorAddress, CoolitControllerType.FanRPM), speedbytes);
             }            
-            else if (fanMode == CoolitFanMode.FixedPercentage)
+            else if (fanMode == CoolitFanMode.FixedPWM)
             {
                 // The cast keeps only the low byte of the percentage, so the value is expected to
                 // fit in 0 to 255.
                 var percentage = (byte)settings.Percentage;
-                return new DeviceCommunicationData(device, TokenParser.CreateToken(sensorAddress, CoolitControllerType.PercentageMode), new[] { percentage });
+                return new DeviceCommunicationData(device, TokenParser.CreateToken(sensorAddress, CoolitControllerType.FanPWM), new[] { percentage });
             }                        
-            else if (fanMode == CoolitFanMode.FixedPercentageWithFw120)
+            else if (fanMode == CoolitFanMode.FanModeMax)
             {
                 //Turn FW fan to max
-                var TurnOnFw120 = TokenParser.CreateToken(sensorAddress, CoolitControllerType.PercentageMode);
+                var TurnOnFw120 = TokenParser.CreateToken(sensorAddress, CoolitControllerType.FanPWM);
                 // This mode ignores settings.Percentage and always sends 100 on the percentage
                 // path.
                 return new DeviceCommunicationData(device, TurnOnFw120, new byte[] { 100 });
@@ -58,7 +58,7 @@ namespace CyvaVan.Common.Shared.DevicesData
 			// The standard mode payload starts with one zero byte in the percentage slot, then the
 			// mode bytes, then any custom points.
 			var command = noPercentageValue.Concat( commandBytes);
-			return new DeviceCommunicationData(device, TokenParser.CreateToken(sensorAddress, CoolitControllerType.StandardMode), command.ToArray());
+			return new DeviceCommunicationData(device, TokenParser.CreateToken(sensorAddress, CoolitControllerType.FanMode), command.ToArray());
 		}
 
         public static DeviceCommunicationData CreateLedCommunicationDataFromSettings(CoolitSensorAddress sensorAddress, CoolitLedSettings settings)

@@ -20,17 +20,17 @@ namespace CyvaVan.Common.Shared.DevicesData
             var nativeMode = settings.FanMode.ConvertToFlextronicsNativeFanMode();
             var fanMode = settings.FanMode.ConvertToFlextronicsFanMode();
 
-            yield return factory.CreateData(nativeMode, FlextronicsControllerType.PsuFan);
+            yield return factory.CreateData(nativeMode, FlextronicsControllerType.FanMode);
 
-            if(fanMode == FlextronicsFanModeType.Slider)
+            if(fanMode == FlextronicsFanModeType.Fixed)
             {
                 // The cast keeps only the low byte, so a percentage of 300 would be sent as 44.
-                yield return factory.CreateData((byte)settings.Percentage, FlextronicsControllerType.PsuFanSpeed);
+                yield return factory.CreateData((byte)settings.Percentage, FlextronicsControllerType.FanPower);
             }
-            else if(fanMode == FlextronicsFanModeType.Fixed)
+            else if(fanMode == FlextronicsFanModeType.Max)
             {
-                // Fixed mode always sends 100, whatever the stored percentage.
-                yield return factory.CreateData<byte>(100, FlextronicsControllerType.PsuFanSpeed);
+                // Max mode always sends 100, whatever the stored percentage.
+                yield return factory.CreateData<byte>(100, FlextronicsControllerType.FanPower);
             }
         }
 
@@ -44,14 +44,14 @@ namespace CyvaVan.Common.Shared.DevicesData
             var nativeMode = settings.FanMode.ConvertToPowerSupplyUnitNativeFanMode();
             var fanMode = settings.FanMode.ConvertToPowerSupplyUnitFanMode();
 
-            yield return factory.CreateData(nativeMode, PowerSupplyUnitControllerType.PsuFan);
-            if(fanMode == PowerSupplyUnitFanModeType.Slider)
+            yield return factory.CreateData(nativeMode, PowerSupplyUnitControllerType.FanMode);
+            if(fanMode == PowerSupplyUnitFanModeType.Fixed)
             {
-                yield return factory.CreateData((byte)settings.Percentage, PowerSupplyUnitControllerType.PsuFanSpeed);
+                yield return factory.CreateData((byte)settings.Percentage, PowerSupplyUnitControllerType.FanPower);
             }
-            else if(fanMode == PowerSupplyUnitFanModeType.Fixed)
+            else if(fanMode == PowerSupplyUnitFanModeType.Max)
             {
-                yield return factory.CreateData<byte>(100, PowerSupplyUnitControllerType.PsuFanSpeed);
+                yield return factory.CreateData<byte>(100, PowerSupplyUnitControllerType.FanPower);
             }
         }
     }

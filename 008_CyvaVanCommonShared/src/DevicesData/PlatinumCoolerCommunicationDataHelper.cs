@@ -133,13 +133,13 @@ namespace CyvaVan.Common.Shared.DevicesData
             switch (settings.FanMode)
             {
                 case ConfigurableFanMode.FanModeQuiet:
-                    mode = PlatinumDevicePumpMode.Low;
+                    mode = PlatinumDevicePumpMode.Quiet;
                     break;
                 case ConfigurableFanMode.FanModeBalanced:
                     mode = PlatinumDevicePumpMode.Balanced;
                     break;
                 case ConfigurableFanMode.FanModePerformance:
-                    mode = PlatinumDevicePumpMode.High;
+                    mode = PlatinumDevicePumpMode.Performance;
                     break;
             }
 

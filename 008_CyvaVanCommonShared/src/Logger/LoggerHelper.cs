@@ -1,4 +1,3 @@
-using CyvaVan.Common.Shared.Properties;
 using NLog;
 using NLog.Targets.Wrappers;
 

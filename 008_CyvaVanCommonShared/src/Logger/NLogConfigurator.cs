@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using CyvaVan.Common.Shared.Properties;
 using CyvaVan.Common.Shared.Settings;
 using NLog;
 using NLog.Config;

@@ -32,7 +32,7 @@ namespace CyvaVan.Common.Shared.Settings
         {
             Sensor = default(SensorInstance);
             Mode = AsetekProLedMode.Rainbow;
-            SpeedMode = AsetekCoolerProSpeedMode.Default;
+            SpeedMode = AsetekCoolerProSpeedMode.Medium;
         }
 
         public AsetekProLedColorSensorSettings(SensorInstance sensor) : this()

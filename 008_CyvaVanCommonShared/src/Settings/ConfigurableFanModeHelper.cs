@@ -13,14 +13,14 @@ namespace CyvaVan.Common.Shared.Settings
         /// The native mode has only two states. Default maps to automatic, and every other mode,
         /// even an unsupported one, maps to manual.
         /// </summary>
-        public static FlextronicsNativeFanModeType ConvertToFlextronicsNativeFanMode(ConfigurableFanMode mode)
+        public static FlextronicsNativeFanModeType ConvertToFlextronicsNativeFanMode(this ConfigurableFanMode mode)
         {
             switch (mode)
             {
                 case ConfigurableFanMode.FanModeDefault:
-                    return FlextronicsNativeFanModeType.FanModeAuto;
+                    return FlextronicsNativeFanModeType.Normal;
                 default:
-                    return FlextronicsNativeFanModeType.FanModeManual;
+                    return FlextronicsNativeFanModeType.Manual;
             }
         }
 
@@ -28,18 +28,18 @@ namespace CyvaVan.Common.Shared.Settings
         /// Only default, fixed, custom and max map to Flextronics modes. Quiet, balanced,
         /// performance and fixed RPM throw ArgumentException.
         /// </summary>
-        public static FlextronicsFanModeType ConvertToFlextronicsFanMode(ConfigurableFanMode mode)
+        public static FlextronicsFanModeType ConvertToFlextronicsFanMode(this ConfigurableFanMode mode)
         {
             switch (mode)
             {
                 case ConfigurableFanMode.FanModeDefault:
-                    return FlextronicsFanModeType.FanModeAuto;
+                    return FlextronicsFanModeType.Default;
                 case ConfigurableFanMode.FanModeFixed:
-                    return FlextronicsFanModeType.FanModeFixed;
+                    return FlextronicsFanModeType.Fixed;
                 case ConfigurableFanMode.FanModeCustom:
-                    return FlextronicsFanModeType.FanModeCustom;
+                    return FlextronicsFanModeType.Custom;
                 case ConfigurableFanMode.FanModeMax:
-                    return FlextronicsFanModeType.FanModeMax;
+                    return FlextronicsFanModeType.Max;
                 default:
                     throw new ArgumentException(string.Format("Invalid fan mode {0}", mode));
             }
@@ -48,32 +48,32 @@ namespace CyvaVan.Common.Shared.Settings
         /// <summary>
         /// As with Flextronics, any mode other than default maps to manual control.
         /// </summary>
-        public static PowerSupplyUnitNativeFanModeType ConvertToPowerSupplyUnitNativeFanMode(ConfigurableFanMode mode)
+        public static PowerSupplyUnitNativeFanModeType ConvertToPowerSupplyUnitNativeFanMode(this ConfigurableFanMode mode)
         {
             switch (mode)
             {
                 case ConfigurableFanMode.FanModeDefault:
-                    return PowerSupplyUnitNativeFanModeType.FanModeAuto;
+                    return PowerSupplyUnitNativeFanModeType.Normal;
                 default:
-                    return PowerSupplyUnitNativeFanModeType.FanModeManual;
+                    return PowerSupplyUnitNativeFanModeType.Manual;
             }
         }
 
         /// <summary>
         /// Only default, fixed, custom and max are accepted. Any other mode throws.
         /// </summary>
-        public static PowerSupplyUnitFanModeType ConvertToPowerSupplyUnitFanMode(ConfigurableFanMode mode)
+        public static PowerSupplyUnitFanModeType ConvertToPowerSupplyUnitFanMode(this ConfigurableFanMode mode)
         {
             switch (mode)
             {
                 case ConfigurableFanMode.FanModeDefault:
-                    return PowerSupplyUnitFanModeType.FanModeAuto;
+                    return PowerSupplyUnitFanModeType.Default;
                 case ConfigurableFanMode.FanModeFixed:
-                    return PowerSupplyUnitFanModeType.FanModeFixed;
+                    return PowerSupplyUnitFanModeType.Fixed;
                 case ConfigurableFanMode.FanModeCustom:
-                    return PowerSupplyUnitFanModeType.FanModeCustom;
+                    return PowerSupplyUnitFanModeType.Custom;
                 case ConfigurableFanMode.FanModeMax:
-                    return PowerSupplyUnitFanModeType.FanModeMax;
+                    return PowerSupplyUnitFanModeType.Max;
                 default:
                     throw new ArgumentException(string.Format("Invalid fan mode {0}", mode));
             }
@@ -83,24 +83,24 @@ namespace CyvaVan.Common.Shared.Settings
         /// Fixed RPM is not accepted here, so a fan setting copied from a Coolit device in that
         /// mode will throw.
         /// </summary>
-        public static AsetekCoolerFanMode ConvertToAsetekCoolerFanMode(ConfigurableFanMode mode)
+        public static AsetekCoolerFanMode ConvertToAsetekCoolerFanMode(this ConfigurableFanMode mode)
         {
             switch (mode)
             {
                 case ConfigurableFanMode.FanModeDefault:
-                    return AsetekCoolerFanMode.FanModeDefault;
+                    return AsetekCoolerFanMode.Default;
                 case ConfigurableFanMode.FanModeQuiet:
-                    return AsetekCoolerFanMode.FanModeQuiet;
+                    return AsetekCoolerFanMode.Quiet;
                 case ConfigurableFanMode.FanModeBalanced:
-                    return AsetekCoolerFanMode.FanModeBalanced;
+                    return AsetekCoolerFanMode.Balanced;
                 case ConfigurableFanMode.FanModePerformance:
-                    return AsetekCoolerFanMode.FanModePerformance;
+                    return AsetekCoolerFanMode.Performance;
                 case ConfigurableFanMode.FanModeCustom:
-                    return AsetekCoolerFanMode.FanModeCustom;
+                    return AsetekCoolerFanMode.Custom;
                 case ConfigurableFanMode.FanModeFixed:
-                    return AsetekCoolerFanMode.FanModeFixed;
+                    return AsetekCoolerFanMode.Fixed;
                 case ConfigurableFanMode.FanModeMax:
-                    return AsetekCoolerFanMode.FanModeMax;
+                    return AsetekCoolerFanMode.Max;
                 default:
                     throw new ArgumentException(string.Format("Invalid mode {0}", mode));
             }
@@ -109,24 +109,24 @@ namespace CyvaVan.Common.Shared.Settings
         /// <summary>
         /// Accepts every mode that the Asetek mapping accepts, plus fixed RPM.
         /// </summary>
-        public static CoolitFanMode ConvertToCoolitFanMode(ConfigurableFanMode mode)
+        public static CoolitFanMode ConvertToCoolitFanMode(this ConfigurableFanMode mode)
         {
             switch (mode)
             {
                 case ConfigurableFanMode.FanModeDefault:
-                    return CoolitFanMode.FanModeDefault;
+                    return CoolitFanMode.Default;
                 case ConfigurableFanMode.FanModeQuiet:
-                    return CoolitFanMode.FanModeQuiet;
+                    return CoolitFanMode.Quiet;
                 case ConfigurableFanMode.FanModeBalanced:
-                    return CoolitFanMode.FanModeBalanced;
+                    return CoolitFanMode.Balanced;
                 case ConfigurableFanMode.FanModePerformance:
-                    return CoolitFanMode.FanModePerformance;
+                    return CoolitFanMode.Performance;
                 case ConfigurableFanMode.FanModeCustom:
-                    return CoolitFanMode.FanModeCustom;
+                    return CoolitFanMode.Custom;
                 case ConfigurableFanMode.FanModeFixedRpm:
-                    return CoolitFanMode.FanModeFixedRpm;
+                    return CoolitFanMode.FixedRPM;
                 case ConfigurableFanMode.FanModeFixed:
-                    return CoolitFanMode.FanModeFixed;
+                    return CoolitFanMode.FixedPWM;
                 case ConfigurableFanMode.FanModeMax:
                     return CoolitFanMode.FanModeMax;
                 default:
@@ -144,9 +144,9 @@ namespace CyvaVan.Common.Shared.Settings
             {
                 case ConfigurableFanMode.FanModeDefault:
                 case ConfigurableFanMode.FanModeQuiet:
-                    return AsetekCoolerPumpMode.PumpModeQuiet;
+                    return AsetekCoolerPumpMode.Quiet;
                 case ConfigurableFanMode.FanModePerformance:
-                    return AsetekCoolerPumpMode.PumpModePerformance;
+                    return AsetekCoolerPumpMode.Performance;
                 default:
                     throw new ArgumentException(string.Format("Invalid mode {0}", mode));
             }

@@ -105,7 +105,7 @@ namespace CyvaVan.Common.Shared.Settings
             // ToBytes.
             return new CoolitLedSettings(instance)
                 {
-                    Mode = CoolitLedMode.StaticColor,
+                    Mode = CoolitLedMode.Static,
                     Colors = new List<RgbColor>
                         {
                             new RgbColor(0x00ff00),

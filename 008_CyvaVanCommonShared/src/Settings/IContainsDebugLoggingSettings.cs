@@ -1,4 +1,3 @@
-using CyvaVan.Common.DevicesDefinitions.Settings;
 
 namespace CyvaVan.Common.Shared.Settings
 {

@@ -18,7 +18,7 @@ namespace CyvaVan.Common.Shared.Settings
         }
 
         public ProDeviceFanDetectionTypeSettings(SensorInstance sensor)
-            : this(sensor, ProDeviceFanDetectionType.ProDeviceFanDetectionTypeVoltage)
+            : this(sensor, ProDeviceFanDetectionType.Auto)
         {
         }
 

@@ -32,7 +32,7 @@ namespace CyvaVan.Common.Shared.Utils
             return (int)Math.Round(value);
         }
 
-        public static byte RoundToByte(double value)
+        public static byte RoundToByte(this double value)
         {
             return (byte)Round(value);
         }

@@ -22,6 +22,22 @@ namespace CyvaVan.Common.DevicesDefinitions.AsetekCooler
         LedSetTempMode,
         EnterBootloaderMode,
         StoreInEEPROM,
-        DirectLight
+        DirectLight,
+        SetPwmFansMode,
+        SetFixedRpmFans,
+        SetFixedPercentFans,
+        SetFanZeroRpmSetting,
+        SetFansOff,
+        PumpModeSettings,
+        SetLedEffect,
+        SetColorAlteringSpeed,
+        ApplyColorPaletteSlots,
+        ApplyPulseColors,
+        ApplyVisibleColors,
+        SetTemperatureColors,
+        ApplyTemperatureColors,
+        StoreSettings,
+        UpdateFirmware,
+        SetDefaultFanCurve,
     }
 }

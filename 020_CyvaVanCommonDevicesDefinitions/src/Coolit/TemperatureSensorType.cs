@@ -7,6 +7,7 @@ namespace CyvaVan.Common.DevicesDefinitions.Coolit
     public enum TemperatureSensorType
     {
         Temperature,
-        Current
+        Current,
+        Internal,
     }
 }

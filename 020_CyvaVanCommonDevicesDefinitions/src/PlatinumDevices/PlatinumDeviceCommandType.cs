@@ -17,6 +17,14 @@ namespace CyvaVan.Common.DevicesDefinitions.PlatinumDevices
         StoreInEEPROM,
         HardwareLed,
         FanDefault,
-        FanMax
+        FanMax,
+        FanFixed,
+        CujoFanSafety,
+        PlatinumFirmwaresData,
+        FanSafety,
+        PumpChange,
+        FanSafetyTable,
+        FanChange,
+        FanZeroRpm,
     }
 }

@@ -10,6 +10,7 @@ namespace CyvaVan.Common.DevicesDefinitions.ProDevices
 		VerP01,
 		VerP02,
 		VerP03,
-		VerP04
-	}
+		VerP04,
+        ICUE_LINK_SP_PRO,
+    }
 }

@@ -18,7 +18,7 @@ namespace CyvaVan.Common.DevicesDefinitions.ProDevices
         /// Antigua and Barbuda families are capped at their own protocol, and all other devices
         /// take the highest enum value.
         /// </summary>
-        public static ProDeviceProtocol GetActualProtocol(DeviceDistinguishInfo deviceInfo)
+        public static ProDeviceProtocol GetActualProtocol(this DeviceDistinguishInfo deviceInfo)
         {
             // Antigua device
             if (AntiguaFamilyDefinition.IsMember(deviceInfo))

@@ -11,7 +11,7 @@ namespace CyvaVan.Common.Shared.DataSerialization.Gpu
     /// </summary>
     public class GpuSerializationHelper
     {
-        public const CpuIdDeviceType GpuDeviceType = CpuIdDeviceType.GPU;
+        public const CpuIdDeviceType GpuDeviceType = CpuIdDeviceType.DisplayAdapter;
 
         private string pref;
 
@@ -23,7 +23,7 @@ namespace CyvaVan.Common.Shared.DataSerialization.Gpu
         public DeviceCommunicationData CreateDeviceNameData(string name, int adapterIndex)
         {
             var dataFactory = new DeviceCommunicationDataFactory(CreateInstance(adapterIndex), CpuIdDevicePathTokenParser.Instance);
-            return dataFactory.CreateData(name, CpuIdDeviceSensorType.DeviceName, CpuIdDeviceType.GPU);
+            return dataFactory.CreateData(name, CpuIdDeviceSensorType.DeviceName, CpuIdDeviceType.DisplayAdapter);
         }
 
         public DeviceCommunicationData CreateData(float data, CpuIdDeviceSensorType sensor, int adapterIndex, int? sensorIndex = null)
@@ -31,14 +31,14 @@ namespace CyvaVan.Common.Shared.DataSerialization.Gpu
             var dataFactory = new DeviceCommunicationDataFactory(CreateInstance(adapterIndex), CpuIdDevicePathTokenParser.Instance);
 
             string name = null;
-            // Only temperature and Fan1 get a label. Other sensors keep a null name unless an
+            // Only temperature and Fan get a label. Other sensors keep a null name unless an
             // index is added.
             switch (sensor)
             {
                 case CpuIdDeviceSensorType.Temperature:
                     name = "Temp";
                     break;
-                case CpuIdDeviceSensorType.Fan1:
+                case CpuIdDeviceSensorType.Fan:
                     name = "Fan";
                     break;
                 default:
@@ -51,7 +51,7 @@ namespace CyvaVan.Common.Shared.DataSerialization.Gpu
                 name += " #" + sensorIndex;
             }
 
-            return dataFactory.CreateDataWithName(data, name, sensor, CpuIdDeviceType.GPU);
+            return dataFactory.CreateDataWithName(data, name, sensor, CpuIdDeviceType.DisplayAdapter);
         }
 
         private DeviceInstance CreateInstance(int adapterIndex)

@@ -108,7 +108,7 @@ namespace CyvaVan.Common.Shared.Settings.Led
         /// <summary>
         /// Builds a fresh list on each call, so avoid calling it in tight loops.
         /// </summary>
-        public static bool IsChannelMode(LedStripGroupMode mode)
+        public static bool IsChannelMode(this LedStripGroupMode mode)
         {
             return GetChannelModes().Contains(mode);
         }

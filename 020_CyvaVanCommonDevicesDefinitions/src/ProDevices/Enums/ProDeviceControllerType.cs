@@ -15,5 +15,9 @@ namespace CyvaVan.Common.DevicesDefinitions.ProDevices.Enums
 		HardwareMode,
         FanDetectionType,
         Autodetect,
-	}
+        Led8ControlType,
+        FanFixedDutyControlType,
+        FanFixedRpmControlType,
+        PresetDataControlType,
+    }
 }

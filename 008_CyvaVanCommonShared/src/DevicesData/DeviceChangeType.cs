@@ -1,0 +1,8 @@
+namespace CyvaVan.Common.Shared.DevicesData
+{
+    public enum DeviceChangeType
+    {
+        Added,
+        Removed,
+    }
+}

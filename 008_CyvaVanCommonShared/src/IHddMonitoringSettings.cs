@@ -1,0 +1,7 @@
+namespace CyvaVan.Common.Shared
+{
+    public interface IHddMonitoringSettings
+    {
+        bool DisableStorageMonitoring();
+    }
+}

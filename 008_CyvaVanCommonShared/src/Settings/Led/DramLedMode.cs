@@ -1,0 +1,9 @@
+namespace CyvaVan.Common.Shared.Settings.Led
+{
+    public enum DramLedMode
+    {
+        Default,
+        Static,
+        Pulse,
+    }
+}

@@ -1,0 +1,9 @@
+namespace CyvaVan.Common.Shared.Settings.Led
+{
+    public enum DramRgbProColorMode
+    {
+        Static,
+        Random,
+        Selected,
+    }
+}

@@ -1,0 +1,9 @@
+namespace CyvaVan.Common.Shared.Settings.Led
+{
+    public enum DramRgbProEffectSpeed
+    {
+        Slow,
+        Medium,
+        Fast,
+    }
+}

@@ -1,0 +1,11 @@
+namespace CyvaVan.Common.Shared.Settings.Led
+{
+    public enum LedNativeMode
+    {
+        None,
+        Disconnected,
+        Fixed,
+        SpFan,
+        NonSpFan,
+    }
+}

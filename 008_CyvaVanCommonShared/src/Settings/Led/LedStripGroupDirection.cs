@@ -1,0 +1,10 @@
+namespace CyvaVan.Common.Shared.Settings.Led
+{
+    public enum LedStripGroupDirection
+    {
+        Forward,
+        Backward,
+        Left,
+        Right,
+    }
+}

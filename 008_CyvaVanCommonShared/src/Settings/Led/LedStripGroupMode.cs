@@ -1,0 +1,29 @@
+namespace CyvaVan.Common.Shared.Settings.Led
+{
+    public enum LedStripGroupMode
+    {
+        Disconnected,
+        Off,
+        Static,
+        ColorShift,
+        ColorPulse,
+        Rainbow,
+        RainbowWave,
+        ColorWave,
+        Visor,
+        Marquee,
+        SpiralRainbow,
+        StaticSpectrum,
+        Audio,
+        Temperature,
+        FixedColor,
+        Airflow,
+        RearColorRotate,
+        RearScreen,
+        RearGPU,
+        RearCPU,
+        RearBrandPicture,
+        RearHdrGamma,
+        RearFanSpeed,
+    }
+}

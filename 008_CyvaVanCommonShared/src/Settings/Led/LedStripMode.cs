@@ -1,0 +1,19 @@
+namespace CyvaVan.Common.Shared.Settings.Led
+{
+    public enum LedStripMode
+    {
+        Off,
+        Disconnected,
+        RGBLedFan,
+        RGBLedStrip,
+        RGBLedSpFan,
+        RGBLedLlFan,
+        RGBLedMlFan,
+        RGBAirflow,
+        RGBSpecOmegaLedStrip,
+        DramRGBPro,
+        PerLedGroup,
+        PerLedDevice,
+        RainbowWaveSequential,
+    }
+}

@@ -1,0 +1,10 @@
+namespace CyvaVan.Common.Shared.Settings
+{
+    public enum ProfileType
+    {
+        Custom,
+        Quiet,
+        Balanced,
+        Performance,
+    }
+}

@@ -1,0 +1,9 @@
+namespace CyvaVan.Common.Shared.Settings
+{
+    public enum TileSize
+    {
+        Small,
+        Medium,
+        Large,
+    }
+}
