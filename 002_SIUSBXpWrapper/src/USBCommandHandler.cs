@@ -116,7 +116,7 @@ namespace SIUSBXpWrapper
             [Out] Byte[] lpBuffer,
             UInt32 dwBytesToRead,
             ref UInt32 lpdwBytesReturned,
-            IntPtr o);
+            IntPtr o = default(IntPtr));
 
 
         [DllImport(DllName, EntryPoint = "SI_Write")]
@@ -125,7 +125,7 @@ namespace SIUSBXpWrapper
             [In] Byte[] lpBuffer,
             UInt32 dwBytesToWrite,
             ref UInt32 lpdwBytesWritten,
-            IntPtr o);
+            IntPtr o = default(IntPtr));
 
 
         [DllImport(DllName, EntryPoint = "SI_DeviceIOControl")]

@@ -57,7 +57,7 @@ namespace CyvaVan.Common.LedEffects.ProDevices
             // This runs after the merge, so "first group" below can be the merged group when it is
             // the only other group left.
             FixObsidianCrystalGroups(groups, LedStripGroupType.DarkHubIo, LedStripGroupType.DarkHubLogo);
-            FixObsidianCrystalGroups(groups, LedStripGroupType.CrystalIo, LedStripGroupType.CrystalLogo);
+            FixObsidianCrystalGroups(groups, LedStripGroupType.CrystalIoLed, LedStripGroupType.CrystalLogoLed);
 
             groupsSettings = groups.Select(g => new ProDeviceGroupColorEffect(g, mode)).ToList();
             modeSettings = mode;
@@ -89,7 +89,7 @@ namespace CyvaVan.Common.LedEffects.ProDevices
         }
 
         /// <summary>
-        /// When the first non-port, non-logo group is Off or StaticColor, an Off or StaticColor
+        /// When the first non-port, non-logo group is Off or Static, an Off or Static
         /// port or logo group is rebuilt with that group's mode, direction and speed, keeping its
         /// position in the list.
         /// </summary>
@@ -99,7 +99,7 @@ namespace CyvaVan.Common.LedEffects.ProDevices
             if (groups.Any(g => g.Type == ioLed || g.Type == logoLed) && groups.Count(g => g.Type != ioLed && g.Type != logoLed) > 0)
             {
                 var firstGroup = groups.First(g => g.Type != ioLed && g.Type != logoLed);
-                if (firstGroup.Mode == LedStripGroupMode.Off || firstGroup.Mode == LedStripGroupMode.StaticColor)
+                if (firstGroup.Mode == LedStripGroupMode.Off || firstGroup.Mode == LedStripGroupMode.Static)
                 {
                     // First throws if only one of the two types is present.
                     var ioGroup = groups.First(g => g.Type == ioLed);
@@ -108,7 +108,7 @@ namespace CyvaVan.Common.LedEffects.ProDevices
                     // old slot.
                     var ioIndex = groups.FindIndex(item => item.Equals(ioGroup));
                     var logoIndex = groups.FindIndex(item => item.Equals(logoGroup));
-                    if (ioGroup.Mode == LedStripGroupMode.Off || ioGroup.Mode == LedStripGroupMode.StaticColor)
+                    if (ioGroup.Mode == LedStripGroupMode.Off || ioGroup.Mode == LedStripGroupMode.Static)
                     {
                         groups.Remove(ioGroup);
                         groups.Insert(ioIndex, new LedStripGroup
@@ -120,7 +120,7 @@ namespace CyvaVan.Common.LedEffects.ProDevices
                         });
                     }
 
-                    if (logoGroup.Mode == LedStripGroupMode.Off || logoGroup.Mode == LedStripGroupMode.StaticColor)
+                    if (logoGroup.Mode == LedStripGroupMode.Off || logoGroup.Mode == LedStripGroupMode.Static)
                     {
                         groups.Remove(logoGroup);
                         groups.Insert(logoIndex, new LedStripGroup

@@ -44,8 +44,8 @@ namespace CyvaVan.Common.LedEffects.ProDevices
         {
             lock (locker)
             {
-                // Any index other than LedStrip1 selects the second channel.
-                var channel = ledIndex == ProDeviceLedStripIndexType.LedStrip1 ? firstChannelSettings : secondChannelSettings;
+                // Any index other than Index0 selects the second channel.
+                var channel = ledIndex == ProDeviceLedStripIndexType.Index0 ? firstChannelSettings : secondChannelSettings;
 
                 // An out-of-range group index is ignored silently.
                 if (channel != null && channel.GroupsSettings != null && index < channel.GroupsSettings.Count)
@@ -62,12 +62,11 @@ namespace CyvaVan.Common.LedEffects.ProDevices
         {
             lock (locker)
             {
-                // GetMaxLength runs before the null check, so a null settings value throws here.
-                RgbColor[] frame = new RgbColor[GetMaxLength(settings)];
                 if (settings == null)
                 {
                     return new RgbColor[0];
                 }
+                RgbColor[] frame = new RgbColor[GetMaxLength(settings)];
                 int offset = 0;
                 foreach (ProDeviceGroupColorEffect group in settings.GroupsSettings)
                 {
@@ -107,7 +106,7 @@ namespace CyvaVan.Common.LedEffects.ProDevices
             {
                 length += 22;
             }
-            else if (settings.GroupsSettings.Any(g => g.Group.Type == LedStripGroupType.CrystalIo))
+            else if (settings.GroupsSettings.Any(g => g.Group.Type == LedStripGroupType.CrystalIoLed))
             {
                 length += 6;
             }

@@ -87,7 +87,7 @@ namespace CyvaVan.Module.Common.HID
         /// </summary>
         public static IEnumerable<HidDevice> GetSupportedDevices()
         {
-            return loader.GetDevices(supportedDevicesCredentials);
+            return loader.GetDevices().Where(d => supportedDevicesCredentials.Any(c => c.Item1 == d.VendorID && c.Item2 == d.ProductID));
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using CyvaVan.Module.Common.HID.Helpers;
 
 namespace CyvaVan.Module.Common.HID
 {

@@ -1,0 +1,154 @@
+namespace CyvaVan.Module.Common.CpuIdRemote
+{
+    using System.ServiceModel;
+    using CyvaVan.Module.Common.CpuIdRemoteServiceReference;
+
+    /// <summary>
+    /// Client of the CPU data helper process (Elmetec.Service.CpuIdRemote64.exe). There is no
+    /// configuration file, so the binding and the address are set here: basic HTTP on this
+    /// machine, where the helper's App.config hosts the service.
+    /// </summary>
+    public partial class CpuIdRemoteClient : ClientBase<ICpuIdRemoteService>
+    {
+        public const string ConnectionFailedMessage = "Connection to the CPU data service failed.";
+
+        public const string DefaultAddress = "http://localhost:8733/CpuIdRemote";
+
+        public CpuIdRemoteClient() : base(new BasicHttpBinding { MaxReceivedMessageSize = 1024 * 1024 }, new EndpointAddress(DefaultAddress))
+        {
+        }
+
+        public bool ReadSMBus(int smbController, byte address, uint reg, ref byte pValue) {
+            ReadSMBusResponse response = base.Channel.ReadSMBus(new ReadSMBusRequest(smbController, address, reg, pValue));
+            pValue = response.pValue;
+            return response.ReadSMBusResult;
+        }
+
+        public void GetMemorySlotsConfig(ref int nbslots, ref int nbusedslots, ref long slotmap, ref int maxmodulesize) {
+            GetMemorySlotsConfigResponse response = base.Channel.GetMemorySlotsConfig(new GetMemorySlotsConfigRequest(nbslots, nbusedslots, slotmap, maxmodulesize));
+            nbslots = response.nbslots;
+            nbusedslots = response.nbusedslots;
+            slotmap = response.slotmap;
+            maxmodulesize = response.maxmodulesize;
+        }
+
+        public bool GetSensorInfos(int deviceIndex, int sensorIndex, int sensorClass, ref int sensorId, ref string szName, ref int rawValue, ref float value, ref float minValue, ref float maxValue) {
+            GetSensorInfosResponse response = base.Channel.GetSensorInfos(new GetSensorInfosRequest(deviceIndex, sensorIndex, sensorClass, sensorId, szName, rawValue, value, minValue, maxValue));
+            sensorId = response.sensorId;
+            szName = response.szName;
+            rawValue = response.rawValue;
+            value = response.value;
+            minValue = response.minValue;
+            maxValue = response.maxValue;
+            return response.GetSensorInfosResult;
+        }
+
+        public void SetHddMonitoring(bool disable) {
+            base.Channel.SetHddMonitoring(disable);
+        }
+
+        public void RefreshInformation() {
+            base.Channel.RefreshInformation();
+        }
+
+        public void Release() {
+            base.Channel.Release();
+        }
+
+        public bool WriteSMBus(int smbController, byte address, uint reg, byte value) {
+            return base.Channel.WriteSMBus(smbController, address, reg, value);
+        }
+
+        public bool WriteSMBusMixedBytes(int smbController, byte address, byte[] mixedData) {
+            return base.Channel.WriteSMBusMixedBytes(smbController, address, mixedData);
+        }
+
+        public int GetDeviceClass(int deviceIndex) {
+            return base.Channel.GetDeviceClass(deviceIndex);
+        }
+
+        public string GetDeviceName(int deviceIndex) {
+            return base.Channel.GetDeviceName(deviceIndex);
+        }
+
+        public int GetDisplayAdapterID(int adapterIndex) {
+            return base.Channel.GetDisplayAdapterID(adapterIndex);
+        }
+
+        public string GetDisplayAdapterName(int adapterIndex) {
+            return base.Channel.GetDisplayAdapterName(adapterIndex);
+        }
+
+        public float GetMemoryCASLatency() {
+            return base.Channel.GetMemoryCASLatency();
+        }
+
+        public float GetMemoryClockFrequency() {
+            return base.Channel.GetMemoryClockFrequency();
+        }
+
+        public int GetMemoryCommandRate() {
+            return base.Channel.GetMemoryCommandRate();
+        }
+
+        public int GetMemoryRASPrecharge() {
+            return base.Channel.GetMemoryRASPrecharge();
+        }
+
+        public int GetMemoryRAStoCASDelay() {
+            return base.Channel.GetMemoryRAStoCASDelay();
+        }
+
+        public int GetMemoryTRAS() {
+            return base.Channel.GetMemoryTRAS();
+        }
+
+        public string GetNorthBridgeModel() {
+            return base.Channel.GetNorthBridgeModel();
+        }
+
+        public int GetNumberOfDevices() {
+            return base.Channel.GetNumberOfDevices();
+        }
+
+        public int GetNumberOfDisplayAdapter() {
+            return base.Channel.GetNumberOfDisplayAdapter();
+        }
+
+        public int GetNumberOfSensors(int deviceIndex, int _sensor_class) {
+            return base.Channel.GetNumberOfSensors(deviceIndex, _sensor_class);
+        }
+
+        public int GetNumberOfSPDModules() {
+            return base.Channel.GetNumberOfSPDModules();
+        }
+
+        public string GetProcessorCodeName(int index) {
+            return base.Channel.GetProcessorCodeName(index);
+        }
+
+        public uint GetProcessorID(int index) {
+            return base.Channel.GetProcessorID(index);
+        }
+
+        public string GetSouthBridgeModel() {
+            return base.Channel.GetSouthBridgeModel();
+        }
+
+        public string GetSPDModuleManufacturer(int spdIndex) {
+            return base.Channel.GetSPDModuleManufacturer(spdIndex);
+        }
+
+        public string GetSPDModulePartNumber(int spdIndex) {
+            return base.Channel.GetSPDModulePartNumber(spdIndex);
+        }
+
+        public string GetSPDModuleSerialNumber(int spdIndex) {
+            return base.Channel.GetSPDModuleSerialNumber(spdIndex);
+        }
+
+        public bool WriteSMBusWithRetries(int smbController, byte address, uint reg, byte[] value, int retries, int delay) {
+            return base.Channel.WriteSMBusWithRetries(smbController, address, reg, value, retries, delay);
+        }
+    }
+}
