@@ -102,6 +102,12 @@ namespace CyvaVan.Common.Shared
             }
             catch(Exception)
             {
+                // A half-built watcher must not reach its finalizer: where WMI is missing (Mono)
+                // the finalizer throws and ends the process.
+                if(result != null)
+                {
+                    GC.SuppressFinalize(result);
+                }
                 result = null;
             }
 
