@@ -240,6 +240,11 @@ namespace CyvaVan.Service.CpuIdRemote
                 return (T)Convert.ChangeType(F_UNDEFINED_VALUE, t);
             }
 
+            // Unsigned types carry -1 with all bits set (Convert.ChangeType would overflow).
+            if (t == typeof(uint)) return (T)(object)unchecked((uint)I_UNDEFINED_VALUE);
+            if (t == typeof(ushort)) return (T)(object)unchecked((ushort)I_UNDEFINED_VALUE);
+            if (t == typeof(byte)) return (T)(object)unchecked((byte)I_UNDEFINED_VALUE);
+
             if (t == typeof(int) || t == typeof(uint) || t == typeof(short) || t == typeof(ushort) || t == typeof(sbyte) || t == typeof(byte))
             {
                 return (T)Convert.ChangeType(I_UNDEFINED_VALUE, t);

@@ -12,7 +12,7 @@ namespace CyvaVan.Service.CpuIdRemote.Sdk.NativeWrapper
     /// <summary>
     /// SDKs API Provider
     /// </summary>
-    class NativeSdk : ISdk
+    partial class NativeSdk : ISdk
     {
         /// <summary>
         /// Defualt DLL name
@@ -492,9 +492,8 @@ namespace CyvaVan.Service.CpuIdRemote.Sdk.NativeWrapper
             _nbusedslots = ctrl.i_control2;
             int slot0 = ctrl.i_control3;
             int slot32Hi = ctrl.i_control4;
-            // The two halves are added, not shifted, so _slotmap is simply i_control3 +
-            // i_control4; for example 5 + 8 gives 8 + 5 = 13.
-            _slotmap = slot0 + slot32Hi;
+            // The low half fills bits 0..31, the high half bits 32..63.
+            _slotmap = (uint)slot0 | ((long)slot32Hi << 32);
             _maxmodulesize = ctrl.i_control5;
         }
  
