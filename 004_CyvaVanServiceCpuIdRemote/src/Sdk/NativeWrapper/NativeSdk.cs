@@ -310,8 +310,9 @@ namespace CyvaVan.Service.CpuIdRemote.Sdk.NativeWrapper
                 // flags, so directories added by AddDllDirectory are searched.
                 AddDllDirectory(dllPath);
             }
-            catch (EntryPointNotFoundException)
+            catch (Exception e) when (e is EntryPointNotFoundException || e is DllNotFoundException)
             {
+                // No kernel32 to set the search path with (or an old one without these functions)
                 // Path Windows XP/Vista (unlikely)
                 const string pathVarName = "PATH";
                 // Fallback when these kernel32 functions are not exported: the folder is prepended
