@@ -9,6 +9,12 @@ namespace CyvaVan.Common.DevicesDefinitions.Dram
         SingleColor,
         Rgb,
         Falcata,
-        Kopis
+        Kopis,
+        RgbPro,
+        RgbProSp,
+        Vengeance4RGB,
+        Vengeance4LED,
+        VengeanceRGBPRO,
+        DominatorPlatinumRGB
     }
 }
