@@ -92,7 +92,7 @@ namespace CyvaVan.Module.Dram
 
             Parallel.ForEach(ledModules, module =>
             {
-                module.SetLedRgb(DramLedRgbMode.Static, 100, 0, 0, new[] { color }.ToList(), new DramSyncDelayParameters(DramLedSyncDelay.Master, 0, 0, 0));
+                module.SetLedRgb(DramLedRgbMode.StaticColor, 100, 0, 0, new[] { color }.ToList(), new DramSyncDelayParameters(DramLedSyncDelay.Master, 0, 0, 0));
             });
         }
 
@@ -106,7 +106,7 @@ namespace CyvaVan.Module.Dram
                 return;
             }
 
-            if (controller == DramControllerType.RgbPro)
+            if (controller == DramControllerType.DirectLed)
             {
                 switch (led)
                 {
@@ -119,11 +119,11 @@ namespace CyvaVan.Module.Dram
                 return;
             }
 
-            if (controller == DramControllerType.Asus)
+            if (controller == DramControllerType.Led)
             {
                 switch (led)
                 {
-                    case DramLedType.Single:
+                    case DramLedType.SingleColor:
                         await this.ProcessSingleLedData(data);
                         break;
                     case DramLedType.Rgb:
@@ -138,7 +138,7 @@ namespace CyvaVan.Module.Dram
                 return;
             }
 
-            if (controller == DramControllerType.Common)
+            if (controller == DramControllerType.FirmwareUpdate)
             {
                 switch (led)
                 {
@@ -151,7 +151,7 @@ namespace CyvaVan.Module.Dram
                 return;
             }
 
-            if (controller == DramControllerType.Hub)
+            if (controller == DramControllerType.Sync)
             {
                 switch (led)
                 {
@@ -167,7 +167,7 @@ namespace CyvaVan.Module.Dram
                 return;
             }
 
-            if (controller == DramControllerType.Monitor)
+            if (controller == DramControllerType.TriggerAction)
             {
                 switch (led)
                 {
@@ -180,7 +180,7 @@ namespace CyvaVan.Module.Dram
                 return;
             }
 
-            if (controller == DramControllerType.Media)
+            if (controller == DramControllerType.TriggerVisualizer)
             {
                 switch (led)
                 {
@@ -288,7 +288,7 @@ namespace CyvaVan.Module.Dram
             if (this.ledDevicesCache == null)
             {
                 var chipset = MotherboardChipsetHelper.GetChipset(CpuIdRemoteProvider.Sdk);
-                if (chipset.Chipset != MotherboardChipsetBrand.None)
+                if (chipset.Chipset != MotherboardChipset.Unknown)
                 {
                     this.ledDevicesCache = await DramLedFactory.GetDramLedDevices(chipset);
                 }
@@ -367,12 +367,17 @@ namespace CyvaVan.Module.Dram
 
             DramOrderItem<int, byte> GetOrderItem(int i)
             {
-                // Skips clear bits of slotmap to reach the next populated slot. If no set bit
-                // remains at or above slotIndex, the loop does not end on its own. With slotmap
-                // 0b1010, module 0 maps to slot 1 and module 1 maps to slot 3.
-                while (((slotmap >> slotIndex) & 1) == 0)
+                // Skips clear bits of slotmap to reach the next populated slot; a module past the
+                // last set bit gets no slot. With slotmap 0b1010, module 0 maps to slot 1 and
+                // module 1 maps to slot 3.
+                while (slotIndex < 64 && ((slotmap >> slotIndex) & 1) == 0)
                 {
                     slotIndex += 1;
+                }
+
+                if (slotIndex >= 64)
+                {
+                    return null;
                 }
 
                 var partNumber = this.Sdk.GetSPDModulePartNumber(i);
@@ -430,7 +435,7 @@ namespace CyvaVan.Module.Dram
             foreach (var module in listOfModules)
             {
                 await module.SetLed(DramLedMode.Static,
-                    63, 0, 0, new DramSyncDelayParameters(DramLedSyncDelay.Master, 0, 0, 0));
+                    0, 0, 0, new DramSyncDelayParameters(DramLedSyncDelay.Master, 0, 0, 0));
             }
 
             foreach (var module in listOfModules)

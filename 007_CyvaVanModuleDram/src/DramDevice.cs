@@ -6,7 +6,6 @@ namespace CyvaVan.Module.Dram
     using CyvaVan.Common.DevicesDefinitions.Common;
     using CyvaVan.Common.DevicesDefinitions.CpuId;
     using CyvaVan.Common.DevicesDefinitions.Dram;
-    using CyvaVan.Common.Logging;
     using CyvaVan.Common.Shared.Communication;
     using CyvaVan.Common.Shared.DataSerialization;
     using CyvaVan.Common.Shared.DataSerialization.Dram;
@@ -103,6 +102,7 @@ namespace CyvaVan.Module.Dram
         {
             List<DeviceCommunicationData> sensorsData = new List<DeviceCommunicationData>();
 
+            var collectedSensorTypes = new HashSet<CpuIdDeviceSensorType>();
             SensorReadingStrategy strategy = SensorReadingStrategy.MemoryModule;
             // Temperature reading is keyed by deviceIndex, not by the SPD index used for the name
             // and vendor.
@@ -111,13 +111,13 @@ namespace CyvaVan.Module.Dram
             {
                 // A sensor type that has already been collected is skipped, so each one is
                 // reported once per pass.
-                if (!sensorsData.Exists(item => DramPathTokenParser.Instance.ParseTokens(item.Path.Instance.DevicePath).Contains(sensorType.ToString())))
+                if (collectedSensorTypes.Add(sensorType))
                 {
                     sensorsData.Add(
                         new DeviceCommunicationData(
                             this.DeviceInstance,
-                            DramPathTokenParser.Instance.CreateToken(DramSensorType.Temperature1 + sensorsData.Count),
-                            DramDataSerializer.Instance.ConvertToBytes(value)));
+                            DramPathTokenParser.Instance.CreateToken((DramSensorType)Enum.Parse(typeof(DramSensorType), sensorType.ToString())),
+                            ByteDataSerializer.ConvertToBytes(value)));
                 }
             });
 
@@ -132,7 +132,7 @@ namespace CyvaVan.Module.Dram
             communicationData.Add(
                 new DeviceCommunicationData(
                     this.DeviceInstance,
-                    DramPathTokenParser.Instance.CreateToken(DramSensorType.DeviceVendor),
+                    DramPathTokenParser.Instance.CreateToken(DramSensorType.Manufacturer),
                     ByteDataSerializer.ConvertToBytes(this.manufacturer)));
 
             // The name and vendor are sent ahead of the temperatures within one batch.

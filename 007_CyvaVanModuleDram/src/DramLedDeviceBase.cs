@@ -1,4 +1,3 @@
-using CyvaVan.Common.DataSerialization;
 using CyvaVan.Common.DevicesDefinitions.Common;
 using CyvaVan.Common.DevicesDefinitions.Dram;
 using CyvaVan.Common.Shared.DataSerialization.Dram;
@@ -245,14 +244,14 @@ namespace CyvaVan.Module.Dram
         {
             var result = new List<DeviceCommunicationData>
             {
-                new DeviceCommunicationData(DeviceInstance, DramPathTokenParser.Instance.CreateToken(DramSensorType.Name, LedType), deviceName.ConvertToBytes()),
-                new DeviceCommunicationData(DeviceInstance, DramPathTokenParser.Instance.CreateToken(DramSensorType.PartLocation, LedType), new byte[]{ addressOrder, slotsCount })
+                new DeviceCommunicationData(DeviceInstance, DramPathTokenParser.Instance.CreateToken(DramSensorType.DeviceName, LedType), deviceName.ConvertToBytes()),
+                new DeviceCommunicationData(DeviceInstance, DramPathTokenParser.Instance.CreateToken(DramSensorType.SlotIndex, LedType), new byte[]{ addressOrder, slotsCount })
             };
             if (uiStrobeHelper.IsAllowed)
             {
                 // The sync timestamp travels as the ticks of the stored DateTime, tagged with the
                 // LED type derived from the part number.
-                result.Add(new DeviceCommunicationData(DeviceInstance, DramPathTokenParser.Instance.CreateToken(DramSensorType.MotherboardChipsetInfo, MotherboardChipsetHelper.GetLedType(PartNumber)), uiStrobeHelper.Timestamp.Ticks.ConvertToBytes()));
+                result.Add(new DeviceCommunicationData(DeviceInstance, DramPathTokenParser.Instance.CreateToken(DramSensorType.UISyncStrobe, MotherboardChipsetHelper.GetLedType(PartNumber)), uiStrobeHelper.Timestamp.Ticks.ConvertToBytes()));
                 // Clearing the flag makes the timestamp go out in one collection only, not on
                 // every poll.
                 uiStrobeHelper.IsAllowed = false;

@@ -91,9 +91,11 @@ namespace CyvaVan.Module.Dram
 
                     // Create device
                     var deviceType = await CreateLedDevice(CpuIdRemoteProvider.Sdk, address.SpdIndex, address.LedType, address.Address, orderIndex++, address.OrderIndex, (byte)numSlots);
-                    // CreateLedDevice returns null for unrecognised kits, so the list can contain
-                    // null entries.
-                    devices.Add(deviceType);
+                    // CreateLedDevice returns null for unrecognised kits; those are left out.
+                    if (deviceType != null)
+                    {
+                        devices.Add(deviceType);
+                    }
                 }
             }
 

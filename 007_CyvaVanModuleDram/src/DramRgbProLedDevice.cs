@@ -12,7 +12,6 @@ using CyvaVan.Common.DevicesDefinitions.Common;
 using CyvaVan.Common.Shared.Settings.Led;
 using CyvaVan.Common.Shared.Settings;
 using CyvaVan.Common.DevicesDefinitions.Dram;
-using CyvaVan.Common.DevicesDefinitions.Led;
 using CyvaVan.Common.Shared.DevicesData;
 using CyvaVan.Common.Shared.DataSerialization;
 using CyvaVan.Common.Shared.DataSerialization.Dram;
@@ -89,11 +88,11 @@ namespace CyvaVan.Module.Dram
             // A PID that matches neither family leaves the type at its default.
             if (deviceInfo.PID == FalcataApplicationPid || deviceInfo.PID == FalcataBootloaderPid)
             {
-                res.ledType = DramLedType.FalcataRgb;
+                res.ledType = DramLedType.Falcata;
             }
             else if (deviceInfo.PID == KopisApplicationPid || deviceInfo.PID == KopisBootloaderPid)
             {
-                res.ledType = DramLedType.KopisRgb;
+                res.ledType = DramLedType.Kopis;
             }
 
             res.deviceName = DramNameHelper.GetDramName(res.ledType, string.Empty, string.Empty);
@@ -304,8 +303,8 @@ namespace CyvaVan.Module.Dram
             await this.guardWrapper.WaitAsync();
             try
             {
-                await this.DoUpdate(filePath, p => onProgress(new DeviceCommunicationData(this.DeviceInstance, DramPathTokenParser.Instance.CreateToken(DramSensorType.LedFwUpdateProgress, this.LedType), new byte[] { (byte)p })),
-                    () => onError(new DeviceCommunicationData(this.DeviceInstance, DramPathTokenParser.Instance.CreateToken(DramSensorType.LedFwUpdateError, this.LedType), new byte[0])));
+                await this.DoUpdate(filePath, p => onProgress(new DeviceCommunicationData(this.DeviceInstance, DramPathTokenParser.Instance.CreateToken(DramSensorType.FirmwareProgress, this.LedType), new byte[] { (byte)p })),
+                    () => onError(new DeviceCommunicationData(this.DeviceInstance, DramPathTokenParser.Instance.CreateToken(DramSensorType.FirmwareError, this.LedType), new byte[0])));
             }
             finally
             {
@@ -320,7 +319,7 @@ namespace CyvaVan.Module.Dram
             {
                 await this.CheckSmbSpeed();
                 await this.SafeWriteBinaryData(data);
-                await this.SafeWriteCommand(DramRgbProCommand.GetSensorTels);
+                await this.SafeWriteCommand(DramRgbProCommand.TriggerEffect);
             }
             finally
             {
@@ -338,7 +337,7 @@ namespace CyvaVan.Module.Dram
                 {
                     var level = bytes[8];
                     await this.CheckSmbSpeed();
-                    await this.SafeWriteCommand(DramRgbProCommand.GetSensorTels, level);
+                    await this.SafeWriteCommand(DramRgbProCommand.TriggerEffect, level);
                 }
             }
             finally
@@ -382,8 +381,8 @@ namespace CyvaVan.Module.Dram
                         }
                         else
                         {
-                            retVal.Add(new DeviceCommunicationData(this.DeviceInstance, DramPathTokenParser.Instance.CreateToken(DramSensorType.AppInfo, this.LedType), ByteDataSerializer.ConvertToBytes(this.deviceInfo.Application.ToString())));
-                            retVal.Add(new DeviceCommunicationData(this.DeviceInstance, DramPathTokenParser.Instance.CreateToken(DramSensorType.BootInfo, this.LedType), ByteDataSerializer.ConvertToBytes(this.deviceInfo.Bootloader.ToString())));
+                            retVal.Add(new DeviceCommunicationData(this.DeviceInstance, DramPathTokenParser.Instance.CreateToken(DramSensorType.FirmwareVersion, this.LedType), ByteDataSerializer.ConvertToBytes(this.deviceInfo.Application.ToString())));
+                            retVal.Add(new DeviceCommunicationData(this.DeviceInstance, DramPathTokenParser.Instance.CreateToken(DramSensorType.BootloaderVersion, this.LedType), ByteDataSerializer.ConvertToBytes(this.deviceInfo.Bootloader.ToString())));
                         }
                     }
                 }
@@ -405,7 +404,7 @@ namespace CyvaVan.Module.Dram
 
         private async Task SwitchToApplication()
         {
-            await this.SafeWriteCommand(DramRgbProCommand.Application, 1);
+            await this.SafeWriteCommand(DramRgbProCommand.SwitchMode, 1);
             await Task.Delay(delayAfterSwitchMode);
             await this.WaitStatus();
 
@@ -516,8 +515,8 @@ namespace CyvaVan.Module.Dram
 
         public async Task SetDirectColor(RgbColor color)
         {
-            await this.SafeWriteCommand((byte)((byte)DramRgbProCommand.Direct0 | (color.Green & 0xf)), color.Red);
-            await this.SafeWriteCommand((byte)((byte)DramRgbProCommand.Direct1 | ((color.Green >> 4) & 0xf)), color.Blue);
+            await this.SafeWriteCommand((byte)((byte)DramRgbProCommand.SetStaticLedsRG | (color.Green & 0xf)), color.Red);
+            await this.SafeWriteCommand((byte)((byte)DramRgbProCommand.SetStaticLedsGBAndFlush | ((color.Green >> 4) & 0xf)), color.Blue);
         }
 
         #region FirmwareUpdate
@@ -544,7 +543,7 @@ namespace CyvaVan.Module.Dram
             // then match this module's bootloader.
             for (attempt = 0; attempt < retries; ++attempt)
             {
-                if (!await this.SafeWriteCommand(DramRgbProCommand.Application, 0))
+                if (!await this.SafeWriteCommand(DramRgbProCommand.SwitchMode, 0))
                     continue;
 
                 await Task.Delay(delayAfterSwitchMode);
@@ -559,8 +558,8 @@ namespace CyvaVan.Module.Dram
 
                 // Check device
                 DramRgbProDeviceInfo deviceInfo = await this.GetDeviceInfo();
-                if (deviceInfo != null && ((this.LedType == DramLedType.FalcataRgb && deviceInfo.PID == FalcataBootloaderPid) ||
-                                           (this.LedType == DramLedType.KopisRgb && deviceInfo.PID == KopisBootloaderPid)))
+                if (deviceInfo != null && ((this.LedType == DramLedType.Falcata && deviceInfo.PID == FalcataBootloaderPid) ||
+                                           (this.LedType == DramLedType.Kopis && deviceInfo.PID == KopisBootloaderPid)))
                 {
                     break;
                 }
@@ -594,7 +593,7 @@ namespace CyvaVan.Module.Dram
 
             // Write
             byte[] block = new byte[blockSize];
-            // The block index is a byte because it is sent as the ProgramBlock argument.
+            // The block index is a byte because it is sent as the WriteApplication argument.
             for (byte i = 0; i < blockCount; ++i)
             {
                 int blockAttempt;
@@ -614,7 +613,7 @@ namespace CyvaVan.Module.Dram
                     int j;
                     for (j = 0; j < blockRetries; ++j)
                     {
-                        await this.SafeWriteCommand(DramRgbProCommand.ProgramBlock, i);
+                        await this.SafeWriteCommand(DramRgbProCommand.WriteApplication, i);
                         await Task.Delay(delayAfterWriteApplication);
 
                         byte? result = await this.SafeReadCommand(DramRgbProCommand.WriteApplication);
@@ -670,7 +669,7 @@ namespace CyvaVan.Module.Dram
                 if (!await this.SafeWriteBinaryData(BitConverter.GetBytes(data.Length)))
                     continue;
 
-                if (!await this.SafeWriteCommand(DramRgbProCommand.UpdateApplicationChecksum, 0))
+                if (!await this.SafeWriteCommand(DramRgbProCommand.CalculateAppStorageCrc, 0))
                     continue;
 
                 await Task.Delay(delayAfterGetAppChecksum);
@@ -711,7 +710,7 @@ namespace CyvaVan.Module.Dram
         private int GetStorageBlockCount()
         {
             byte f;
-            if (this.ReadSMBus((byte)DramRgbProCommand.GetCountBlocks, out f))
+            if (this.ReadSMBus((byte)DramRgbProCommand.GetStorageBlockCount, out f))
             {
                 return f;
             }
@@ -720,7 +719,7 @@ namespace CyvaVan.Module.Dram
 
         private async Task<int> GetStorageBlockSize()
         {
-            if (await this.SafeWriteCommand(DramRgbProCommand.GetFWBlockSize, 0))
+            if (await this.SafeWriteCommand(DramRgbProCommand.GetStorageBlockSize, 0))
             {
                 int? size = await this.SafeReadBinaryWord();
 
@@ -824,7 +823,7 @@ namespace CyvaVan.Module.Dram
                 var checksum = new DramRgbProChecksum(0);
                 // A write to SetBinarySize with 0 resets the module's transfer buffer before each
                 // attempt, so a retry never appends to partial data.
-                if (await this.SafeWriteCommand(DramRgbProCommand.SetBinarySize, 0))
+                if (await this.SafeWriteCommand(DramRgbProCommand.BinaryStart, 0))
                 {
                     // A failed block write returns at once instead of retrying. Only a checksum
                     // mismatch leads to another attempt.
@@ -867,7 +866,7 @@ namespace CyvaVan.Module.Dram
             for (int i = 0; i < blockRetries; ++i)
             {
                 var checksum = new DramRgbProChecksum(0);
-                if (await this.SafeWriteCommand(DramRgbProCommand.SetBinarySize, 0))
+                if (await this.SafeWriteCommand(DramRgbProCommand.BinaryStart, 0))
                 {
                     int dat;
                     for (dat = 0; dat < length; ++dat)
@@ -920,7 +919,7 @@ namespace CyvaVan.Module.Dram
             await this.CheckSmbSpeed();
             if (await this.SafeWriteBinaryData(data))
             {
-                if (await this.SafeWriteCommand(DramRgbProCommand.SaveConfiguration, (byte)configType))
+                if (await this.SafeWriteCommand(DramRgbProCommand.WriteConfiguration, (byte)configType))
                 {
                     await this.WaitStatus();
 
@@ -971,7 +970,7 @@ namespace CyvaVan.Module.Dram
             if (this.deviceBrightness != brightness)
             {
                 await this.CheckSmbSpeed();
-                await this.SafeWriteCommand(DramRgbProCommand.SetBrightness, brightness);
+                await this.SafeWriteCommand(DramRgbProCommand.Brightness, brightness);
                 await this.WaitStatus();
                 this.deviceBrightness = brightness;
             }
@@ -991,7 +990,7 @@ namespace CyvaVan.Module.Dram
 
         private async Task<uint?> CalculateConfigurationBlockCrc(DramRgbProConfigurationType config)
         {
-            if (await this.SafeWriteCommand(DramRgbProCommand.CheckConfigurationChecksum, (byte)config))
+            if (await this.SafeWriteCommand(DramRgbProCommand.CalculateConfigurationBlockCrc, (byte)config))
             {
                 byte[] data = await this.SafeReadBinaryData(4);
                 if (data != null)
@@ -1016,11 +1015,11 @@ namespace CyvaVan.Module.Dram
         /// </summary>
         private int GetLedCount()
         {
-            if (this.LedType == DramLedType.FalcataRgb)
+            if (this.LedType == DramLedType.Falcata)
             {
                 return 10;
             }
-            else if (this.LedType == DramLedType.KopisRgb)
+            else if (this.LedType == DramLedType.Kopis)
             {
                 return 12;
             }

@@ -13,6 +13,11 @@ namespace CyvaVan.Module.Dram
         /// <summary>
         /// Controller is in normal, application mode
         /// </summary>
-        Application = 0x01
+        Application = 0x01,
+
+        /// <summary>
+        /// The controller reported a mode other than these
+        /// </summary>
+        Unknown = 0xFF
     }
 }

@@ -4,7 +4,6 @@ namespace CyvaVan.Module.Dram
     using System.Threading.Tasks;
     using CyvaVan.Common.DevicesDefinitions.Dram;
     using CyvaVan.Common.DevicesDefinitions.CpuId;
-    using CyvaVan.Common.Logging;
     using CyvaVan.Common.Shared.Settings.Led;
     using CyvaVan.Module.Common;
     using CyvaVan.Module.Dram.Sync;
@@ -49,7 +48,7 @@ namespace CyvaVan.Module.Dram
         /// <value>
         /// The type of the led.
         /// </value>
-        public override DramLedType LedType => DramLedType.Single;
+        public override DramLedType LedType => DramLedType.SingleColor;
 
         /// <summary>
         /// Sets the led.

@@ -6,7 +6,6 @@ namespace CyvaVan.Module.Dram
     using System.Threading.Tasks;
     using CyvaVan.Common.DevicesDefinitions.Common;
     using CyvaVan.Common.DevicesDefinitions.Dram;
-    using CyvaVan.Common.Logging;
     using CyvaVan.Common.Shared.Communication;
     using CyvaVan.Common.Shared.DataSerialization;
     using CyvaVan.Common.Shared.DataSerialization.Dram;
@@ -76,7 +75,7 @@ namespace CyvaVan.Module.Dram
                         communicationData.Add(
                             new DeviceCommunicationData(
                                 this.DeviceInstance,
-                                DramTimingsPathTokenParser.Instance.CreateToken(DramTimingsType.MemoryClockSpeed),
+                                DramTimingsPathTokenParser.Instance.CreateToken(DramTimingsType.DramFrequency),
                                 ByteDataSerializer.ConvertToBytes(frequency)));
                     }
 
@@ -98,7 +97,7 @@ namespace CyvaVan.Module.Dram
                         communicationData.Add(
                             new DeviceCommunicationData(
                                 this.DeviceInstance,
-                                DramTimingsPathTokenParser.Instance.CreateToken(DramTimingsType.Latency),
+                                DramTimingsPathTokenParser.Instance.CreateToken(DramTimingsType.CasLatency),
                                 ByteDataSerializer.ConvertToBytes(this.latency)));
                     }
 
@@ -109,7 +108,7 @@ namespace CyvaVan.Module.Dram
                         communicationData.Add(
                             new DeviceCommunicationData(
                                 this.DeviceInstance,
-                                DramTimingsPathTokenParser.Instance.CreateToken(DramTimingsType.RASToCasDelay),
+                                DramTimingsPathTokenParser.Instance.CreateToken(DramTimingsType.RasToCasDelay),
                                 ByteDataSerializer.ConvertToBytes((float)this.rasToCasDelay)));
                     }
 
@@ -118,7 +117,7 @@ namespace CyvaVan.Module.Dram
                         communicationData.Add(
                             new DeviceCommunicationData(
                                 this.DeviceInstance,
-                                DramTimingsPathTokenParser.Instance.CreateToken(DramTimingsType.RASPrecharge),
+                                DramTimingsPathTokenParser.Instance.CreateToken(DramTimingsType.RasPrecharge),
                                 ByteDataSerializer.ConvertToBytes((float)this.rasPrecharge)));
                     }
 
@@ -127,7 +126,7 @@ namespace CyvaVan.Module.Dram
                         communicationData.Add(
                             new DeviceCommunicationData(
                                 this.DeviceInstance,
-                                DramTimingsPathTokenParser.Instance.CreateToken(DramTimingsType.TRAS),
+                                DramTimingsPathTokenParser.Instance.CreateToken(DramTimingsType.CycleTime),
                                 ByteDataSerializer.ConvertToBytes((float)this.memoryTras)));
                     }
 

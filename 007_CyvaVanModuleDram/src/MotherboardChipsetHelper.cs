@@ -1,5 +1,4 @@
 using CyvaVan.Common.DevicesDefinitions.Dram;
-using CyvaVan.Common.DevicesDefinitions.MotherboardInfo;
 using CyvaVan.Module.Common;
 using System;
 using System.Collections.Generic;
@@ -25,7 +24,7 @@ namespace CyvaVan.Module.Dram
 
                 // The south bridge name is upper-cased so the case labels match regardless of how
                 // the interface reports casing.
-                switch (southBridge.ToUpper())
+                switch ((southBridge ?? string.Empty).ToUpper())
                 {
                     case "SKYLAKE PCH":
                     case "H110":
@@ -88,7 +87,7 @@ namespace CyvaVan.Module.Dram
                     // breaks out to the Unknown result below.
                     case "X299":
                         string northBridge = sdk.GetNorthBridgeModel();
-                        switch (northBridge.ToLower())
+                        switch ((northBridge ?? string.Empty).ToLower())
                         {
                             case "skylake-x":
                                 return new MotherboardInfo(MotherboardChipset.X299Skylake, cpuId);
@@ -138,26 +137,26 @@ namespace CyvaVan.Module.Dram
             {
                 if (partNumber.StartsWith("cmu", StringComparison.OrdinalIgnoreCase))
                 {
-                    return DramLedType.ElmetecMP;
+                    return DramLedType.Vengeance4LED;
                 }
 
                 if (partNumber.StartsWith("cmr", StringComparison.OrdinalIgnoreCase))
                 {
-                    return DramLedType.ElmetecPlatinum;
+                    return DramLedType.Vengeance4RGB;
                 }
 
                 if (partNumber.StartsWith("cmw", StringComparison.OrdinalIgnoreCase))
                 {
-                    return DramLedType.Cap3;
+                    return DramLedType.VengeanceRGBPRO;
                 }
 
                 if (partNumber.StartsWith("cmt", StringComparison.OrdinalIgnoreCase))
                 {
-                    return DramLedType.ElmetecDominator;
+                    return DramLedType.DominatorPlatinumRGB;
                 }
             }
 
-            return DramLedType.Unknown;
+            return DramLedType.None;
         }
 
         /// <summary>

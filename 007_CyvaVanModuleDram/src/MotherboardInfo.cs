@@ -1,6 +1,5 @@
 namespace CyvaVan.Module.Dram
 {
-    using CyvaVan.Module.Dram.Native;
 
     /// <summary>
     /// Represents motherboard info class.

@@ -42,7 +42,7 @@ namespace CyvaVan.Module.CpuId
 
 			if (deviceClass == sdk.ClassDeviceDisplayAdapter)
 			{
-				return CpuIdDeviceType.DisplayDevice;
+				return CpuIdDeviceType.DisplayAdapter;
 			}
 
 			if (deviceClass == sdk.ClassDeviceMainboard)
@@ -50,7 +50,7 @@ namespace CyvaVan.Module.CpuId
 				return CpuIdDeviceType.MainBoard;
 			}
 
-			return CpuIdDeviceType.Undefined;
+			return CpuIdDeviceType.Unsupported;
 		}
 
 		public void CollectData(IList<DeviceCommunicationData> collection)
@@ -61,7 +61,7 @@ namespace CyvaVan.Module.CpuId
 
 			// Unnamed, unrecognised and display devices produce no data at all, not even a name
 			// entry.
-			if (String.IsNullOrEmpty(deviceName) || deviceType == CpuIdDeviceType.Undefined || deviceType == CpuIdDeviceType.DisplayDevice)
+			if (String.IsNullOrEmpty(deviceName) || deviceType == CpuIdDeviceType.Unsupported || deviceType == CpuIdDeviceType.DisplayAdapter)
 			{
 				return;
 			}
@@ -72,7 +72,7 @@ namespace CyvaVan.Module.CpuId
 
 			// The name entry is added first; CpuIdComponent relies on it being the only entry when
 			// no sensors report.
-			DeviceCommunicationData devNameData = new DeviceCommunicationData(deviceInstance, CpuIdDevicePathTokenParser.Instance.CreateToken(deviceType, CpuIdDeviceSensorType.Info), ByteDataSerializer.ConvertToBytes(deviceName));
+			DeviceCommunicationData devNameData = new DeviceCommunicationData(deviceInstance, CpuIdDevicePathTokenParser.Instance.CreateToken(deviceType, CpuIdDeviceSensorType.DeviceName), ByteDataSerializer.ConvertToBytes(deviceName));
 			collection.Add(devNameData);
 
 			SensorReadingStrategy readingStrategy = ChooseStrategy(deviceType);

@@ -127,7 +127,7 @@ namespace CyvaVan.Module.CpuId
         {
             get
             {
-                return CpuIdDeviceType.None;
+                return CpuIdDeviceType.Unsupported;
             }
         }
 
@@ -192,7 +192,7 @@ namespace CyvaVan.Module.CpuId
                         {sdk.SensorClassFanPwm, CpuIdDeviceSensorType.FanPwm},
                         {sdk.SensorClassTemperature, CpuIdDeviceSensorType.Temperature},
                         {sdk.SensorClassVoltage, CpuIdDeviceSensorType.Voltage},
-                        {sdk.SensorClassUtilization, CpuIdDeviceSensorType.Utilization},
+                        {sdk.SensorClassUtilization, CpuIdDeviceSensorType.Load},
                     };
                 }
             }
@@ -254,7 +254,7 @@ namespace CyvaVan.Module.CpuId
                 if (sensorClass == Sdk.SensorClassTemperature) {
                     var newIndex = 0;
                     // fix indexing of "Core #" sensors
-                    foreach (var coreSensor in sensors.Where(i => i.Name.StartsWith(SensorNameCore)).OrderBy(i => i.Name)) {
+                    foreach (var coreSensor in sensors.Where(i => i.Name.StartsWith(SensorNameCore)).OrderBy(i => i.Name.Length).ThenBy(i => i.Name)) {
                         coreSensor.Name = this.BuildNumberedName(SensorNameCore, newIndex++, sensors.Count);
                     }
                 }
@@ -335,7 +335,7 @@ namespace CyvaVan.Module.CpuId
             {
                 get
                 {
-                    return CpuIdDeviceType.HardDrive;
+                    return CpuIdDeviceType.Drive;
                 }
             }
             #endregion

@@ -74,8 +74,8 @@ namespace CyvaVan.Module.CpuIdDevice.Devices
             // always written first.
             if (deviceTypeInfo.Vid == "1b1c" && deviceInstance.DeviceTypeInfo.Pid == "mainboard")
             {
-                collection.Add(new DeviceCommunicationData(deviceInstance, CpuIdDevicePathTokenParser.Instance.CreateToken(CpuIdDeviceSensorType.MainboardSouthBridgeModel), ByteDataSerializer.ConvertToBytes(southBridgeModel)));
-                collection.Add(new DeviceCommunicationData(deviceInstance, CpuIdDevicePathTokenParser.Instance.CreateToken(CpuIdDeviceSensorType.MainboardNorthBridgeModel), ByteDataSerializer.ConvertToBytes(northBridgeModel)));
+                collection.Add(new DeviceCommunicationData(deviceInstance, CpuIdDevicePathTokenParser.Instance.CreateToken(CpuIdDeviceSensorType.SouthBridgeModel), ByteDataSerializer.ConvertToBytes(southBridgeModel)));
+                collection.Add(new DeviceCommunicationData(deviceInstance, CpuIdDevicePathTokenParser.Instance.CreateToken(CpuIdDeviceSensorType.NorthBridgeModel), ByteDataSerializer.ConvertToBytes(northBridgeModel)));
             }
 
             var sensorName = string.Empty;
@@ -169,12 +169,12 @@ namespace CyvaVan.Module.CpuIdDevice.Devices
                 {
                     sensorTypes = new Dictionary<int, CpuIdDeviceSensorType>
                     {
-                        { sdk.SensorClassFan, CpuIdDeviceSensorType.FanSpeedRpm },
-                        { sdk.SensorClassFanPwm, CpuIdDeviceSensorType.FanSpeedRpmPwm },
+                        { sdk.SensorClassFan, CpuIdDeviceSensorType.Fan },
+                        { sdk.SensorClassFanPwm, CpuIdDeviceSensorType.FanPwm },
                         { sdk.SensorClassTemperature, CpuIdDeviceSensorType.Temperature },
                         { sdk.SensorClassVoltage, CpuIdDeviceSensorType.Voltage },
-                        { sdk.SensorClassUtilization, CpuIdDeviceSensorType.Utilization },
-                        { sdk.SensorClassLevel, CpuIdDeviceSensorType.Level }
+                        { sdk.SensorClassUtilization, CpuIdDeviceSensorType.Load },
+                        { sdk.SensorClassLevel, CpuIdDeviceSensorType.BatteryCharge }
                     };
                 }
             }

@@ -61,14 +61,14 @@ namespace CyvaVan.Module.CpuIdDevice.Devices
             var isConnectedToPower = powerStatus.ACLineStatus == 1;
             // Charging takes precedence over AC connection when choosing the status.
             var isCharging = (powerStatus.BatteryFlag & 8) != 0;
-            var batteryStatus = BatteryStatus.Discharging;
+            var batteryStatus = BatteryStatus.WorkOnBattery;
             if (isCharging)
             {
                 batteryStatus = BatteryStatus.Charging;
 
             } else if (isConnectedToPower)
             {
-                batteryStatus = BatteryStatus.Connected;
+                batteryStatus = BatteryStatus.WorkOnAc;
             }
 
             // The status is sent as its enum value in a single byte.

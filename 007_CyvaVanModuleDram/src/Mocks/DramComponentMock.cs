@@ -7,7 +7,6 @@ namespace CyvaVan.Module.Dram.Mocks
     using CyvaVan.Common.Shared.Communication;
     using CyvaVan.Common.Shared.Settings;
     using CyvaVan.Common.Shared.Settings.CachedSettings;
-    using CyvaVan.Common.Shared.Settings.CachedSettings.Led;
     using CyvaVan.Common.Shared.Settings.Led;
     using CyvaVan.Common.Shared.Utils;
 

@@ -6,7 +6,6 @@ namespace CyvaVan.Module.Dram.Mocks
     using System.Threading.Tasks;
     using CyvaVan.Common.DevicesDefinitions.Common;
     using CyvaVan.Common.DevicesDefinitions.Dram;
-    using CyvaVan.Common.Logging;
     using CyvaVan.Common.Shared.Communication;
     using CyvaVan.Common.Shared.DataSerialization.Dram;
     using CyvaVan.Common.Shared.DevicesData;
@@ -90,7 +89,7 @@ namespace CyvaVan.Module.Dram.Mocks
 
             // Only one temperature sensor is simulated, and it is reported under a fixed label.
             communicationData.Add(
-                dataFactory.CreateDataWithName(temperature, "Temp #1", DramSensorType.Temperature1));
+                dataFactory.CreateDataWithName(temperature, "Temp #1", DramSensorType.Temperature));
 
             visitor.Visit(communicationData.ToArray());
 

@@ -3,7 +3,7 @@ namespace CyvaVan.Module.Dram.Mocks
     using System;
     using System.Threading.Tasks;
     using CyvaVan.Common.DevicesDefinitions.Common;
-    using CyvaVan.Common.Logging;
+    using CyvaVan.Common.DevicesDefinitions.Dram;
     using CyvaVan.Common.Shared.Communication;
     using CyvaVan.Common.Shared.DataSerialization;
     using CyvaVan.Common.Shared.DataSerialization.Dram;

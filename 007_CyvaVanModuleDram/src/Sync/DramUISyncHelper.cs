@@ -1,4 +1,3 @@
-using CyvaVan.Common.Shared.Audio;
 using System;
 
 namespace CyvaVan.Module.Dram.Sync

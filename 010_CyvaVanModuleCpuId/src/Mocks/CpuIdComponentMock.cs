@@ -57,7 +57,7 @@ namespace CyvaVan.Module.CpuId.Mocks
 			var dataCreator = new DeviceCommunicationDataFactory(deviceInstance, CpuIdDevicePathTokenParser.Instance);
 			List<DeviceCommunicationData> readings = new List<DeviceCommunicationData>();
 
-			readings.Add(dataCreator.CreateData("TestProcessorName", CpuIdDeviceSensorType.InfoProcessorNameString, deviceType));
+			readings.Add(dataCreator.CreateData("TestProcessorName", CpuIdDeviceSensorType.DeviceName, deviceType));
 
 			for (int i = 1; i <= CORES_COUNT; i++)
 			{
@@ -65,9 +65,9 @@ namespace CyvaVan.Module.CpuId.Mocks
 				// name together with sensor type.
 				string coreName = string.Format("Core #{0}", i);
 
-				readings.Add(dataCreator.CreateDataWithName((float)DeviationGenerator.Generate(42.2, 0.1), coreName, CpuIdDeviceSensorType.TemperatureInC, deviceType));
+				readings.Add(dataCreator.CreateDataWithName((float)DeviationGenerator.Generate(42.2, 0.1), coreName, CpuIdDeviceSensorType.Temperature, deviceType));
 
-				readings.Add(dataCreator.CreateDataWithName((float)DeviationGenerator.Generate(12, 0.1), coreName, CpuIdDeviceSensorType.UtilizationInPercent, deviceType));
+				readings.Add(dataCreator.CreateDataWithName((float)DeviationGenerator.Generate(12, 0.1), coreName, CpuIdDeviceSensorType.Load, deviceType));
 			}
 
 			visitor.Visit(readings.ToArray());
@@ -84,13 +84,13 @@ namespace CyvaVan.Module.CpuId.Mocks
 			var dataCreator = new DeviceCommunicationDataFactory(deviceInstance, CpuIdDevicePathTokenParser.Instance);
 			List<DeviceCommunicationData> readings = new List<DeviceCommunicationData>();
 
-			readings.Add(dataCreator.CreateData("Test ASUSTeK COMPUTER INC. H81M-PLUS", CpuIdDeviceSensorType.InfoNameString, deviceType));
+			readings.Add(dataCreator.CreateData("Test ASUSTeK COMPUTER INC. H81M-PLUS", CpuIdDeviceSensorType.DeviceName, deviceType));
 
 			for (int i = 1; i <= FAN_COUNT; i++)
 			{
 				string fanName = string.Format("Fan #{0}", i);
 
-				readings.Add(dataCreator.CreateDataWithName((float)DeviationGenerator.Generate(2000, 0.1), fanName, CpuIdDeviceSensorType.FanRPM, deviceType));
+				readings.Add(dataCreator.CreateDataWithName((float)DeviationGenerator.Generate(2000, 0.1), fanName, CpuIdDeviceSensorType.Fan, deviceType));
 			}
 
 			visitor.Visit(readings.ToArray());
@@ -108,11 +108,11 @@ namespace CyvaVan.Module.CpuId.Mocks
 
 			List<DeviceCommunicationData> readings = new List<DeviceCommunicationData>();
 
-			readings.Add(dataCreator.CreateData(driveName, CpuIdDeviceSensorType.InfoNameString, driveType));
+			readings.Add(dataCreator.CreateData(driveName, CpuIdDeviceSensorType.DeviceName, driveType));
 
 			for (int i = 1; i <= sensorsCount; i++)
 			{
-				readings.Add(dataCreator.CreateDataWithName((float)DeviationGenerator.Generate(20, 0.1), string.Format("Temp #{0}", i), CpuIdDeviceSensorType.TemperatureInC, driveType));
+				readings.Add(dataCreator.CreateDataWithName((float)DeviationGenerator.Generate(20, 0.1), string.Format("Temp #{0}", i), CpuIdDeviceSensorType.Temperature, driveType));
 			}
 
 			visitor.Visit(readings.ToArray());
