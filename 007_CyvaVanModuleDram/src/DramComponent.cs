@@ -92,7 +92,7 @@ namespace CyvaVan.Module.Dram
 
             Parallel.ForEach(ledModules, module =>
             {
-                module.SetLedRgb(DramLedRgbMode.StaticColor, 100, 0, 0, new[] { color }.ToList(), new DramSyncDelayParameters(DramLedSyncDelay.Master, 0, 0, 0));
+                module.SetLedRgb(DramLedRgbMode.Static, 100, 0, 0, new[] { color }.ToList(), new DramSyncDelayParameters(DramLedSyncDelay.Master, 0, 0, 0));
             });
         }
 

@@ -122,7 +122,7 @@ namespace CyvaVan.Module.Dram
 
                     break;
 
-                case DramLedRgbMode.StaticColor:
+                case DramLedRgbMode.Static:
                 case DramLedRgbMode.Behind:
                 case DramLedRgbMode.Cascade:
                     {
@@ -221,7 +221,7 @@ namespace CyvaVan.Module.Dram
         private byte GetRgbModeIndex()
         {
             // A static colour with a single colour uses mode index 0, the same as Off.
-            if (this.mode == DramLedRgbMode.StaticColor && this.colors.Count == 1)
+            if (this.mode == DramLedRgbMode.Static && this.colors.Count == 1)
             {
                 return GetRgbModeIndex(DramLedRgbMode.Off);
             }
@@ -238,7 +238,7 @@ namespace CyvaVan.Module.Dram
                 case DramLedRgbMode.Off:
                     modeIndex = 0;
                     break;
-                case DramLedRgbMode.StaticColor:
+                case DramLedRgbMode.Static:
                     modeIndex = 2;
                     break;
                 case DramLedRgbMode.Behind:
