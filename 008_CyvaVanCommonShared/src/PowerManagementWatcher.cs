@@ -102,6 +102,13 @@ namespace CyvaVan.Common.Shared
             }
             catch(Exception)
             {
+                // A watcher left half-built must not be finalized: its finalizer throws where WMI
+                // queries are not implemented (Mono) and ends the process.
+                if(result != null)
+                {
+                    GC.SuppressFinalize(result);
+                }
+
                 result = null;
             }
 
