@@ -53,8 +53,8 @@ namespace CyvaVan.Service.DisplayAdapter
             // Exits once no request has arrived for 5 minutes or a release was asked for.
             while ((DateTime.Now - lastRequest).TotalMinutes < 5 && !cancellationTokenSource.IsCancellationRequested)
             {
-                // Takes the watcher again on each pass and disposes it at the end of that pass.
-                using (var watcher = PowerManagementWatcher.Instance)
+                // Takes the shared watcher on each pass; it stays alive for the whole process.
+                var watcher = PowerManagementWatcher.Instance;
                 {                   
                     if (watcher.IsAwake)
                     {
@@ -85,7 +85,7 @@ namespace CyvaVan.Service.DisplayAdapter
             Console.WriteLine(DateTime.Now + @" Last request was more than 5 minutes ago. Goodbye!");
         }
 
-        private void OnMessageArrived(Common.Connection.Message message)
+        private void OnMessageArrived(global::CyvaVan.Common.Connection.Message message)
         {
             try
             {

@@ -28,7 +28,7 @@ namespace CyvaVan.Service.DisplayAdapter
                 // Cancellation is the normal release path, so it is not logged.
                 if (!(ex is TaskCanceledException))
                 {
-                    Logger.EventLog.Log(string.Format("Process got an exception: {0}", ex));
+                    CyvaVan.Common.Shared.Logger.EventLog.Log(string.Format("Process got an exception: {0}", ex));
                 }
             }
             finally
