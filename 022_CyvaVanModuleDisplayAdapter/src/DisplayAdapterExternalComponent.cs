@@ -1,8 +1,8 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.IO.Pipes;
 using System.Threading.Tasks;
+using CyvaVan.Common;
 using CyvaVan.Common.Connection;
 using CyvaVan.Common.Shared.Communication;
 using CyvaVan.Common.Shared.DevicesData;
@@ -149,7 +149,8 @@ namespace CyvaVan.Module.DisplayAdapter
             var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ProcessFileName);
             if (File.Exists(path))
             {
-                Process.Start(new ProcessStartInfo(path) { UseShellExecute = false, CreateNoWindow = true });
+                // The helper runs in the user's session, where the display library can be reached.
+                ApplicationLoader.StartProcessAndBypassUAC(string.Format("\"{0}\"", path));
             }
         }
 
