@@ -11,11 +11,12 @@ namespace CyvaVan.Module.Common.HID
         /// </summary>
         public static List<Tuple<int, int>> GetHidDeviceCredentials()
         {
-            // The pro family comes first, then the platinum family. Duplicates between the
-            // families are not removed.
+            // The pro family comes first, then the platinum family, then the Coolit, HX and Ixsavo
+            // devices of the HID devices module. Duplicates between the families are not removed.
             var result = new List<Tuple<int, int>>();
             result.AddRange(GetProDeviceFamilyCredentials());
             result.AddRange(GetPlatinumFamilyCredentials());
+            result.AddRange(GetHidFamilyCredentials());
             return result;
         }
 
@@ -117,6 +118,20 @@ namespace CyvaVan.Module.Common.HID
 
                 GetCredentials("1b1c", "0c41")
             };
+        }
+
+        /// <summary>
+        /// The Coolit coolers and the HX and Ixsavo power supplies.
+        /// </summary>
+        public static List<Tuple<int, int>> GetHidFamilyCredentials()
+        {
+            var result = new List<Tuple<int, int>> { GetCredentials("1b1c", "0c04"), GetCredentials("1b1c", "0c06") };
+            foreach (var pid in new[] { "1c03", "1c04", "1c05", "1c06", "1c07", "1c08", "1c09", "1c0a", "1c0b", "1c0c", "1c0d", "1c1e", "1c1f" })
+            {
+                result.Add(GetCredentials("1b1c", pid));
+            }
+
+            return result;
         }
 
         /// <summary>
