@@ -342,7 +342,7 @@ namespace CyvaVan.Module.AsetekCooler
 		protected virtual List<DeviceCommunicationData> InternalUpdate()
 		{
 			List<DeviceCommunicationData> list = new List<DeviceCommunicationData>();
-			list.Add(new DeviceCommunicationData(DeviceInstance, tokenParser.CreateToken(AsetekCoolerSensorType.Name), base.Name.ConvertToBytes()));
+			list.Add(new DeviceCommunicationData(DeviceInstance, tokenParser.CreateToken(AsetekCoolerSensorType.Name), ByteDataSerializer.ConvertToBytes(base.Name)));
 			// Readings are requested only once every runtime setting has been set at least once,
 			// because ReadValues sends the whole settings block; until then only the name is
 			// reported.
@@ -425,7 +425,7 @@ namespace CyvaVan.Module.AsetekCooler
 					break;
 				case AsetekCoolerSensorType.Fw:
 					// Firmware bytes are joined with dots, e.g. {1, 2, 3} becomes "1.2.3".
-					array = string.Join(".", source.Fwid.Select((byte b) => b.ToString())).ConvertToBytes();
+					array = ByteDataSerializer.ConvertToBytes(string.Join(".", source.Fwid.Select((byte b) => b.ToString())));
 					break;
 				default:
 					// Only the four sensor types requested in InternalUpdate are handled.

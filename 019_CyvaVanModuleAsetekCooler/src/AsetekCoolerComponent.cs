@@ -11,7 +11,6 @@ using CyvaVan.Common.Shared.DataSerialization;
 using CyvaVan.Common.Shared.DataSerialization.AsetekCooler;
 using CyvaVan.Common.Shared.DevicesData;
 using CyvaVan.Common.Shared.Extensions;
-using CyvaVan.Common.Shared.Interfaces;
 using CyvaVan.Common.Shared.Logger;
 using CyvaVan.Common.Shared.Settings;
 using CyvaVan.Common.Shared.Settings.CachedSettings;
@@ -22,7 +21,7 @@ using SIUSBXpWrapper;
 
 namespace CyvaVan.Module.AsetekCooler
 {
-  public class AsetekCoolerComponent : BaseControlledComponent, IAsetekCoolerComponent
+  public class AsetekCoolerComponent : BaseControlledComponent, IAsetekCoolerComponent, IGroupsControlled, IComponentWithNotifications
   {
     #region Constructor and private fields
 
@@ -348,7 +347,16 @@ namespace CyvaVan.Module.AsetekCooler
     {
       // Enumeration errors do not stop the Pro component from handling the arrival. All errors are
       // thrown together.
-      List<Exception> exceptions = this.EnumerateDevices();
+      List<Exception> exceptions = new List<Exception>();
+
+      try
+      {
+        exceptions.AddRange(this.EnumerateDevices());
+      }
+      catch (Exception e)
+      {
+        exceptions.Add(e);
+      }
 
       try
       {

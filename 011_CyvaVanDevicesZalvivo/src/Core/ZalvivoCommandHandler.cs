@@ -168,7 +168,7 @@ namespace CyvaVan.Devices.Zalvivo.Core
                 triesCount++;
                 if (triesCount > MaxTriesCount)
                 {
-                    throw new ZalvivoMaxTriesCountExceeded();
+                    throw new FlextronicsMaxTriesCountExceeded();
                 }
             }
         }
@@ -200,7 +200,7 @@ namespace CyvaVan.Devices.Zalvivo.Core
                 triesCount++;
                 if (triesCount > MaxTriesCount)
                 {
-                    throw new ZalvivoMaxTriesCountExceeded();
+                    throw new FlextronicsMaxTriesCountExceeded();
                 }
             }
 
@@ -263,7 +263,7 @@ namespace CyvaVan.Devices.Zalvivo.Core
                 triesCount++;
                 if (triesCount > MaxTriesCount)
                 {
-                    throw new ZalvivoMaxTriesCountExceeded();
+                    throw new FlextronicsMaxTriesCountExceeded();
                 }
             }
 

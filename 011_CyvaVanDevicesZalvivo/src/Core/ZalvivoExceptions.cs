@@ -44,9 +44,9 @@ namespace CyvaVan.Devices.Zalvivo.Core
         }
     }
 
-    public class ZalvivoMaxTriesCountExceeded : ZalvivoException
+    public class FlextronicsMaxTriesCountExceeded : ZalvivoException
     {
-        public ZalvivoMaxTriesCountExceeded()
+        public FlextronicsMaxTriesCountExceeded()
         {
         }
 

@@ -19,7 +19,7 @@ namespace CyvaVan.Devices.Zalvivo.Interface
         /// Sets PMBus Page
         /// </summary>
         /// <param name="page">PMBus page.</param>
-        Task SetPage(ZalvivoPageType page);
+        Task SetPage(FlextronicsPageType page);
 
         /// <summary>
         /// Sets PWM Power.
@@ -31,14 +31,14 @@ namespace CyvaVan.Devices.Zalvivo.Interface
         /// Sets PWM mode.
         /// </summary>
         /// <param name="mode">Mode type.</param>
-        Task SetFanMode(ZalvivoNativeFanModeType mode);
+        Task SetFanMode(FlextronicsNativeFanModeType mode);
 
         /// <summary>
         /// Sets Output Over Voltage Limit for a given page.
         /// </summary>
         /// <param name="page">PMBus.</param>
         /// <param name="value">Value.</param>
-        Task SetOutputOverVoltageLimit(ZalvivoPageType page, int value);
+        Task SetOutputOverVoltageLimit(FlextronicsPageType page, int value);
 
         /// <summary>
         /// Sets 12V Over Current Protection Enabled.
@@ -58,6 +58,6 @@ namespace CyvaVan.Devices.Zalvivo.Interface
         /// Sets the OCP Mode
         /// </summary>
         /// <param name="enabled">OCP Mode value.</param>
-        Task SetOCPMode(ZalvivoOCPMode enabled);
+        Task SetOCPMode(FlextronicsOCPMode enabled);
     }
 }

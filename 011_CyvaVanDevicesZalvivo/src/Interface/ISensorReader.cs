@@ -61,19 +61,19 @@ namespace CyvaVan.Devices.Zalvivo.Interface
         /// Gets Voltage Out for a given page.
         /// </summary>
         /// <param name="page">PMBus page.</param>
-        Task<double> GetVoltageOut(ZalvivoPageType page);
+        Task<double> GetVoltageOut(FlextronicsPageType page);
 
         /// <summary>
         /// Gets Current Out for a given page.
         /// </summary>
         /// <param name="page">PMBus page.</param>
-        Task<double> GetCurrentOut(ZalvivoPageType page);
+        Task<double> GetCurrentOut(FlextronicsPageType page);
 
         /// <summary>
         /// Gets Power Out for a given page.
         /// </summary>
         /// <param name="page">PMBus page.</param>
-        Task<double> GetPowerOut(ZalvivoPageType page);
+        Task<double> GetPowerOut(FlextronicsPageType page);
 
         /// <summary>
         /// Gets the PMBus Total Power 
@@ -108,13 +108,13 @@ namespace CyvaVan.Devices.Zalvivo.Interface
         /// Gets Over Voltage Fault Limit for a given page.
         /// </summary>
         /// <param name="page">PMBus page.</param>
-        Task<double> GetOverVoltageFaultLimitOut(ZalvivoPageType page);
+        Task<double> GetOverVoltageFaultLimitOut(FlextronicsPageType page);
 
         /// <summary>
         /// Gets Under Voltage Fault Limit for a given page.
         /// </summary>
         /// <param name="page">PMBus page.</param>
-        Task<double> GetUnderVoltageFaultLimitOut(ZalvivoPageType page);
+        Task<double> GetUnderVoltageFaultLimitOut(FlextronicsPageType page);
 
         #endregion Voltage Management
 
@@ -122,7 +122,7 @@ namespace CyvaVan.Devices.Zalvivo.Interface
         /// Gets Temperature for a given type.
         /// </summary>
         /// <param name="temperature">Temperature type.</param>
-        Task<double> GetTemperature(ZalvivoTemperatureType temperature);
+        Task<double> GetTemperature(FlextronicsTemperatureType temperature);
 
         /// <summary>
         /// Get Device Model.
@@ -147,7 +147,7 @@ namespace CyvaVan.Devices.Zalvivo.Interface
         /// <summary>
         /// Gets PWM Mode.
         /// </summary>
-        Task<ZalvivoNativeFanModeType> GetFanMode();
+        Task<FlextronicsNativeFanModeType> GetFanMode();
 
         /// <summary>
         /// Gets Fan Speed.

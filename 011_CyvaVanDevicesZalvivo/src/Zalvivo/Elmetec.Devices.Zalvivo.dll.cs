@@ -22,7 +22,7 @@ namespace CyvaVan.Devices.Zalvivo.Zalvivo
         }
 
 
-        public async Task SetPage( ZalvivoPageType page )
+        public async Task SetPage( FlextronicsPageType page )
         {
             await helper.DoSetPage( page );
         }
@@ -33,7 +33,7 @@ namespace CyvaVan.Devices.Zalvivo.Zalvivo
             await ZalvivoCommandHandler.WriteVerifyByteValue( handle, ZalvivoCommandCode.FAN_COMMAND_1, value );
         }
 
-        public async Task SetFanMode( ZalvivoNativeFanModeType mode )
+        public async Task SetFanMode( FlextronicsNativeFanModeType mode )
         {
             await ZalvivoCommandHandler.WriteVerifyByteValue( handle, ZalvivoCommandCode.FAN_INDEX, mode.ToByte() );
         }
@@ -53,7 +53,7 @@ namespace CyvaVan.Devices.Zalvivo.Zalvivo
             await DoSet12VOutputOverCurrentPotectionEnabled( index, enabled );
         }
 
-        public async Task SetOutputOverVoltageLimit( ZalvivoPageType page, int value )
+        public async Task SetOutputOverVoltageLimit( FlextronicsPageType page, int value )
         {
             // The over-voltage limit applies to the selected page, so the page is changed before
             // the write and stays changed afterwards.
@@ -71,7 +71,7 @@ namespace CyvaVan.Devices.Zalvivo.Zalvivo
 
         }
 
-        public async Task SetOCPMode( ZalvivoOCPMode mode )
+        public async Task SetOCPMode( FlextronicsOCPMode mode )
         {
             await ZalvivoCommandHandler.WriteVerifyByteValue( handle, ZalvivoCommandCode.MFR_12V_OCP_MODE, ( byte )mode );
         }

@@ -17,7 +17,7 @@ namespace CyvaVan.Devices.Zalvivo.Zalvivo
         /// <summary>
         /// Translates the application page to its device code before sending it.
         /// </summary>
-        public async Task DoSetPage(ZalvivoPageType page)
+        public async Task DoSetPage(FlextronicsPageType page)
         {
             await ZalvivoCommandHandler.SetPage(handle, ConvertToDevicePageType(page));
         }
@@ -35,20 +35,20 @@ namespace CyvaVan.Devices.Zalvivo.Zalvivo
             return (ZalvivoOutput12VIndex)(index + startBinding);
         }
 
-        private static ZalvivoOutPage ConvertToDevicePageType(ZalvivoPageType page)
+        private static ZalvivoOutPage ConvertToDevicePageType(FlextronicsPageType page)
         {
             switch(page)
             {
-                case ZalvivoPageType.PLUS12V:
+                case FlextronicsPageType.Plus12V:
                     return ZalvivoOutPage.PLUS12V;
-                case ZalvivoPageType.PLUS5V:
+                case FlextronicsPageType.Plus5V:
                     return ZalvivoOutPage.PLUS5V;
                 // The application's 3.3 V page maps to the device's PLUS3V code.
-                case ZalvivoPageType.PLUS3_3V:
+                case FlextronicsPageType.Plus3Dot3V:
                     return ZalvivoOutPage.PLUS3V;
-                case ZalvivoPageType.MINUS12V:
+                case FlextronicsPageType.Minus12V:
                     return ZalvivoOutPage.MINUS12V;
-                case ZalvivoPageType.PLUS5VSB:
+                case FlextronicsPageType.Plus5Vsb:
                     return ZalvivoOutPage.PLUS5VSB;
                 // Any page value not listed here falls back to the 12 V page instead of failing.
                 default:

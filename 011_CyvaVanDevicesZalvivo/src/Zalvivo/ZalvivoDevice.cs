@@ -3,7 +3,7 @@ using CyvaVan.Common.DevicesDefinitions.Common;
 using CyvaVan.Common.DevicesDefinitions.Zalvivo;
 using CyvaVan.Common.DevicesDefinitions.DevicesSharing;
 using CyvaVan.Common.Shared.DataSerialization;
-using CyvaVan.Common.Shared.DataSerialization.Zalvivo;
+using CyvaVan.Common.Shared.DataSerialization.Flextronics;
 using CyvaVan.Common.Shared.DevicesData;
 using CyvaVan.Common.Shared.Settings;
 using CyvaVan.Devices.Zalvivo.Core;
@@ -68,7 +68,7 @@ namespace CyvaVan.Devices.Zalvivo.Zalvivo
             await retval.UpdateModel();
 
             //Check the model of the device
-            if (!ZalvivoDeviceDefinition.SupportedDevices.Contains(retval.Model) ||
+            if (!FlextronicsDeviceDefinition.SupportedDevices.Contains(retval.Model) ||
                 !DevicesSharingService.Instance.IsAllowedToEnumerate(instance.DeviceTypeInfo.Pid, retval.Model))
             {
                 // We don't want to use the device if it's not supported - or device used by sibling iCUE
@@ -95,7 +95,7 @@ namespace CyvaVan.Devices.Zalvivo.Zalvivo
 
         public new static void QueueExternalTemperatureData(DeviceInstance instance, DeviceCommunicationData data)
         {
-            if (ZalvivoPathTokenParser.Instance.GetEnumValue<ExternalTemperatureSetting>(data.DevicePathToken) ==
+            if (FlextronicsPathTokenParser.Instance.GetEnumValue<ExternalTemperatureSetting>(data.DevicePathToken) ==
                 ExternalTemperatureSetting.Enabled)
             {
                 try
@@ -126,6 +126,7 @@ namespace CyvaVan.Devices.Zalvivo.Zalvivo
 
         public override async Task UpdateInfo(IGroupsService groupsService)
         {
+            await base.UpdateInfo(groupsService);
             await this.ApplyExternalTemperature();
         }
 

@@ -3,7 +3,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using CyvaVan.Common.Shared.DataSerialization;
-using CyvaVan.Common.Shared.DataSerialization.Zalvivo;
+using CyvaVan.Common.Shared.DataSerialization.Flextronics;
 using CyvaVan.Common.Shared.Settings;
 using CyvaVan.Common.Shared.Utils;
 using CyvaVan.Common.DevicesDefinitions.AsetekCooler;
@@ -67,7 +67,7 @@ namespace CyvaVan.Devices.Zalvivo.Zalvivo
 		{
 			// Only tokens in Custom external-temperature mode drive the fan from received data;
 			// others are ignored.
-			if (ZalvivoPathTokenParser.Instance.GetEnumValue<ExternalTemperatureSetting>(data.DevicePathToken) != ExternalTemperatureSetting.Custom)
+			if (FlextronicsPathTokenParser.Instance.GetEnumValue<ExternalTemperatureSetting>(data.DevicePathToken) != ExternalTemperatureSetting.Custom)
 			{
 				return;
 			}
@@ -111,15 +111,15 @@ namespace CyvaVan.Devices.Zalvivo.Zalvivo
 			SensorInstance deviceSensorInstance = new SensorInstance(instance, "Fan");
 			GroupSetting groupSetting = groupsService.GetGroupSetting(deviceSensorInstance);
 			// Forced full speed takes priority, so the curve is not written over it.
-			if (groupSetting == null || flags.Get(instance, @default: false))
+			if (groupSetting == null || flags.Get(instance, defaultValue: false))
 			{
 				return;
 			}
 			ConfigurableFanSetting fanSettings = groupsService.Settings.GetFanSettings(deviceSensorInstance);
 			if (!(fanSettings == null))
 			{
-				ZalvivoFanModeType zalvivoFanModeType = ConfigurableFanModeHelper.ConvertToZalvivoFanMode(fanSettings.FanMode);
-				if (zalvivoFanModeType == ZalvivoFanModeType.Custom)
+				FlextronicsFanModeType zalvivoFanModeType = ConfigurableFanModeHelper.ConvertToFlextronicsFanMode(fanSettings.FanMode);
+				if (zalvivoFanModeType == FlextronicsFanModeType.Custom)
 				{
 					double groupTemperature = groupsService.GetGroupTemperature(groupSetting.Temp);
 					CoolerFanProfile.SetPoints sets = fanSettings.CustomModeSettings.ToSetPoints();

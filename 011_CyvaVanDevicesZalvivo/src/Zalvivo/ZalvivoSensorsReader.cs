@@ -55,7 +55,7 @@ namespace CyvaVan.Devices.Zalvivo.Zalvivo
 			return await ZalvivoCommandHandler.ReadFloatValue(handle, ZalvivoCommandCode.READ_POUT);
 		}
 
-		public async Task<double> GetVoltageOut(ZalvivoPageType page)
+		public async Task<double> GetVoltageOut(FlextronicsPageType page)
 		{
 			// The page is selected first because the read that follows takes whatever page the
 			// device last had set. The same page-then-read order holds for every overload that
@@ -64,19 +64,19 @@ namespace CyvaVan.Devices.Zalvivo.Zalvivo
 			return await GetVoltageOut();
 		}
 
-		public async Task<double> GetCurrentOut(ZalvivoPageType page)
+		public async Task<double> GetCurrentOut(FlextronicsPageType page)
 		{
 			await helper.DoSetPage(page);
 			return await GetCurrentOut();
 		}
 
-		public async Task<double> GetPowerOut(ZalvivoPageType page)
+		public async Task<double> GetPowerOut(FlextronicsPageType page)
 		{
 			await helper.DoSetPage(page);
 			return await GetPowerOut();
 		}
 
-		public async Task<double> GetTemperature(ZalvivoTemperatureType temperature)
+		public async Task<double> GetTemperature(FlextronicsTemperatureType temperature)
 		{
 			return await ZalvivoCommandHandler.ReadFloatValue(handle, GetTemperatureCommandCode(temperature));
 		}
@@ -96,12 +96,12 @@ namespace CyvaVan.Devices.Zalvivo.Zalvivo
 			return await ZalvivoCommandHandler.ReadByteValue(handle, ZalvivoCommandCode.FAN_COMMAND_1);
 		}
 
-		public async Task<ZalvivoNativeFanModeType> GetFanMode()
+		public async Task<FlextronicsNativeFanModeType> GetFanMode()
 		{
 			byte fanModeRaw = await ZalvivoCommandHandler.ReadByteValue(handle, ZalvivoCommandCode.FAN_INDEX);
 			// The raw byte is cast without a range check. A value outside the enum comes back as
-			// an unnamed ZalvivoNativeFanModeType.
-			ZalvivoNativeFanModeType fanMode = (ZalvivoNativeFanModeType)fanModeRaw;
+			// an unnamed FlextronicsNativeFanModeType.
+			FlextronicsNativeFanModeType fanMode = (FlextronicsNativeFanModeType)fanModeRaw;
 
 			return fanMode;
 		}
@@ -120,25 +120,25 @@ namespace CyvaVan.Devices.Zalvivo.Zalvivo
 		/// Changes the device's selected page as a side effect. Later reads without a page argument
 		/// will use this page.
 		/// </summary>
-		public async Task<double> GetOverVoltageFaultLimitOut(ZalvivoPageType page)
+		public async Task<double> GetOverVoltageFaultLimitOut(FlextronicsPageType page)
 		{
 			await helper.DoSetPage(page);
 			return await ZalvivoCommandHandler.ReadFloatValue(handle, ZalvivoCommandCode.VOUT_OV_FAULT_LIMIT);
 		}
 
-		public async Task<double> GetUnderVoltageFaultLimitOut(ZalvivoPageType page)
+		public async Task<double> GetUnderVoltageFaultLimitOut(FlextronicsPageType page)
 		{
 			await helper.DoSetPage(page);
 			return await ZalvivoCommandHandler.ReadFloatValue(handle, ZalvivoCommandCode.VOUT_UV_FAULT_LIMIT);
 		}
 
-		public async Task<double> GetOverCurrentFaultLimitOut(ZalvivoPageType page)
+		public async Task<double> GetOverCurrentFaultLimitOut(FlextronicsPageType page)
 		{
 			await helper.DoSetPage(page);
 			return await ZalvivoCommandHandler.ReadFloatValue(handle, ZalvivoCommandCode.IOUT_OC_FAULT_LIMIT);
 		}
 
-		public async Task<double> GetOverPowerFaultLimitOut(ZalvivoPageType page)
+		public async Task<double> GetOverPowerFaultLimitOut(FlextronicsPageType page)
 		{
 			await helper.DoSetPage(page);
 			return await ZalvivoCommandHandler.ReadFloatValue(handle, ZalvivoCommandCode.POUT_OP_FAULT_LIMIT);
@@ -209,17 +209,17 @@ namespace CyvaVan.Devices.Zalvivo.Zalvivo
 		/// Maps each temperature kind to its sensor register. Any value not listed falls back to
 		/// the ambient sensor, so the method never throws.
 		/// </summary>
-		private static ZalvivoCommandCode GetTemperatureCommandCode(ZalvivoTemperatureType tempType)
+		private static ZalvivoCommandCode GetTemperatureCommandCode(FlextronicsTemperatureType tempType)
 		{
 			switch (tempType)
 			{
-				case ZalvivoTemperatureType.Hotspot:
+				case FlextronicsTemperatureType.PrimarySideThermal:
 					return ZalvivoCommandCode.READ_TEMPERATURE_1;
 
-				case ZalvivoTemperatureType.VRM:
+				case FlextronicsTemperatureType.SecondaySideThermal:
 					return ZalvivoCommandCode.READ_TEMPERATURE_2;
 
-				case ZalvivoTemperatureType.Ambient:
+				case FlextronicsTemperatureType.SecondarySideAmbient:
 					return ZalvivoCommandCode.READ_TEMPERATURE_3;
 
 				default:

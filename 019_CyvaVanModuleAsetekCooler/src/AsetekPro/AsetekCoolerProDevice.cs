@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using CyvaVan.Common;
 using CyvaVan.Common.DevicesDefinitions.AsetekCooler;
 using CyvaVan.Common.DevicesDefinitions.Common;
-using CyvaVan.Common.DevicesDefinitions.Common.DeviceIdentity;
+using static CyvaVan.Common.DevicesDefinitions.Common.DeviceIdentity;
 using CyvaVan.Common.Shared.Communication;
 using CyvaVan.Common.Shared.DataSerialization;
 using CyvaVan.Common.Shared.DataSerialization.AsetekCooler;
@@ -216,7 +216,7 @@ namespace CyvaVan.Module.AsetekCooler.AsetekPro
             if (force || SettingsCache.IsShouldBeStored())
             {
                 // A store counts as successful when the reply echoes this device's LUID.
-                bool flag = GetData(AsetekCoolerProCommand.StoreToEeprom).Luid == Luid;
+                bool flag = GetData(AsetekCoolerProCommand.StoreInEEPROM).Luid == Luid;
                 sendMessageToClient((!flag) ? "FailAsetekStore" : "SuccessAsetekStore");
                 if (flag)
                 {

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 
 namespace CyvaVan.Devices.Zalvivo.Factories
 {
-    public class ZalvivoMockFactory : IZalvivoFactory
+    public class FlextronicsMockFactory : IFlextronicsFactory
     {
         public ZalvivoEnumeratorMock EnumeratorInstance { get; private set; }
 
@@ -13,7 +13,7 @@ namespace CyvaVan.Devices.Zalvivo.Factories
         /// One enumerator mock is built per factory and kept, so every CreateZalvivoEnumerator
         /// call hands back the same instance tests can drive.
         /// </summary>
-        public ZalvivoMockFactory()
+        public FlextronicsMockFactory()
         {
             this.EnumeratorInstance = new ZalvivoEnumeratorMock();
         }

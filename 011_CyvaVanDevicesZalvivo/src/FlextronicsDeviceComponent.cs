@@ -1,42 +1,32 @@
 namespace CyvaVan.Devices.Zalvivo
 {
-    using global::Zalvivo.DeviceInformation;
-    using global::Zalvivo.DeviceInformation.Util;
-    using global::Zalvivo.Implementations;
-    using global::Zalvivo.SettingsInformation;
-    using global::Zalvivo.SharedStructures;
     using CyvaVan.Common;
     using CyvaVan.Common.DevicesDefinitions.Common;
     using CyvaVan.Common.Shared.Communication;
     using CyvaVan.Common.Shared.DataSerialization;
-    using CyvaVan.Common.Shared.DataSerialization.Zalvivo;
+    using CyvaVan.Common.Shared.DataSerialization.Flextronics;
     using CyvaVan.Common.Shared.DevicesData;
     using CyvaVan.Common.Shared.Settings;
-    using CyvaVan.Common.Shared.Settings.ReadingSettings;
     using CyvaVan.Common.Shared.Utils;
-    using CyvaVan.Common.Shared.Utils.Concurrency;
-    using CyvaVan.Common.Shared.Volatile;
-    using CyvaVan.ElmetecDevOps.PSU.Device.V2;
     using CyvaVan.Devices.Zalvivo.Zalvivo;
     using CyvaVan.Devices.Zalvivo.Factories;
     using CyvaVan.Devices.Zalvivo.Interface;
     using CyvaVan.Module.Common;
-    using CyvaVan.UpdateFirmware.Parser.Devices.Zalvivo;
     using SIUSBXpWrapper;
     using System;
     using System.Linq;
     using System.Threading.Tasks;
 
-    public class ZalvivoDeviceComponent : BaseControlledComponent, IControlFansComponent, IDeviceControl, IGroupsControlled, IDeviceArrivalComponent
+    public class FlextronicsDeviceComponent : BaseControlledComponent, IControlFansComponent, IDeviceControl, IGroupsControlled, IDeviceArrivalComponent
     {
-        private readonly IZalvivoFactory factory;
+        private readonly IFlextronicsFactory factory;
 
         private readonly IDevicesEnumerator enumerator;
 
         private IGroupsService groupsService;
 
-        public ZalvivoDeviceComponent(IZalvivoFactory zalvivoFactory)
-            : base(ZalvivoPathTokenParser.Instance)
+        public FlextronicsDeviceComponent(IFlextronicsFactory zalvivoFactory)
+            : base(FlextronicsPathTokenParser.Instance)
         {
             this.factory = zalvivoFactory;
             this.enumerator = this.factory.CreateZalvivoEnumerator();

@@ -7,7 +7,7 @@ namespace CyvaVan.Devices.Zalvivo.Factories
     /// <summary>
     ///     Interface for Zalvivo factory
     /// </summary>
-    public interface IZalvivoFactory
+    public interface IFlextronicsFactory
     {
         /// <summary>
         ///     Creates interface for Zalvivo device

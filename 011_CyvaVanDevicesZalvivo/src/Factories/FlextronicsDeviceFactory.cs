@@ -1,7 +1,7 @@
 using CyvaVan.Common.DevicesDefinitions.Common;
 using CyvaVan.Common.DevicesDefinitions.Zalvivo;
 using CyvaVan.Common.Shared.DataSerialization;
-using CyvaVan.Common.Shared.DataSerialization.Zalvivo;
+using CyvaVan.Common.Shared.DataSerialization.Flextronics;
 using CyvaVan.Common.Shared.DevicesData;
 using CyvaVan.Devices.Zalvivo.Core;
 using CyvaVan.Devices.Zalvivo.Zalvivo;
@@ -14,13 +14,13 @@ using System.Threading.Tasks;
 
 namespace CyvaVan.Devices.Zalvivo.Factories
 {
-    public class ZalvivoDeviceFactory : IZalvivoFactory
+    public class FlextronicsDeviceFactory : IFlextronicsFactory
     {
         public async Task<IZalvivoDevice> CreateZalvivoDevice(DeviceInstance instance)
         {
             // Barrett units need their own communication handle; every other device type falls
             // back to the generic SiUSB handle below.
-            if (ZalvivoDeviceDefinition.IsBarrettDevice(instance.DeviceTypeInfo))
+            if (FlextronicsDeviceDefinition.IsBarrettDevice(instance.DeviceTypeInfo))
             {
                 // Create may throw ZalvivoNotSupportedDeviceException when the model is
                 // unsupported or another program holds the unit, so callers must expect that here.
