@@ -39,5 +39,6 @@ namespace CyvaVan.Common.DevicesDefinitions.AsetekCooler
         StoreSettings,
         UpdateFirmware,
         SetDefaultFanCurve,
+        SetLUID,
     }
 }
