@@ -99,7 +99,7 @@ namespace CyvaVan.Module.AsetekCooler
 			coolerFanMode = mode;
 			// A user profile without both arrays falls through to the switch, where UserProfile
 			// returns without writing anything.
-			if (mode == AsetekCoolerFanMode.UserProfile && tempSetpoints != null && fanSetpoints != null)
+			if (mode == AsetekCoolerFanMode.Custom && tempSetpoints != null && fanSetpoints != null)
 			{
 				SetUserProfile(tempSetpoints, fanSetpoints);
 				return;
@@ -107,7 +107,7 @@ namespace CyvaVan.Module.AsetekCooler
 			CoolerFanProfile.SetPoints setPoints = AsetekCoolerPoints.Default;
 			switch (mode)
 			{
-				case AsetekCoolerFanMode.QuietMode:
+				case AsetekCoolerFanMode.Quiet:
 					setPoints = AsetekCoolerPoints.Quiet;
 					break;
 				case AsetekCoolerFanMode.Balanced:
@@ -116,11 +116,11 @@ namespace CyvaVan.Module.AsetekCooler
 				case AsetekCoolerFanMode.Performance:
 					setPoints = AsetekCoolerPoints.Performance;
 					break;
-				case AsetekCoolerFanMode.RPM:
+				case AsetekCoolerFanMode.Fixed:
 					// fixedRpm is cast to a byte and used as a percentage; values above 255 wrap.
 					SetFanSpeed((byte)fixedRpm);
 					return;
-				case AsetekCoolerFanMode.UserProfile:
+				case AsetekCoolerFanMode.Custom:
 					return;
 				case AsetekCoolerFanMode.Max:
 					setPoints = AsetekCoolerPoints.Max;
@@ -151,10 +151,10 @@ namespace CyvaVan.Module.AsetekCooler
 		{
 			switch (mode)
 			{
-				case AsetekCoolerPumpMode.Normal:
+				case AsetekCoolerPumpMode.Quiet:
 					SetPumpSpeed(40);
 					break;
-				case AsetekCoolerPumpMode.Max:
+				case AsetekCoolerPumpMode.Performance:
 					SetPumpSpeed(66);
 					break;
 			}
@@ -342,7 +342,7 @@ namespace CyvaVan.Module.AsetekCooler
 		protected virtual List<DeviceCommunicationData> InternalUpdate()
 		{
 			List<DeviceCommunicationData> list = new List<DeviceCommunicationData>();
-			list.Add(new DeviceCommunicationData(DeviceInstance, tokenParser.CreateToken(AsetekCoolerSensorType.Name), ByteDataSerializer.ConvertToBytes(base.Name)));
+			list.Add(new DeviceCommunicationData(DeviceInstance, tokenParser.CreateToken(AsetekCoolerSensorType.DeviceName), ByteDataSerializer.ConvertToBytes(base.Name)));
 			// Readings are requested only once every runtime setting has been set at least once,
 			// because ReadValues sends the whole settings block; until then only the name is
 			// reported.
@@ -351,10 +351,10 @@ namespace CyvaVan.Module.AsetekCooler
 				AsetekV1RuntimeReadings asetekV1RuntimeReadings = ReadValues();
 				if (asetekV1RuntimeReadings != null)
 				{
-					list.Add(ParseValue(asetekV1RuntimeReadings, AsetekCoolerSensorType.Fan1));
-					list.Add(ParseValue(asetekV1RuntimeReadings, AsetekCoolerSensorType.Pump));
+					list.Add(ParseValue(asetekV1RuntimeReadings, AsetekCoolerSensorType.FanRpm));
+					list.Add(ParseValue(asetekV1RuntimeReadings, AsetekCoolerSensorType.PumpRpm));
 					list.Add(ParseValue(asetekV1RuntimeReadings, AsetekCoolerSensorType.Temperature));
-					list.Add(ParseValue(asetekV1RuntimeReadings, AsetekCoolerSensorType.Fw));
+					list.Add(ParseValue(asetekV1RuntimeReadings, AsetekCoolerSensorType.FirmwareVersion));
 				}
 			}
 			return list;
@@ -367,7 +367,7 @@ namespace CyvaVan.Module.AsetekCooler
 			// With lighting off, an empty colour is reported whatever colours are stored.
 			if (runtimeSettings.IsLightEnable == 0)
 			{
-				data.Add(deviceCommunicationDataFactory.CreateData(RgbColor.Empty.ToByteArray(), AsetekCoolerSensorType.LightColor));
+				data.Add(deviceCommunicationDataFactory.CreateData(RgbColor.Empty.ToByteArray(), AsetekCoolerSensorType.LedColor));
 				return;
 			}
 			RgbColor rgbColor = new RgbColor(runtimeSettings.RedLedIntensity, runtimeSettings.GreenLedIntensity, runtimeSettings.BlueLedIntensity);
@@ -385,7 +385,7 @@ namespace CyvaVan.Module.AsetekCooler
 					rgbColor = new RgbColor(runtimeSettings.HighR, runtimeSettings.HighG, runtimeSettings.HighB);
 				}
 			}
-			data.Add(deviceCommunicationDataFactory.CreateData(rgbColor.ToByteArray(), AsetekCoolerSensorType.LightColor));
+			data.Add(deviceCommunicationDataFactory.CreateData(rgbColor.ToByteArray(), AsetekCoolerSensorType.LedColor));
 		}
 
 		protected override byte[] PrepareReadBuffer()
@@ -417,13 +417,13 @@ namespace CyvaVan.Module.AsetekCooler
 					// DecTemp1 4 give 31.4f.
 					array = BitConverter.GetBytes((float)(int)source.Temp1 + (float)(int)source.DecTemp1 * 0.1f);
 					break;
-				case AsetekCoolerSensorType.Fan1:
+				case AsetekCoolerSensorType.FanRpm:
 					array = BitConverter.GetBytes(source.Fan1Rpm);
 					break;
-				case AsetekCoolerSensorType.Pump:
+				case AsetekCoolerSensorType.PumpRpm:
 					array = BitConverter.GetBytes(source.PumpRpm);
 					break;
-				case AsetekCoolerSensorType.Fw:
+				case AsetekCoolerSensorType.FirmwareVersion:
 					// Firmware bytes are joined with dots, e.g. {1, 2, 3} becomes "1.2.3".
 					array = ByteDataSerializer.ConvertToBytes(string.Join(".", source.Fwid.Select((byte b) => b.ToString())));
 					break;

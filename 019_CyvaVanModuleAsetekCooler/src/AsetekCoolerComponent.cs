@@ -162,7 +162,7 @@ namespace CyvaVan.Module.AsetekCooler
       var controllerType = this.TokenParser.GetEnumValue<AsetekCoolerControllerType>(communicationData.DevicePathToken);
       switch (controllerType)
       {
-        case AsetekCoolerControllerType.MainFanLighting:
+        case AsetekCoolerControllerType.InitialSettings:
           // The payload must be exactly 16 bytes. Bytes 0-8 are three RGB triples, byte 9 is the
           // warning temperature, bytes 10-11 are fade/throb values, and bytes 12-15 are enable
           // flags. Any other length is ignored silently.
@@ -178,13 +178,13 @@ namespace CyvaVan.Module.AsetekCooler
             device.SetFadeEnable(0 == bytes[13] ? false : true);
             device.SetThrobEnable(0 == bytes[14] ? false : true);
             device.SetHighTempEnable(0 == bytes[15] ? false : true);
-            device.SetFanType(AsetekCoolerFanControlType.UncontrolledFan);
+            device.SetFanType(AsetekCoolerFanControlType.Voltage);
             this.ApplySettings(device);
           }
 
           break;
 
-        case AsetekCoolerControllerType.PumpSpeed:
+        case AsetekCoolerControllerType.PumpRpm:
           if (bytes.Length == 1)
           {
             device.SetPumpSpeed(bytes.Skip(position).First());
@@ -192,7 +192,7 @@ namespace CyvaVan.Module.AsetekCooler
 
           break;
 
-        case AsetekCoolerControllerType.FanSpeed:
+        case AsetekCoolerControllerType.FanRpm:
           if (bytes.Length == 1)
           {
             device.SetFanSpeed(bytes.Skip(position).First());
@@ -219,14 +219,14 @@ namespace CyvaVan.Module.AsetekCooler
             byte[] profile1 = null;
             byte[] profile2 = null;
             int duration = 0;
-            if (fanModeByte == AsetekCoolerFanMode.CustomFanCurve && bytes.Length == 16)
+            if (fanModeByte == AsetekCoolerFanMode.Custom && bytes.Length == 16)
             {
               profile1 = bytes.Skip(position).Take(6).ToArray();
               position += 6;
               profile2 = bytes.Skip(position).Take(6).ToArray();
             }
 
-            if (fanModeByte == AsetekCoolerFanMode.TimeBased && bytes.Length == 8)
+            if (fanModeByte == AsetekCoolerFanMode.Fixed && bytes.Length == 8)
             {
               duration = ByteDataDeserializer.ConvertIntFromBytes(bytes.Skip(position).Take(4).ToArray());
             }
@@ -236,7 +236,7 @@ namespace CyvaVan.Module.AsetekCooler
 
           break;
 
-        case AsetekCoolerControllerType.FanLighting:
+        case AsetekCoolerControllerType.Led:
           if (bytes.Length == 16)
           {
             // Colours are applied only when their feature is enabled. Bytes 3-5, 10 and 11 are
@@ -300,8 +300,8 @@ namespace CyvaVan.Module.AsetekCooler
       foreach (var device in cachedDevices)
       {
         // This sets the fan to target RPM and the pump to maximum speed on every cached device.
-        device.SetFanMode(AsetekCoolerFanMode.TargetRpm, null, null, 0);
-        device.SetPumpMode(AsetekCoolerPumpMode.MaxSpeed);
+        device.SetFanMode(AsetekCoolerFanMode.Max, null, null, 0);
+        device.SetPumpMode(AsetekCoolerPumpMode.Performance);
       }
 
       if (exceptions.Count > 0)

@@ -112,7 +112,7 @@ namespace CyvaVan.Module.AsetekCooler
                         // pass lower values unchanged.
                         if (temp < 20)
                         {
-                            if (coolerFanMode == AsetekCoolerFanMode.DoubleCurve || coolerFanMode == AsetekCoolerFanMode.CustomCurve)
+                            if (coolerFanMode == AsetekCoolerFanMode.Custom || coolerFanMode == AsetekCoolerFanMode.Custom)
                             {
                                 temp = 20;
                             }
@@ -140,7 +140,7 @@ namespace CyvaVan.Module.AsetekCooler
             // present in the data.
             if (runtimeSettings.IsLightEnable == 0)
             {
-                data.Add(factory.CreateData(RgbColor.Empty.ToByteArray(), AsetekCoolerSensorType.leds));
+                data.Add(factory.CreateData(RgbColor.Empty.ToByteArray(), AsetekCoolerSensorType.LedColor));
                 return;
             }
             var color = new RgbColor(runtimeSettings.RedLedIntensity, runtimeSettings.GreenLedIntensity, runtimeSettings.BlueLedIntensity);
@@ -160,7 +160,7 @@ namespace CyvaVan.Module.AsetekCooler
                     }
                 }
             }
-            data.Add(factory.CreateData(color.ToByteArray(), AsetekCoolerSensorType.leds));
+            data.Add(factory.CreateData(color.ToByteArray(), AsetekCoolerSensorType.LedColor));
         }
 
         protected override AsetekV1RuntimeReadings ReadValues()

@@ -108,7 +108,7 @@ namespace CyvaVan.Module.AsetekCooler.AsetekPro
             List<Exception> list = new List<Exception>();
             List<DeviceCommunicationData> list2 = new List<DeviceCommunicationData>();
             // The name entry always comes first.
-            list2.Add(new DeviceCommunicationData(DeviceInstance, tokenParser.CreateToken(AsetekCoolerProSensorType.Name), ByteDataSerializer.ConvertToBytes(base.Name)));
+            list2.Add(new DeviceCommunicationData(DeviceInstance, tokenParser.CreateToken(AsetekCoolerProSensorType.DeviceName), ByteDataSerializer.ConvertToBytes(base.Name)));
             Func<IReadableSettings, IEnumerable<DeviceCommunicationData>>[] array = dataEnumerators;
             foreach (Func<IReadableSettings, IEnumerable<DeviceCommunicationData>> func in array)
             {
@@ -137,26 +137,26 @@ namespace CyvaVan.Module.AsetekCooler.AsetekPro
             byte[] data = communicationData.Data;
             switch (enumValue)
             {
-                case AsetekCoolerProCommandType.SetPumpMode:
+                case AsetekCoolerProCommandType.PumpModeSettings:
                     return SetPumpMode((AsetekCoolerProPumpMode)data[0]);
-                case AsetekCoolerProCommandType.SetFanCurve:
+                case AsetekCoolerProCommandType.SetPwmFansMode:
                     // Byte 0 is the fan index, bytes 1-7 are seven temperatures and bytes 8-14 are
                     // seven speeds.
                     return SetFanCurve(data[0], data.Skip(1).Take(7).ToArray(), data.Skip(8).Take(7).ToArray());
-                case AsetekCoolerProCommandType.SetFanSpeedPWM:
+                case AsetekCoolerProCommandType.SetFixedPercentFans:
                     return SetFanSpeedFixedPWM(data[0], data[1]);
-                case AsetekCoolerProCommandType.SetFanSpeedRPM:
+                case AsetekCoolerProCommandType.SetFixedRpmFans:
                     // The RPM is a 16-bit value in bytes 1-2, read in machine byte order.
                     return SetFanSpeedFixedRPM(data[0], BitConverter.ToUInt16(data, 1));
-                case AsetekCoolerProCommandType.SetFanZeroRPMMode:
+                case AsetekCoolerProCommandType.SetFanZeroRpmSetting:
                     return SetFanZeroRpmMode(data[0]);
                 case AsetekCoolerProCommandType.SetLUID:
                     return GetData(AsetekCoolerProCommand.GetLuid).Luid == Luid;
-                case AsetekCoolerProCommandType.SetFanSafetyProfile:
+                case AsetekCoolerProCommandType.FanSafetyProfile:
                     // The payload is four threshold bytes, then seven temperatures at offsets 4-10
                     // and seven speeds at offsets 11-17.
                     return SetFanSafetyProfile(data[0], data[1], data[2], data[3], data.Skip(4).Take(7).ToArray(), data.Skip(11).Take(7).ToArray());
-                case AsetekCoolerProCommandType.SetLedColors:
+                case AsetekCoolerProCommandType.ApplyColorPaletteSlots:
                     {
                         // Byte 0 is the colour count, followed by three bytes per colour. For
                         // example, a count of 2 needs 7 bytes, with colours at 1-3 and 4-6.
@@ -169,7 +169,7 @@ namespace CyvaVan.Module.AsetekCooler.AsetekPro
 
                         return SetLedColorShift(array);
                     }
-                case AsetekCoolerProCommandType.SetLedTempModeSettings:
+                case AsetekCoolerProCommandType.LedTempModeSettings:
                     {
                         float[] array2 = new float[3];
                         RgbColor[] array3 = new RgbColor[3];
@@ -185,23 +185,23 @@ namespace CyvaVan.Module.AsetekCooler.AsetekPro
 
                         return SetLedTempMode(array2, array3);
                     }
-                case AsetekCoolerProCommandType.SetLedBreathingMode:
+                case AsetekCoolerProCommandType.LedSpeedSettings:
                     return SetLedBreathing(data[0]);
-                case AsetekCoolerProCommandType.SetLedPulsationMode:
+                case AsetekCoolerProCommandType.LedSetBreathing:
                     // Direct-light mode is switched off first. The && chain stops at the first
                     // failure, so nothing is stored after a failed write.
                     return SetDirectLightEnabled(false) && SetEnabled(AsetekCoolerProCommand.SetLedBreathing, BitConverter.ToBoolean(data, 0)) && StoreToEEPROM(sendMessageToClient);
-                case AsetekCoolerProCommandType.SetLedSwitchMode:
+                case AsetekCoolerProCommandType.LedSetColorShift:
                     return SetDirectLightEnabled(false) && SetEnabled(AsetekCoolerProCommand.SetLedColorShift, BitConverter.ToBoolean(data, 0)) && StoreToEEPROM(sendMessageToClient);
-                case AsetekCoolerProCommandType.SetLedStrobeMode:
+                case AsetekCoolerProCommandType.LedSetStrobe:
                     return SetDirectLightEnabled(false) && SetEnabled(AsetekCoolerProCommand.SetLedStrobe, BitConverter.ToBoolean(data, 0)) && StoreToEEPROM(sendMessageToClient);
-                case AsetekCoolerProCommandType.SetLedTempMode:
+                case AsetekCoolerProCommandType.LedSetTempMode:
                     return SetDirectLightEnabled(false) && SetEnabled(AsetekCoolerProCommand.SetLedTempMode, BitConverter.ToBoolean(data, 0)) && StoreToEEPROM(sendMessageToClient);
                 case AsetekCoolerProCommandType.UpdateFirmware:
                     return RunFirmwareUpdate(ByteDataDeserializer.ConvertStringFromBytes(communicationData.Data));
-                case AsetekCoolerProCommandType.ManualStoreInEEPROM:
+                case AsetekCoolerProCommandType.StoreSettings:
                     return StoreToEEPROM(sendMessageToClient, force: true);
-                case AsetekCoolerProCommandType.SetLighting:
+                case AsetekCoolerProCommandType.DirectLight:
                     SettingsCache.SwitchToComparingMode();
                     return HandleDirectLight(data);
                 default:
@@ -251,7 +251,7 @@ namespace CyvaVan.Module.AsetekCooler.AsetekPro
             }
 
             // The pump is set after all fans.
-            SetPumpMode(AsetekCoolerProPumpMode.CWFixedRPM);
+            SetPumpMode(AsetekCoolerProPumpMode.Performance);
         }
 
         public bool ReadLUID(int retry = 10)
@@ -345,14 +345,14 @@ namespace CyvaVan.Module.AsetekCooler.AsetekPro
 
         private IEnumerable<DeviceCommunicationData> PackPumpSpeed(IReadableSettings settings)
         {
-            yield return new DeviceCommunicationData(DeviceInstance, tokenParser.CreateToken(AsetekCoolerProSensorType.PumpSpeed), BitConverter.GetBytes(GetPumpSpeed()));
+            yield return new DeviceCommunicationData(DeviceInstance, tokenParser.CreateToken(AsetekCoolerProSensorType.PumpRpm), BitConverter.GetBytes(GetPumpSpeed()));
         }
 
         private IEnumerable<DeviceCommunicationData> PackFanSpeed(IReadableSettings settings)
         {
             for (byte fanNumber = 0; fanNumber < fanCount; fanNumber++)
             {
-                yield return new DeviceCommunicationData(DeviceInstance, tokenParser.CreateToken(AsetekCoolerProSensorType.FanSpeed, (AsetekCoolerProFanNumber)fanNumber), BitConverter.GetBytes(GetFanSpeed(fanNumber)));
+                yield return new DeviceCommunicationData(DeviceInstance, tokenParser.CreateToken(AsetekCoolerProSensorType.FanRpm, (AsetekCoolerProFanNumber)fanNumber), BitConverter.GetBytes(GetFanSpeed(fanNumber)));
             }
         }
 
@@ -368,7 +368,7 @@ namespace CyvaVan.Module.AsetekCooler.AsetekPro
 
         private IEnumerable<DeviceCommunicationData> PackLiquidTemperature(IReadableSettings settings)
         {
-            yield return new DeviceCommunicationData(DeviceInstance, tokenParser.CreateToken(AsetekCoolerProSensorType.LiquidTemperature), BitConverter.GetBytes(GetLiquidTemperature()));
+            yield return new DeviceCommunicationData(DeviceInstance, tokenParser.CreateToken(AsetekCoolerProSensorType.Temperature), BitConverter.GetBytes(GetLiquidTemperature()));
         }
 
         private IEnumerable<DeviceCommunicationData> PackFirmwareVersion(IReadableSettings settings)
@@ -685,14 +685,14 @@ namespace CyvaVan.Module.AsetekCooler.AsetekPro
                         firmwareUpdateProcess.UpdateFirmware();
                         Communicator.SendVisitData(new DeviceCommunicationData[1]
                         {
-                            new DeviceCommunicationData(DeviceInstance, tokenParser.CreateToken(AsetekCoolerProSensorType.UpdateFirmware), new byte[1] { 100 })
+                            new DeviceCommunicationData(DeviceInstance, tokenParser.CreateToken(AsetekCoolerProSensorType.FirmwarePercentage), new byte[1] { 100 })
                         });
                     }
                     catch (Exception)
                     {
                         Communicator.SendVisitData(new DeviceCommunicationData[1]
                         {
-                            new DeviceCommunicationData(DeviceInstance, tokenParser.CreateToken(AsetekCoolerProSensorType.UpdateFirmwareFail), new byte[0])
+                            new DeviceCommunicationData(DeviceInstance, tokenParser.CreateToken(AsetekCoolerProSensorType.FirmwareError), new byte[0])
                         });
                     }
                 }

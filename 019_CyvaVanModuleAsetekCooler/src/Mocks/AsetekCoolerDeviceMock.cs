@@ -64,9 +64,9 @@ namespace CyvaVan.Module.AsetekCooler.Mocks
 
             // BitConverter.GetBytes on a ushort gives two bytes in machine byte order,
             // little-endian on x86.
-            yield return new DeviceCommunicationData(Instance, AsetekCoolerPathTokenParser.Instance.CreateToken(AsetekCoolerSensorType.FanSpeed), BitConverter.GetBytes(fan));
+            yield return new DeviceCommunicationData(Instance, AsetekCoolerPathTokenParser.Instance.CreateToken(AsetekCoolerSensorType.FanRpm), BitConverter.GetBytes(fan));
 
-            yield return new DeviceCommunicationData(Instance, AsetekCoolerPathTokenParser.Instance.CreateToken(AsetekCoolerSensorType.PumpSpeed), BitConverter.GetBytes(pump));
+            yield return new DeviceCommunicationData(Instance, AsetekCoolerPathTokenParser.Instance.CreateToken(AsetekCoolerSensorType.PumpRpm), BitConverter.GetBytes(pump));
 
             yield return new DeviceCommunicationData(Instance, AsetekCoolerPathTokenParser.Instance.CreateToken(AsetekCoolerSensorType.FirmwareVersion), ByteDataSerializer.ConvertToBytes("0.1.1.1"));
         }
