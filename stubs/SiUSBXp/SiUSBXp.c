@@ -81,7 +81,7 @@ static int kind_of(const char *pid)
 
 static int pro_fans(const device_t *d)
 {
-    return !strcmp(d->pid, "0c16") ? 3 : 2;
+    return !strcmp(d->pid, "0c12") ? 3 : 2;
 }
 
 static int psu_channels(const device_t *d)

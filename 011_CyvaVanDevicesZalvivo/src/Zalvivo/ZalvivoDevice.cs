@@ -96,7 +96,7 @@ namespace CyvaVan.Devices.Zalvivo.Zalvivo
         public new static void QueueExternalTemperatureData(DeviceInstance instance, DeviceCommunicationData data)
         {
             if (FlextronicsPathTokenParser.Instance.GetEnumValue<ExternalTemperatureSetting>(data.DevicePathToken) ==
-                ExternalTemperatureSetting.Enabled)
+                ExternalTemperatureSetting.Fan)
             {
                 try
                 {

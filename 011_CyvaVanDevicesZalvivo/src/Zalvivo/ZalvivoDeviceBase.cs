@@ -65,9 +65,9 @@ namespace CyvaVan.Devices.Zalvivo.Zalvivo
 
 		public async Task ProcessExternalTemperatureData(DeviceCommunicationData data)
 		{
-			// Only tokens in Custom external-temperature mode drive the fan from received data;
+			// Only tokens whose external-temperature setting is Fan drive the fan from received data;
 			// others are ignored.
-			if (FlextronicsPathTokenParser.Instance.GetEnumValue<ExternalTemperatureSetting>(data.DevicePathToken) != ExternalTemperatureSetting.Custom)
+			if (FlextronicsPathTokenParser.Instance.GetEnumValue<ExternalTemperatureSetting>(data.DevicePathToken) != ExternalTemperatureSetting.Fan)
 			{
 				return;
 			}
