@@ -1,0 +1,96 @@
+using System.Collections.Generic;
+using System.Linq;
+using CyvaVan.Common.DevicesDefinitions.Common;
+using CyvaVan.Common.DevicesDefinitions.DevicesSharing;
+using CyvaVan.Common.Shared.Communication;
+using CyvaVan.Common.Shared.DataSerialization;
+using CyvaVan.Common.Shared.DevicesData;
+using CyvaVan.Common.Shared.Settings;
+using CyvaVan.Common.Shared.Settings.CachedSettings;
+using CyvaVan.Module.AsetekCooler.AsetekPro;
+using Microsoft.Win32;
+using Xunit;
+
+namespace CyvaVan.Tests
+{
+    /// <summary>
+    /// The Asetek and Zalvivo tests share the SiUSBXp stand-in and the modules' static device caches,
+    /// so they run one after another.
+    /// </summary>
+    [CollectionDefinition("SiUSBXp")]
+    public class SiUSBXpCollection : ICollectionFixture<SharedDevices>
+    {
+    }
+
+    /// <summary>
+    /// Outside the link service a device is used only when the link shares it: its pid is listed
+    /// under CLinkPids, which DevicesSharingService reads from the registry.
+    /// </summary>
+    public class SharedDevices
+    {
+        public SharedDevices()
+        {
+            using (var key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).CreateSubKey(@"SOFTWARE\Elmetec\Elmetec Utility Engine"))
+            {
+                key.SetValue("CLinkPids", "0x0c02;0x0c08;0x0c12;0x1c00;0x1c02");
+            }
+
+            DevicesSharingService.Instance.ActualizeSharingSettings();
+        }
+    }
+
+    /// <summary>
+    /// Collects what the modules report, as the service's visitor and Pro communicator do.
+    /// </summary>
+    public class RecordingVisitor : ISensorVisitor, IAsetekCoolerProCommunicationProvider
+    {
+        public readonly List<DeviceCommunicationData> Data = new List<DeviceCommunicationData>();
+
+        public IReadableSettings Settings => null;
+
+        public void Visit(params DeviceCommunicationData[] data)
+        {
+            lock (Data)
+            {
+                Data.AddRange(data);
+            }
+        }
+
+        public void SendVisitData(DeviceCommunicationData[] data)
+        {
+            Visit(data);
+        }
+
+        public DeviceInstance Device(string pid)
+        {
+            return Data.First(d => d.DeviceInfo.DeviceTypeInfo.Pid == pid).DeviceInfo;
+        }
+
+        public byte[] Value<T>(BaseDevicePathTokenParser parser, DeviceInstance device, T type, params System.Enum[] more) where T : struct, System.IConvertible
+        {
+            lock (Data)
+            {
+                return Data.Last(d => d.DeviceInfo.Equals(device) && parser.GetEnumValue<T>(d.DevicePathToken).Equals(type)
+                    && more.All(m => parser.GetEnumValue(d.DevicePathToken, m.GetType()).Equals(m))).Data;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Groups with no members, as the service has before the user makes any.
+    /// </summary>
+    public class NoGroups : IGroupsService
+    {
+        public IReadableSettings Settings => null;
+
+        public GroupSetting GetGroupSetting(SensorInstance sensor) => null;
+
+        public double GetGroupTemperature(SensorInstance tempSource) => 0;
+
+        public IEnumerable<SensorInstance> GetTempSensorsForParent(DeviceInstance device) => Enumerable.Empty<SensorInstance>();
+
+        public void SetOrUpdateGroupTemperature(SensorInstance tempSource, double tempValue)
+        {
+        }
+    }
+}
