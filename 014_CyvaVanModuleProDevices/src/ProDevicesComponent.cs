@@ -67,7 +67,7 @@ namespace CyvaVan.Module.ProDevices
         /// Nothing is restored here. The task completes at once, and fans set by
         /// SetAllFans100Percents stay at full speed.
         /// </summary>
-        public async Task RestoreAllFansFromAlert()
+        public async Task RestoreControlFansFromAlert()
         {
             await CompletedTask.Empty;
         }

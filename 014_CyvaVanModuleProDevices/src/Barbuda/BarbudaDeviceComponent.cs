@@ -5,7 +5,6 @@ namespace CyvaVan.Module.ProDevices.Barbuda
 	using System.Reactive.Linq;
 	using System.Threading.Tasks;
 	using CyvaVan.Common.DevicesDefinitions.Common;
-	using CyvaVan.Common.DevicesDefinitions.Helpers;
 	using CyvaVan.Common.DevicesDefinitions.ProDevices;
 	using CyvaVan.Common.DevicesDefinitions.ProDevices.Enums;
 	using CyvaVan.Common.Shared.Communication;

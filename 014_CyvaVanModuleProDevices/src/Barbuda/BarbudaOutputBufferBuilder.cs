@@ -1,6 +1,5 @@
 namespace CyvaVan.Module.ProDevices.Barbuda
 {
-	using CyvaVan.Common.DevicesDefinitions.ProDevices.Helpers;
 	using CyvaVan.Module.ProDevices.Common;
 
 	internal class BarbudaOutputBufferBuilder : ProDeviceOutputBufferBuilder

@@ -1,9 +1,3 @@
-using CyvaVan.Common.XPLink;
-using CyvaVan.Module.ProDevices.Common.BarbudaDevice;
-using CyvaVan.Module.ProDevices.Common.BarbudaDevice.BarbudaConfig;
-using CyvaVan.Module.ProDevices.Common.FanDevice;
-using CyvaVan.Module.ProDevices.Common.LedStrip;
-using FirmwareUpdateLib.FirmwareUpdate.Entities;
 using HidSharp;
 using System.Collections.Generic;
 

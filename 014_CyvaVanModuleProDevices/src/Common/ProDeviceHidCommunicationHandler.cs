@@ -44,9 +44,9 @@ namespace CyvaVan.Module.ProDevices.Common
 
                 var inputData = ReadInputBufferData();
                 var status = inputData.GetReportStatus();
-                // Any status other than CommandOk becomes an exception. The guard is still
+                // Any status other than STATUS_OK becomes an exception. The guard is still
                 // released.
-                if (status != ProDeviceOutputReportStatus.CommandOk)
+                if (status != ProDeviceOutputReportStatus.STATUS_OK)
                 {
                     throw new ProDeviceStatusCodeException(status);
                 }

@@ -10,13 +10,10 @@ using CyvaVan.Common.DevicesDefinitions.ProDevices.Enums;
 using CyvaVan.Common.Shared;
 using CyvaVan.Common.Shared.DataSerialization.ProDevices;
 using CyvaVan.Common.Shared.DevicesData;
-using CyvaVan.Common.Shared.Enums;
 using CyvaVan.Common.Shared.Settings;
 using CyvaVan.Common.Shared.Settings.CachedSettings;
 using CyvaVan.Common.Shared.Settings.Led;
 using CyvaVan.Module.ProDevices.Common;
-using CyvaVan.Module.ProDevices.Common.DataReader;
-using CyvaVan.Module.ProDevices.Common.DataWriter;
 using CyvaVan.Module.ProDevices.Common.FanDevice;
 
 namespace CyvaVan.Module.ProDevices.Crystal

@@ -8,7 +8,6 @@ namespace CyvaVan.Module.ProDevices.Kauai
     using CyvaVan.Common.Shared.DataSerialization;
     using CyvaVan.Common.Shared.DataSerialization.ProDevices;
     using CyvaVan.Common.Shared.DevicesData;
-    using CyvaVan.Common.Shared.DevicesData.Enums;
     using CyvaVan.Common.Shared.Settings;
     using CyvaVan.Common.Shared.Settings.CachedSettings;
     using CyvaVan.Module.ProDevices.Common;

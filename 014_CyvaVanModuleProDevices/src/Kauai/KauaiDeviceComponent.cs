@@ -1,5 +1,6 @@
 namespace CyvaVan.Module.ProDevices.Kauai
 {
+    using CyvaVan.Common.DevicesDefinitions.Common;
     using CyvaVan.Common.DevicesDefinitions.ProDevices;
     using CyvaVan.Common.DevicesDefinitions.ProDevices.Enums;
     using CyvaVan.Common.Shared.Communication;
@@ -177,7 +178,7 @@ namespace CyvaVan.Module.ProDevices.Kauai
         {
             // Arrival forces a full re-enumeration and not an incremental one, so existing device
             // objects are reinitialised.
-            devicesProvider.EnumerateDevices(forceReinit: true);
+            devicesProvider.EnumerateDevices(preserveDisconnectedDevices: true);
 
             return CompletedTask.Empty;
         }

@@ -43,11 +43,13 @@ namespace CyvaVan.Module.ProDevices.Lightsabers
         {
             if (Communicator != null)
             {
-                Communicator.SendVisitData(
+                Communicator.SendVisitData(new[]
+                    {
                         new DeviceCommunicationData(
                         instanceKey,
                         ProDevicePathTokenParser.Instance.CreateToken(ProDeviceSensorType.AutodetectCompleted),
-                        new byte[] { value }));
+                        new byte[] { value })
+                    });
             }
         }
     }

@@ -11,7 +11,6 @@ using CyvaVan.Module.ProDevices.Common;
 using CyvaVan.Module.ProDevices.Common.FanDevice;
 using FirmwareUpdateLib.FirmwareUpdate;
 using HidSharp;
-using FirmwareUpdateCode = FirmwareUpdateLib.Barbuda.FirmwareUpdateException.Error;
 using FirmwareUpdateImpl = FirmwareUpdateLib.Barbuda.BarbudaFirmwareUpdateProcess;
 using FirmwareUpdateException = FirmwareUpdateLib.Barbuda.FirmwareUpdateException;
 using System.Threading.Tasks;

@@ -1,7 +1,4 @@
 using CyvaVan.Common.DevicesDefinitions.ProDevices.Enums;
-using CyvaVan.Common.XPLink;
-using CyvaVan.Module.ProDevices.Common.BarbudaDevice;
-using CyvaVan.Module.ProDevices.Common.LedStrip;
 using System;
 
 namespace CyvaVan.Module.ProDevices.Common.FanDevice
