@@ -69,7 +69,7 @@ namespace CyvaVan.Module.ProDevices.Antigua
             var df = new DeviceCommunicationDataFactory(InstanceKey, ProDevicePathTokenParser.Instance);
 
             // The bootloader reports one data item only: its version.
-            yield return df.CreateData(BootloaderVersion, ProDeviceSensorType.Bootloader);
+            yield return df.CreateData(BootloaderVersion, ProDeviceSensorType.BootloaderVersion);
         }
     }
 }

@@ -35,8 +35,8 @@ namespace CyvaVan.Module.ProDevices.Antigua
             // index.
             yield return this.ledDataFactory.CreateData(this.FirmwareVersion, ProDeviceSensorType.FirmwareVersion);
             yield return this.ledDataFactory.CreateData(this.BootloaderVersion, ProDeviceSensorType.BootloaderVersion);
-            yield return this.ledDataFactory.CreateData((byte)this.protocol, ProDeviceSensorType.CommunicationProtocol);
-            yield return this.ledDataFactory.CreateData((byte)this.Model, ProDeviceSensorType.AntiquaModel);
+            yield return this.ledDataFactory.CreateData((byte)this.protocol, ProDeviceSensorType.Protocol);
+            yield return this.ledDataFactory.CreateData((byte)this.Model, ProDeviceSensorType.Model);
 
             // Walks every value of the strip index enum; an index with no colour data yields
             // nothing.

@@ -153,8 +153,8 @@ namespace CyvaVan.Module.ProDevices.Antigua
             // Progress and the final result message go back to the visitor under the bootloader's
             // identity, not the device's.
             bootloader.RunFirmwareUpdate(firmwarePath, 
-                p => visitor.Visit(factory.CreateData(p, ProDeviceFirmwareUpdateProgressType.Progress)),
-                s => visitor.Visit(factory.CreateData(s, ProDeviceFirmwareUpdateProgressType.HumanReadableUpdateResult)));
+                p => visitor.Visit(factory.CreateData(p, ProDeviceFirmwareUpdateProgressType.Percents)),
+                s => visitor.Visit(factory.CreateData(s, ProDeviceFirmwareUpdateProgressType.Error)));
         }
 
 

@@ -83,7 +83,7 @@ namespace CyvaVan.Module.ProDevices.Barbuda
         {
             var factory = new DeviceCommunicationDataFactory(this.InstanceKey, ProDevicePathTokenParser.Instance);
             // Only the bootloader version is reported while the device is in this mode.
-            yield return factory.CreateData(this.BootloaderVersion, ProDeviceSensorType.BOOTLOADER_VERSION);
+            yield return factory.CreateData(this.BootloaderVersion, ProDeviceSensorType.BootloaderVersion);
         }
     }
 }

@@ -160,7 +160,7 @@ namespace CyvaVan.Module.ProDevices.Barbuda
 				firmwarePath, 
 				_progress =>
 				{
-					visitor.Visit(factory.CreateData(_progress, ProDeviceFirmwareUpdateProgressType.UpdatePercentDone));
+					visitor.Visit(factory.CreateData(_progress, ProDeviceFirmwareUpdateProgressType.Percents));
 					// At 100 percent the bootloader's path is ignored for a while, so it is not
 					// picked up again while the device restarts.
 					if (_progress == 100)
@@ -168,7 +168,7 @@ namespace CyvaVan.Module.ProDevices.Barbuda
 						this.devicesProvider.IgnoreWithTimeout(bootloader.DevicePath);
 					}
 				},
-				_progress => visitor.Visit(factory.CreateData(_progress, ProDeviceFirmwareUpdateProgressType.UpdateError)));
+				_progress => visitor.Visit(factory.CreateData(_progress, ProDeviceFirmwareUpdateProgressType.Error)));
 		}
 
 		public Task OnDeviceArrival()

@@ -55,7 +55,7 @@ namespace CyvaVan.Module.ProDevices.Borealis
                 foreach (var data in GetColorContainerData(groupsService, ledDesc))
                 {
                     yield return ledDataFactory.CreateData(data.RgbColor.ToByteArray(),
-                                 ProDeviceSensorType.LedColorData,
+                                 ProDeviceSensorType.LedColor,
                                  data.LedStripIndex,
                                  data.LedGroupIndex);
                 }

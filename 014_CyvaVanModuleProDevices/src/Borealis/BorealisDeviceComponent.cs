@@ -165,11 +165,11 @@ namespace CyvaVan.Module.ProDevices.Borealis
                 p =>
                 {
                     // Progress is truncated to an int, so 99.9 reports as 99.
-                    visitor.Visit(dataFactory.CreateData((int)p, ProDeviceFirmwareUpdateProgressType.FirmwareUpdateProgressValue));
+                    visitor.Visit(dataFactory.CreateData((int)p, ProDeviceFirmwareUpdateProgressType.Percents));
                 },
                 s =>
                 {
-                    visitor.Visit(dataFactory.CreateData(s, ProDeviceFirmwareUpdateProgressType.FirmwareUpdateResult));
+                    visitor.Visit(dataFactory.CreateData(s, ProDeviceFirmwareUpdateProgressType.Error));
                 });
         }
 

@@ -117,14 +117,14 @@ namespace CyvaVan.Module.ProDevices.Common
 
             this.updateTemperatureActions = new Dictionary<ProDeviceLedMode, Action<ProDeviceLedStripIndexType, byte, double>>
             {
-                { ProDeviceLedMode.Default, new Action<ProDeviceLedStripIndexType, byte, double>((ledIndex, index, temp) => this.DataWriter.WriteLedExternalTemperature(ledIndex, index, temp)) },
+                { ProDeviceLedMode.Preset, new Action<ProDeviceLedStripIndexType, byte, double>((ledIndex, index, temp) => this.DataWriter.WriteLedExternalTemperature(ledIndex, index, temp)) },
                 { ProDeviceLedMode.Direct, new Action<ProDeviceLedStripIndexType, byte, double>((ledIndex, index, temp) => this.effectsController.UpdateTemperature(ledIndex, index, temp)) },
                 { ProDeviceLedMode.Off, new Action<ProDeviceLedStripIndexType, byte, double>((ledIndex, index, temp) => { }) },
             };
 
             this.processControlDataActions = new Dictionary<ProDeviceControllerType, Action<byte[]>>
             {
-                { ProDeviceControllerType.Native, this.HandleNativeLed },
+                { ProDeviceControllerType.NativeLed, this.HandleNativeLed },
                 { ProDeviceControllerType.Led, this.HandleLed },
                 { ProDeviceControllerType.DirectLight, this.HandleDirectLight },
                 { ProDeviceControllerType.Autodetect, this.HandleAutodetect }
@@ -148,7 +148,7 @@ namespace CyvaVan.Module.ProDevices.Common
             // another packet's lookup; after Boot the lookup fails and the method returns.
             lock (this.processControlDataActions)
             {
-                if (dataType == ProDeviceControllerType.Boot)
+                if (dataType == ProDeviceControllerType.StartFirmwareUpdate)
                 {
                     this.processControlDataActions.Clear();
                     // Order matters: ignore the device path before rebooting it, so the
@@ -184,13 +184,13 @@ namespace CyvaVan.Module.ProDevices.Common
         {
             var tokenParser = ProDevicePathTokenParser.Instance;
             var tempSetting = tokenParser.GetEnumValue<ExternalTemperatureSetting>(data.DevicePathToken);
-            if (tempSetting == ExternalTemperatureSetting.External)
+            if (tempSetting == ExternalTemperatureSetting.Led)
             {
-                this.ProcessExternalTemperatureData(data.Data, ProDeviceLedStripIndexType.First, 1);
+                this.ProcessExternalTemperatureData(data.Data, ProDeviceLedStripIndexType.Index0, 1);
                 // The second channel block starts right after the first: skip the first block's
                 // length byte at data[1] plus the 4 bytes it counts, so with data[1]=4 the second
                 // block starts at index 6.
-                this.ProcessExternalTemperatureData(data.Data, ProDeviceLedStripIndexType.Second, data.Data[1] + 2);
+                this.ProcessExternalTemperatureData(data.Data, ProDeviceLedStripIndexType.Index1, data.Data[1] + 2);
             }
         }
 
@@ -213,13 +213,13 @@ namespace CyvaVan.Module.ProDevices.Common
             List<LedStripGroup> firstParts;
             byte firstBrightness;
             LedStripMode firstMode;
-            var ledIndex = ProDeviceLedStripIndexType.First;
+            var ledIndex = ProDeviceLedStripIndexType.Index0;
             this.GetAllLeds(settings, color, ledIndex, out firstParts, out firstBrightness, out firstMode);
 
             List<LedStripGroup> secondParts;
             byte secondBrightness;
             LedStripMode secondMode;
-            this.GetAllLeds(settings, color, ProDeviceLedStripIndexType.Second, out secondParts, out secondBrightness, out secondMode);
+            this.GetAllLeds(settings, color, ProDeviceLedStripIndexType.Index1, out secondParts, out secondBrightness, out secondMode);
 
             this.WriteChannels(firstParts, firstMode, firstBrightness, secondParts, secondMode, secondBrightness);
         }
@@ -245,8 +245,8 @@ namespace CyvaVan.Module.ProDevices.Common
         /// </summary>
         public virtual void SetDevicePreset()
         {
-            this.DataWriter.WriteLedMode(ProDeviceLedStripIndexType.First, ProDeviceLedMode.Default);
-            this.DataWriter.WriteLedMode(ProDeviceLedStripIndexType.Second, ProDeviceLedMode.Default);
+            this.DataWriter.WriteLedMode(ProDeviceLedStripIndexType.Index0, ProDeviceLedMode.Preset);
+            this.DataWriter.WriteLedMode(ProDeviceLedStripIndexType.Index1, ProDeviceLedMode.Preset);
         }
 
         public void Close()
@@ -266,7 +266,7 @@ namespace CyvaVan.Module.ProDevices.Common
 
         protected virtual IEnumerable<DeviceCommunicationData> GetConnectionStateData()
         {
-            yield return this.ledDataFactory.CreateData(this.State, ProDeviceSensorType.DeviceConnection);
+            yield return this.ledDataFactory.CreateData(this.State, ProDeviceSensorType.ConnectionState);
         }
 
         protected void ReadProtocol(DeviceDistinguishInfo deviceInfo)
@@ -281,7 +281,7 @@ namespace CyvaVan.Module.ProDevices.Common
 
         protected virtual void GetAllLeds(IReadableSettings settings, RgbColor color, ProDeviceLedStripIndexType ledIndex, out List<LedStripGroup> groups, out byte brightness, out LedStripMode mode)
         {
-            var groupInstance = new SensorInstance(this.LedInstanceKey, ProDeviceUtils.GetSensorName(ProDeviceSensorType.Led, default(ProDeviceFanIndexType), default(ProDeviceTempIndexType), ProDeviceVoltageIndexType.ARGB, ledIndex, 0));
+            var groupInstance = new SensorInstance(this.LedInstanceKey, ProDeviceUtils.GetSensorName(ProDeviceSensorType.LedStrip, default(ProDeviceFanIndexType), default(ProDeviceTempIndexType), ProDeviceVoltageIndexType.Voltage3V, ledIndex, 0));
             var generalSetting = settings.GetLedStripGeneralSettings(groupInstance);
 
             groups = new List<LedStripGroup>();
@@ -295,7 +295,7 @@ namespace CyvaVan.Module.ProDevices.Common
                 int linkedGroupsCount = 1;
                 foreach (var stripGroup in generalSetting.StripGroupIdentifiers)
                 {
-                    var groupSensorInstance = new SensorInstance(this.LedInstanceKey, LedStripNamingRule.GetName(ProDeviceUtils.GetSensorName(ProDeviceSensorType.Led, default(ProDeviceFanIndexType), default(ProDeviceTempIndexType), ProDeviceVoltageIndexType.ARGB, ledIndex, 0), linkedGroupsCount++), stripGroup);
+                    var groupSensorInstance = new SensorInstance(this.LedInstanceKey, LedStripNamingRule.GetName(ProDeviceUtils.GetSensorName(ProDeviceSensorType.LedStrip, default(ProDeviceFanIndexType), default(ProDeviceTempIndexType), ProDeviceVoltageIndexType.Voltage3V, ledIndex, 0), linkedGroupsCount++), stripGroup);
                     var groupSetting = settings.GetLedStripGroupSettings(groupSensorInstance);
 
                     var group = new LedStripGroup() { ColorFirst = color, Mode = LedStripGroupMode.Static, Type = groupSetting != null ? groupSetting.StripGroup.Type : default(LedStripGroupType) };
@@ -306,7 +306,7 @@ namespace CyvaVan.Module.ProDevices.Common
 
         protected virtual IEnumerable<ProDeviceLedColorContainer> GetColorContainerData(IGroupsService groupsService, ProDeviceLedStripIndexType ledIndex)
         {
-            var groupInstance = new SensorInstance(this.LedInstanceKey, ProDeviceUtils.GetSensorName(ProDeviceSensorType.Led, default(ProDeviceFanIndexType), default(ProDeviceTempIndexType), ProDeviceVoltageIndexType.ARGB, ledIndex, 0));
+            var groupInstance = new SensorInstance(this.LedInstanceKey, ProDeviceUtils.GetSensorName(ProDeviceSensorType.LedStrip, default(ProDeviceFanIndexType), default(ProDeviceTempIndexType), ProDeviceVoltageIndexType.Voltage3V, ledIndex, 0));
 
             var generalSetting = groupsService.Settings.GetLedStripGeneralSettings(groupInstance);
             if (generalSetting != null)
@@ -315,7 +315,7 @@ namespace CyvaVan.Module.ProDevices.Common
                 int linkedGroupsCount = 1;
                 foreach (var stripGroup in generalSetting.StripGroupIdentifiers)
                 {
-                    var name = LedStripNamingRule.GetName(ProDeviceUtils.GetSensorName(ProDeviceSensorType.Led, default(ProDeviceFanIndexType), default(ProDeviceTempIndexType), ProDeviceVoltageIndexType.ARGB, ledIndex, 0), linkedGroupsCount++);
+                    var name = LedStripNamingRule.GetName(ProDeviceUtils.GetSensorName(ProDeviceSensorType.LedStrip, default(ProDeviceFanIndexType), default(ProDeviceTempIndexType), ProDeviceVoltageIndexType.Voltage3V, ledIndex, 0), linkedGroupsCount++);
                     var groupSensorInstance = new SensorInstance(this.LedInstanceKey, name, stripGroup);
                     var groupSetting = groupsService.Settings.GetLedStripGroupSettings(groupSensorInstance);
                     if (groupSetting != null)
@@ -348,7 +348,7 @@ namespace CyvaVan.Module.ProDevices.Common
                 return;
             }
 
-            var groupInstance = new SensorInstance(this.LedInstanceKey, ProDeviceUtils.GetSensorName(ProDeviceSensorType.Led, default(ProDeviceFanIndexType), default(ProDeviceTempIndexType), ProDeviceVoltageIndexType.ARGB, ledIndex, 0));
+            var groupInstance = new SensorInstance(this.LedInstanceKey, ProDeviceUtils.GetSensorName(ProDeviceSensorType.LedStrip, default(ProDeviceFanIndexType), default(ProDeviceTempIndexType), ProDeviceVoltageIndexType.Voltage3V, ledIndex, 0));
 
             var generalSetting = groupsService.Settings.GetLedStripGeneralSettings(groupInstance);
             if (generalSetting != null)
@@ -356,7 +356,7 @@ namespace CyvaVan.Module.ProDevices.Common
                 byte index = 0;
                 for (int i = 0; i < generalSetting.StripGroupIdentifiers.Count; i++)
                 {
-                    index = this.UpdateExternalTemperatureLedGroup(groupsService, ledIndex, index, LedStripNamingRule.GetName(ProDeviceUtils.GetSensorName(ProDeviceSensorType.Led, default(ProDeviceFanIndexType), default(ProDeviceTempIndexType), ProDeviceVoltageIndexType.ARGB, ledIndex, 0), i + 1), generalSetting.StripGroupIdentifiers[i], generalSetting.LedStripMode);
+                    index = this.UpdateExternalTemperatureLedGroup(groupsService, ledIndex, index, LedStripNamingRule.GetName(ProDeviceUtils.GetSensorName(ProDeviceSensorType.LedStrip, default(ProDeviceFanIndexType), default(ProDeviceTempIndexType), ProDeviceVoltageIndexType.Voltage3V, ledIndex, 0), i + 1), generalSetting.StripGroupIdentifiers[i], generalSetting.LedStripMode);
                 }
             }
         }
@@ -430,12 +430,12 @@ namespace CyvaVan.Module.ProDevices.Common
             this.DataWriter.WriteLedClear(ledStripIndex);
             this.DataWriter.WriteLedBrightness(ledStripIndex, brightness);
             // Port type is only written on protocol Ecosystem2 or later.
-            if (this.protocol >= ProDeviceProtocol.Ecosystem2)
+            if (this.protocol >= ProDeviceProtocol.VerP02)
             {
                 this.DataWriter.WritePortType(ledStripIndex, mode);
             }
 
-            this.DataWriter.WriteLedMode(ledStripIndex, ProDeviceLedMode.Default);
+            this.DataWriter.WriteLedMode(ledStripIndex, ProDeviceLedMode.Preset);
         }
 
         protected List<LedStripGroup> FixParts(List<LedStripGroup> parts, LedStripMode mode)
@@ -597,12 +597,12 @@ namespace CyvaVan.Module.ProDevices.Common
             // hardware or effects-controller updates if a temperature group is active and the
             // write succeeded.
             this.updateChannelTemperatureActions[ledStripIndex] = this.updateTemperatureActions[ProDeviceLedMode.Off];
-            if (this.IsPreset(mode) || this.protocol < ProDeviceProtocol.Ecosystem4)
+            if (this.IsPreset(mode) || this.protocol < ProDeviceProtocol.VerP04)
             {
                 this.WritePreset(ledStripIndex, this.FixParts(parts, mode), brightness, mode);
                 if (isAnyTemp)
                 {
-                    this.updateChannelTemperatureActions[ledStripIndex] = this.updateTemperatureActions[ProDeviceLedMode.Default];
+                    this.updateChannelTemperatureActions[ledStripIndex] = this.updateTemperatureActions[ProDeviceLedMode.Preset];
                 }
             }
             else
@@ -624,7 +624,7 @@ namespace CyvaVan.Module.ProDevices.Common
             this.WriteNativePreset(ledStripIndex, brightness, mode, groups);
             if (isAnyTemp)
             {
-                this.updateChannelTemperatureActions[ledStripIndex] = this.updateTemperatureActions[ProDeviceLedMode.Default];
+                this.updateChannelTemperatureActions[ledStripIndex] = this.updateTemperatureActions[ProDeviceLedMode.Preset];
             }
         }
 
@@ -633,7 +633,7 @@ namespace CyvaVan.Module.ProDevices.Common
             this.updateChannelTemperatureActions[ledStripIndex] = this.updateTemperatureActions[ProDeviceLedMode.Off];
             this.SetDefaultPresetEffect(ledStripIndex, mode, brightness, parts.Count);
 
-            if (this.protocol >= ProDeviceProtocol.Ecosystem2)
+            if (this.protocol >= ProDeviceProtocol.VerP02)
             {
                 this.DataWriter.WritePortType(ledStripIndex, mode);
             }
@@ -654,8 +654,8 @@ namespace CyvaVan.Module.ProDevices.Common
             this.frameSemaphore.Wait();
             try
             {
-                this.WriteChannel(ProDeviceLedStripIndexType.First, firstParts, firstMode, firstBrightness);
-                this.WriteChannel(ProDeviceLedStripIndexType.Second, secondParts, secondMode, secondBrightness);
+                this.WriteChannel(ProDeviceLedStripIndexType.Index0, firstParts, firstMode, firstBrightness);
+                this.WriteChannel(ProDeviceLedStripIndexType.Index1, secondParts, secondMode, secondBrightness);
                 this.DataWriter.WriteLedTriggerAll();
             }
             finally
@@ -688,8 +688,8 @@ namespace CyvaVan.Module.ProDevices.Common
             {
                 // Missing group arrays are replaced with empty ones so WriteNativeChannel can call
                 // Any without a null check.
-                this.WriteNativeChannel(ProDeviceLedStripIndexType.First, channels.FirstChannelGroups ?? new LedNativeGroup[0], channels.FirstMode, channels.FirstBrightness);
-                this.WriteNativeChannel(ProDeviceLedStripIndexType.Second, channels.SecondChannelGroups ?? new LedNativeGroup[0], channels.SecondMode, channels.SecondBrightness);
+                this.WriteNativeChannel(ProDeviceLedStripIndexType.Index0, channels.FirstChannelGroups ?? new LedNativeGroup[0], channels.FirstMode, channels.FirstBrightness);
+                this.WriteNativeChannel(ProDeviceLedStripIndexType.Index1, channels.SecondChannelGroups ?? new LedNativeGroup[0], channels.SecondMode, channels.SecondBrightness);
                 this.DataWriter.WriteLedTriggerAll();
             }
             finally
@@ -724,8 +724,8 @@ namespace CyvaVan.Module.ProDevices.Common
 
                     // Non-short-circuit '|' is required: both calls advance the shared offset, and
                     // the second channel must be parsed even when the first reports a change.
-                    if (this.HandleDirectLightChannel(ProDeviceLedStripIndexType.First, bytes, ref iter)
-                        | this.HandleDirectLightChannel(ProDeviceLedStripIndexType.Second, bytes, ref iter))
+                    if (this.HandleDirectLightChannel(ProDeviceLedStripIndexType.Index0, bytes, ref iter)
+                        | this.HandleDirectLightChannel(ProDeviceLedStripIndexType.Index1, bytes, ref iter))
                     {
                         this.DataWriter.WriteLedTriggerAll();
                     }
@@ -890,12 +890,12 @@ namespace CyvaVan.Module.ProDevices.Common
             {
                 this.ledDataFactory.CreateData(
                     frame.FirstChannel.SelectMany(item => item.ToByteArray()).ToArray(),
-                    ProDeviceSensorType.Led,
-                    ProDeviceLedStripIndexType.First),
+                    ProDeviceSensorType.LedColor,
+                    ProDeviceLedStripIndexType.Index0),
                 this.ledDataFactory.CreateData(
                     frame.SecondChannel.SelectMany(item => item.ToByteArray()).ToArray(),
-                    ProDeviceSensorType.Led,
-                    ProDeviceLedStripIndexType.Second)
+                    ProDeviceSensorType.LedColor,
+                    ProDeviceLedStripIndexType.Index1)
             };
         }
 
@@ -929,16 +929,16 @@ namespace CyvaVan.Module.ProDevices.Common
                 // Non-short-circuit '|' so both channels always update their cache entry and
                 // resend timer; with '||' the second channel would be skipped whenever the first
                 // differs.
-                if (this.directLightCache.IsDifferent(ProDeviceLedStripIndexType.First, remappedFrame.FirstChannel, out sameSize) | this.directLightCache.IsDifferent(ProDeviceLedStripIndexType.Second, remappedFrame.SecondChannel, out sameSize))
+                if (this.directLightCache.IsDifferent(ProDeviceLedStripIndexType.Index0, remappedFrame.FirstChannel, out sameSize) | this.directLightCache.IsDifferent(ProDeviceLedStripIndexType.Index1, remappedFrame.SecondChannel, out sameSize))
                 {
                     if (!this.IsPreset(remappedFrame.FirstMode))
                     {
-                        this.WriteChannel(ProDeviceLedStripIndexType.First, this.GetChannel(remappedFrame.FirstChannel, remappedFrame.FirstMode));
+                        this.WriteChannel(ProDeviceLedStripIndexType.Index0, this.GetChannel(remappedFrame.FirstChannel, remappedFrame.FirstMode));
                     }
 
                     if (!this.IsPreset(remappedFrame.SecondMode))
                     {
-                        this.WriteChannel(ProDeviceLedStripIndexType.Second, this.GetChannel(remappedFrame.SecondChannel, remappedFrame.SecondMode));
+                        this.WriteChannel(ProDeviceLedStripIndexType.Index1, this.GetChannel(remappedFrame.SecondChannel, remappedFrame.SecondMode));
                     }
 
                     this.communicator.SendLedColorData(this.GetDeviceData(frame));

@@ -71,7 +71,7 @@ namespace CyvaVan.Module.ProDevices.Crystal
 
             // Fan state is only read on protocols newer than Version_1. The User fan index is
             // requested after the per-code indexes.
-            if (this.protocol > ProDeviceProtocolType.Version_1)
+            if (this.protocol > ProDeviceProtocol.VerP01)
             {
                 foreach (var fanIndex in ((ProDeviceFanStateCode[])Enum.GetValues(typeof(ProDeviceFanStateCode))).OrderBy(Convert.ToByte).Cast<ProDeviceFanIndexType>().Distinct())
                 {
@@ -98,7 +98,7 @@ namespace CyvaVan.Module.ProDevices.Crystal
             yield return this.dataFactory.GetData(ProDeviceSensorType.InfoByte, ProDeviceInfoByteType.UniqueId4);
 
             // Voltage state is read only from Version_3 on.
-            if (this.protocol >= ProDeviceProtocolType.Version_3)
+            if (this.protocol >= ProDeviceProtocol.VerP03)
             {
                 foreach (var voltageIndex in ((ProDeviceVoltageStateCode[])Enum.GetValues(typeof(ProDeviceVoltageStateCode))).OrderBy(Convert.ToByte).Cast<ProDeviceVoltageIndexType>().Distinct())
                 {
@@ -110,11 +110,11 @@ namespace CyvaVan.Module.ProDevices.Crystal
             // is returned.
             if (groupsService != null)
             {
-                foreach (var ledIndex in new[] { ProDeviceLedStripIndexType.First, ProDeviceLedStripIndexType.Extrenal })
+                foreach (var ledIndex in new[] { ProDeviceLedStripIndexType.Index0, ProDeviceLedStripIndexType.Index1 })
                 {
                     // The external strip is only addressed from Version_4. On older protocols only
                     // the first strip is cleared and coloured.
-                    if (ledIndex == ProDeviceLedStripIndexType.Extrenal && this.protocol < ProDeviceProtocolType.Version_4)
+                    if (ledIndex == ProDeviceLedStripIndexType.Index1 && this.protocol < ProDeviceProtocol.VerP04)
                     {
                         continue;
                     }
@@ -147,7 +147,7 @@ namespace CyvaVan.Module.ProDevices.Crystal
             // strip.
             base.GetAllLeds(settings, color, ledIndex, out groups, out brightness, out mode);
 
-            if (ledIndex == ProDeviceLedStripIndexType.First)
+            if (ledIndex == ProDeviceLedStripIndexType.Index0)
             {
                 // Add Ring
                 var ring = new LedStripGroup
@@ -185,7 +185,7 @@ namespace CyvaVan.Module.ProDevices.Crystal
         {
             // On the first strip the layout is: the ring group at index 0 with length 1, then the
             // illumination group at indexes 1 to 5, then any other groups from index 6.
-            if (ledStripIndex == ProDeviceLedStripIndexType.First)
+            if (ledStripIndex == ProDeviceLedStripIndexType.Index0)
             {
                 yield return new ProDeviceGroupLedCommand(LedStripGroupMode.RainbowCycle)
                     {
@@ -252,7 +252,7 @@ namespace CyvaVan.Module.ProDevices.Crystal
             DataWriter.WriteLedClear(ledStripIndex);
             DataWriter.WriteLedBrightness(ledStripIndex, brightness);
             // Port type is only written from Version_2 on.
-            if (this.protocol >= ProDeviceProtocolType.Version_2)
+            if (this.protocol >= ProDeviceProtocol.Version_2)
             {
                 DataWriter.WritePortType(ledStripIndex, mode);
             }
@@ -300,7 +300,7 @@ namespace CyvaVan.Module.ProDevices.Crystal
             var groupsService = GroupsServiceProvider.Instance.GroupsService;
             // With no groups service nothing is done. Before Version_4, updates also wait until
             // the first LED initialisation has happened.
-            if (groupsService == null || (this.protocol < ProDeviceProtocolType.Version_4 && !this.firstTimeLedInitialized))
+            if (groupsService == null || (this.protocol < ProDeviceProtocol.VerP04 && !this.firstTimeLedInitialized))
             {
                 return;
             }
@@ -314,7 +314,7 @@ namespace CyvaVan.Module.ProDevices.Crystal
                 // The group count is passed through every call, so each group carries on from the
                 // one before.
                 byte groupCount = 0;
-                if (ledIndex == ProDeviceLedStripIndexType.First)
+                if (ledIndex == ProDeviceLedStripIndexType.Index0)
                 {
                     // On the first strip the "Front" 1 and 2 groups are handled before the strip's
                     // own groups. These are the same names GetColorContainerDataForJotun looks up.
@@ -337,7 +337,7 @@ namespace CyvaVan.Module.ProDevices.Crystal
             // Without general settings nothing is yielded, including the base containers.
             if (data != null)
             {
-                if (ledIndex == ProDeviceLedStripIndexType.First)
+                if (ledIndex == ProDeviceLedStripIndexType.Index0)
                 {
                     // The ring and illumination containers come before the base containers. A null
                     // result means that group has no graph colour, and it is skipped.

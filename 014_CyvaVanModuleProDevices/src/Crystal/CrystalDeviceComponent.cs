@@ -164,8 +164,8 @@ namespace CyvaVan.Module.ProDevices.Crystal
             // device's, so consumers see them under the bootloader.
             bootloader.RunFirmwareUpdate(
                 firmwareUpdatePath,
-                progress => visitor.Visit(factory.CreateData(progress, ProDeviceFirmwareUpdateProgressType.Progress)),
-                slip => visitor.Visit(factory.CreateData(slip, ProDeviceFirmwareUpdateProgressType.Slip)));
+                progress => visitor.Visit(factory.CreateData(progress, ProDeviceFirmwareUpdateProgressType.Percents)),
+                slip => visitor.Visit(factory.CreateData(slip, ProDeviceFirmwareUpdateProgressType.Error)));
         }
 
         public Task OnDeviceArrival()

@@ -40,7 +40,7 @@ namespace CyvaVan.Module.ProDevices.Jotun
             base.GetAllLeds(settings, color, ledIndex, out groups, out brightness, out mode);
             // Only channel 1 carries the fixed front zones. Other channels keep the groups from
             // the base class unchanged.
-            if (ledIndex != ProDeviceLedStripIndexType.Channel1)
+            if (ledIndex != ProDeviceLedStripIndexType.Index0)
             {
                 return;
             }
@@ -69,7 +69,7 @@ namespace CyvaVan.Module.ProDevices.Jotun
 
         protected override IEnumerable<ProDeviceGroupLedCommand> GetDefaultPresetModeCommand(ProDeviceLedStripIndexType ledStripIndex, LedStripMode mode, int groupCount)
         {
-            if (ledStripIndex == ProDeviceLedStripIndexType.Channel1)
+            if (ledStripIndex == ProDeviceLedStripIndexType.Index0)
             {
                 yield return new ProDeviceGroupLedCommand(LedStripGroupMode.RainbowWave)
                 {
@@ -165,7 +165,7 @@ namespace CyvaVan.Module.ProDevices.Jotun
             {
                 return;
             }
-            var key = new SensorInstance(LedInstanceKey, ProDeviceUtils.GetSensorName(ProDeviceSensorType.External, ProDeviceFanIndexType.Fan1, ProDeviceTempIndexType.Temp1, ProDeviceVoltageIndexType.V12ZeroDb, ledIndex, 0));
+            var key = new SensorInstance(LedInstanceKey, ProDeviceUtils.GetSensorName(ProDeviceSensorType.LedStrip, ProDeviceFanIndexType.Index0, ProDeviceTempIndexType.Index0, ProDeviceVoltageIndexType.Voltage12V, ledIndex, 0));
             var ledStripGeneralSettings = groupsService.Settings.GetLedStripGeneralSettings(key);
             if (ledStripGeneralSettings != null)
             {
@@ -173,7 +173,7 @@ namespace CyvaVan.Module.ProDevices.Jotun
                 // On channel 1 the two front zones are updated first, named "Front" 1 and 2 with
                 // identifiers "1" and "2". The same names are looked up in
                 // GetColorContainerDataForJotun.
-                if (ledIndex == ProDeviceLedStripIndexType.Channel1)
+                if (ledIndex == ProDeviceLedStripIndexType.Index0)
                 {
                     b = UpdateExternalTemperatureLedGroup(groupsService, ledIndex, b, LedStripNamingRule.GetName("Front", 1), "1", ledStripGeneralSettings.LedStripMode);
                     b = UpdateExternalTemperatureLedGroup(groupsService, ledIndex, b, LedStripNamingRule.GetName("Front", 2), "2", ledStripGeneralSettings.LedStripMode);
@@ -182,14 +182,14 @@ namespace CyvaVan.Module.ProDevices.Jotun
                 // groups carry on from where the front zones ended.
                 for (int i = 0; i < ledStripGeneralSettings.StripGroupIdentifiers.Count; i++)
                 {
-                    b = UpdateExternalTemperatureLedGroup(groupsService, ledIndex, b, LedStripNamingRule.GetName(ProDeviceUtils.GetSensorName(ProDeviceSensorType.External, ProDeviceFanIndexType.Fan1, ProDeviceTempIndexType.Temp1, ProDeviceVoltageIndexType.V12ZeroDb, ledIndex, 0), i + 1), ledStripGeneralSettings.StripGroupIdentifiers[i], ledStripGeneralSettings.LedStripMode);
+                    b = UpdateExternalTemperatureLedGroup(groupsService, ledIndex, b, LedStripNamingRule.GetName(ProDeviceUtils.GetSensorName(ProDeviceSensorType.LedStrip, ProDeviceFanIndexType.Index0, ProDeviceTempIndexType.Index0, ProDeviceVoltageIndexType.Voltage12V, ledIndex, 0), i + 1), ledStripGeneralSettings.StripGroupIdentifiers[i], ledStripGeneralSettings.LedStripMode);
                 }
             }
         }
 
         protected override IEnumerable<ProDeviceLedColorContainer> GetColorContainerData(IGroupsService groupsService, ProDeviceLedStripIndexType ledIndex)
         {
-            var key = new SensorInstance(LedInstanceKey, ProDeviceUtils.GetSensorName(ProDeviceSensorType.External, ProDeviceFanIndexType.Fan1, ProDeviceTempIndexType.Temp1, ProDeviceVoltageIndexType.V12ZeroDb, ledIndex, 0));
+            var key = new SensorInstance(LedInstanceKey, ProDeviceUtils.GetSensorName(ProDeviceSensorType.LedStrip, ProDeviceFanIndexType.Index0, ProDeviceTempIndexType.Index0, ProDeviceVoltageIndexType.Voltage12V, ledIndex, 0));
             var ledStripGeneralSettings = groupsService.Settings.GetLedStripGeneralSettings(key);
             if (ledStripGeneralSettings == null)
             {
@@ -197,7 +197,7 @@ namespace CyvaVan.Module.ProDevices.Jotun
             }
             // On channel 1 the 4-LED zone is yielded before the 18-LED zone, and both come ahead
             // of the base class containers. A zone without a colour is skipped.
-            if (ledIndex == ProDeviceLedStripIndexType.Channel1)
+            if (ledIndex == ProDeviceLedStripIndexType.Index0)
             {
                 ProDeviceLedColorContainer dataForJotun = GetColorContainerDataForJotun(groupsService, ledIndex, ProDeviceLedGroupIndexType.External4);
                 ProDeviceLedColorContainer dataForJotun2 = GetColorContainerDataForJotun(groupsService, ledIndex, ProDeviceLedGroupIndexType.External18);

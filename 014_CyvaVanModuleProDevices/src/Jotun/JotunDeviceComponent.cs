@@ -170,12 +170,12 @@ namespace CyvaVan.Module.ProDevices.Jotun
             bootloader.RunFirmwareUpdate( path, progress =>
             {
                 visitor.Visit( factory.CreateData( progress,
-                    ProDeviceFirmwareUpdateProgressType.Progress ) );
+                    ProDeviceFirmwareUpdateProgressType.Percents ) );
             },
                 s =>
                 {
                     visitor.Visit( factory.CreateData( s,
-                        ProDeviceFirmwareUpdateProgressType.Message ) );
+                        ProDeviceFirmwareUpdateProgressType.Error ) );
                 } );
         }
 

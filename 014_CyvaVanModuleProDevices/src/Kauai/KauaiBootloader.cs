@@ -89,7 +89,7 @@ namespace CyvaVan.Module.ProDevices.Kauai
             var dataBuilder = new DeviceCommunicationDataFactory(InstanceKey, ProDevicePathTokenParser.Instance);
 
             // The bootloader publishes a single value, its version, as device info.
-            yield return dataBuilder.CreateData(BootloaderVersion, ProDeviceSensorType.DeviceInfo);
+            yield return dataBuilder.CreateData(BootloaderVersion, ProDeviceSensorType.BootloaderVersion);
         }
 
         #endregion Methods

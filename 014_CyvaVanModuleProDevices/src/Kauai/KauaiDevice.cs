@@ -52,7 +52,7 @@ namespace CyvaVan.Module.ProDevices.Kauai
                 yield return data;
             }
             // The model is appended after the base data, as one byte taken from the enum value.
-            yield return ledDataFactory.CreateData((byte)Model, ProDeviceSensorType.KauaiModel);
+            yield return ledDataFactory.CreateData((byte)Model, ProDeviceSensorType.Model);
         }
     }
 }

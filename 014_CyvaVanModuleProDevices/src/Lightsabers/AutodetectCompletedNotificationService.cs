@@ -47,7 +47,7 @@ namespace CyvaVan.Module.ProDevices.Lightsabers
                     {
                         new DeviceCommunicationData(
                         instanceKey,
-                        ProDevicePathTokenParser.Instance.CreateToken(ProDeviceSensorType.AutodetectCompleted),
+                        ProDevicePathTokenParser.Instance.CreateToken(ProDeviceSensorType.AutodetectResult),
                         new byte[] { value })
                     });
             }

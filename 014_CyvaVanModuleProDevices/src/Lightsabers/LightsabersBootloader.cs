@@ -66,7 +66,7 @@ namespace CyvaVan.Module.ProDevices.Lightsabers
         protected override IEnumerable<DeviceCommunicationData> GetDeviceData()
         {
             var dataFactory = new DeviceCommunicationDataFactory(InstanceKey, ProDevicePathTokenParser.Instance);
-            yield return dataFactory.CreateData(BootloaderVersion, ProDeviceSensorType.Version);
+            yield return dataFactory.CreateData(BootloaderVersion, ProDeviceSensorType.BootloaderVersion);
         }
     }
 }

@@ -34,11 +34,11 @@ namespace CyvaVan.Module.ProDevices.Lightsabers
         /// </summary>
         protected override void HandleAutodetect(byte[] bytes)
         {
-            DataWriter.StartLedAutodetection(ProDeviceLedStripIndexType.First);
+            DataWriter.StartLedAutodetection(ProDeviceLedStripIndexType.Index0);
             // Blocks this thread for 250 ms so the device can finish detecting before the results
             // are read.
             Task.Delay(250).GetAwaiter().GetResult();
-            AutodetectCompletedNotificationService.Notify(LedInstanceKey, DataReader.ReadLedAutodetectionResults(ProDeviceLedStripIndexType.First), 0);
+            AutodetectCompletedNotificationService.Notify(LedInstanceKey, DataReader.ReadLedAutodetectionResults(ProDeviceLedStripIndexType.Index0), 0);
         }
     }
 }

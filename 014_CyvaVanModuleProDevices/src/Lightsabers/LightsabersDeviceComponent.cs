@@ -165,7 +165,7 @@ namespace CyvaVan.Module.ProDevices.Lightsabers
             bootloader.RunFirmwareUpdate(fileName,
                 (p) =>
                 {
-                    visitor.Visit(dataFactory.CreateData(p, ProDeviceFirmwareUpdateProgressType.InProgress));
+                    visitor.Visit(dataFactory.CreateData(p, ProDeviceFirmwareUpdateProgressType.Percents));
                 },
                 (s) =>
                 {

@@ -59,7 +59,7 @@ namespace CyvaVan.Module.ProDevices.Revenant
         protected override IEnumerable<DeviceCommunicationData> GetDeviceData()
         {
             DeviceCommunicationDataFactory dataFactory = new DeviceCommunicationDataFactory(InstanceKey, ProDevicePathTokenParser.Instance);
-            yield return dataFactory.CreateData(BootloaderVersion, ProDeviceSensorType.Bootloader);
+            yield return dataFactory.CreateData(BootloaderVersion, ProDeviceSensorType.BootloaderVersion);
         }
     }
 }

@@ -71,7 +71,7 @@ namespace CyvaVan.Module.ProDevices.Snark
                 ProDevicePathTokenParser.Instance);
 
             yield return factory.CreateData(BootloaderVersion,
-                ProDeviceSensorType.BootloaderFirmwareVersion);
+                ProDeviceSensorType.BootloaderVersion);
         }
     }
 }

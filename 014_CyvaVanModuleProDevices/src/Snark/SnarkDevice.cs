@@ -31,10 +31,10 @@ namespace CyvaVan.Module.ProDevices.Snark
         protected override IEnumerable<DeviceCommunicationData> GetDeviceData(IGroupsService groupsService)
         {
             yield return ledDataFactory.CreateData(FirmwareVersion,
-                ProDeviceSensorType.DeviceFirmwareVersion);
+                ProDeviceSensorType.FirmwareVersion);
 
             yield return ledDataFactory.CreateData(BootloaderVersion,
-                ProDeviceSensorType.BootloaderFirmwareVersion);
+                ProDeviceSensorType.BootloaderVersion);
 
             // The protocol is sent as a single byte.
             yield return ledDataFactory.CreateData((byte) protocol, ProDeviceSensorType.Protocol);
@@ -45,7 +45,7 @@ namespace CyvaVan.Module.ProDevices.Snark
             foreach (var ledGroup in GetColorContainerData(groupsService, stripType))
             {
                 yield return ledDataFactory.CreateData(ledGroup.RgbColor.ToByteArray(),
-                    ProDeviceSensorType.ColorsInput, ledGroup.LedStripIndex, ledGroup.LedGroupIndex);
+                    ProDeviceSensorType.LedColor, ledGroup.LedStripIndex, ledGroup.LedGroupIndex);
             }
         }
     }

@@ -140,11 +140,11 @@ namespace CyvaVan.Module.ProDevices.Snark
                     // Progress is reported as a percentage under the bootloader's identity, not
                     // the device's.
                     visitor.Visit(factory.CreateData(
-                        progress, ProDeviceFirmwareUpdateProgressType.FirmwareUpdateProgress));
+                        progress, ProDeviceFirmwareUpdateProgressType.Percents));
                 },
                 (s =>
                 {
-                    visitor.Visit(factory.CreateData(s, ProDeviceFirmwareUpdateProgressType.FirmwareUpdateStatus));
+                    visitor.Visit(factory.CreateData(s, ProDeviceFirmwareUpdateProgressType.Error));
                 })
             );
         }

@@ -34,7 +34,7 @@ namespace CyvaVan.Module.ProDevices.SpecOmega
             yield return this.ledDataFactory.CreateData(this.FirmwareVersion, ProDeviceSensorType.FirmwareVersion);
             yield return this.ledDataFactory.CreateData(this.BootloaderVersion, ProDeviceSensorType.BootloaderVersion);
             // The protocol is cast to a single byte for reporting.
-            yield return this.ledDataFactory.CreateData((byte)this.protocol, ProDeviceSensorType.LedProtocol);
+            yield return this.ledDataFactory.CreateData((byte)this.protocol, ProDeviceSensorType.Protocol);
          
             // Every strip index type is visited, and each yields one RGB item per colour
             // container, tagged with strip and group index.
@@ -45,7 +45,7 @@ namespace CyvaVan.Module.ProDevices.SpecOmega
                     yield return
                         this.ledDataFactory.CreateData(
                             colorContainer.RgbColor.ToByteArray(),
-                            ProDeviceSensorType.Rgb,
+                            ProDeviceSensorType.LedColor,
                             colorContainer.LedStripIndex,
                             colorContainer.LedGroupIndex);
                 }

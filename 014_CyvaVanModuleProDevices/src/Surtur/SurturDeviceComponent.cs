@@ -152,8 +152,8 @@ namespace CyvaVan.Module.ProDevices.Surtur
             // disposes the bootloader, and only because RunFirmwareUpdate blocks.
             bootloader.RunFirmwareUpdate(
             message,
-            (p) => visitor.Visit(factory.CreateData(p, ProDeviceFirmwareUpdateProgressType.UpdateInProgress)),
-            (s) => visitor.Visit(factory.CreateData(s, ProDeviceFirmwareUpdateProgressType.UpdateError)));
+            (p) => visitor.Visit(factory.CreateData(p, ProDeviceFirmwareUpdateProgressType.Percents)),
+            (s) => visitor.Visit(factory.CreateData(s, ProDeviceFirmwareUpdateProgressType.Error)));
         }
     }
 }

@@ -89,16 +89,16 @@ namespace CyvaVan.Module.ProDevices.Common.FanDevice
             ProDeviceTempIndexType tempIndex = parser.GetEnumValue<ProDeviceTempIndexType>(token);
             switch (parser.GetEnumValue<ProDeviceControllerType>(token))
             {
-                case ProDeviceControllerType.FAN_POWER:
+                case ProDeviceControllerType.FanPower:
                     this.ExtDataWriter.WriteFanPower(fanIndex, ByteDataDeserializer.ConvertByteFromBytes(rawData));
                     break;
-                case ProDeviceControllerType.FAN_SPEED:
+                case ProDeviceControllerType.FanSpeed:
                     this.ExtDataWriter.WriteFanSpeed(fanIndex, ByteDataDeserializer.ConvertUInt16FromBytes(rawData));
                     break;
-                case ProDeviceControllerType.FAN_TEMP_PRESET:
+                case ProDeviceControllerType.PresetFanSpeedTemp:
                     this.ExtDataWriter.WriteFanCurve(tempIndex, fanIndex, ByteDataDeserializer.ConvertFanSpeedTempPresetDataFromBytes(rawData));
                     break;
-                case ProDeviceControllerType.FAN_DETECTION_TYPE:
+                case ProDeviceControllerType.FanDetectionType:
                     // Only the first byte of the payload is used as the detection type.
                     this.ExtDataWriter.WriteFanDetectionType(fanIndex, (ProDeviceFanDetectionType)rawData[0]);
                     break;
@@ -114,7 +114,7 @@ namespace CyvaVan.Module.ProDevices.Common.FanDevice
         public override void ProcessExternalTemperatureData(DeviceCommunicationData data)
         {
             base.ProcessExternalTemperatureData(data);
-            if (ProDevicePathTokenParser.Instance.GetEnumValue<ExternalTemperatureSetting>(data.DevicePathToken) == ExternalTemperatureSetting.FAN_DETAILS_TABLE)
+            if (ProDevicePathTokenParser.Instance.GetEnumValue<ExternalTemperatureSetting>(data.DevicePathToken) == ExternalTemperatureSetting.Fan)
             {
                 var fanState = this.ExtDataReader.ReadFanState();
                 // The payload layout is byte 0 for the fan index, byte 1 for the enable flag and
@@ -167,7 +167,7 @@ namespace CyvaVan.Module.ProDevices.Common.FanDevice
             var fanSensor = new SensorInstance
             {
                 ParentDevice = new DeviceInstance(this.InstanceKey.DeviceTypeInfo.Pid, "1b1c", this.Serial),
-                OriginalName = ProDeviceUtils.GetSensorName(ProDeviceSensorType.FANDETAILS_TABLE, enumIndex, ProDeviceTempIndexType.TEMP_MOBO, ProDeviceVoltageIndexType.VOLTAGE_RAIL_5V, ProDeviceLedStripIndexType.NONE, 0x00)
+                OriginalName = ProDeviceUtils.GetSensorName(ProDeviceSensorType.FanSpeed, enumIndex, ProDeviceTempIndexType.Index0, ProDeviceVoltageIndexType.Voltage5V, ProDeviceLedStripIndexType.Index0, 0x00)
             };
 
             var groupSetting = groupsService.GetGroupSetting(fanSensor);

@@ -29,23 +29,23 @@ namespace CyvaVan.Module.ProDevices.Common.SingleChannel
         /// </summary>
         public override void SetDevicePreset()
         {
-            this.DataWriter.WriteLedMode(ProDeviceLedStripIndexType.Single, ProDeviceLedMode.Direct);
+            this.DataWriter.WriteLedMode(ProDeviceLedStripIndexType.Index0, ProDeviceLedMode.Direct);
         }
 
         public override void UpdateExternalTemperature()
         {
-            this.UpdateExternalTemperatureLed(ProDeviceLedStripIndexType.Single);
+            this.UpdateExternalTemperatureLed(ProDeviceLedStripIndexType.Index0);
         }
 
         public override void ProcessExternalTemperatureData(DeviceCommunicationData data)
         {
             // Temperature data is acted on only when the path token says external temperature is
             // enabled; otherwise the data is dropped without any write.
-            if (ProDevicePathTokenParser.Instance.GetEnumValue<ExternalTemperatureSetting>(data.DevicePathToken) == ExternalTemperatureSetting.Enabled)
+            if (ProDevicePathTokenParser.Instance.GetEnumValue<ExternalTemperatureSetting>(data.DevicePathToken) == ExternalTemperatureSetting.Led)
             {
                 // The last argument is passed as 1 here, matching the single strip this class
                 // handles.
-                this.ProcessExternalTemperatureData(data.Data, ProDeviceLedStripIndexType.Single, 1);
+                this.ProcessExternalTemperatureData(data.Data, ProDeviceLedStripIndexType.Index0, 1);
             }
         }
 
@@ -55,7 +55,7 @@ namespace CyvaVan.Module.ProDevices.Common.SingleChannel
         /// </summary>
         protected override void GetAllLeds(IReadableSettings settings, RgbColor color, ProDeviceLedStripIndexType ledIndex, out List<LedStripGroup> groups, out byte brightness, out LedStripMode mode)
         {
-            if (ledIndex == ProDeviceLedStripIndexType.Single)
+            if (ledIndex == ProDeviceLedStripIndexType.Index0)
             {
                 base.GetAllLeds(settings, color, ledIndex, out groups, out brightness, out mode);
             }
@@ -74,7 +74,7 @@ namespace CyvaVan.Module.ProDevices.Common.SingleChannel
         /// </summary>
         protected override IEnumerable<ProDeviceLedColorContainer> GetColorContainerData(IGroupsService groupsService, ProDeviceLedStripIndexType ledIndex)
         {
-            if (ledIndex == ProDeviceLedStripIndexType.Single)
+            if (ledIndex == ProDeviceLedStripIndexType.Index0)
             {
                 return base.GetColorContainerData(groupsService, ledIndex);
             }
@@ -91,7 +91,7 @@ namespace CyvaVan.Module.ProDevices.Common.SingleChannel
         /// </summary>
         protected override void WriteNativeChannel(ProDeviceLedStripIndexType ledStripIndex, LedNativeGroup[] groups, LedNativeMode mode, byte brightness)
         {
-            if (ledStripIndex == ProDeviceLedStripIndexType.Single)
+            if (ledStripIndex == ProDeviceLedStripIndexType.Index0)
             {
                 base.WriteNativeChannel(ledStripIndex, groups, mode, brightness);
             }
@@ -99,7 +99,7 @@ namespace CyvaVan.Module.ProDevices.Common.SingleChannel
 
         protected override void WriteNativePreset(ProDeviceLedStripIndexType ledStripIndex, byte brightness, LedNativeMode mode, LedNativeGroup[] groups)
         {
-            if (ledStripIndex == ProDeviceLedStripIndexType.Single)
+            if (ledStripIndex == ProDeviceLedStripIndexType.Index0)
             {
                 base.WriteNativePreset(ledStripIndex, brightness, mode, groups);
             }
@@ -107,7 +107,7 @@ namespace CyvaVan.Module.ProDevices.Common.SingleChannel
 
         protected override void PreparePreset(ProDeviceLedStripIndexType ledStripIndex, byte brightness, LedStripMode mode)
         {
-            if (ledStripIndex == ProDeviceLedStripIndexType.Single)
+            if (ledStripIndex == ProDeviceLedStripIndexType.Index0)
             {
                 base.PreparePreset(ledStripIndex, brightness, mode);
             }
@@ -115,7 +115,7 @@ namespace CyvaVan.Module.ProDevices.Common.SingleChannel
 
         protected override void WritePreset(ProDeviceLedStripIndexType ledStripIndex, List<LedStripGroup> parts, byte brightness, LedStripMode mode)
         {
-            if (ledStripIndex == ProDeviceLedStripIndexType.Single)
+            if (ledStripIndex == ProDeviceLedStripIndexType.Index0)
             {
                 base.WritePreset(ledStripIndex, parts, brightness, mode);
             }
@@ -123,7 +123,7 @@ namespace CyvaVan.Module.ProDevices.Common.SingleChannel
 
         protected override void WriteLedGroups(ProDeviceLedStripIndexType ledStripIndex, List<LedStripGroup> parts, LedStripMode mode)
         {
-            if (ledStripIndex == ProDeviceLedStripIndexType.Single)
+            if (ledStripIndex == ProDeviceLedStripIndexType.Index0)
             {
                 base.WriteLedGroups(ledStripIndex, parts, mode);
             }
@@ -131,7 +131,7 @@ namespace CyvaVan.Module.ProDevices.Common.SingleChannel
 
         protected override void WriteSequentialLedGroup(ProDeviceLedStripIndexType ledStripIndex, LedStripGroup sequentialPart, byte length)
         {
-            if (ledStripIndex == ProDeviceLedStripIndexType.Single)
+            if (ledStripIndex == ProDeviceLedStripIndexType.Index0)
             {
                 base.WriteSequentialLedGroup(ledStripIndex, sequentialPart, length);
             }
@@ -139,7 +139,7 @@ namespace CyvaVan.Module.ProDevices.Common.SingleChannel
 
         protected override void SetDefaultPresetEffect(ProDeviceLedStripIndexType ledStripIndex, LedStripMode mode, byte brightness, int groupCount)
         {
-            if (ledStripIndex == ProDeviceLedStripIndexType.Single)
+            if (ledStripIndex == ProDeviceLedStripIndexType.Index0)
             {
                 base.SetDefaultPresetEffect(ledStripIndex, mode, brightness, groupCount);
             }
@@ -147,7 +147,7 @@ namespace CyvaVan.Module.ProDevices.Common.SingleChannel
 
         protected override void WriteDirect(ProDeviceLedStripIndexType ledStripIndex, List<LedStripGroup> parts, LedStripMode mode, byte brightness)
         {
-            if (ledStripIndex == ProDeviceLedStripIndexType.Single)
+            if (ledStripIndex == ProDeviceLedStripIndexType.Index0)
             {
                 base.WriteDirect(ledStripIndex, parts, mode, brightness);
             }
@@ -159,12 +159,12 @@ namespace CyvaVan.Module.ProDevices.Common.SingleChannel
         /// </summary>
         protected override bool HandleDirectLightChannel(ProDeviceLedStripIndexType channelIndex, byte[] bytes, ref int offset)
         {
-            return channelIndex != ProDeviceLedStripIndexType.Single || base.HandleDirectLightChannel(channelIndex, bytes, ref offset);
+            return channelIndex != ProDeviceLedStripIndexType.Index0 || base.HandleDirectLightChannel(channelIndex, bytes, ref offset);
         }
 
         protected override void WriteChannel(ProDeviceLedStripIndexType index, RgbColor[] colors)
         {
-            if (index == ProDeviceLedStripIndexType.Single)
+            if (index == ProDeviceLedStripIndexType.Index0)
             {
                 base.WriteChannel(index, colors);
             }
@@ -172,7 +172,7 @@ namespace CyvaVan.Module.ProDevices.Common.SingleChannel
 
         protected override void UpdateExternalTemperatureLed(ProDeviceLedStripIndexType ledIndex)
         {
-            if (ledIndex == ProDeviceLedStripIndexType.Single)
+            if (ledIndex == ProDeviceLedStripIndexType.Index0)
             {
                 base.UpdateExternalTemperatureLed(ledIndex);
             }
@@ -187,10 +187,10 @@ namespace CyvaVan.Module.ProDevices.Common.SingleChannel
             yield return this.ledDataFactory.CreateData(this.FirmwareVersion, ProDeviceSensorType.FirmwareVersion);
             yield return this.ledDataFactory.CreateData(this.BootloaderVersion, ProDeviceSensorType.BootloaderVersion);
             // The protocol value is reported as the MemoryMode sensor and cast to a byte.
-            yield return this.ledDataFactory.CreateData((byte)this.protocol, ProDeviceSensorType.MemoryMode);
-            foreach (var data in this.GetColorContainerData(groupsService, ProDeviceLedStripIndexType.Single))
+            yield return this.ledDataFactory.CreateData((byte)this.protocol, ProDeviceSensorType.Protocol);
+            foreach (var data in this.GetColorContainerData(groupsService, ProDeviceLedStripIndexType.Index0))
             {
-                yield return this.ledDataFactory.CreateData(data.RgbColor.ToByteArray(), ProDeviceSensorType.Led, data.LedStripIndex, data.LedGroupIndex);
+                yield return this.ledDataFactory.CreateData(data.RgbColor.ToByteArray(), ProDeviceSensorType.LedColor, data.LedStripIndex, data.LedGroupIndex);
             }
         }
     }
