@@ -5,7 +5,6 @@ namespace CyvaVan.Module.ProDevices.Barbuda
 	using System.Reactive.Linq;
 	using System.Threading.Tasks;
 	using CyvaVan.Common.DevicesDefinitions.Common;
-	using CyvaVan.Common.DevicesDefinitions.Helpers;
 	using CyvaVan.Common.DevicesDefinitions.ProDevices;
 	using CyvaVan.Common.DevicesDefinitions.ProDevices.Enums;
 	using CyvaVan.Common.Shared.Communication;
@@ -161,7 +160,7 @@ namespace CyvaVan.Module.ProDevices.Barbuda
 				firmwarePath, 
 				_progress =>
 				{
-					visitor.Visit(factory.CreateData(_progress, ProDeviceFirmwareUpdateProgressType.UpdatePercentDone));
+					visitor.Visit(factory.CreateData(_progress, ProDeviceFirmwareUpdateProgressType.Percents));
 					// At 100 percent the bootloader's path is ignored for a while, so it is not
 					// picked up again while the device restarts.
 					if (_progress == 100)
@@ -169,7 +168,7 @@ namespace CyvaVan.Module.ProDevices.Barbuda
 						this.devicesProvider.IgnoreWithTimeout(bootloader.DevicePath);
 					}
 				},
-				_progress => visitor.Visit(factory.CreateData(_progress, ProDeviceFirmwareUpdateProgressType.UpdateError)));
+				_progress => visitor.Visit(factory.CreateData(_progress, ProDeviceFirmwareUpdateProgressType.Error)));
 		}
 
 		public Task OnDeviceArrival()

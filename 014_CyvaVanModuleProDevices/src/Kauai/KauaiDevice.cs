@@ -8,7 +8,6 @@ namespace CyvaVan.Module.ProDevices.Kauai
     using CyvaVan.Common.Shared.DataSerialization;
     using CyvaVan.Common.Shared.DataSerialization.ProDevices;
     using CyvaVan.Common.Shared.DevicesData;
-    using CyvaVan.Common.Shared.DevicesData.Enums;
     using CyvaVan.Common.Shared.Settings;
     using CyvaVan.Common.Shared.Settings.CachedSettings;
     using CyvaVan.Module.ProDevices.Common;
@@ -53,7 +52,7 @@ namespace CyvaVan.Module.ProDevices.Kauai
                 yield return data;
             }
             // The model is appended after the base data, as one byte taken from the enum value.
-            yield return ledDataFactory.CreateData((byte)Model, ProDeviceSensorType.KauaiModel);
+            yield return ledDataFactory.CreateData((byte)Model, ProDeviceSensorType.Model);
         }
     }
 }
