@@ -26,5 +26,7 @@ namespace CyvaVan.Common.DevicesDefinitions.PlatinumDevices
         FanSafetyTable,
         FanChange,
         FanZeroRpm,
+        FanFixPWMWithFailsafe,
+        LedApply,
     }
 }

@@ -24,5 +24,7 @@ namespace CyvaVan.Common.DevicesDefinitions.PlatinumDevices
 		Rain,
 
         CujoDefault,
+        TronBlue,
+        TemperatureProportional,
     }
 }
