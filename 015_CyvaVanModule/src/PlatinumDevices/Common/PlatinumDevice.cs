@@ -185,7 +185,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common
                 dataHelper.SetFanMode(channelEnum, FanMode.FixedPWM, 100, 0);
             }
 
-            dataHelper.SetPumpMode(PlatinumDevicePumpMode.FixedPwm);
+            dataHelper.SetPumpMode(PlatinumDevicePumpMode.Performance);
         }
 
         public void ProcessExternalTemperatureData(DeviceCommunicationData data)
@@ -199,7 +199,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common
                 PlatinumDevicePathTokenParser.Instance.GetEnumValue<ExternalTemperatureSetting>(data.DevicePathToken);
             switch (externalTemperatureType)
             {
-                case ExternalTemperatureSetting.FanExternalTemp:
+                case ExternalTemperatureSetting.Fan:
                     {
                         // Data[0] holds the fan index. Data[1] is the external flag and Data[2] is
                         // the temperature value.
@@ -207,7 +207,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common
                         dataHelper.SetExternalFanTemperature(fanNumb, liquidTemperature);
                     }
                     break;
-                case ExternalTemperatureSetting.PumpExternalTemp:
+                case ExternalTemperatureSetting.Led:
                     {
                         dataHelper.SetExternalPumpTemperature(liquidTemperature);
                     }

@@ -1,6 +1,5 @@
 using CyvaVan.Common.Shared;
 using CyvaVan.Common.Shared.Communication;
-using CyvaVan.Common.Shared.Devices;
 using CyvaVan.Common.Shared.DevicesData;
 
 namespace CyvaVan.Module.PlatinumDevices.Common

@@ -5,9 +5,6 @@ using System.Threading.Tasks;
 using CyvaVan.Common;
 using CyvaVan.Common.DevicesDefinitions.AsetekCooler;
 using CyvaVan.Common.DevicesDefinitions.Common;
-using CyvaVan.Common.DevicesDefinitions.ElmetecLink;
-using CyvaVan.Common.DevicesDefinitions.Cus;
-using CyvaVan.Common.DevicesDefinitions.Hydro;
 using CyvaVan.Common.DevicesDefinitions.PlatinumDevices;
 using CyvaVan.Common.Shared.Communication;
 using CyvaVan.Common.Shared.DataSerialization;
@@ -15,10 +12,8 @@ using CyvaVan.Common.Shared.DataSerialization.PlatinumDevices;
 using CyvaVan.Common.Shared.DevicesData;
 using CyvaVan.Common.Shared.Settings;
 using CyvaVan.Common.Shared.Settings.CachedSettings;
-using CyvaVan.Common.Shared.Structs;
 using CyvaVan.Common.Shared.Utils;
 using CyvaVan.Module.Common;
-using CyvaVan.Module.Common.Utils;
 using CyvaVan.Module.PlatinumDevices.Common.Firmware;
 using CyvaVan.Module.PlatinumDevices.Common.Log;
 using CyvaVan.Module.PlatinumDevices.Common.Utils;
@@ -142,7 +137,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common
                 var action = PlatinumDevicePathTokenParser.Instance.GetEnumValue<PlatinumDeviceCommandType>(data.DevicePathToken);
                 // A firmware update request is handled by the updater alone and never reaches a
                 // device; the payload bytes are decoded into a string first.
-                if (action == PlatinumDeviceCommandType.XMCFirmwareUpdate)
+                if (action == PlatinumDeviceCommandType.PlatinumFirmwaresData)
                 {
                     firmwareUpdate.Upload(data.DeviceInfo, ByteDataDeserializer.ConvertStringFromBytes(data.Data));
                     return CompletedTask.Empty;
@@ -191,7 +186,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common
         {
             try
             {
-                if (e.State == FirmwareUpdateState.Begin)
+                if (e.State == FirmwareUpdateState.Start)
                 {
                     DoOnFirmwareUpdateBegin(e.InstanceKey);
                 }
@@ -200,7 +195,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common
                     DoOnFirmwareUpdateEnd(e.InstanceKey);
                     // After a successful update the client gets a device reboot notice with a
                     // single payload byte of 100.
-                    communicator.SendVisitData(new DeviceCommunicationData(e.InstanceKey, PlatinumDevicePathTokenParser.Instance.CreateToken(PlatinumDeviceSensorType.DeviceReboot), new byte[1]
+                    communicator.SendVisitData(new DeviceCommunicationData(e.InstanceKey, PlatinumDevicePathTokenParser.Instance.CreateToken(PlatinumDeviceSensorType.FirmwarePercentage), new byte[1]
                     {
                         100
                     }));
@@ -210,7 +205,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common
                     DoOnFirmwareUpdateEnd(e.InstanceKey);
                     // A failed update ends the update state on the device and tells the client the
                     // update finished, with an empty payload.
-                    communicator.SendVisitData(new DeviceCommunicationData(e.InstanceKey, PlatinumDevicePathTokenParser.Instance.CreateToken(PlatinumDeviceSensorType.XMCFirmwareUpdateFinished), new byte[0]));
+                    communicator.SendVisitData(new DeviceCommunicationData(e.InstanceKey, PlatinumDevicePathTokenParser.Instance.CreateToken(PlatinumDeviceSensorType.FirmwareError), new byte[0]));
                 }
             }
             catch (Exception ex)

@@ -126,7 +126,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common
                 ledControllerMode = value;
                 // Switching to direct mode stops the temperature animation, so hardware
                 // temperature writes cannot interleave with per-LED frames.
-                if (ledControllerMode == PlatinumDeviceLedControllerMode.DirectMode)
+                if (ledControllerMode == PlatinumDeviceLedControllerMode.Direct)
                 {
                     ReleaseTemperatureTimer();
                 }
@@ -148,7 +148,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common
             this.processor.EFM8RebootPerformed += ProcessorEFM8RebootPerformed;
 
             eepromSaver = new EepromSaver(processor, instanceKey);
-            ledControllerMode = PlatinumDeviceLedControllerMode.HardwareMode;
+            ledControllerMode = PlatinumDeviceLedControllerMode.Hardware;
             logger = new CoolingLogger(instanceKey);
             
             // Every setter only caches its values and pings this subject; a burst of calls within
@@ -182,7 +182,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common
         public void SetPumpMode(PlatinumDevicePumpMode mode)
         {
             OutgoingPumpFanSettings settings = new OutgoingPumpFanSettings(OutgoingSettingsType.Pump);
-            settings.PumpMode = mode;
+            settings.PumpMode = (PumpMode)mode;
             SetFanAndPumpSettings(settings);
         }
 
@@ -196,7 +196,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common
         public void SetFanMode(PlatinumDeviceFanIndexType fanIndex, FanMode mode, byte power, ushort speed)
         {
             OutgoingPumpFanSettings settings = new OutgoingPumpFanSettings(OutgoingSettingsType.Fan);
-            settings.FanSettings.Add(new FanOutgoingSettings { Index = fanIndex, Mode = mode, Power = power, Speed = speed });
+            settings.FanSettings.Add(new FanOutgoingSettings { Index = (FanIndexType)fanIndex, Mode = mode, Power = power, Speed = speed });
             SetFanAndPumpSettings(settings);
         }
 
@@ -209,7 +209,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common
         public void SetFanCustomCurveMode(PlatinumDeviceFanIndexType fanIndex, FanMode fanMode, FanCurveSettings fanCurveSettings)
         {
             OutgoingPumpFanSettings settings = new OutgoingPumpFanSettings(OutgoingSettingsType.Fan);
-            settings.FanSettings.Add(new FanOutgoingSettings { Index = fanIndex, Mode = fanMode });
+            settings.FanSettings.Add(new FanOutgoingSettings { Index = (FanIndexType)fanIndex, Mode = fanMode });
             settings.FanCurveSettings.Add(fanCurveSettings);
             SetFanAndPumpSettings(settings);
         }
@@ -223,7 +223,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common
         public void SetFanCustomCurveMode(PlatinumDeviceFanIndexType fanIndex, FanMode fanMode, List<FanCurveSettings> fanCurveSettings)
         {
             OutgoingPumpFanSettings settings = new OutgoingPumpFanSettings(OutgoingSettingsType.Fan);
-            settings.FanSettings.Add(new FanOutgoingSettings { Index = fanIndex, Mode = fanMode });
+            settings.FanSettings.Add(new FanOutgoingSettings { Index = (FanIndexType)fanIndex, Mode = fanMode });
             foreach (FanCurveSettings item in fanCurveSettings)
             {
                 settings.FanCurveSettings.Add(item);
@@ -367,7 +367,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common
             int id = processor.StartSequence();
             try
             {
-                LedControllerMode = PlatinumDeviceLedControllerMode.HardwareMode;
+                LedControllerMode = PlatinumDeviceLedControllerMode.Hardware;
                 OutgoingLedSettings ledSettings = settingsFactory.CreateSettings(settings, settings.EffectType);
                 eepromSaver.ValidateLedSettings(ledSettings);
                 // While a memory save is pending the LED settings are not written to the device
@@ -379,7 +379,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common
 
                 // Only the System effect reacts to temperature, so only it needs the animation
                 // timer.
-                if (settings.EffectType == PlatinumDeviceLedEffectType.System)
+                if (settings.EffectType == PlatinumDeviceLedEffectType.TemperatureProportional)
                 {
                     SetupTemperatureTimer();
                 }
@@ -407,7 +407,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common
         {
             // Hardware LEDs are cleared and given 50 ms to settle before new settings, except when
             // the effect is Off.
-            if (settings.ModeSettings.EffectType != PlatinumDeviceLedEffectType.Off)
+            if (settings.ModeSettings.EffectType != PlatinumDeviceLedEffectType.Disabled)
             {
                 processor.ClearHardwareLedSettings(atomicId);
                 PrecisionDelay.Wait(50);
@@ -523,10 +523,10 @@ namespace CyvaVan.Module.PlatinumDevices.Common
         {
             // In direct mode the temperature is not written; the timer is also released when that
             // mode is set.
-            if (LedControllerMode == PlatinumDeviceLedControllerMode.HardwareMode)
+            if (LedControllerMode == PlatinumDeviceLedControllerMode.Hardware)
             {
                 OutgoingPumpFanSettings settings = new OutgoingPumpFanSettings(OutgoingSettingsType.Pump);
-                settings.PumpMode = mode;
+                settings.PumpMode = (PumpMode)mode;
                 settings.PumpExternalTemperature = temperature;
                 settingsCache.Cache(settings);
                 // Sequence id 0 is passed instead of one from StartSequence, so this write runs
@@ -570,7 +570,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common
         /// <param name="bytes">The bytes.</param>
         public void HandleDirectLedFrame(byte[] bytes)
         {
-            LedControllerMode = PlatinumDeviceLedControllerMode.DirectMode;
+            LedControllerMode = PlatinumDeviceLedControllerMode.Direct;
             int atomicId = processor.StartSequence();
             try
             {
@@ -611,7 +611,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common
                             processor.ResetLedIndexesToDefaults(atomicId);
                         }
 
-                        if (ret != DirectLedCacheState.EqualColors)
+                        if (ret != DirectLedCacheState.Equals)
                         {
                             SetDirectLedPalette(colors, atomicId);
                         }

@@ -1,6 +1,7 @@
 namespace CyvaVan.Module.PlatinumDevices.Common
 {
     using System;
+    using CyvaVan.Common.DevicesDefinitions.Common;
     using CyvaVan.Common.Shared.Settings;
     using Log;
     using Settings;

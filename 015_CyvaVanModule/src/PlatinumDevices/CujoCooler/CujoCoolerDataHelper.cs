@@ -6,13 +6,12 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler
     using Common.Log;
     using Common.Settings;
     using Common.Settings.Entity;
-    using Classes;
+    using Common.Classes;
     using Common;
     using Common.Enums;
     using DefaultCurves;
     using Enums;
     using Settings;
-    using CyvaVan.Common.Shared.Enums;
     using CyvaVan.Common.DevicesDefinitions.PlatinumDevices;
     using CyvaVan.Common.DevicesDefinitions.Common;
 
@@ -173,12 +172,12 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler
                     // always come from the saved format.
                     curve = CurveFileController.Read(header);
                     this.defaults.DefaultCurves = curve.ToFanCurveSettings();
-                    saved = this.defaults.GetDefaultFanSettings(this.CoolerMode, PlatinumDeviceFanIndexType.FanOnDriver1);
+                    saved = this.defaults.GetDefaultFanSettings(this.CoolerMode, PlatinumDeviceFanIndexType.Index0);
                 }
                 else
                 {
                     this.defaults.DefaultCurves = curve.ToFanCurveSettings();
-                    saved = this.defaults.GetDefaultFanSettings(this.CoolerMode, PlatinumDeviceFanIndexType.FanOnDriver1);
+                    saved = this.defaults.GetDefaultFanSettings(this.CoolerMode, PlatinumDeviceFanIndexType.Index0);
                     DefaultCurveLogger.DebugCujoSettings(
                         this.logger,
                         "Read default curve from configuration file",
@@ -316,7 +315,7 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler
             // Writes only when the value moves, so steady temperatures send no HID traffic.
             if (newPWMValue != this.legacyLimitedPWMValue)
             {
-                this.SetFanMode(fanSettings.Index, FanMode.FixedPWMWithFallback, newPWMValue, (ushort)0);
+                this.SetFanMode((PlatinumDeviceFanIndexType)fanSettings.Index, FanMode.FixedPWMWithFallback, newPWMValue, (ushort)0);
                 this.legacyLimitedPWMValue = newPWMValue;
                 return true;
             }

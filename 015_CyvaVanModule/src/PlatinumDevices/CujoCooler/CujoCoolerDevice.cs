@@ -84,15 +84,17 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler
 
             switch (commandType)
             {
-                case PlatinumDeviceCommandType.PumpMode:
+                case PlatinumDeviceCommandType.PumpChange:
                     DataHelper.SetPumpMode((PlatinumDevicePumpMode)value[0]);
                     break;
 
-                case PlatinumDeviceCommandType.FanSafetyProfile:
+                case PlatinumDeviceCommandType.FanSafetyTable:
                     DataHelper.SetFanSafetyProfile(value[0], value[1], value[2], value[3]);
                     break;
 
-                case PlatinumDeviceCommandType.FanDefault:
+                case PlatinumDeviceCommandType.CujoFanSafety:
+                    // Any mode other than fixed or max: the fan follows the default curves of the
+                    // current cooling mode.
                     DataHelper.SetDefaultFanMode((PlatinumDeviceFanIndexType)value[0]);
                     break;
 
@@ -100,7 +102,7 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler
                     DataHelper.SetFanMode((PlatinumDeviceFanIndexType)value[0], FanMode.FixedRPM, 0, BitConverter.ToUInt16(value, 1), false);
                     break;
 
-                case PlatinumDeviceCommandType.FanFixedPwm:
+                case PlatinumDeviceCommandType.FanFixed:
                     DataHelper.SetFanMode((PlatinumDeviceFanIndexType)value[0], FanMode.FixedPWM, value[1], 0, false);
                     break;
 
@@ -127,7 +129,8 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler
                     DataHelper.StoreInEEPROM();
                     break;
 
-                case PlatinumDeviceCommandType.RestoreDefaults:
+                case PlatinumDeviceCommandType.FanDefault:
+                    // Restores the default curves and pump mode and stores them in the device.
                     DataHelper.StoreDefaultSettings();
                     break;
 

@@ -6,7 +6,7 @@ using CyvaVan.Module.PlatinumDevices.Common.Enums;
 using CyvaVan.Module.PlatinumDevices.Common.Exceptions;
 using CyvaVan.Module.PlatinumDevices.Common.Packets;
 using CyvaVan.Module.PlatinumDevices.Common.Utils;
-using CyvaVan.Common.DevicesDefinitions.AsetekCooler.CoolerFanProfile;
+using static CyvaVan.Common.DevicesDefinitions.AsetekCooler.CoolerFanProfile;
 using CyvaVan.Module.PlatinumDevices.Common.Settings;
 using CyvaVan.Common.DevicesDefinitions.Common;
 using CyvaVan.Common.DevicesDefinitions.PlatinumDevices;
@@ -65,7 +65,7 @@ namespace CyvaVan.Module.PlatinumDevices.PlatinumCooler
 				// poll does not flood the log.
 				if (status.FailSafeState != legacyFailSafeMode || firstDetection)
 				{
-					logger.Info("Failsafe: {0}", status.FailSafeState == PlatinumDeviceFailSafeState.Enabled ? "ON" : "OFF");
+					logger.Info("Failsafe: {0}", status.FailSafeState == PlatinumDeviceFailSafeState.On ? "ON" : "OFF");
 					legacyFailSafeMode = status.FailSafeState;
 				}
 

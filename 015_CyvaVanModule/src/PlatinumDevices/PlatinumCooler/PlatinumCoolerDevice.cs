@@ -63,7 +63,7 @@ namespace CyvaVan.Module.PlatinumDevices.PlatinumCooler
 				yield return data;
 
 			if (settings != null)
-				yield return dataFactory.CreateData(settings.FailSafeState, PlatinumDeviceSensorType.LegacyFaileSafeMode);
+				yield return dataFactory.CreateData(settings.FailSafeState, PlatinumDeviceSensorType.FailSafeState);
 		}
 		#endregion
 		#region Control data
@@ -84,18 +84,18 @@ namespace CyvaVan.Module.PlatinumDevices.PlatinumCooler
 
 			switch (commandType)
 			{
-				case PlatinumDeviceCommandType.DevicePumpMode:
+				case PlatinumDeviceCommandType.PumpChange:
 					SetPumpMode((PlatinumDevicePumpMode)value[0]);
 					break;
 
-				case PlatinumDeviceCommandType.FanSafetyProfile:
+				case PlatinumDeviceCommandType.FanSafetyTable:
 					//This method does not save them on EEPROM, it just changes in RAM and once device boots it loads EEPROM data.
 					DataHelper.SetFanSafetyProfile(value[0], value[1], value[2], value[3]);
 					break;
 
-				case PlatinumDeviceCommandType.DevicePumpSafetyProfile:
+				case PlatinumDeviceCommandType.FanSafety:
 					break;
-				case PlatinumDeviceCommandType.FanCustomCurveMode:
+				case PlatinumDeviceCommandType.FanChange:
 					var fanIndexType = (PlatinumDeviceFanIndexType)value[0];
 					FanMode mode;
 					// Only a value of 0 means internal temperature; any other value selects
@@ -104,7 +104,7 @@ namespace CyvaVan.Module.PlatinumDevices.PlatinumCooler
 
 					// The payload is index, sensor, then 7 bytes for one series at offset 2 and 7
 					// bytes for the other at offset 9, 16 bytes in all.
-					var settings =  new FanCurveSettings(fanIndexType,
+					var settings =  new FanCurveSettings((FanIndexType)fanIndexType,
 							   value.Skip(2).Take(7).ToArray(),
 							   value.Skip(9).Take(7).ToArray()
 						);
@@ -112,27 +112,27 @@ namespace CyvaVan.Module.PlatinumDevices.PlatinumCooler
 					DataHelper.SetFanCustomCurveMode(fanIndexType, mode, settings);
 					break;
 
-				case PlatinumDeviceCommandType.FanFix0RPM:
+				case PlatinumDeviceCommandType.FanZeroRpm:
 					break;
-				case PlatinumDeviceCommandType.FanFixRPM:
+				case PlatinumDeviceCommandType.FanFixedRpm:
 					//This method does not save them on EEPROM, it just changes in RAM and once device boots it loads EEPROM data.
 					DataHelper.SetFanMode((PlatinumDeviceFanIndexType)value[0], FanMode.FixedRPM, 0, BitConverter.ToUInt16(value, 1));
 					break;
 
-				case PlatinumDeviceCommandType.FanFixPWM:
+				case PlatinumDeviceCommandType.FanFixed:
 					//This method does not save them on EEPROM, it just changes in RAM and once device boots it loads EEPROM data.
-					DataHelper.SetFanMode((PlatinumDeviceFanIndexType)value[0], FanMode.FixedPWM, value[1]);
+					DataHelper.SetFanMode((PlatinumDeviceFanIndexType)value[0], FanMode.FixedPWM, value[1], 0);
 					break;
 
 				case PlatinumDeviceCommandType.FanFixPWMWithFailsafe:
 					//This method does not save them on EEPROM, it just changes in RAM and once device boots it loads EEPROM data.
-					DataHelper.SetFanMode((PlatinumDeviceFanIndexType)value[0], FanMode.FixedPWMWithFallback, value[1]);
+					DataHelper.SetFanMode((PlatinumDeviceFanIndexType)value[0], FanMode.FixedPWMWithFallback, value[1], 0);
 					break;
 
-				case PlatinumDeviceCommandType.GpuFanControl:
+				case PlatinumDeviceCommandType.DirectLed:
 					DataHelper.HandleDirectLedFrame(value);
 					break;
-				case PlatinumDeviceCommandType.HardwareLedData:
+				case PlatinumDeviceCommandType.HardwareLed:
 					var preferences = PlatinumDeviceLedPreferences.RestoreFromBytes(value);
 					DataHelper.SetHardwareLedEffect(getLedSettingsFactory(), preferences);
 					break;
@@ -140,13 +140,13 @@ namespace CyvaVan.Module.PlatinumDevices.PlatinumCooler
 					StoreInEEPROM();
 					break;
 
-				case PlatinumDeviceCommandType.RestoreDefaults:
+				case PlatinumDeviceCommandType.FanDefault:
 					break;
 				case PlatinumDeviceCommandType.LedApply:
 					break;
-				case PlatinumDeviceCommandType.ResetPumpFanSpeed:
+				case PlatinumDeviceCommandType.FanMax:
 					//This method does not save them on EEPROM, it just changes in RAM and once device boots it loads EEPROM data.
-					DataHelper.SetFanMode((PlatinumDeviceFanIndexType)value[0], FanMode.FixedPWM, 100);
+					DataHelper.SetFanMode((PlatinumDeviceFanIndexType)value[0], FanMode.FixedPWM, MaxFanPwm, 0);
 					break;
 				default:
 					break;
@@ -167,9 +167,9 @@ namespace CyvaVan.Module.PlatinumDevices.PlatinumCooler
 		{
 			// Only the three pump modes that end in Reached are applied; any other value is
 			// ignored.
-			if (value == PlatinumDevicePumpMode.QuietReached ||
-				value == PlatinumDevicePumpMode.MiddleReached ||
-				value == PlatinumDevicePumpMode.PerformanceReached)
+			if (value == PlatinumDevicePumpMode.Quiet ||
+				value == PlatinumDevicePumpMode.Balanced ||
+				value == PlatinumDevicePumpMode.Performance)
 			{
 				DataHelper.SetPumpMode(value);
 			}

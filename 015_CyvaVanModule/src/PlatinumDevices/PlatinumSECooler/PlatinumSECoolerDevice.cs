@@ -2,7 +2,6 @@ using CyvaVan.Common.DevicesDefinitions.Common;
 using CyvaVan.Common.DevicesDefinitions.PlatinumDevices;
 using CyvaVan.Common.Shared.DataSerialization;
 using CyvaVan.Common.Shared.DataSerialization.PlatinumDevices;
-using CyvaVan.Module.Common.Utils;
 using CyvaVan.Module.PlatinumDevices.Common;
 using CyvaVan.Module.PlatinumDevices.Common.Enums;
 using CyvaVan.Module.PlatinumDevices.Common.Log;

@@ -34,13 +34,13 @@ namespace CyvaVan.Module.PlatinumDevices.PlatinumXTH150iCooler
             {
                 // The protocol version must be known before incoming packets can be parsed, so it
                 // is resolved on first read.
-                if (Protocol == PlatinumProtocolVersion.Unknown)
+                if (Protocol == ProtocolVersion.Unknown)
                 {
                     SetProtocolVersion(atomicId);
                 }
 
                 var bytes3 = WriteAndRead(new OutgoingReadPacket(CommandCode.GetPumpFan, sequenceCounter), atomicId);
-                FanIncomingPacketBase packet = IncomingFanPacketFactory.GetPacket(CommandCode.GetPumpFan, bytes3, Protocol);
+                IncomingFanPacketBase packet = IncomingFanPacketFactory.GetPacket(CommandCode.GetPumpFan, bytes3, Protocol);
                 OutgoingPumpFanSettings pumpFanSettings = packet.ToFanSettings(logger);
                 // The third fan's settings are read with a separate command and come back as a
                 // packet whose first fan entry is the third fan.

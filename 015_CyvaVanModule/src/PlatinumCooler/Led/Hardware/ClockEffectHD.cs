@@ -17,7 +17,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
         /// </summary>
         public static OutgoingLedSettings GetSettings(PlatinumDeviceLedPreferences preferences)
         {
-            if (preferences.ColorMode == PlatinumDeviceLedColorMode.FixedColor)
+            if (preferences.ColorMode == PlatinumDeviceLedColorMode.Alternating)
             {
                 return GetFixedSettings(preferences);
             }
@@ -88,7 +88,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
 
             // Clockwise uses the table as written; any other direction uses
             // HardwareLedHelper.Mirror with count-1 (47) as the bound.
-            return new OutgoingLedPaletteIndexSettings(effectDirection == PlatinumDeviceLedEffectDirection.Clockwise ? indexes : HardwareLedHelper.Mirror(indexes, (byte)(count-1)));
+            return new OutgoingLedPaletteIndexSettings(effectDirection == PlatinumDeviceLedEffectDirection.Forward ? indexes : HardwareLedHelper.Mirror(indexes, (byte)(count-1)));
                                      
         }
 
@@ -164,7 +164,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
 
             // Mirror takes count+1 (49) as its bound here, while the fixed variant takes count-1
             // (47), because these indexes run from 1 to 48 rather than from 0 to 47.
-            return new OutgoingLedPaletteIndexSettings(effectDirection == PlatinumDeviceLedEffectDirection.Clockwise ? indexes : HardwareLedHelper.Mirror(indexes, (byte)(count+1)));
+            return new OutgoingLedPaletteIndexSettings(effectDirection == PlatinumDeviceLedEffectDirection.Forward ? indexes : HardwareLedHelper.Mirror(indexes, (byte)(count+1)));
         }
 
         private static UInt16 GetRandomLFO(PlatinumDeviceLedEffectSpeed speed)

@@ -18,7 +18,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
         {
             // Only Fixed gets the fixed layout; every other colour mode, including any added
             // later, falls through to the random layout.
-            if (preferences.ColorMode == PlatinumDeviceLedColorMode.Fixed)
+            if (preferences.ColorMode == PlatinumDeviceLedColorMode.Alternating)
                 return GetFixedSettings(preferences);
             return GetRandomSettings(preferences);
         }
@@ -123,7 +123,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
             };
             // For the reversed direction the map is mirrored around count - 1. The random variant
             // uses count + 1 instead, because its slots start one higher.
-            return new OutgoingLedPaletteIndexSettings(effectDirection == PlatinumDeviceLedEffectDirection.Normal ? array : HardwareLedHelper.Mirror(array, (byte)((int)(byte)count - 1)));
+            return new OutgoingLedPaletteIndexSettings(effectDirection == PlatinumDeviceLedEffectDirection.Forward ? array : HardwareLedHelper.Mirror(array, (byte)((int)(byte)count - 1)));
         }
 
         /// <summary>
@@ -135,7 +135,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
             {
                 case PlatinumDeviceLedEffectSpeed.Slow:
                     return 6300;
-                case PlatinumDeviceLedEffectSpeed.Normal:
+                case PlatinumDeviceLedEffectSpeed.Medium:
                     return 3150;
                 case PlatinumDeviceLedEffectSpeed.Fast:
                     return 1664;
@@ -241,7 +241,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
         (byte) 34,
         (byte) 33
             };
-            return new OutgoingLedPaletteIndexSettings(effectDirection == PlatinumDeviceLedEffectDirection.Normal ? array : HardwareLedHelper.Mirror(array, (byte)((int)(byte)count + 1)));
+            return new OutgoingLedPaletteIndexSettings(effectDirection == PlatinumDeviceLedEffectDirection.Forward ? array : HardwareLedHelper.Mirror(array, (byte)((int)(byte)count + 1)));
         }
 
         /// <summary>
@@ -254,7 +254,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
             {
                 case PlatinumDeviceLedEffectSpeed.Slow:
                     return 6300;
-                case PlatinumDeviceLedEffectSpeed.Normal:
+                case PlatinumDeviceLedEffectSpeed.Medium:
                     return 3150;
                 case PlatinumDeviceLedEffectSpeed.Fast:
                     return 1664;

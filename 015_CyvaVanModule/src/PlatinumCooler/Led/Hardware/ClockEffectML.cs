@@ -15,7 +15,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
   {
     public static OutgoingLedSettings GetSettings(PlatinumDeviceLedPreferences preferences)
     {
-      if (preferences.ColorMode == PlatinumDeviceLedColorMode.Fixed)
+      if (preferences.ColorMode == PlatinumDeviceLedColorMode.Alternating)
         return GetFixedSettings(preferences);
       return GetRandomSettings(preferences);
     }
@@ -91,7 +91,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
       };
       // Reversing mirrors around count - 1 for the fixed layout and around count + 1 for the
       // random layout.
-      return new OutgoingLedPaletteIndexSettings(effectDirection == PlatinumDeviceLedEffectDirection.Normal ? array : HardwareLedHelper.Mirror(array, (byte) ((uint) (byte) count - 1U)));
+      return new OutgoingLedPaletteIndexSettings(effectDirection == PlatinumDeviceLedEffectDirection.Forward ? array : HardwareLedHelper.Mirror(array, (byte) ((uint) (byte) count - 1U)));
     }
 
     /// <summary>
@@ -104,7 +104,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
       {
         case PlatinumDeviceLedEffectSpeed.Slow:
           return 8300;
-        case PlatinumDeviceLedEffectSpeed.Normal:
+        case PlatinumDeviceLedEffectSpeed.Medium:
           return 4160;
         case PlatinumDeviceLedEffectSpeed.Fast:
           return 2048;
@@ -180,7 +180,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
         (byte) 23,
         (byte) 24
       };
-      return new OutgoingLedPaletteIndexSettings(effectDirection == PlatinumDeviceLedEffectDirection.Normal ? array : HardwareLedHelper.Mirror(array, (byte) ((uint) (byte) count + 1U)));
+      return new OutgoingLedPaletteIndexSettings(effectDirection == PlatinumDeviceLedEffectDirection.Forward ? array : HardwareLedHelper.Mirror(array, (byte) ((uint) (byte) count + 1U)));
     }
   }
 }

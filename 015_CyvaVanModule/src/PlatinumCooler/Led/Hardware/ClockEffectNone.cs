@@ -15,7 +15,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
   {
     public static OutgoingLedSettings GetSettings(PlatinumDeviceLedPreferences preferences)
     {
-      if (preferences.ColorMode == PlatinumDeviceLedColorMode.Fixed)
+      if (preferences.ColorMode == PlatinumDeviceLedColorMode.Alternating)
         return GetFixedSettings(preferences);
       return GetRandomSettings(preferences);
     }
@@ -82,7 +82,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
       };
       // The mirror pivot is count - 1 here and count + 1 in the random map; both follow that map's
       // slot offset.
-      return new OutgoingLedPaletteIndexSettings(effectDirection == PlatinumDeviceLedEffectDirection.Normal ? array : HardwareLedHelper.Mirror(array, (byte) ((uint) (byte) count - 1U)));
+      return new OutgoingLedPaletteIndexSettings(effectDirection == PlatinumDeviceLedEffectDirection.Forward ? array : HardwareLedHelper.Mirror(array, (byte) ((uint) (byte) count - 1U)));
     }
 
     public static OutgoingLedSettings GetRandomSettings(PlatinumDeviceLedPreferences preferences)
@@ -141,7 +141,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
         (byte) 4,
         (byte) 5
       };
-      return new OutgoingLedPaletteIndexSettings(effectDirection == PlatinumDeviceLedEffectDirection.Normal ? array : HardwareLedHelper.Mirror(array, (byte) ((uint) (byte) count + 1U)));
+      return new OutgoingLedPaletteIndexSettings(effectDirection == PlatinumDeviceLedEffectDirection.Forward ? array : HardwareLedHelper.Mirror(array, (byte) ((uint) (byte) count + 1U)));
     }
 
     /// <summary>
@@ -153,7 +153,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
       {
         case PlatinumDeviceLedEffectSpeed.Slow:
           return 8520;
-        case PlatinumDeviceLedEffectSpeed.Normal:
+        case PlatinumDeviceLedEffectSpeed.Medium:
           return 4260;
         case PlatinumDeviceLedEffectSpeed.Fast:
           return 2128;

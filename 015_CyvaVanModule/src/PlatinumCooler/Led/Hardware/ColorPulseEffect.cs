@@ -17,7 +17,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
         {
             // The Fixed colour mode alternates through the user's colours; all other modes use the
             // single random-colour layout.
-            if (preferences.ColorMode == PlatinumDeviceLedColorMode.Fixed)
+            if (preferences.ColorMode == PlatinumDeviceLedColorMode.Alternating)
                 return GetAlternatingSettings(preferences);
             return GetRandomSettings(preferences);
         }
@@ -108,7 +108,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
             {
                 case PlatinumDeviceLedEffectSpeed.Slow:
                     return 186;
-                case PlatinumDeviceLedEffectSpeed.Normal:
+                case PlatinumDeviceLedEffectSpeed.Medium:
                     return 104;
                 case PlatinumDeviceLedEffectSpeed.Fast:
                     return 73;
@@ -123,7 +123,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
             {
                 case PlatinumDeviceLedEffectSpeed.Slow:
                     return 457;
-                case PlatinumDeviceLedEffectSpeed.Normal:
+                case PlatinumDeviceLedEffectSpeed.Medium:
                     return 211;
                 case PlatinumDeviceLedEffectSpeed.Fast:
                     return 149;

@@ -69,7 +69,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
             // direction.
             settings.IndexSettings = 
                 new OutgoingLedPaletteIndexSettings(
-                (preferences.Direction == PlatinumDeviceLedEffectDirection.Regular) ? indexes : HardwareLedHelper.Mirror(indexes));
+                (preferences.Direction == PlatinumDeviceLedEffectDirection.Forward) ? indexes : HardwareLedHelper.Mirror(indexes));
 
             OutgoingLedModeSettings modeSettings = new OutgoingLedModeSettings(preferences.Brightness);
             modeSettings.EffectType = preferences.EffectType;
@@ -177,7 +177,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
             };
             settings.IndexSettings =
                 new OutgoingLedPaletteIndexSettings(
-                (preferences.Direction == PlatinumDeviceLedEffectDirection.Regular) ? indexes : HardwareLedHelper.Mirror(indexes));
+                (preferences.Direction == PlatinumDeviceLedEffectDirection.Forward) ? indexes : HardwareLedHelper.Mirror(indexes));
 
             OutgoingLedModeSettings modeSettings = new OutgoingLedModeSettings(preferences.Brightness);
             modeSettings.EffectType = preferences.EffectType;

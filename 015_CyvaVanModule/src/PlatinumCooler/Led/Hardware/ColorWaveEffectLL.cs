@@ -17,7 +17,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
         public static OutgoingLedSettings GetSettings(PlatinumDeviceLedPreferences preferences)
         {
             // Every colour mode other than alternating falls through to the random variant.
-            return preferences.ColorMode == PlatinumDeviceLedColorMode.AlternatingColors
+            return preferences.ColorMode == PlatinumDeviceLedColorMode.Alternating
                 ? GetAlternatingSettings(preferences)
                 : GetRandomSettings(preferences);
         }
@@ -60,7 +60,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
             };
 
             // Mirroring the map reverses the wave, because this variant always shifts up.
-            settings.IndexSettings = new OutgoingLedPaletteIndexSettings(preferences.Direction == PlatinumDeviceLedEffectDirection.Downwards
+            settings.IndexSettings = new OutgoingLedPaletteIndexSettings(preferences.Direction == PlatinumDeviceLedEffectDirection.Forward
                     ? indexSettings
                     : HardwareLedHelper.Mirror(indexSettings));
 
@@ -98,11 +98,11 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
         {
             switch (speed)
             {
-                case PlatinumDeviceLedEffectSpeed.Speed2:
+                case PlatinumDeviceLedEffectSpeed.Fast:
                     return 2850;
-                case PlatinumDeviceLedEffectSpeed.Speed1:
+                case PlatinumDeviceLedEffectSpeed.Medium:
                     return 1950;
-                case PlatinumDeviceLedEffectSpeed.Speed0:
+                case PlatinumDeviceLedEffectSpeed.Slow:
                     return 1100;
             }
 
@@ -161,7 +161,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
             // of the default used by the other variants.
             var indexSettingsMid = (byte)(indexSettingsMax + indexSettingsMin + 1);
 
-            settings.IndexSettings = new OutgoingLedPaletteIndexSettings(preferences.Direction == PlatinumDeviceLedEffectDirection.Downwards
+            settings.IndexSettings = new OutgoingLedPaletteIndexSettings(preferences.Direction == PlatinumDeviceLedEffectDirection.Forward
                     ? indexSettings
                     : HardwareLedHelper.Mirror(indexSettings, indexSettingsMid));
 
@@ -216,11 +216,11 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
         {
             switch (speed)
             {
-                case PlatinumDeviceLedEffectSpeed.Speed2:
+                case PlatinumDeviceLedEffectSpeed.Fast:
                     return 2850;
-                case PlatinumDeviceLedEffectSpeed.Speed1:
+                case PlatinumDeviceLedEffectSpeed.Medium:
                     return 1950;
-                case PlatinumDeviceLedEffectSpeed.Speed0:
+                case PlatinumDeviceLedEffectSpeed.Slow:
                     return 1100;
             }
 

@@ -15,7 +15,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
     {
         public static OutgoingLedSettings GetSettings(PlatinumDeviceLedPreferences preferences)
         {
-            return preferences.ColorMode == PlatinumDeviceLedColorMode.AlternatingColors
+            return preferences.ColorMode == PlatinumDeviceLedColorMode.Alternating
                 ? GetAlternatingSettings(preferences)
                 : GetRandomSettings(preferences);
         }
@@ -60,7 +60,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
             // mirrored.
             modeSettings.Cycles.Add(new LedCycleSettings
             {
-                Mode = preferences.Direction == PlatinumDeviceLedEffectDirection.Downwards
+                Mode = preferences.Direction == PlatinumDeviceLedEffectDirection.Forward
                     ? LedCycleMode.BlendShiftUp
                     : LedCycleMode.BlendShiftDown,
                 Rate = GetLFO(preferences.Speed),
@@ -88,11 +88,11 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
         {
             switch (speed)
             {
-                case PlatinumDeviceLedEffectSpeed.Speed2:
+                case PlatinumDeviceLedEffectSpeed.Fast:
                     return 3000;
-                case PlatinumDeviceLedEffectSpeed.Speed1:
+                case PlatinumDeviceLedEffectSpeed.Medium:
                     return 2048;
-                case PlatinumDeviceLedEffectSpeed.Speed0:
+                case PlatinumDeviceLedEffectSpeed.Slow:
                     return 1170;
             }
 
@@ -132,7 +132,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
                 34, 35, 36, 37
             };
 
-            settings.IndexSettings = new OutgoingLedPaletteIndexSettings(preferences.Direction == PlatinumDeviceLedEffectDirection.Downwards
+            settings.IndexSettings = new OutgoingLedPaletteIndexSettings(preferences.Direction == PlatinumDeviceLedEffectDirection.Forward
                     ? indexSettings
                     : HardwareLedHelper.Mirror(indexSettings));
 
@@ -167,11 +167,11 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
         {
             switch (speed)
             {
-                case PlatinumDeviceLedEffectSpeed.Speed2:
+                case PlatinumDeviceLedEffectSpeed.Fast:
                     return 3550;
-                case PlatinumDeviceLedEffectSpeed.Speed1:
+                case PlatinumDeviceLedEffectSpeed.Medium:
                     return 2500;
-                case PlatinumDeviceLedEffectSpeed.Speed0:
+                case PlatinumDeviceLedEffectSpeed.Slow:
                     return 1349;
             }
 

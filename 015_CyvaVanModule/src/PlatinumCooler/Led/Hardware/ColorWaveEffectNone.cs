@@ -14,7 +14,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
     {
         public static OutgoingLedSettings GetSettings(PlatinumDeviceLedPreferences preferences)
         {
-            return preferences.ColorMode == PlatinumDeviceLedColorMode.AlternatingColors
+            return preferences.ColorMode == PlatinumDeviceLedColorMode.Alternating
                 ? GetAlternatingSettings(preferences)
                 : GetRandomSettings(preferences);
         }
@@ -51,7 +51,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
 
             modeSettings.Cycles.Add(new LedCycleSettings
             {
-                Mode = preferences.Direction == PlatinumDeviceLedEffectDirection.Downwards
+                Mode = preferences.Direction == PlatinumDeviceLedEffectDirection.Forward
                     ? LedCycleMode.BlendShiftUp
                     : LedCycleMode.BlendShiftDown,
                 Rate = GetLFO(preferences.Speed),
@@ -79,11 +79,11 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
         {
             switch (speed)
             {
-                case PlatinumDeviceLedEffectSpeed.Speed2:
+                case PlatinumDeviceLedEffectSpeed.Fast:
                     return 2832;
-                case PlatinumDeviceLedEffectSpeed.Speed1:
+                case PlatinumDeviceLedEffectSpeed.Medium:
                     return 1904;
-                case PlatinumDeviceLedEffectSpeed.Speed0:
+                case PlatinumDeviceLedEffectSpeed.Slow:
                     return 1024;
             }
 
@@ -117,7 +117,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
                  7,  8,  9, 10, 11, 12, 13, 14
             };
 
-            settings.IndexSettings = new OutgoingLedPaletteIndexSettings(preferences.Direction == PlatinumDeviceLedEffectDirection.Downwards
+            settings.IndexSettings = new OutgoingLedPaletteIndexSettings(preferences.Direction == PlatinumDeviceLedEffectDirection.Forward
                 ? indexSettings
                 : HardwareLedHelper.Mirror(indexSettings));
 
@@ -151,11 +151,11 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
         {
             switch (speed)
             {
-                case PlatinumDeviceLedEffectSpeed.Speed2:
+                case PlatinumDeviceLedEffectSpeed.Fast:
                     return 2848;
-                case PlatinumDeviceLedEffectSpeed.Speed1:
+                case PlatinumDeviceLedEffectSpeed.Medium:
                     return 2048;
-                case PlatinumDeviceLedEffectSpeed.Speed0:
+                case PlatinumDeviceLedEffectSpeed.Slow:
                     return 848;
             }
 

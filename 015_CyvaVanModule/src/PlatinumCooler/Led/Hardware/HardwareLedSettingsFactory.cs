@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using CyvaVan.Common.Shared;
-using CyvaVan.Common.Shared.Led;
 using CyvaVan.Common.Shared.Settings;
 using CyvaVan.Common.Shared.Settings.Led;
 using CyvaVan.Module.PlatinumDevices.Common;

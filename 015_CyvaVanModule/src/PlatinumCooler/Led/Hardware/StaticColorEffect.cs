@@ -6,7 +6,6 @@ using CyvaVan.Common.Shared.Settings.Led;
 using CyvaVan.Module.PlatinumDevices.Common;
 using CyvaVan.Module.PlatinumDevices.Common.Settings;
 using CyvaVan.Module.PlatinumDevices.Common.Settings.Entity;
-using CyvaVan.Module.PlatinumDevices.Common.Settings.Hardware;
 
 namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
 {

@@ -15,13 +15,13 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
         {
             switch (preferences.FanType)
             {
-                case PlatinumCoolerFanType.LongLife:
+                case PlatinumCoolerFanType.ML:
                     return VisorEffectML.GetSettings(preferences);
 
-                case PlatinumCoolerFanType.HighDynamicRange:
+                case PlatinumCoolerFanType.HD:
                     return VisorEffectHD.GetSettings(preferences);
 
-                case PlatinumCoolerFanType.LowLevel:
+                case PlatinumCoolerFanType.LL:
                     return VisorEffectLL.GetSettings(preferences);
 
                 // Any other fan type, including one added to the enum later, falls through to

@@ -87,7 +87,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
                 case PlatinumDeviceLedEffectSpeed.Fast:
                     return 7400;
 
-                case PlatinumDeviceLedEffectSpeed.Normal:
+                case PlatinumDeviceLedEffectSpeed.Medium:
                     return 4912;
 
                 case PlatinumDeviceLedEffectSpeed.Slow:
@@ -151,7 +151,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
                 case PlatinumDeviceLedEffectSpeed.Fast:
                     return 7400;
 
-                case PlatinumDeviceLedEffectSpeed.Normal:
+                case PlatinumDeviceLedEffectSpeed.Medium:
                     return 4912;
 
                 case PlatinumDeviceLedEffectSpeed.Slow:

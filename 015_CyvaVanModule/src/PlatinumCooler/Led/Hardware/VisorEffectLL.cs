@@ -82,7 +82,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
                 case PlatinumDeviceLedEffectSpeed.Fast:
                     return 7855;
 
-                case PlatinumDeviceLedEffectSpeed.Normal:
+                case PlatinumDeviceLedEffectSpeed.Medium:
                     return 5350;
 
                 case PlatinumDeviceLedEffectSpeed.Slow:
@@ -148,7 +148,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
                 case PlatinumDeviceLedEffectSpeed.Fast:
                     return 7855;
 
-                case PlatinumDeviceLedEffectSpeed.Normal:
+                case PlatinumDeviceLedEffectSpeed.Medium:
                     return 5350;
 
                 case PlatinumDeviceLedEffectSpeed.Slow:

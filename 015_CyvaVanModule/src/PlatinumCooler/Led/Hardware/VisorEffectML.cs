@@ -90,7 +90,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
                 case PlatinumDeviceLedEffectSpeed.Fast:
                     return 6950;
 
-                case PlatinumDeviceLedEffectSpeed.Normal:
+                case PlatinumDeviceLedEffectSpeed.Medium:
                     return 4350;
 
                 case PlatinumDeviceLedEffectSpeed.Slow:
@@ -161,7 +161,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
                 case PlatinumDeviceLedEffectSpeed.Fast:
                     return 6950;
 
-                case PlatinumDeviceLedEffectSpeed.Normal:
+                case PlatinumDeviceLedEffectSpeed.Medium:
                     return 4350;
 
                 case PlatinumDeviceLedEffectSpeed.Slow:

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using CyvaVan.Common.Shared;
 using CyvaVan.Common.Shared.DevicesData;
-using CyvaVan.Common.Shared.Led;
 using CyvaVan.Common.Shared.Settings;
 using CyvaVan.Common.Shared.Settings.Led;
 using CyvaVan.Module.PlatinumDevices.Common;
@@ -31,7 +30,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
         {
             // Only AlternatingFlat takes the alternating path; every other colour mode, Random
             // included, falls through to the random settings.
-            if (preferences.ColorMode == PlatinumDevices.PlatinumDeviceLedColorMode.AlternatingFlat)
+            if (preferences.ColorMode == PlatinumDevices.PlatinumDeviceLedColorMode.Alternating)
             {
                 return GetAlternatingSettings(preferences);
             }
@@ -138,7 +137,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
             {
                 case PlatinumDevices.PlatinumDeviceLedEffectSpeed.Slow:
                     return 4896;
-                case PlatinumDevices.PlatinumDeviceLedEffectSpeed.Normal:
+                case PlatinumDevices.PlatinumDeviceLedEffectSpeed.Medium:
                     return 3200;
                 case PlatinumDevices.PlatinumDeviceLedEffectSpeed.Fast:
                     return 1680;
@@ -249,7 +248,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
             {
                 case PlatinumDevices.PlatinumDeviceLedEffectSpeed.Slow:
                     return 4896;
-                case PlatinumDevices.PlatinumDeviceLedEffectSpeed.Normal:
+                case PlatinumDevices.PlatinumDeviceLedEffectSpeed.Medium:
                     return 3200;
                 case PlatinumDevices.PlatinumDeviceLedEffectSpeed.Fast:
                     return 1680;

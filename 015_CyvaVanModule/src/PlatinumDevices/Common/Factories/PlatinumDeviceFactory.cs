@@ -68,7 +68,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Factories
 		private static DeviceInstance GenerateInstanceKey(HidDevice hidDevice)
 		{
 			int productID = hidDevice.ProductID;
-			return new DeviceInstance(key: new DeviceDistinguishInfo(productID.ToString("X4").ToLowerInvariant(), hidDevice.VendorID.ToString("X4").ToLowerInvariant()), serialNumber: GetFakeSerialFromDevicePath(hidDevice.DevicePath));
+			return new DeviceInstance(info: new DeviceDistinguishInfo(productID.ToString("X4").ToLowerInvariant(), hidDevice.VendorID.ToString("X4").ToLowerInvariant()), serial: GetFakeSerialFromDevicePath(hidDevice.DevicePath));
 		}
 
 		/// <summary>

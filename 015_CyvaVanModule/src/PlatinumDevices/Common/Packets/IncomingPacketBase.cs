@@ -2,7 +2,6 @@ using CyvaVan.Module.PlatinumDevices.Common.Enums;
 using CyvaVan.Module.PlatinumDevices.Common.Exceptions;
 using CyvaVan.Module.PlatinumDevices.Common.Utils;
 using CyvaVan.Module.PlatinumDevices.CujoCooler.DefaultCurves;
-using CyvaVan.Module.PlatinumDevices.CujoCooler.DefaultCurves.Presets;
 using System;
 
 namespace CyvaVan.Module.PlatinumDevices.Common.Packets

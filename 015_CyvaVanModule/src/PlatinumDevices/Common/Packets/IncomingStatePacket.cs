@@ -2,6 +2,7 @@ using CyvaVan.Common.DevicesDefinitions.PlatinumDevices;
 using CyvaVan.Common.Shared.Extensions;
 using CyvaVan.Module.PlatinumDevices.Common.Exceptions;
 using CyvaVan.Module.PlatinumDevices.Common.Utils;
+using CyvaVan.Module.PlatinumDevices.Common.Settings;
 
 namespace CyvaVan.Module.PlatinumDevices.Common.Packets
 {
@@ -40,7 +41,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Packets
 
             // Any status other than Ok aborts parsing with an exception, so no partial settings
             // are returned.
-            if (status != Enums.PacketStatus.Ok)
+            if (status != Enums.PacketStatus.Success)
                 throw new PlatinumDeviceStatusException(status);
 
             settings.Status = status;
@@ -57,7 +58,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Packets
             // PWM, target speed, PWM and speed.
             for (int i = 0; i < 2; i++)
             {
-                settings.FanSettings.Add(new Entity.FanIncomingSettings()
+                settings.FanSettings.Add(new Settings.Entity.FanIncomingSettings()
                 {
                     Index = (Enums.FanIndexType)i,
                     Mode = (Enums.FanMode)GetValue<byte>(),
@@ -69,7 +70,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Packets
             }
 
 
-            settings.PumpSettings.Add(new Entity.PumpSettings()
+            settings.PumpSettings.Add(new Settings.Entity.PumpSettings()
             {
                 Index = Enums.PumpIndexType.Index0,
                 Mode = (Enums.PumpMode)GetValue<byte>(),
@@ -81,7 +82,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Packets
             });
 
             // Any nonzero byte is treated as the fail-safe state.
-            settings.FailSafeState = GetValue<byte>() != 0 ? PlatinumDeviceFailSafeState.FailSafe : PlatinumDeviceFailSafeState.Normal;
+            settings.FailSafeState = GetValue<byte>() != 0 ? PlatinumDeviceFailSafeState.On : PlatinumDeviceFailSafeState.Off;
 
             settings.HashCode = GetValue<uint>();               // _hash
 

@@ -3,7 +3,6 @@ using CyvaVan.Module.PlatinumDevices.Common.Log;
 using CyvaVan.Module.PlatinumDevices.Common.Settings;
 using CyvaVan.Module.PlatinumDevices.Common.Settings.Entity;
 using CyvaVan.Module.PlatinumDevices.CujoCooler.DefaultCurves;
-using CyvaVan.Module.PlatinumDevices.CujoCooler.DefaultCurves.Presets;
 using static CyvaVan.Common.DevicesDefinitions.AsetekCooler.CoolerFanProfile;
 using System;
 using System.Linq;

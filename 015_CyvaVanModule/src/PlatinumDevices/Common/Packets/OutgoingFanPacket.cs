@@ -1,4 +1,5 @@
 using CyvaVan.Common.DevicesDefinitions.AsetekCooler;
+using CyvaVan.Module.PlatinumDevices.Common.Enums;
 using CyvaVan.Module.PlatinumDevices.Common.Log;
 using CyvaVan.Module.PlatinumDevices.Common.Settings;
 using CyvaVan.Module.PlatinumDevices.Common.Settings.Entity;
@@ -91,7 +92,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Packets
                 // default mode, or to fan 0 if no fan is in a default mode.
                 var lastIndex = Enums.FanIndexType.Index0;
 
-                var defaultMode = settings.FanSettings.Where(c => c.Mode == Enums.FanMode.Default ||
+                var defaultMode = settings.FanSettings.Where(c => c.Mode == Enums.FanMode.DefaultUsingInternalTemp ||
                     c.Mode == Enums.FanMode.DefaultUsingExternalTemp ||
                     c.Mode == Enums.FanMode.DefaultCPUGPUExternalTemp ||
                     c.Mode == Enums.FanMode.DefaultCPUGPUInternalTemp).OrderByDescending(c => c.Index).FirstOrDefault();

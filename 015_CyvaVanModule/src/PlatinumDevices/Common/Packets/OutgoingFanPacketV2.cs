@@ -4,7 +4,6 @@ using CyvaVan.Module.PlatinumDevices.Common.Settings;
 using CyvaVan.Module.PlatinumDevices.Common.Settings.Entity;
 using CyvaVan.Module.PlatinumDevices.Common.Utils;
 using CyvaVan.Module.PlatinumDevices.CujoCooler.DefaultCurves;
-using CyvaVan.Module.PlatinumDevices.CujoCooler.DefaultCurves.Presets;
 using static CyvaVan.Common.DevicesDefinitions.AsetekCooler.CoolerFanProfile;
 using System;
 
@@ -83,7 +82,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Packets
 				if (logger != null)
 				{
 					DefaultCurveLogger.DebugPlatinumSettings(logger, "Write performance settings", settings);
-					if (settings.FanSettings.Where((FanOutgoingSettings c) => c.Mode.IsCurveMode()).Count() > 0)
+					if (settings.FanSettings.Where((FanOutgoingSettings c) => PacketHelper.IsCurveMode(c.Mode)).Count() > 0)
 					{
 						logger.Info("New default curves were stored to device");
 					}

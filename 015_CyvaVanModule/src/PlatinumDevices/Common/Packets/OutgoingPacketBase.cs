@@ -1,4 +1,3 @@
-using CyvaVan.Common.Shared.Logging;
 using CyvaVan.Module.PlatinumDevices.Common.Enums;
 using CyvaVan.Module.PlatinumDevices.Common.Exceptions;
 using System;

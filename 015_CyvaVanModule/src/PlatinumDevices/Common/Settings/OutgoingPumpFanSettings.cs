@@ -71,7 +71,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Settings
                 {
                     if (this.FanCurveSettings.Count > 0)
                     {
-                        return this.FanSettings.Any(f => (byte)f.Mode == (byte)FanMode.CustomCurve 
+                        return this.FanSettings.Any(f => f.Mode == FanMode.DefaultUsingInternalTemp 
                             || f.Mode == FanMode.DefaultUsingExternalTemp
                             || f.Mode == FanMode.DefaultCPUGPUInternalTemp
                             || f.Mode == FanMode.DefaultCPUGPUExternalTemp); // on purpose
@@ -123,7 +123,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Settings
             var r = (this.FanSettings.Count == obj.FanSettings.Count) && (this.FanCurveSettings.Count == obj.FanCurveSettings.Count);
             
             // in safety mode we do not compare mode (do fan need have mode set in safety mode)
-            if (mode == CoolingSettingsComparisonMode.FullComparison)
+            if (mode == CoolingSettingsComparisonMode.CurveAndMode)
             {
                 for (int i = 0; i < Math.Min(this.FanSettings.Count, obj.FanSettings.Count); i++)
                 {

@@ -29,7 +29,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Utils
 			if (Communicator != null)
 			{
 				// The payload is a single byte, 1 for start and 0 for end.
-				Communicator.SendVisitData(new DeviceCommunicationData[1] { new DeviceCommunicationData(instanceKey, PlatinumDevicePathTokenParser.Instance.CreateToken(PlatinumDeviceSensorType.LongRunningTaskNotification), new byte[1] { (byte)(enable ? 1u : 0u) }) });
+				Communicator.SendVisitData(new DeviceCommunicationData[1] { new DeviceCommunicationData(instanceKey, PlatinumDevicePathTokenParser.Instance.CreateToken(PlatinumDeviceSensorType.NotifyLongRunningTask), new byte[1] { (byte)(enable ? 1u : 0u) }) });
 			}
 		}
 
@@ -46,7 +46,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Utils
 			if (Communicator != null)
 			{
 				// The empty payload means the token alone carries the event.
-				Communicator.SendVisitData(new DeviceCommunicationData[1] { new DeviceCommunicationData(instanceKey, PlatinumDevicePathTokenParser.Instance.CreateToken(PlatinumDeviceSensorType.SwitchToHardwareCompeleted), new byte[0]) });
+				Communicator.SendVisitData(new DeviceCommunicationData[1] { new DeviceCommunicationData(instanceKey, PlatinumDevicePathTokenParser.Instance.CreateToken(PlatinumDeviceSensorType.SwitchToHardwareCompleted), new byte[0]) });
 			}
 		}
 	}

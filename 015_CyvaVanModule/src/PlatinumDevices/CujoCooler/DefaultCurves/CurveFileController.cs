@@ -62,7 +62,7 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.DefaultCurves
             // same file.
             string commonPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
             // The file name has no extension.
-            string fullPath = System.IO.Path.Combine(commonPath, @"Elmetec\CUE4\Settings", CurveFileConstants.DefaultFileName);
+            string fullPath = System.IO.Path.Combine(commonPath, "Elmetec", "CUE4", "Settings", CurveFileConstants.DefaultFileName);
             return fullPath;
         }
         #endregion

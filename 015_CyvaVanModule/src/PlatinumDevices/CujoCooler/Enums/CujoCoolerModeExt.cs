@@ -22,7 +22,7 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.Enums
                     return PlatinumDeviceGPUStatus.PumpAndTermistorFail;
 
                 default:
-                    return PlatinumDeviceGPUStatus.NoFail;
+                    return PlatinumDeviceGPUStatus.Normal;
             }
         }
     }

@@ -69,7 +69,7 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.Packets
                 });
             }
 
-            incomingSettings.FailSafeState = GetValue<byte>() != 0 ? PlatinumDeviceFailSafeState.Yes : PlatinumDeviceFailSafeState.No;
+            incomingSettings.FailSafeState = GetValue<byte>() != 0 ? PlatinumDeviceFailSafeState.On : PlatinumDeviceFailSafeState.Off;
             incomingSettings.HashCode = GetValue<uint>();
 
             // The second temperature sits at offset 49, after a gap the sequential reads above do

@@ -25,10 +25,10 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.Settings
         /// </summary>
         public OutgoingPumpFanSettings GetDefaultEEPROMSettings(CujoCoolerMode coolerMode)
         {
-            OutgoingPumpFanSettings setting = GetDefaultFanSettings(coolerMode, PlatinumDeviceFanIndexType.FanSpeedPWMIndex1);
+            OutgoingPumpFanSettings setting = GetDefaultFanSettings(coolerMode, PlatinumDeviceFanIndexType.Index0);
             setting.StoreInEEPROM = true;
             setting.PumpMode = GetDefaultPumpMode();
-            setting.Type = OutgoingSettingsType.FanPump;
+            setting.Type = OutgoingSettingsType.Pump | OutgoingSettingsType.Fan;
             return setting;
         }
 
@@ -41,8 +41,8 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.Settings
             OutgoingPumpFanSettings setting = new OutgoingPumpFanSettings(OutgoingSettingsType.Fan);
             setting.FanSettings.Add(new FanOutgoingSettings
             {
-                Index = fanIndex,
-                Mode = coolerMode == CujoCoolerMode.LiquidAir ? FanMode.DefaultTempX100 : FanMode.DefaultCPUGPUInternalTemp
+                Index = (FanIndexType)fanIndex,
+                Mode = coolerMode == CujoCoolerMode.LiquidAir ? FanMode.DefaultUsingInternalTemp : FanMode.DefaultCPUGPUInternalTemp
             });
             // Default Curves from EEPROM for Cujo will now be transmitted via hardware.
             setting.FanCurveSettings.AddRange(DefaultCurves);

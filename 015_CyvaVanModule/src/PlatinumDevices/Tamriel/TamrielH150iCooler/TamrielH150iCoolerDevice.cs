@@ -53,7 +53,7 @@ namespace CyvaVan.Module.PlatinumDevices.Tamriel.TamrielH150iCooler
             // An empty pump list leaves the cached modes untouched.
             if (settings.PumpSettings.Count > 0)
             {
-                this.pumpModeInDevice = settings.PumpSettings[0].Mode;
+                this.pumpModeInDevice = (PlatinumDevicePumpMode)settings.PumpSettings[0].Mode;
 
                 if (!this.pumpModeOnStart.HasValue)
                 {

@@ -20,7 +20,7 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.Led.Hardware
             OutgoingLedSettings settings = null;
             // Static mode reads at least two colors, so a missing or one-entry array is replaced
             // by two random colors; this writes back into the caller's preferences object.
-            if (preferences.ColorMode == PlatinumDeviceLedColorMode.Static)
+            if (preferences.ColorMode == PlatinumDeviceLedColorMode.Random)
             {
                 if (preferences.Colors == null || preferences.Colors.Length < 2)
                 {
@@ -29,7 +29,7 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.Led.Hardware
             }
             switch (effectType)
             {
-                case PlatinumDeviceLedEffectType.Static:
+                case PlatinumDeviceLedEffectType.StaticColor:
                     settings = StaticColorEffect.GetSettings(effectType, preferences, preferences.GetColor(0));
                     break;
 

@@ -94,7 +94,7 @@ namespace CyvaVan.Module.PlatinumDevices.Tamriel.Led.Hardware {
         private static OutgoingLedPaletteIndexSettings GetIndexes(PlatinumCoolerFanType fanType, PlatinumDeviceLedEffectDirection direction) {
             Byte[] result;
             switch (fanType) {
-                case PlatinumCoolerFanType.StandardML_LED:
+                case PlatinumCoolerFanType.ML:
                     result = new Byte[] {
                         1, 0, 0, 1,
                         5, 4, 4, 4,
@@ -104,7 +104,7 @@ namespace CyvaVan.Module.PlatinumDevices.Tamriel.Led.Hardware {
                         8, 9, 9, 8
                     };
                     break;
-                case PlatinumCoolerFanType.PrecisionHD_LED:
+                case PlatinumCoolerFanType.HD:
                     result = new Byte[] {
                         1, 0, 0, 1,
                         5, 4, 4, 4,
@@ -118,7 +118,7 @@ namespace CyvaVan.Module.PlatinumDevices.Tamriel.Led.Hardware {
                         11, 10, 10, 10
                     };
                     break;
-                case PlatinumCoolerFanType.LiteLL:
+                case PlatinumCoolerFanType.LL:
                     result = new byte[] {
                         5, 5, 4, 4,
                         2, 3, 3, 3,
@@ -146,7 +146,7 @@ namespace CyvaVan.Module.PlatinumDevices.Tamriel.Led.Hardware {
 
             // FirstOutSecondIn uses the table as written, and every other direction uses
             // HardwareLedHelper.Mirror of it.
-            return new OutgoingLedPaletteIndexSettings(direction == PlatinumDeviceLedEffectDirection.FirstOutSecondIn ? result :
+            return new OutgoingLedPaletteIndexSettings(direction == PlatinumDeviceLedEffectDirection.Forward ? result :
                 HardwareLedHelper.Mirror(result));
         }
 
@@ -156,11 +156,11 @@ namespace CyvaVan.Module.PlatinumDevices.Tamriel.Led.Hardware {
         /// </summary>
         private static UInt16 GetLFO(PlatinumDeviceLedEffectSpeed speed, PlatinumCoolerFanType fanType) {
             switch (fanType) {
-                case PlatinumCoolerFanType.StandardML_LED:
+                case PlatinumCoolerFanType.ML:
                     return GetLFOML(speed);
-                case PlatinumCoolerFanType.PrecisionHD_LED:
+                case PlatinumCoolerFanType.HD:
                     return GetLFOHD(speed);
-                case PlatinumCoolerFanType.LiteLL:
+                case PlatinumCoolerFanType.LL:
                     return GetLFOLL(speed);
                 default:
                     return GetLFONone(speed);

@@ -75,7 +75,7 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.Led.Hardware.Effects
         {
             // Palette slots 3 to 10, one for each position around the ring.
             byte[] config = new byte[] { 3, 4, 5, 6, 7, 8, 9, 10 };
-            config = HardwareLedHelper.ExpandIndexes(effectDirection == PlatinumDeviceLedEffectDirection.Normal
+            config = HardwareLedHelper.ExpandIndexes(effectDirection == PlatinumDeviceLedEffectDirection.Forward
                 ? config
                 : HardwareLedHelper.Mirror(config, (byte)(config[0] + config[config.Length - 1])));
             return new OutgoingLedPaletteIndexSettings(config);
@@ -129,7 +129,7 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.Led.Hardware.Effects
             // Shifted one slot higher than the fixed layout (4 to 11), because the copy cycle here
             // starts at index 1.
             byte[] config = new byte[] { 4, 5, 6, 7, 8, 9, 10, 11 };
-            config = HardwareLedHelper.ExpandIndexes(effectDirection == PlatinumDeviceLedEffectDirection.Normal
+            config = HardwareLedHelper.ExpandIndexes(effectDirection == PlatinumDeviceLedEffectDirection.Forward
                 ? config
                 : HardwareLedHelper.Mirror(config, (byte)(config[0] + config[config.Length - 1])));
             return new OutgoingLedPaletteIndexSettings(config);

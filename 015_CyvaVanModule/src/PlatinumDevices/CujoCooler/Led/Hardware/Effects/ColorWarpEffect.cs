@@ -110,7 +110,7 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.Led.Hardware.Effects
 			// stays within a byte.
 			modeSettings.Cycles.Add(new LedCycleSettings()
 			{
-				Mode = preferences.Direction == PlatinumDeviceLedEffectDirection.Forwards ? LedCycleMode.BlendShiftUp : LedCycleMode.BlendShiftDown,
+				Mode = preferences.Direction == PlatinumDeviceLedEffectDirection.Forward ? LedCycleMode.BlendShiftUp : LedCycleMode.BlendShiftDown,
 				Rate = GetLFO(preferences.Speed),
 				FirstIndex = 0,
 				LastIndex = (byte)(paletteSettings.Colors.Count - 1),
@@ -145,7 +145,7 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.Led.Hardware.Effects
 					return 7300;
 				case PlatinumDeviceLedEffectSpeed.Medium:
 					return 3800;
-				case PlatinumDeviceLedEffectSpeed.Quick:
+				case PlatinumDeviceLedEffectSpeed.Fast:
 					return 1900;
 				default:
 					return 0;

@@ -68,7 +68,7 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.Led.Hardware.Effects
 			// Only even slots are used, so each LED reads every other palette entry and a full
 			// wave spans the ring.
 			var baseIndexes = new byte[] { 0, 2, 4, 6, 8, 10, 12, 14 };
-			baseIndexes = direction == PlatinumDeviceLedEffectDirection.Forwards ? baseIndexes : HardwareLedHelper.Mirror(baseIndexes);
+			baseIndexes = direction == PlatinumDeviceLedEffectDirection.Forward ? baseIndexes : HardwareLedHelper.Mirror(baseIndexes);
 
 			var indexes = HardwareLedHelper.ExpandIndexes(baseIndexes);
 
@@ -88,7 +88,7 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.Led.Hardware.Effects
 					return 1166;
 				case PlatinumDeviceLedEffectSpeed.Medium:
 					return 724;
-				case PlatinumDeviceLedEffectSpeed.Quick:
+				case PlatinumDeviceLedEffectSpeed.Fast:
 					return 436;
 				default:
 					return 0;

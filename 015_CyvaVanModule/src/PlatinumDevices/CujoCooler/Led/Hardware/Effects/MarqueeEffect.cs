@@ -67,7 +67,7 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.Led.Hardware.Effects
 					return 2184;
 				case PlatinumDeviceLedEffectSpeed.Medium:
 					return 1092;
-				case PlatinumDeviceLedEffectSpeed.Quick:
+				case PlatinumDeviceLedEffectSpeed.Fast:
 					return 546;
 				default:
 					return 0;

@@ -17,7 +17,7 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.Led.Hardware.Effects
     public static OutgoingLedSettings GetSettings(PlatinumDeviceLedPreferences preferences)
     {
       // Every colour mode other than TwoColors falls through to the random variant.
-      if (preferences.ColorMode == PlatinumDeviceLedColorMode.TwoColors)
+      if (preferences.ColorMode == PlatinumDeviceLedColorMode.Alternating)
       {
         return GetAlternatingSettings(preferences);
       }
@@ -96,9 +96,9 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.Led.Hardware.Effects
     {
       switch (speed)
       {
-        case PlatinumDeviceLedEffectSpeed.Faster: return 2997;
-        case PlatinumDeviceLedEffectSpeed.Fast: return 1750;
-        case PlatinumDeviceLedEffectSpeed.Normal: return 1536;
+        case PlatinumDeviceLedEffectSpeed.Fast: return 2997;
+        case PlatinumDeviceLedEffectSpeed.Medium: return 1750;
+        case PlatinumDeviceLedEffectSpeed.Slow: return 1536;
         default: return 0;
       }
     }
@@ -184,9 +184,9 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.Led.Hardware.Effects
     {
       switch (speed)
       {
-        case PlatinumDeviceLedEffectSpeed.Faster: return 2397;
-        case PlatinumDeviceLedEffectSpeed.Fast: return 1400;
-        case PlatinumDeviceLedEffectSpeed.Normal: return 1228;
+        case PlatinumDeviceLedEffectSpeed.Fast: return 2397;
+        case PlatinumDeviceLedEffectSpeed.Medium: return 1400;
+        case PlatinumDeviceLedEffectSpeed.Slow: return 1228;
         default: return 0;
       }
     }

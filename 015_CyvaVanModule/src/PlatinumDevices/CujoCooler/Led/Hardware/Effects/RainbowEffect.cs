@@ -61,7 +61,7 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.Led.Hardware.Effects
 					return 244;
 				case PlatinumDeviceLedEffectSpeed.Medium:
 					return 122;
-				case PlatinumDeviceLedEffectSpeed.Quick:
+				case PlatinumDeviceLedEffectSpeed.Fast:
 					return 61;
 				default:
 					return 0;

@@ -46,7 +46,7 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.Led.Hardware.Effects
 			// Direction is applied through the cycle mode here, and the index layout stays fixed.
 			modeSettings.Cycles.Add(new LedCycleSettings()
 			{
-				Mode = preferences.Direction == PlatinumDeviceLedEffectDirection.Forwards ? LedCycleMode.BlendShiftUp : LedCycleMode.BlendShiftDown,
+				Mode = preferences.Direction == PlatinumDeviceLedEffectDirection.Forward ? LedCycleMode.BlendShiftUp : LedCycleMode.BlendShiftDown,
 				Rate = GetLFO(preferences.Speed),
 				FirstIndex = 0,
 				LastIndex = (byte)(paletteSettings.Colors.Count - 1),
@@ -79,7 +79,7 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.Led.Hardware.Effects
 					return 1023;
 				case PlatinumDeviceLedEffectSpeed.Medium:
 					return 682;
-				case PlatinumDeviceLedEffectSpeed.Quick:
+				case PlatinumDeviceLedEffectSpeed.Fast:
 					return 375;
 				default:
 					return 0;

@@ -44,7 +44,7 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.Led.Hardware.Effects
       // automatically.
       modeSettings.Cycles.Add(new LedCycleSettings
       {
-        Mode = preferences.Direction == PlatinumDeviceLedEffectDirection.Clockwise ? LedCycleMode.BlendShiftUp : LedCycleMode.BlendShiftDown,
+        Mode = preferences.Direction == PlatinumDeviceLedEffectDirection.Forward ? LedCycleMode.BlendShiftUp : LedCycleMode.BlendShiftDown,
         Rate = GetLFO(preferences.Speed),
         FirstIndex = 0,
         LastIndex = (byte)(palette.Colors.Count - 1) //inclusive
@@ -71,9 +71,9 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.Led.Hardware.Effects
     {
       switch (speed)
       {
-        case PlatinumDeviceLedEffectSpeed.Faster: return 3500;
-        case PlatinumDeviceLedEffectSpeed.Fast: return 1732;
-        case PlatinumDeviceLedEffectSpeed.Normal: return 1119;
+        case PlatinumDeviceLedEffectSpeed.Fast: return 3500;
+        case PlatinumDeviceLedEffectSpeed.Medium: return 1732;
+        case PlatinumDeviceLedEffectSpeed.Slow: return 1119;
         default: return 0;
       }
     }

@@ -15,7 +15,7 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.Led.Hardware.Effects
   {
     public static OutgoingLedSettings GetSettings(PlatinumDeviceLedPreferences preferences)
     {
-      if (preferences.ColorMode == PlatinumDeviceLedColorMode.TwoColors)
+      if (preferences.ColorMode == PlatinumDeviceLedColorMode.Alternating)
       {
         return GetAlternatingSettings(preferences);
       }
@@ -90,9 +90,9 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.Led.Hardware.Effects
     {
       switch (speed)
       {
-        case PlatinumDeviceLedEffectSpeed.Faster: return 6144;
-        case PlatinumDeviceLedEffectSpeed.Fast: return 4096;
-        case PlatinumDeviceLedEffectSpeed.Normal: return 2048;
+        case PlatinumDeviceLedEffectSpeed.Fast: return 6144;
+        case PlatinumDeviceLedEffectSpeed.Medium: return 4096;
+        case PlatinumDeviceLedEffectSpeed.Slow: return 2048;
         default: return 0;
       }
     }
