@@ -23,6 +23,6 @@ namespace CyvaVan.Common.Shared.Communication
     /// </summary>
     public interface IDeviceArrivalComponent
     {
-        void OnDeviceArrival();
+        Task OnDeviceArrival();
     }
 }
