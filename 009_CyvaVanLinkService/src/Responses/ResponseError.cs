@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
 
 namespace CyvaVan.LinkService.Responses
 {
@@ -11,6 +12,7 @@ namespace CyvaVan.LinkService.Responses
 		public string Text { get; set; }
 
 		[JsonProperty("code")]
+		[JsonConverter(typeof(StringEnumConverter))]
 		public ErrorCode Code { get; set; }
 	}
 }

@@ -82,7 +82,7 @@ namespace CyvaVan.LinkService.Service
       {
          // The locator must be initialized before its kernel is used to resolve the logging
          // configurator.
-         GlobalLocator.Init();
+         GlobalLocator.Init( isTestMode, isTestAllMode, pause );
 
          GlobalLocator.Kernel.Get<NLogConfigurator>().Configure();
       }

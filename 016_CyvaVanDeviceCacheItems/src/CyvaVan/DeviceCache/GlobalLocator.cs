@@ -37,27 +37,24 @@ namespace CyvaVan.DeviceCache
         public static ExternalTemperatureService ExternalTemperatureService { get { return kernel.Get<ExternalTemperatureService>(); } }
         public static NLogConfigurator NLogConfigurator { get { return kernel.Get<NLogConfigurator>(); } }
         public static IContainsDebugLoggingServiceInteractionSettings DebugLoggingServiceInteractionSettings { get { return kernel.Get<IContainsDebugLoggingServiceInteractionSettings>(); } }
-        public static void Init()
+        /// <param name="testDevices">-test: the test module with its single mock device</param>
+        /// <param name="allTestDevices">-testall: the test module with every mock device</param>
+        /// <param name="pause">Pause between the monitor's passes in milliseconds, passed to whichever module is loaded.</param>
+        public static void Init(bool testDevices, bool allTestDevices, int pause)
         {
-            ConfigureDependencies();
+            ConfigureDependencies(testDevices, allTestDevices, pause);
         }
 
-        static void ConfigureDependencies()
+        static void ConfigureDependencies(bool testDevices, bool allTestDevices, int pause)
         {
-            // Both flags are false here, so only the production module is loaded; the test module
-            // is reached only if one is set.
-            bool useFakes = false;
-            bool freezeSensors = false;
-            // Communication interval in milliseconds, passed to whichever module is loaded.
-            int communicationInterval = 1000;
             kernel = new StandardKernel();
-            if (useFakes || freezeSensors)
+            if (testDevices || allTestDevices)
             {
-                kernel.Load(new[] { new TestModule(useFakes, freezeSensors, communicationInterval) });
+                kernel.Load(new[] { new TestModule(testDevices, allTestDevices, pause) });
             }
             else
             {
-                kernel.Load(new[] { new ProductionModule(communicationInterval) });
+                kernel.Load(new[] { new ProductionModule(pause) });
             }
 
             //workaround - prevents the recreation of the object on every call of Get when a TO implements more than one interface (e.g. IFeature)

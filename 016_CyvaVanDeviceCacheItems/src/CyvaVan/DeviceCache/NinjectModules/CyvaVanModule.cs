@@ -18,6 +18,7 @@ using CyvaVan.Service.Common.Logger;
 using CyvaVan.Service.Common.Services;
 using CyvaVan.Module.AsetekCooler.Mocks;
 using CyvaVan.Module.Dram.Mocks;
+using CyvaVan.Module.CpuId.Mocks;
 using CyvaVan.Module.HidDevices.Coolit;
 using CyvaVan.Module.HidDevices.Mocks;
 using CyvaVan.DeviceCache.Services;
@@ -120,6 +121,8 @@ namespace CyvaVan.DeviceCache.NinjectModules
 
 		private readonly DramComponentMock dramComponent = new DramComponentMock();
 
+		private readonly CpuIdComponentMock cpuIdComponent = new CpuIdComponentMock();
+
 	    public FlextronicsMockFactory FlextronicsFactory
 	    {
 	        get { return flextronicsFactory; }
@@ -143,6 +146,11 @@ namespace CyvaVan.DeviceCache.NinjectModules
 			Bind<IAsetekCoolerComponent>().ToConstant(asetekComponent);
 			Bind<IHidDeviceComponent>().ToConstant(hidComponent);
 			Bind<IDramComponent>().ToConstant(dramComponent);
+			Bind<ICpuIdComponent>().ToConstant(cpuIdComponent);
+			Bind<IProDevicesComponent>().To<ProDevicesComponent>();
+			Bind<IClientSpecificDevicesComponent>().To<ClientSpecificDevicesComponent>();
+			Bind<IPlatinumDeviceComponent>().To<PlatinumDeviceComponent>();
+			Bind<IVirtualDeviceComponent>().To<VirtualDeviceComponent>();
 		}
 
 		private void SetupAllTestDevices()
@@ -169,6 +177,9 @@ namespace CyvaVan.DeviceCache.NinjectModules
 
 			// DRAM
 			dramComponent.Enabled = true;
+
+			// CPU, board and drives
+			cpuIdComponent.Enabled = true;
 		}
 
 		private void SetupTestDevices()
