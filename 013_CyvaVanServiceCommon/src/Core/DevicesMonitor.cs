@@ -210,17 +210,17 @@ namespace CyvaVan.Service.Common.Core
             var type = DeviceTypeDetector.GetDeviceType(data.DeviceInfo);
             switch (type)
             {
-                case DeviceType.FlextronicsElleactric:
-                case DeviceType.FlextronicsCommander:
-                case DeviceType.FlextronicsCommanderPWRS09:
-                case DeviceType.LinkKey2:
-                case DeviceType.FlextronicsLinkHub:
-                case DeviceType.LinkGateway:
-                case DeviceType.Helium:
-                case DeviceType.Sodium:
-                case DeviceType.Lithium:
-                case DeviceType.Rubidium:
-                case DeviceType.LinkAdapter:
+                case DeviceType.BarbudaBootloader:
+                case DeviceType.AntiguaBootloader:
+                case DeviceType.JotunBootloader:
+                case DeviceType.RevenantBootloader:
+                case DeviceType.SpecOmegaBootloader:
+                case DeviceType.KauaiBootloader:
+                case DeviceType.BorealisBootloader:
+                case DeviceType.SnarkBootloader:
+                case DeviceType.SurturBootloader:
+                case DeviceType.CrystalBootloader:
+                case DeviceType.LightsabersBootloader:
                     // First() throws when no pro-devices component also does firmware updates.
                     // RunTask catches that and logs it, so the request is dropped.
                     Func<Task> function = () => ((IFirmwareUpdateComponent)firmwareUpdateComponents.OfType<IProDevicesComponent>().First()).UpdateFirmware(data, dataHandler);
@@ -301,7 +301,7 @@ namespace CyvaVan.Service.Common.Core
             {
                 this.ResolveRegisterComponent<ICpuIdComponent>(),
                 this.ResolveRegisterComponent<IDramComponent>(isRegisterGroups: true),
-                this.ResolveRegisterComponent<FlextronicsDeviceComponent>(isRegisterGroups: true),
+                this.ResolveRegisterComponent<ZalvivoDeviceComponent>(isRegisterGroups: true),
                 this.ResolveRegisterComponent<IAsetekCoolerComponent>(isRegisterGroups: true),
                 this.ResolveRegisterComponent<IHidDeviceComponent>(isRegisterGroups: true),
                 this.ResolveRegisterComponent<IProDevicesComponent>(isRegisterGroups: true),
@@ -374,53 +374,54 @@ namespace CyvaVan.Service.Common.Core
             var deviceType = DeviceTypeDetector.GetDeviceType(instance);
             switch (deviceType)
             {
-                case DeviceType.LinkHUB:
-                case DeviceType.CommanderCore:
-                case DeviceType.CommanderST:
-                case DeviceType.CommanderGT:
-                case DeviceType.LightingNodePRO:
-                case DeviceType.CommanderCoreXT:
-                case DeviceType.CommandPROSP:
-                case DeviceType.XC9Mixer:
-                case DeviceType.PortablePsu:
-                case DeviceType.StorageFancontroller:
-                case DeviceType.XC7Mixer:
-                case DeviceType.PlatinumSP120QuadFanController:
-                case DeviceType.TitaniumSP140QuadFanController:
-                case DeviceType.LinkHubCommanderCORE:
-                case DeviceType.StorageAdapter:
-                case DeviceType.LightingNodeCORE:
+                case DeviceType.Barbuda:
+                case DeviceType.BarbudaLed:
+                case DeviceType.Antigua:
+                case DeviceType.Jotun:
+                case DeviceType.JotunLed:
+                case DeviceType.Revenant:
+                case DeviceType.RevenantLed:
+                case DeviceType.SpecOmega:
+                case DeviceType.Kauai:
+                case DeviceType.Borealis:
+                case DeviceType.Snark:
+                case DeviceType.Surtur:
+                case DeviceType.SurturLed:
+                case DeviceType.Crystal:
+                case DeviceType.CrystalLed:
+                case DeviceType.Lightsabers:
                     // Each key must stay paired with one component type, because the first lookup
                     // for a key fixes the cached result.
                     yield return GetControlComponent<IProDevicesComponent>("ProDevices");
                     break;
 
-                case DeviceType.CapellixAIO:
-                case DeviceType.CoolerAio240:
-                case DeviceType.AsetekAio240:
+                case DeviceType.AsetekCooler:
+                case DeviceType.AsetekCoolerV2:
+                case DeviceType.AsetekCoolerPro:
                     yield return GetControlComponent<IAsetekCoolerComponent>("AsetekCooler");
                     break;
 
                 // This device type is routed to two modules, and OnControllerData passes the
                 // request to each of them in turn.
-                case DeviceType.Flextronics:
-                    yield return GetControlComponent<FlextronicsDeviceComponent>("Flextronics");
+                case DeviceType.FlextronicsPSU:
+                    yield return GetControlComponent<ZalvivoDeviceComponent>("Flextronics");
                     yield return GetControlComponent<IHidDeviceComponent>("HidDevice");
                     break;
 
-                case DeviceType.HidHeadset:
-                case DeviceType.HidKeyboard:
-                case DeviceType.HidMouse:
+                case DeviceType.PowerSupply:
+                case DeviceType.IxsavoPSU:
+                case DeviceType.Coolit:
                     yield return GetControlComponent<IHidDeviceComponent>("HidDevice");
                     break;
 
-                case DeviceType.PSU_1000_2014:
-                case DeviceType.PSU_SF600_2014:
+                case DeviceType.Dram:
+                case DeviceType.DramLed:
+                case DeviceType.DramTimings:
                     yield return GetControlComponent<IDramComponent>("Dram");
                     break;
 
-                case DeviceType.TitaniumPump:
-                case DeviceType.Fan120Platinum:
+                case DeviceType.PlatinumCooler:
+                case DeviceType.CujoCooler:
                     yield return GetControlComponent<IPlatinumDeviceComponent>("PlatinumDevice");
                     break;
             }

@@ -20,9 +20,9 @@ namespace CyvaVan.Service.Common.Core
         private readonly DeviceCommunicationData[] data =
         {
             new DeviceCommunicationData(
-                deviceInfo: new DeviceInstance("cue-notification-trigger", "1b1c", string.Empty),
-                devicePath: BaseDevicePathTokenParser.GetBaseInstance().CreateToken(DeviceAliveStatus.Dead),
-                dataSource: new byte[]{})
+                new DeviceInstance("cue-notification-trigger", "1b1c", string.Empty),
+                BaseDevicePathTokenParser.GetBaseInstance().CreateToken(DeviceAliveStatus.Dead),
+                new byte[]{})
         };
 
         /// <summary>

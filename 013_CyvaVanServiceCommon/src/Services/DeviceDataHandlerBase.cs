@@ -24,26 +24,26 @@ namespace CyvaVan.Service.Common.Services
             // and are dropped.
             switch (deviceType)
             {
-                case DeviceType.Flextronics:
+                case DeviceType.FlextronicsPSU:
                     this.HandleFlextronicsData(communicationData);
                     break;
 
                 // Both kinds share one handler, so an override of HandleAsetekData must cope with
                 // either.
-                case DeviceType.AsetekCommon:
-                case DeviceType.H110I:
+                case DeviceType.AsetekCooler:
+                case DeviceType.AsetekCoolerV2:
                     this.HandleAsetekData(communicationData);
                     break;
 
-                case DeviceType.AsetekPro:
+                case DeviceType.AsetekCoolerPro:
                     this.HandleAsetekProData(communicationData);
                     break;
 
-                case DeviceType.Hxpsu:
+                case DeviceType.PowerSupply:
                     this.HandleHXPsuData(communicationData);
                     break;
 
-                case DeviceType.Cpuid:
+                case DeviceType.CpuId:
                     this.HandleCpuIdData(communicationData);
                     break;
 
@@ -51,43 +51,34 @@ namespace CyvaVan.Service.Common.Services
                     this.HandleCoolitData(communicationData);
                     break;
 
-                case DeviceType.IxsavoPsu:
+                case DeviceType.IxsavoPSU:
                     this.HandleIxsavoPSUData(communicationData);
                     break;
 
-                // Four types share the Barbuda handler; JotunHomologation goes here, not to the
-                // Jotun handler.
                 case DeviceType.Barbuda:
-                case DeviceType.BarbudaPro:
-                case DeviceType.GalleonHomologation:
-                case DeviceType.JotunHomologation:
                     this.HandleBarbudaData(communicationData);
                     break;
 
                 case DeviceType.Jotun:
-                case DeviceType.JotunPro:
                     this.HandleJotunData(communicationData);
                     break;
 
-                // Homologation and regular Crystal share one handler, whereas DramHomologation has
-                // its own handler separate from Dram.
-                case DeviceType.CrystalHomologation:
+                // DramLed has its own handler separate from Dram.
                 case DeviceType.Crystal:
                     this.HandleCrystalData(communicationData);
                     break;
 
                 case DeviceType.Revenant:
-                case DeviceType.RevenantPro:
                     this.HandleRevenantData(communicationData);
                     break;
 
                 // The handler names differ from the type names, so the type-to-handler pairing
                 // exists only in this switch.
-                case DeviceType.SpecAlpha:
+                case DeviceType.Antigua:
                     this.HandleAntiguaData(communicationData);
                     break;
 
-                case DeviceType.SpecGamma:
+                case DeviceType.Borealis:
                     this.HandleBorealisData(communicationData);
                     break;
 
@@ -95,15 +86,15 @@ namespace CyvaVan.Service.Common.Services
                     this.HandleSpecOmegaData(communicationData);
                     break;
 
-                case DeviceType.LapoC001S:
+                case DeviceType.Kauai:
                     this.HandleKauaiData(communicationData);
                     break;
 
-                case DeviceType.Nitro:
+                case DeviceType.Snark:
                     this.HandleSnarkData(communicationData);
                     break;
 
-                case DeviceType.DramHomologation:
+                case DeviceType.DramLed:
                     this.HandleDramLedData(communicationData);
                     break;
 
@@ -119,11 +110,11 @@ namespace CyvaVan.Service.Common.Services
                     this.HandlePlatinumCoolerData(communicationData);
                     break;
 
-                case DeviceType.Cujo:
+                case DeviceType.CujoCooler:
                     this.HandleCujoCoolerData(communicationData);
                     break;
 
-                case DeviceType.Lightsaber:
+                case DeviceType.Lightsabers:
                     this.HandleLightsabersData(communicationData);
                     break;
             }

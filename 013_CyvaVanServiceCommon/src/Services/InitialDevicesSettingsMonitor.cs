@@ -261,7 +261,7 @@ namespace CyvaVan.Service.Common.Services
             AddHandled(device);
 
             var type = DeviceTypeDetector.GetDeviceType(device);
-            if (type == DeviceType.H150i || type == DeviceType.H100i)
+            if (type == DeviceType.Barbuda)
             {
                 // The helper takes the device by ref. handledDevices keeps the instance that was
                 // passed in before this call.
@@ -292,8 +292,8 @@ namespace CyvaVan.Service.Common.Services
             AddHandled(device);
 
             var type = DeviceTypeDetector.GetDeviceType(device);
-            // Only the H115i type gets an LED init. Other Crystal devices are only marked handled.
-            if (type == DeviceType.H115i)
+            // Only the Crystal type gets an LED init. Other Crystal devices are only marked handled.
+            if (type == DeviceType.Crystal)
             {
                 DeviceCommunicationData request = ProDeviceCommunicationDataHelper.CreateInitCrystalLedCommunicationDataFromSettings(ref device, settingsSource);
                 devicesMonitor.OnControllerData(request);
@@ -307,8 +307,8 @@ namespace CyvaVan.Service.Common.Services
             AddHandled(device);
 
             var type = DeviceTypeDetector.GetDeviceType(device);
-            // Only the H150iCapellix type gets an LED init.
-            if (type == DeviceType.H150iCapellix)
+            // Only the Revenant type gets an LED init.
+            if (type == DeviceType.Revenant)
             {
                 DeviceCommunicationData request = ProDeviceCommunicationDataHelper.CreateInitRevenantLedCommunicationDataFromSettings(ref device, settingsSource);
                 devicesMonitor.OnControllerData(request);

@@ -63,7 +63,7 @@ namespace CyvaVan.Service.Common.Services
             switch (deviceType)
             {
                 case DeviceType.AsetekCooler:
-                case DeviceType.Fan:
+                case DeviceType.AsetekCoolerV2:
                     HandleAsetekData(communicationData);
                     break;
             }

@@ -9,7 +9,7 @@ namespace CyvaVan.Service.Common.Utils
 {
     public static class DeviceControlExtentions
     {
-        private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger Logger = LogManager.GetCurrentClassLogger();
         private static readonly TimeSpan WaitInterval = TimeSpan.FromMilliseconds(100);
         private const int RetriesCount = 5;
 
@@ -32,9 +32,9 @@ namespace CyvaVan.Service.Common.Utils
                 catch (Exception ex)
                 {
                     tryCount++;
-                    // FlextronicsMaxTriesCountExceeded still counts as a try but is not logged as
+                    // ZalvivoMaxTriesCountExceeded still counts as a try but is not logged as
                     // a warning.
-                    if (!(ex is FlextronicsMaxTriesCountExceeded))
+                    if (!(ex is ZalvivoMaxTriesCountExceeded))
                     {
                         Logger.Warn("Exception of type {0} occured (try {1} of {2}) {3} {4}", ex.GetType(), tryCount, RetriesCount, Environment.NewLine, ex.ToString());
                     }

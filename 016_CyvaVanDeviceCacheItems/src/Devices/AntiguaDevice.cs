@@ -67,7 +67,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
         protected override IEnumerable<DeviceCommunicationData> ProcessSettingsForSensor(Settings.SensorSettingPair settings)
         {
-            if (settings.Sensor.SensorType == Sensors.SensorType.Led)
+            if (settings.Sensor.SensorType == Items.Sensors.SensorType.Led)
             {
                 // Runs before HandleLed builds the packets, so the hardware-LED step comes first
                 // for every LED setting.

@@ -141,33 +141,33 @@ namespace CyvaVan.DeviceCache.Items.Devices
         /// Processes the sensor settings.
         /// </summary>
         /// <param name="settings">The settings.</param>
-        /// <param name="applySettings">Indicates if settings should be applied</param>
-        public void ProcessSensorSettings(List<SensorSettingPair> settings, bool applySettings)
+        /// <param name="isNeedSave">Indicates if settings should be stored as well as applied</param>
+        public void ProcessSensorSettings(List<SensorSettingPair> settings, bool isNeedSave)
         { 
             foreach (var setting in settings)
             {
-                // Settings are always stored in the cache, even when applySettings is false, so
-                // they take effect the next time the sensor is initialised.
-                GlobalLocator.SettingsCache.SetSensorSettings(setting.Sensor, setting.Settings);
-                if (applySettings)
+                // Settings are always applied; stored in the cache only when isNeedSave is set, so
+                // stored ones take effect the next time the sensor is initialised.
+                if (isNeedSave)
                 {
-                    ProcessSensorSettings(setting);
+                    GlobalLocator.SettingsCache.SetSensorSettings(setting.Sensor, setting.Settings);
                 }
+                ProcessSensorSettings(setting);
             }
         }
 
         /// <summary>
         /// Processes the device settings.
         /// </summary>
-        /// <param name="applySettings">Indicates if settings should be applied</param>
-        public void ProcessDeviceSettings(BaseSettings setting, bool applySettings)
+        /// <param name="isNeedSave">Indicates if settings should be stored as well as applied</param>
+        public void ProcessDeviceSettings(BaseSettings setting, bool isNeedSave)
         {
-            // Stored first, and sent to the device only when applySettings is true.
-            GlobalLocator.SettingsCache.SetDeviceSettings(this, setting);
-            if (applySettings)
+            // Stored first when isNeedSave is set, and always sent to the device.
+            if (isNeedSave)
             {
-                ProcessDeviceSettings(setting);
+                GlobalLocator.SettingsCache.SetDeviceSettings(this, setting);
             }
+            ProcessDeviceSettings(setting);
         }
 
         /// <summary>
@@ -356,6 +356,10 @@ namespace CyvaVan.DeviceCache.Items.Devices
                 if (settings != null && settings.HasExternalTemperatureSensor())
                 {
                     var data = ProcessExternalTemperatureForSensor(sensor, settings);
+                    if (data == null)
+                    {
+                        continue;
+                    }
 
                     SendCommunicationData(data);
 
@@ -491,7 +495,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
         /// The payload is the sensor index byte followed by the settings' temperature bytes. For
         /// example, index 2 and bytes {0x1A, 0x00} give {0x02, 0x1A, 0x00}.
         /// </summary>
-        protected DeviceCommunicationData GetExternalTemperatureCommunicationData(BaseSensor sensor, ITemperatureBasedSettings settings, DevicePathToken pathToken)
+        protected DeviceCommunicationData GetExternalTemperatureCommunicationData(BaseSensor sensor, ITemperatureBasedSettings settings, DevicePathToken pathToken = default(DevicePathToken))
         {
             var bytes = settings.GetExternalTemperatureBytes(this);
             var path = new byte[bytes.Length + 1];
@@ -608,7 +612,13 @@ namespace CyvaVan.DeviceCache.Items.Devices
         /// </returns>
         protected abstract IEnumerable<DeviceCommunicationData> ProcessSettingsForDevice(BaseSettings settingPair);
 
-        protected internal abstract DeviceCommunicationData ProcessExternalTemperatureForSensor(BaseSensor sensor, ITemperatureBasedSettings settings);
+        /// <summary>
+        /// Data that hands an external temperature to the sensor; null for devices that take none.
+        /// </summary>
+        protected internal virtual DeviceCommunicationData ProcessExternalTemperatureForSensor(BaseSensor sensor, ITemperatureBasedSettings settings)
+        {
+            return null;
+        }
 
         protected void AddCapability(string key, object data)
         {

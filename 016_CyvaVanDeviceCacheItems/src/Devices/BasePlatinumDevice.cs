@@ -221,12 +221,12 @@ namespace CyvaVan.DeviceCache.Items.Devices
             {
                 case SensorType.Fan:
                 {
-                    string fanFanToken = PlatinumDevicePathTokenParser.Instance.CreateToken(ExternalTemperatureSetting.FanSetting);
+                    var fanFanToken = PlatinumDevicePathTokenParser.Instance.CreateToken(ExternalTemperatureSetting.FanSetting);
                     return GetExternalTemperatureCommunicationData(sensor, settings, fanFanToken);
                 }
                 case SensorType.Led:
                 {
-                    string ledFanToken = PlatinumDevicePathTokenParser.Instance.CreateToken(ExternalTemperatureSetting.LedSetting);
+                    var ledFanToken = PlatinumDevicePathTokenParser.Instance.CreateToken(ExternalTemperatureSetting.LedSetting);
                     return GetExternalTemperatureCommunicationData(sensor, settings, ledFanToken);
                 }
                 default:

@@ -139,12 +139,12 @@ namespace CyvaVan.DeviceCache.Items.Devices
             {
                 case SensorType.Fan:
                 {
-                    string fanFanToken = ProDevicePathTokenParser.Instance.CreateToken(ExternalTemperatureSetting.FanSetting);
+                    var fanFanToken = ProDevicePathTokenParser.Instance.CreateToken(ExternalTemperatureSetting.FanSetting);
                     return GetExternalTemperatureCommunicationData(sensor, settings, fanFanToken);
                 }
                 case SensorType.Led:
                 {
-                    string ledFanToken = ProDevicePathTokenParser.Instance.CreateToken(ExternalTemperatureSetting.LedSetting);
+                    var ledFanToken = ProDevicePathTokenParser.Instance.CreateToken(ExternalTemperatureSetting.LedSetting);
                     return GetExternalTemperatureCommunicationData(sensor, settings, ledFanToken);
                 }
                 default:

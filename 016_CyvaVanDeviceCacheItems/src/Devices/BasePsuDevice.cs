@@ -76,8 +76,8 @@ namespace CyvaVan.DeviceCache.Items.Devices
     protected float GetPowerInValue()
     {
       // A missing sensor reads as 0, and that 0 goes into the power curve lookup.
-      float voltageIn = GetSensorValue(SensorType.VoltageIn, 0.0f);
-      float powerOut = GetSensorValue(SensorType.PowerOut, 0.0f);
+      float voltageIn = GetSensorValue<float>(SensorType.VoltageIn, 0);
+      float powerOut = GetSensorValue<float>(SensorType.PowerOut, 0);
 
       return (float)PowerCurves.InterpolatePowerIn(powerOut, voltageIn, DeviceName);
     }

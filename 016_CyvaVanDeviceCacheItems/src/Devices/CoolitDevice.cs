@@ -16,6 +16,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 	using Items.Settings.Fan.Enums;
 	using Items.Settings.Led;
 	using Items.Settings.Pump;
+	using CoolitLedSettings = Items.Settings.Led.CoolitLedSettings;
 	using System;
 	using System.Collections.Generic;
 	using System.Linq;
@@ -189,13 +190,13 @@ namespace CyvaVan.DeviceCache.Items.Devices
 				{
 					// Fan external temperatures go to the Temperature3 slot, while LED ones go to
 					// Temperature2.
-					String token = CoolitPathTokenParser.Instance.CreateToken( new Enum[] { ExternalTemperatureSetting.Temperature3 } );
+					var token = CoolitPathTokenParser.Instance.CreateToken( new Enum[] { ExternalTemperatureSetting.Temperature3 } );
 					return GetExternalTemperatureCommunicationData( sensor, settings, token );
 				}
 
 				case SensorType.Led:
 				{
-					String token = CoolitPathTokenParser.Instance.CreateToken( new Enum[] { ExternalTemperatureSetting.Temperature2 } );
+					var token = CoolitPathTokenParser.Instance.CreateToken( new Enum[] { ExternalTemperatureSetting.Temperature2 } );
 					return GetExternalTemperatureCommunicationData( sensor, settings, token );
 				}
 

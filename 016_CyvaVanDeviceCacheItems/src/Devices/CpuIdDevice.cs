@@ -7,6 +7,7 @@ using CyvaVan.Common.Shared.DataSerialization.CpuId;
 using CyvaVan.Common.Shared.DevicesData;
 using CyvaVan.DeviceCache.Items.Sensors;
 using CyvaVan.DeviceCache.Items.Settings;
+using BatteryStatus = CyvaVan.DeviceCache.Items.Sensors.BatteryStatus;
 
 namespace CyvaVan.DeviceCache.Items.Devices
 {

@@ -80,7 +80,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
                     case PlatinumDeviceSensorType.LightingConfiguration:
                         // No value is decoded here; the LED sensor is only registered or
                         // refreshed.
-                        this.ProcessSensor<string>(SensorType.Led, 0);
+                        this.ProcessSensor<string>(SensorType.Led, 0, null);
                         break;
                     case PlatinumDeviceSensorType.FirmwareUpdateError:                        
                         GlobalLocator.DeviceCache.FirmwareUpdateError(this, "Update error");

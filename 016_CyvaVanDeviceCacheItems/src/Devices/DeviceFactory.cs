@@ -22,22 +22,22 @@ namespace CyvaVan.DeviceCache.Items.Devices
             {
                 // All five processor IDs share one device class, because they differ only in ID
                 // and are read the same way.
-                case Pids.CpuId:
-                case Pids.CpuId2:
-                case Pids.CpuId3:
-                case Pids.CpuId4:
-                case Pids.CpuId5:
+                case Pids.CpuIdMainboard:
+                case Pids.CpuIdProcessor:
+                case Pids.CpuIdDrive:
+                case Pids.CpuIdDisplayAdapter:
+                case Pids.CpuIdBattery:
                     return new CpuIdDevice(id, communicationProvider);
-                case Pids.DramTimingsPidStart:
+                case Pids.CpuIdDramTimings:
                     return new DramTimingsDevice(id, communicationProvider);
-                case Pids.DramTemperature:
+                case Pids.CpuIdDram:
                     return new DramDevice(id, communicationProvider);
-                case Pids.Asetek05:
-                case Pids.Asetek06:
-                case Pids.Asetek07:
-                case Pids.Asetek08:
-                case Pids.Asetek09:
-                case Pids.Asetek10:
+                case Pids.AsetekH80iGT:
+                case Pids.AsetekH80iGTv2:
+                case Pids.AsetekH100iGTX:
+                case Pids.AsetekH100iGTv2:
+                case Pids.AsetekH110iGTX:
+                case Pids.AsetekH110iGTv2:
                     return new AsetekDevice(id, communicationProvider);
                 // Each controller and its bootloader have separate IDs and separate classes, so a
                 // unit seen in bootloader mode comes back as a different object type than the same
@@ -70,75 +70,72 @@ namespace CyvaVan.DeviceCache.Items.Devices
                     return new LightsabersDevice(id, communicationProvider);
                 case Pids.LightsabersBootloader:
                     return new LightsabersDeviceBootloader(id, communicationProvider);
-                // The suffixed IDs are further variants of the same models; any model whose
-                // variant appears here but not in another list is handled only under the IDs
-                // listed.
-                case Pids.Ax760I:
-                case Pids.Ax860I:
-                case Pids.Ax1200I:
-                case Pids.Rm550I_4_4:
-                case Pids.Rm650I_4_4:
-                case Pids.Rm750I_4_4:
-                case Pids.Rm850I_4_4:
-                case Pids.Ax760I_5_7:
-                case Pids.Ax860I_5_7:
-                case Pids.Ax1200I_5_7:
-                case Pids.Rm650I_5_1:
-                case Pids.Rm750I_5_1:
-                case Pids.Rm850I_5_1:
+                // HX and RM power supplies.
+                case Pids.PsuHx550i:
+                case Pids.PsuHx650i:
+                case Pids.PsuHx750i:
+                case Pids.PsuHx850i:
+                case Pids.PsuHx1000i:
+                case Pids.PsuHx1200i:
+                case Pids.PsuRm550i:
+                case Pids.PsuRm650i:
+                case Pids.PsuRm750i:
+                case Pids.PsuRm850i:
+                case Pids.PsuRm1000i:
+                case Pids.PsuHx1000i_2021:
+                case Pids.PsuHx1500i_2021:
                     return new PsuDevice(id, communicationProvider);
-                // These models map to a separate power supply class, not to the general power
-                // supply device above.
-                case Pids.Hx520I:
-                case Pids.Hx620I:
-                case Pids.Hx720I:
-                case Pids.Hx520I_5_7:
-                case Pids.Hx620I_5_7:
-                case Pids.Hx720I_5_7:
+                // AXi power supplies map to a separate power supply class, not to the general
+                // power supply device above.
+                case Pids.PsuAxiAll:
+                case Pids.PsuAx1500i:
+                case Pids.PsuAx850i:
+                case Pids.PsuAx1000i:
+                case Pids.PsuAx1300i:
+                case Pids.PsuAx1600i:
                     return new AxiPsuDevice(id, communicationProvider);
-                case Pids.Pro1:
-                case Pids.Pro2:
-                case Pids.Pro3:
-                case Pids.PhaseChange:
+                case Pids.AsetekProH150iPro:
+                case Pids.AsetekProH115iPro:
+                case Pids.AsetekProH100iPro:
+                case Pids.AsetekProH80iPro:
                     return new AsetekProDevice(id, communicationProvider);
-                case Pids.Cs600Ap:
-                case Pids.Cs700Ap:
+                case Pids.H100iPlatinum:
+                case Pids.H115iPlatinum:
                     return new PlatinumDevice(id, communicationProvider);
-                case Pids.CujoBeta:
+                case Pids.Cujo:
                     return new CujoDevice(id, communicationProvider);
-                case Pids.Hx550I_5_2:
+                case Pids.H100iPlatinumSE:
                     return new PlatinumSEDevice(id, communicationProvider);
-                // This group includes models whose other variants appear in the first power supply
-                // group, so one model can map to two classes depending on which ID it reports.
-                case Pids.Ax850I_3_0:
-                case Pids.Ax1000I_3_0:
-                case Pids.Ax1500I_3_0:
-                case Pids.Ax1600I:
-                case Pids.Hx850i_5_1:
-                case Pids.Hx1000i_5_1:
-                case Pids.Hx1200i_5_1:
-                case Pids.Ax1600i_10:
-                case Pids.Hx650I_5_2:
-                case Pids.Hx750I_5_2:
-                case Pids.Hx850I_5_2:
-                case Pids.Hx1000I_5_2:
-                case Pids.Ax1600i_5_1:
-                case Pids.Rm1000i_5_0:
+                // Pro XT and Elite coolers.
+                case Pids.H100iProXT:
+                case Pids.H115iProXT:
+                case Pids.H150iProXT:
+                case Pids.H60iProXT:
+                case Pids.H100iProXT_5V:
+                case Pids.H115iProXT_5V:
+                case Pids.H150iProXT_5V:
+                case Pids.H60iProXT_5V:
+                case Pids.H60iElite:
+                case Pids.H100iElite:
+                case Pids.H115iElite:
+                case Pids.H150iElite:
+                case Pids.H100iEliteWhite:
+                case Pids.H150iEliteWhite:
                     return new PlatinumXTDevice(id, communicationProvider);
                 case Pids.CueNotificationTrigger:
                     return new CueNotificationTrigger(id, communicationProvider);
-                case Pids.CoolitH100I:
-                case Pids.CoolitH115I:
-                case Pids.CoolitH50I:
-                case Pids.CoolitH50I_2Fan:
-                case Pids.CoolitH60I:
-                case Pids.CoolitH80I:
-                case Pids.CoolitH80I_Lightning:
-                case Pids.CoolitH80I_v2:
-                case Pids.CoolitH90I:
-                case Pids.CoolitH110I:
+                case Pids.CoolitH80:
+                case Pids.CoolitCoolingNode:
+                case Pids.CoolitLightingNode:
+                case Pids.CoolitH100:
+                case Pids.CoolitH80i:
+                case Pids.CoolitH100i:
+                case Pids.CoolitWhiptail:
+                case Pids.CoolitH100iGT:
+                case Pids.CoolitH110iGT:
+                case Pids.CoolitH110i:
                     return new CoolitDevice(id, communicationProvider);
-                case Pids.CueVirtual:
+                case Pids.CueVirtualDevice:
                     return new CueVirtualDevice(id, communicationProvider);
                 // Any ID not listed, including a new variant of a known model, throws here, so
                 // each new ID has to be added by hand to the right group.

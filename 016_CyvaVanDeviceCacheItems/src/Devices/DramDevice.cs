@@ -329,7 +329,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
                 Colors = colors.ToArray(),
                 Temperatures = temperatures.ToArray(),
                 Speed = (DramRgbProEffectSpeed)(byte)ledSettings.Speed,
-                StartTimestamp = GetTimestamp(ledSettings.StartTimestamp),
+                StartTimestamp = GetTimestamp((long)ledSettings.StartTimestamp),
                 SyncModules = modules,
                 Geometries = 
                     geometries.Where(g => modules.Contains(g.Index))
