@@ -8,7 +8,20 @@ namespace CyvaVan.LinkService.Service
     using CyvaVan.Common.Shared.Extensions;
     using CyvaVan.Common.Shared.Logger;
     using CyvaVan.DeviceCache;
+    using CyvaVan.DeviceCache.Items.Devices;
+    using CyvaVan.DeviceCache.Items.Devices.Interfaces;
+    using CyvaVan.DeviceCache.Items.Firmware;
+    using CyvaVan.DeviceCache.Items.Sensors;
+    using CyvaVan.DeviceCache.Items.Settings;
+    using CyvaVan.DeviceCache.Items.Settings.DebugLogging;
+    using CyvaVan.DeviceCache.Items.Settings.DirectLight;
+    using CyvaVan.DeviceCache.Items.Settings.HddMonitoring;
+    using CyvaVan.DeviceCache.Items.Settings.Led;
+    using CyvaVan.DeviceCache.Items.Settings.Notification;
+    using CyvaVan.DeviceCache.Items.TimestampSync;
+    using CyvaVan.DeviceCache.Items.TriggerAction;
     using CyvaVan.DeviceCache.Services;
+    using CyvaVan.DeviceCache.Utils;
     using CyvaVan.LinkService.Exceptions;
     using CyvaVan.LinkService.Extensions;
     using CyvaVan.LinkService.Request;
@@ -95,37 +108,244 @@ namespace CyvaVan.LinkService.Service
                     return new UnknownResponse(number);
                 }
 
-                return this.Dispatch(number, (MethodType)Enum.Parse(typeof(MethodType), method), request["parameters"]);
+                return this.Dispatch(number, (MethodType)Enum.Parse(typeof(MethodType), method), request);
             }
             catch (ParseParametersException ex)
             {
                 return new ParseParametersErrorResponse(number, ex.Message);
             }
-            catch (JsonException ex)
+            catch (RequestErrorException ex)
+            {
+                return new ObjectResponse(number, new ResponseError { Code = ex.Code, Text = ex.Message });
+            }
+            catch (Exception ex) when (ex is JsonException || ex is FormatException || ex is InvalidCastException)
             {
                 return new ParseParametersErrorResponse(number, ex.Message);
             }
+            catch (ArgumentException ex)
+            {
+                // Parameters that were read but that the settings refuse, or that the device refuses.
+                return new ParametersErrorResponse(number, ex.Message);
+            }
         }
 
-        private object Dispatch(int number, MethodType method, JToken parameters)
+        private object Dispatch(int number, MethodType method, JObject request)
         {
+            var parameters = request["parameters"];
+            var cache = this.DeviceCache;
             switch (method)
             {
                 case MethodType.GetDevices:
-                    return new GetDeviceResponse(number) { Result = this.DeviceCache.GetDevices() };
+                    return new GetDeviceResponse(number) { Result = cache.GetDevices() };
 
                 case MethodType.GetSensors:
-                    return this.ForEachId(number, parameters, ErrorCode.UnknownDeviceId, id => this.DeviceCache.GetDevice(id) != null, this.DeviceCache.GetSensors, r => new GetSensorsResponse(number) { Result = r });
+                    return this.ForEachId(number, parameters, ErrorCode.UnknownDeviceId, id => cache.GetDevice(id) != null, cache.GetSensors, r => new GetSensorsResponse(number) { Result = r });
 
                 case MethodType.GetSensorValues:
-                    return this.ForEachId(number, parameters, ErrorCode.UnknownSensorId, this.IsKnownSensor, this.DeviceCache.GetSensorValue, r => new GetSensorValuesResponse(number) { Result = r });
+                    return this.ForEachId(number, parameters, ErrorCode.UnknownSensorId, this.IsKnownSensor, cache.GetSensorValue, r => new GetSensorValuesResponse(number) { Result = r });
 
                 case MethodType.GetLastSensorValues:
-                    return this.ForEachId(number, parameters, ErrorCode.UnknownSensorId, this.IsKnownSensor, this.DeviceCache.GetLastSensorValue, r => new GetLastSensorValuesResponse(number) { Result = r });
+                    return this.ForEachId(number, parameters, ErrorCode.UnknownSensorId, this.IsKnownSensor, cache.GetLastSensorValue, r => new GetLastSensorValuesResponse(number) { Result = r });
+
+                case MethodType.SetSensorSettings:
+                    cache.SetSensorSettings(this.ReadSensorSettings(parameters, (d, s) => d.GetSensorSettingType(s.SensorType)));
+                    break;
+
+                case MethodType.SetSensorDefaultSettings:
+                    cache.SetDefaultSensorSettings(this.ReadSensorSettings(parameters, (d, s) => d.GetSensorSettingType(s.SensorType)));
+                    break;
+
+                case MethodType.SetNotifications:
+                    cache.SetNotifications(this.ReadSensorSettings(parameters, (d, s) => typeof(NotificationSettings)));
+                    break;
+
+                case MethodType.SetDirectLight:
+                    cache.SetDirectLight(ReadObject(parameters).Properties()
+                        .Select(p => new SensorDirectLightPair(this.GetSensor(p.Name), (BaseDirectLight)p.Value.ToObject(this.Supported<IDirectLightSupported>(cache.GetDeviceForSensor(p.Name)).DirectLightType)))
+                        .ToList());
+                    break;
+
+                case MethodType.SetDeviceSettings:
+                    foreach (var p in ReadObject(parameters).Properties())
+                    {
+                        var device = this.GetDevice(p.Name);
+                        cache.SetDeviceSettings(device, Verified((BaseSettings)p.Value.ToObject(device.GetDeviceSettingType() ?? throw new RequestErrorException(ErrorCode.IncorrectDevice, p.Name))));
+                    }
+
+                    break;
+
+                case MethodType.SetBrightness:
+                    cache.SetSensorSettings(BrightnessSettingsFactory.ToSensorSetting(cache, request));
+                    cache.SetDefaultSensorSettings(BrightnessSettingsFactory.ToSensorDefaultSetting(cache, request));
+                    break;
+
+                case MethodType.SaveToDevice:
+                    foreach (var id in ReadIds(parameters))
+                    {
+                        var device = this.Supported<ISaveToDeviceSupported>(this.GetDevice(id));
+                        if (!device.CanSaveToDevice())
+                        {
+                            throw new RequestErrorException(ErrorCode.IncorrectDevice, id);
+                        }
+
+                        device.SaveSettingsToDevice();
+                    }
+
+                    break;
+
+                case MethodType.Autodetect:
+                    foreach (var id in ReadIds(parameters))
+                    {
+                        var device = this.Supported<IAutodetectSupported>(this.GetDevice(id));
+                        if (!device.CanAutodetect())
+                        {
+                            throw new RequestErrorException(ErrorCode.IncorrectDevice, id);
+                        }
+
+                        device.Autodetect();
+                    }
+
+                    break;
+
+                case MethodType.DevicesSwitchHardwareLight:
+                    foreach (var id in ReadIds(parameters))
+                    {
+                        cache.SwitchHardwareLight(this.GetDevice(id).Id);
+                    }
+
+                    break;
+
+                case MethodType.FirmwareUpdate:
+                {
+                    var settings = Read<FirmwareUpdateSettings>(parameters);
+                    cache.FirmwareUpdate((BaseDevice)this.Supported<IFirmwareUpdateSupported>(this.GetDevice(settings.DeviceId)), settings.Path);
+                    break;
+                }
+
+                case MethodType.SensorTimestampSync:
+                {
+                    var sync = Read<TimestampSyncRequest>(parameters);
+                    this.Supported<ITimestampSyncSupported>(this.GetDeviceForSensor(sync.SensorId)).TimestampSync((long)sync.Timestamp);
+                    break;
+                }
+
+                case MethodType.TriggerAction:
+                {
+                    var action = Read<TriggerActionRequest>(parameters);
+                    this.Supported<ITriggerActionSupported>(this.GetDeviceForSensor(action.SensorId)).TriggerAction(action.X, action.Y, action.WaveIndex);
+                    break;
+                }
+
+                case MethodType.TriggerVisualizer:
+                {
+                    var visualizer = ReadObject(parameters);
+                    this.Supported<ITriggerActionSupported>(this.GetDeviceForSensor(visualizer.ReadValue<string>("sensor-id"))).TriggerVisualizer(visualizer.ReadValue<int>("column-height"));
+                    break;
+                }
+
+                case MethodType.SetVirtualSensor:
+                {
+                    var settings = Read<VirtualSensorSettings>(parameters);
+                    var virtualDevice = this.Supported<CueVirtualDevice>(this.GetDevice(IdGererator.GenerateDeviceId(CueVirtualDevice.GetClassInstance())));
+                    ((BaseSensorValue<float>)virtualDevice.CreateSensor(settings.SensorId)).SetCurrentValue(settings.Value);
+                    break;
+                }
+
+                case MethodType.LimitedSoftwareMode:
+                {
+                    var settings = Read<LimitedSoftwareModeSettings>(parameters);
+                    this.Supported<ILimitedSoftwareModeSupported>(this.GetDevice(settings.DeviceId)).LimitedSoftwareMode = settings.Enabled;
+                    break;
+                }
+
+                case MethodType.DisableHddMonitoring:
+                    cache.SetDisableHddMonitoring(Verified(Read<HddMonitoringSettings>(parameters)));
+                    break;
+
+                case MethodType.DebugLoggingSetup:
+                    cache.SetDebugLoggingSettings(Verified(Read<IntegrationDebugLoggingSettings>(parameters)));
+                    break;
+
+                case MethodType.DebugLoggingServiceInteraction:
+                    cache.SetDebugLoggingServiceInteractionSettings(Verified(Read<DebugLoggingServiceInteractionSettings>(parameters)));
+                    break;
+
+                case MethodType.CoolingLoggingSetup:
+                    cache.SetCoolingLoggingSettings(Verified(Read<IntegrationCoolingLoggingSettings>(parameters)));
+                    break;
+
+                case MethodType.DebugLoggingRemove:
+                    cache.DebugLoggingRemove();
+                    break;
+
+                case MethodType.SuppressNotification:
+                    cache.SuppressNotification();
+                    break;
 
                 default:
                     return new UnknownResponse(number);
             }
+
+            return new ObjectResponse(number);
+        }
+
+        /// <summary>
+        /// Reads an object of sensor id -> settings, each of the type the sensor's device names.
+        /// </summary>
+        private List<SensorSettingPair> ReadSensorSettings(JToken parameters, Func<BaseDevice, BaseSensor, Type> settingsType)
+        {
+            var pairs = new List<SensorSettingPair>();
+            foreach (var p in ReadObject(parameters).Properties())
+            {
+                var sensor = this.GetSensor(p.Name);
+                var type = settingsType(this.GetDeviceForSensor(p.Name), sensor) ?? throw new RequestErrorException(ErrorCode.IncorrectDevice, p.Name);
+                pairs.Add(new SensorSettingPair(sensor, Verified((BaseSettings)p.Value.ToObject(type))));
+            }
+
+            return pairs;
+        }
+
+        private BaseDevice GetDevice(string deviceId)
+        {
+            return this.DeviceCache.GetDevice(deviceId ?? string.Empty) ?? throw new RequestErrorException(ErrorCode.UnknownDeviceId, deviceId);
+        }
+
+        private BaseDevice GetDeviceForSensor(string sensorId)
+        {
+            return this.DeviceCache.GetDeviceForSensor(sensorId ?? string.Empty) ?? throw new RequestErrorException(ErrorCode.UnknownSensorId, sensorId);
+        }
+
+        private BaseSensor GetSensor(string sensorId)
+        {
+            return this.DeviceCache.GetSensor(sensorId) ?? throw new RequestErrorException(ErrorCode.UnknownSensorId, sensorId);
+        }
+
+        /// <summary>
+        /// The device as the interface a request needs; a device without it is the wrong kind.
+        /// </summary>
+        private T Supported<T>(BaseDevice device) where T : class
+        {
+            return device as T ?? throw new RequestErrorException(ErrorCode.IncorrectDevice, device?.Id);
+        }
+
+        private static T Read<T>(JToken parameters)
+        {
+            return ReadObject(parameters).ToObject<T>();
+        }
+
+        private static JObject ReadObject(JToken parameters)
+        {
+            return parameters as JObject ?? throw new ParseParametersException("Expected an object, got: " + (parameters?.ToString(Formatting.None) ?? "nothing"));
+        }
+
+        private static T Verified<T>(T settings) where T : BaseSettings
+        {
+            if (settings == null || !settings.Verify())
+            {
+                throw new ArgumentException("Settings failed verification: " + JsonConvert.SerializeObject(settings));
+            }
+
+            return settings;
         }
 
         private bool IsKnownSensor(string sensorId) => this.DeviceCache.GetSensor(sensorId) != null;
@@ -161,6 +381,20 @@ namespace CyvaVan.LinkService.Service
                 default:
                     throw new ParseParametersException("Expected an id or an array of ids, got: " + (parameters?.ToString(Formatting.None) ?? "nothing"));
             }
+        }
+
+        /// <summary>
+        /// A request naming something that is not there, or a device of the wrong kind.
+        /// </summary>
+        private class RequestErrorException : Exception
+        {
+            public RequestErrorException(ErrorCode code, string id)
+                : base(id)
+            {
+                this.Code = code;
+            }
+
+            public ErrorCode Code { get; }
         }
     }
 }
