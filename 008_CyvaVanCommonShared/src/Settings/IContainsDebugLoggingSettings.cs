@@ -27,4 +27,30 @@ namespace CyvaVan.Common.Shared.Settings
         /// </summary>
         bool Enabled { get; set; }
     }
+
+    /// <summary>
+    /// The object which contains the settings for logging the service's client messages.
+    /// </summary>
+    public interface IContainsDebugLoggingServiceInteractionSettings
+    {
+        /// <summary>
+        /// Gets the service interaction logging settings.
+        /// </summary>
+        IDebugLoggingServiceInteractionSettings DebugLoggingServiceInteraction { get; }
+    }
+
+    /// <summary>
+    /// Which client messages are logged, and how.
+    /// </summary>
+    public interface IDebugLoggingServiceInteractionSettings
+    {
+        bool CanLogReceived();
+
+        bool CanLogSent();
+
+        /// <summary>
+        /// The message as it is to be written to the log.
+        /// </summary>
+        string GetMessage(string message);
+    }
 }

@@ -12,5 +12,7 @@ namespace CyvaVan.Common.Shared.Utils
         PlatinumDeviceFan,
         PlatinumDevicePump,
         WhiptailFanPump,
+        None,
+        Unknown,
     }
 }
