@@ -5,7 +5,6 @@ using System.Reactive.Linq;
 using System.Threading.Tasks;
 using CyvaVan.Common.Shared.Communication;
 using CyvaVan.Common.Shared.DevicesData;
-using CyvaVan.Common.Shared.DevicesPaths;
 
 namespace CyvaVan.Service.Common.Components
 {

@@ -1,6 +1,5 @@
 using CyvaVan.Common.DevicesDefinitions.Common;
 using CyvaVan.Common.DevicesDefinitions.DevicesSharing;
-using CyvaVan.Common.DevicesDefinitions.FirmwareUpdate;
 using CyvaVan.Common.Shared;
 using CyvaVan.Common.Shared.Communication;
 using CyvaVan.Common.Shared.DevicesData;
@@ -17,7 +16,6 @@ using CyvaVan.Module.HidDevices;
 using CyvaVan.Module.PlatinumDevices.Common;
 using CyvaVan.Module.ProDevices;
 using CyvaVan.Service.Common.Interfaces;
-using CyvaVan.Service.Common.Communication;
 using CyvaVan.Service.Common.Components;
 using CyvaVan.Service.Common.Services;
 using CyvaVan.Service.Common.Utils;
@@ -301,7 +299,7 @@ namespace CyvaVan.Service.Common.Core
             {
                 this.ResolveRegisterComponent<ICpuIdComponent>(),
                 this.ResolveRegisterComponent<IDramComponent>(isRegisterGroups: true),
-                this.ResolveRegisterComponent<ZalvivoDeviceComponent>(isRegisterGroups: true),
+                this.ResolveRegisterComponent<FlextronicsDeviceComponent>(isRegisterGroups: true),
                 this.ResolveRegisterComponent<IAsetekCoolerComponent>(isRegisterGroups: true),
                 this.ResolveRegisterComponent<IHidDeviceComponent>(isRegisterGroups: true),
                 this.ResolveRegisterComponent<IProDevicesComponent>(isRegisterGroups: true),
@@ -404,7 +402,7 @@ namespace CyvaVan.Service.Common.Core
                 // This device type is routed to two modules, and OnControllerData passes the
                 // request to each of them in turn.
                 case DeviceType.FlextronicsPSU:
-                    yield return GetControlComponent<ZalvivoDeviceComponent>("Flextronics");
+                    yield return GetControlComponent<FlextronicsDeviceComponent>("Flextronics");
                     yield return GetControlComponent<IHidDeviceComponent>("HidDevice");
                     break;
 

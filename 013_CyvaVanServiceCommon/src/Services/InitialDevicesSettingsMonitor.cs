@@ -8,25 +8,19 @@ using CyvaVan.Common.DevicesDefinitions.Common;
 using CyvaVan.Common.DevicesDefinitions.Dram;
 using CyvaVan.Common.DevicesDefinitions.ProDevices;
 using CyvaVan.Common.DevicesDefinitions.ProDevices.Enums;
-using CyvaVan.Common.DevicesDefinitions.ProDevices.Led;
-using CyvaVan.Common.DevicesDefinitions.ProDevices.Led.Enums;
 using CyvaVan.Common.DevicesDefinitions.Zalvivo;
 using CyvaVan.Common.DevicesDefinitions.PowerSupplyUnit;
 using CyvaVan.Common.Shared.Communication;
 using CyvaVan.Common.Shared.DataSerialization;
 using CyvaVan.Common.Shared.DataSerialization.Dram;
 using CyvaVan.Common.Shared.DataSerialization.Flextronics;
-using CyvaVan.Common.Shared.DataSerialization.Led;
 using CyvaVan.Common.Shared.DataSerialization.PowerSupplyUnit;
 using CyvaVan.Common.Shared.DevicesData;
-using CyvaVan.Common.Shared.DevicesData.Led;
-using CyvaVan.Common.Shared.RequestBlock.Led;
 using CyvaVan.Common.Shared.Settings;
 using CyvaVan.Common.Shared.Settings.CachedSettings;
 using CyvaVan.Common.Shared.Settings.Led;
 using CyvaVan.Common.Shared.Utils;
 using CyvaVan.Module.HidDevices.Coolit;
-using CyvaVan.Service.Common.Events;
 using CyvaVan.Service.Common.Interfaces;
 
 namespace CyvaVan.Service.Common.Services

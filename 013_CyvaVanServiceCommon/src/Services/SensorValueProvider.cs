@@ -4,7 +4,7 @@ namespace CyvaVan.Service.Common.Services
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Reactive.Subjects;
-    using CyvaVan.Common.Concurrent;
+    using ConcurrentCollections;
     using CyvaVan.Common.DevicesDefinitions.AsetekCooler;
     using CyvaVan.Common.DevicesDefinitions.Coolit;
     using CyvaVan.Common.DevicesDefinitions.Common;

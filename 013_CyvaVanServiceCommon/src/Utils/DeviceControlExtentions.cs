@@ -32,9 +32,9 @@ namespace CyvaVan.Service.Common.Utils
                 catch (Exception ex)
                 {
                     tryCount++;
-                    // ZalvivoMaxTriesCountExceeded still counts as a try but is not logged as
+                    // FlextronicsMaxTriesCountExceeded still counts as a try but is not logged as
                     // a warning.
-                    if (!(ex is ZalvivoMaxTriesCountExceeded))
+                    if (!(ex is FlextronicsMaxTriesCountExceeded))
                     {
                         Logger.Warn("Exception of type {0} occured (try {1} of {2}) {3} {4}", ex.GetType(), tryCount, RetriesCount, Environment.NewLine, ex.ToString());
                     }

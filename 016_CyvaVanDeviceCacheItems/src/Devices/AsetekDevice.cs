@@ -8,7 +8,6 @@ using CyvaVan.Common.Shared.Utils;
 using CyvaVan.DeviceCache.Items.Devices.Interfaces;
 using CyvaVan.DeviceCache.Items.Sensors;
 using CyvaVan.DeviceCache.Items.Settings;
-using CyvaVan.DeviceCache.Items.Settings.Common.Interfaces;
 using CyvaVan.DeviceCache.Items.Settings.Fan;
 using CyvaVan.DeviceCache.Items.Settings.Fan.Enums;
 using CyvaVan.DeviceCache.Items.Settings.Led;

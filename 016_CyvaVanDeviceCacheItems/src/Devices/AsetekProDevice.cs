@@ -5,7 +5,6 @@ namespace CyvaVan.DeviceCache.Items.Devices
     using System.Linq;
     using Common.DevicesDefinitions.AsetekCooler;
     using Common.DevicesDefinitions.Common;
-    using Common.DevicesDefinitions.Shared;
     using Common.Shared.Communication;
     using Common.Shared.DataSerialization;
     using Common.Shared.DataSerialization.AsetekCooler;

@@ -5,7 +5,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
     using System.Diagnostics.CodeAnalysis;
     using System.Linq;
     using Common.DevicesDefinitions.Common;
-    using Common.DevicesDefinitions.Flextronics;
+    using Common.DevicesDefinitions.Zalvivo;
     using Common.Shared.Communication;
     using Common.Shared.DataSerialization;
     using Common.Shared.DataSerialization.Flextronics;

@@ -11,7 +11,6 @@ namespace CyvaVan.DeviceCache.Items.Devices
 	using Common.Shared.Utils;
 	using Items.Sensors;
 	using Items.Settings;
-	using Items.Settings.Common;
 	using Items.Settings.Fan;
 	using Items.Settings.Fan.Enums;
 	using Items.Settings.Led;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using CyvaVan.Common.Service.HostApi.v2;
 using CyvaVan.Common.Shared.Communication;
 using CyvaVan.Common.Shared.DevicesData;
 

@@ -13,7 +13,6 @@ using CyvaVan.Common.Shared.DataSerialization.PlatinumDevices;
 using CyvaVan.Common.Shared.DevicesData;
 using CyvaVan.Common.Shared.Communication;
 using CyvaVan.Common.Shared.Settings;
-using CyvaVan.Common.Service.HostApi.v2;
 
 using CyvaVan.DeviceCache.Items.Settings;
 using CyvaVan.DeviceCache.Items.Settings.Led;

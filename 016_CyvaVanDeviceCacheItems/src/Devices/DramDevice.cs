@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Elmetec.Devices.Flextronics;
 using CyvaVan.Common;
 using CyvaVan.Common.DevicesDefinitions.Common;
 using CyvaVan.Common.DevicesDefinitions.Dram;
@@ -16,7 +15,6 @@ using CyvaVan.DeviceCache.Items.Sensors;
 using CyvaVan.DeviceCache.Items.Settings;
 using CyvaVan.DeviceCache.Items.Settings.DirectLight;
 using CyvaVan.DeviceCache.Items.Settings.Led;
-using CyvaVan.Service.Device.Abstractions.Helpers;
 using Newtonsoft.Json;
 
 namespace CyvaVan.DeviceCache.Items.Devices

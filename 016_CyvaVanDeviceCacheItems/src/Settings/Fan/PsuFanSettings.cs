@@ -5,7 +5,6 @@ namespace CyvaVan.DeviceCache.Items.Settings.Fan
     using System.Linq;
     using CyvaVan.DeviceCache.Items.Devices;
     using CyvaVan.DeviceCache.Items.Settings.Fan.Enums;
-    using Extensions;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Converters;
 

@@ -7,7 +7,8 @@ namespace CyvaVan.DeviceCache.Items.Settings.Led
     using CyvaVan.Common.Shared.Settings.Led;
     using CyvaVan.DeviceCache.Items.Devices;
     using CyvaVan.DeviceCache.Items.Settings.Led.Enums;
-    using Extensions;
+    using DramLedSpeedDirection = CyvaVan.DeviceCache.Items.Settings.Led.Enums.DramLedSpeedDirection;
+    using DramLedSyncDelay = CyvaVan.DeviceCache.Items.Settings.Led.Enums.DramLedSyncDelay;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Converters;
 

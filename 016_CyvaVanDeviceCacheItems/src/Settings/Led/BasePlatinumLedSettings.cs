@@ -1,4 +1,3 @@
-using Elmetec.Common.Extensions;
 using CyvaVan.DeviceCache.Items.Settings.Led.Enums;
 using CyvaVan.DeviceCache.Items.Devices;
 using Newtonsoft.Json;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using Elmetec.Common.Extensions;
 using CyvaVan.DeviceCache.Items.Devices;
 using CyvaVan.DeviceCache.Items.Sensors;
 using CyvaVan.DeviceCache.Items.Settings;

@@ -10,7 +10,6 @@ using CyvaVan.Module.Dram;
 using CyvaVan.Module.HidDevices;
 using CyvaVan.Module.PlatinumDevices.Common;
 using CyvaVan.Module.ProDevices;
-using CyvaVan.DeviceCache.Components;
 using CyvaVan.Service.Common.Components;
 using CyvaVan.Service.Common.Core;
 using CyvaVan.Service.Common.Interfaces;
