@@ -14,22 +14,22 @@ namespace CyvaVan.Common.Shared.DataSerialization
     /// </summary>
     public static class ByteDataDeserializer
     {
-        public static int ConvertIntFromBytes(byte[] data)
+        public static int ConvertIntFromBytes(this byte[] data)
         {
             return BitConverter.ToInt32(data, 0);
         }
 
-        public static uint ConvertUIntFromBytes(byte[] data)
+        public static uint ConvertUIntFromBytes(this byte[] data)
         {
             return BitConverter.ToUInt32(data, 0);
         }
 
-        public static long ConvertLongFromBytes(byte[] data)
+        public static long ConvertLongFromBytes(this byte[] data)
         {
             return BitConverter.ToInt64(data, 0);
         }
 
-        public static UInt16 ConvertUInt16FromBytes(byte[] data)
+        public static UInt16 ConvertUInt16FromBytes(this byte[] data)
         {
             return BitConverter.ToUInt16(data, 0);
         }
@@ -37,33 +37,33 @@ namespace CyvaVan.Common.Shared.DataSerialization
         /// <summary>
         /// Only the first byte is read. An empty array throws.
         /// </summary>
-        public static byte ConvertByteFromBytes(byte[] data)
+        public static byte ConvertByteFromBytes(this byte[] data)
         {
             return data[0];
         }
 
-        public static double ConvertDoubleFromBytes(byte[] data)
+        public static double ConvertDoubleFromBytes(this byte[] data)
         {
             return BitConverter.ToDouble(data, 0);
         }
          
-        public static byte ConvertSingleByteFromBytes(byte[] data)
+        public static byte ConvertSingleByteFromBytes(this byte[] data)
         {
             return data[0];
         }
 
-        public static bool ConvertBooleanFromBytes(byte[] data)
+        public static bool ConvertBooleanFromBytes(this byte[] data)
         {
             // Any nonzero first byte reads as true.
             return BitConverter.ToBoolean(data, 0);
         }
 
-        public static string ConvertStringFromBytes(byte[] data)
+        public static string ConvertStringFromBytes(this byte[] data)
         {
             return Encoding.UTF8.GetString(data);
         }
 
-        public static float ConvertFloatFromBytes(byte[] data)
+        public static float ConvertFloatFromBytes(this byte[] data)
         {
             return BitConverter.ToSingle(data, 0);
         }
@@ -72,7 +72,7 @@ namespace CyvaVan.Common.Shared.DataSerialization
         /// Reads the name that ConvertWithName appended after the value. This assumes the value
         /// took exactly the marshalled size of T.
         /// </summary>
-        public static string ConvertNameFromBytes<T>(byte[] data)
+        public static string ConvertNameFromBytes<T>(this byte[] data)
         {
             var size = Marshal.SizeOf(typeof(T));
             var stringData = data.Skip(size);
@@ -82,7 +82,7 @@ namespace CyvaVan.Common.Shared.DataSerialization
         /// <summary>
         /// Reads four bytes, to match the int code that the serializer writes for enums.
         /// </summary>
-        public static T ConvertEnumFromBytes<T>(byte[] data)
+        public static T ConvertEnumFromBytes<T>(this byte[] data)
             where T : struct, IConvertible
         {
             var intCode = ConvertIntFromBytes(data);
@@ -94,7 +94,7 @@ namespace CyvaVan.Common.Shared.DataSerialization
         /// Reads the six temperatures and then six fan points written by the serializer, as 4-byte
         /// ints. A length that is not a multiple of 4 throws at the last partial value.
         /// </summary>
-        public static ProDeviceFanSpeedTempPresetData ConvertFanSpeedTempPresetDataFromBytes(byte[] data)
+        public static ProDeviceFanSpeedTempPresetData ConvertFanSpeedTempPresetDataFromBytes(this byte[] data)
         {
             var intValues = new List<int>();
             for (int i = 0; i < data.Length; i += 4)
@@ -106,7 +106,7 @@ namespace CyvaVan.Common.Shared.DataSerialization
             return new ProDeviceFanSpeedTempPresetData(intValues.Take(count).ToArray(), intValues.Skip(count).Take(count).ToArray());
         }
 
-        public static T ConvertStructFromBytes<T>(byte[] data)
+        public static T ConvertStructFromBytes<T>(this byte[] data)
             where T : struct
         {
             // The data must hold at least the marshalled size of T, or Marshal.Copy throws.
