@@ -24,6 +24,11 @@ namespace CyvaVan.DeviceCache.Items.Devices
     /// </summary>
     public abstract class BaseDevice
     {
+        /// <summary>
+        /// What settings that send nothing to the device give.
+        /// </summary>
+        protected static readonly IEnumerable<DeviceCommunicationData> EmptyOutput = Enumerable.Empty<DeviceCommunicationData>();
+
         private readonly ICommunicationProvider communicationProvider;
 
         public BaseDevice(string id, ICommunicationProvider communicationProvider)
@@ -356,7 +361,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
                 if (settings != null && settings.HasExternalTemperatureSensor())
                 {
                     var data = ProcessExternalTemperatureForSensor(sensor, settings);
-                    if (data == null)
+                    if (data.DeviceInfo == null)
                     {
                         continue;
                     }
@@ -613,11 +618,12 @@ namespace CyvaVan.DeviceCache.Items.Devices
         protected abstract IEnumerable<DeviceCommunicationData> ProcessSettingsForDevice(BaseSettings settingPair);
 
         /// <summary>
-        /// Data that hands an external temperature to the sensor; null for devices that take none.
+        /// Data that hands an external temperature to the sensor; empty (no device) for devices that
+        /// take none.
         /// </summary>
         protected internal virtual DeviceCommunicationData ProcessExternalTemperatureForSensor(BaseSensor sensor, ITemperatureBasedSettings settings)
         {
-            return null;
+            return default(DeviceCommunicationData);
         }
 
         protected void AddCapability(string key, object data)

@@ -16,6 +16,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 	using Items.Settings.Led;
 	using Items.Settings.Pump;
 	using CoolitLedSettings = Items.Settings.Led.CoolitLedSettings;
+	using CoolitFanMode = Items.Settings.Fan.Enums.CoolitFanMode;
 	using System;
 	using System.Collections.Generic;
 	using System.Linq;
