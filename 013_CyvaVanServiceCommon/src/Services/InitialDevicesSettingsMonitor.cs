@@ -520,9 +520,9 @@ namespace CyvaVan.Service.Common.Services
             // Strip settings are read from the parent device of the first queued sensor, using
             // strip zero.
             SensorInstance sensor = sensors[0];
-            string stripSensorName = ProDeviceUtils.GetSensorName(ProDeviceSensorType.Led, ProDeviceFanIndexType.Zero,
-                ProDeviceTempIndexType.Zero, ProDeviceVoltageIndexType.Led,
-                ProDeviceLedStripIndexType.StripZero, 0);
+            string stripSensorName = ProDeviceUtils.GetSensorName(ProDeviceSensorType.LedStrip, ProDeviceFanIndexType.Index0,
+                ProDeviceTempIndexType.Index0, ProDeviceVoltageIndexType.Voltage3V,
+                ProDeviceLedStripIndexType.Index0, 0);
             var instance = new SensorInstance(sensor.ParentDevice, stripSensorName);
             var ledStripGeneralSettings = this.settingsSource.GetLedStripGeneralSettings(instance) ?? LedStripGeneralSettings.CreateDefault(sensor, 0);
             var dramRgbProLedStripExtraSettings = this.settingsSource.GetDramRgbProLedStripExtraSettings(instance);

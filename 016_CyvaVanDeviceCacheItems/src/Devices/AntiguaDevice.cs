@@ -39,24 +39,24 @@ namespace CyvaVan.DeviceCache.Items.Devices
                         BootloaderVersion = ByteDataDeserializer.ConvertStringFromBytes(dataItem.Data);
                         break;
 
-                    case ProDeviceSensorType.CommunicationProtocol:
+                    case ProDeviceSensorType.Protocol:
                         // Only the first byte is read; an empty payload throws
                         // IndexOutOfRangeException.
                         Capabilities["protocol"] = GetProtocol(dataItem.Data[0]);
                         break;
 
-                    case ProDeviceSensorType.CurrentConnectionState:
+                    case ProDeviceSensorType.ConnectionState:
                         // The raw byte is cast straight to the enum, so a value with no named
                         // member is stored as is.
                         State = (BaseDeviceConnectionState)dataItem.Data[0];
                         break;
 
-                    case ProDeviceSensorType.AntiguaModel:
+                    case ProDeviceSensorType.Model:
                         var antiquaModel = (AntiquaModel)dataItem.Data[0];
 
                         // Any other model value leaves "cue-pid" unset rather than writing the
                         // fallback from GetCuePid.
-                        if (antiquaModel == AntiquaModel.LightingNodePro || antiquaModel == AntiquaModel.LightingNodeCore)
+                        if (antiquaModel == AntiquaModel.LightingNodePro)
                         {
                             Capabilities["cue-pid"] = GetCuePid(antiquaModel);
                         }
@@ -88,8 +88,6 @@ namespace CyvaVan.DeviceCache.Items.Devices
         {
             switch (model)
             {
-                case AntiquaModel.LightingNodeCore:
-                    return 2228225;
                 case AntiquaModel.LightingNodePro:
                     return 2228226;
             }

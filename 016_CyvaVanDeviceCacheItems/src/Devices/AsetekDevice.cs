@@ -194,7 +194,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
             {
                 case SensorType.Fan:
                     {
-                        var externalToken = AsetekCoolerPathTokenParser.Instance.CreateToken(ExternalTemperatureSetting.External);
+                        var externalToken = AsetekCoolerPathTokenParser.Instance.CreateToken(ExternalTemperatureSetting.Fan);
 
                         return GetExternalTemperatureCommunicationData(sensor, settings, externalToken);
                     }

@@ -196,7 +196,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
             {
                 // Only fans accept an external temperature source, and they all share the single
                 // fan-mode token because the device has one set of external settings.
-                return this.GetExternalTemperatureCommunicationData(sensor, settings, AsetekCoolerProPathTokenParser.Instance.CreateToken(ExternalTemperatureSetting.SingleFanMode));
+                return this.GetExternalTemperatureCommunicationData(sensor, settings, AsetekCoolerProPathTokenParser.Instance.CreateToken(ExternalTemperatureSetting.Fan));
             }
 
             // Any other sensor type throws here, so callers must only route fan sensors to this

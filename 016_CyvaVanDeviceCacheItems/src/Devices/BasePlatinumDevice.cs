@@ -221,12 +221,12 @@ namespace CyvaVan.DeviceCache.Items.Devices
             {
                 case SensorType.Fan:
                 {
-                    var fanFanToken = PlatinumDevicePathTokenParser.Instance.CreateToken(ExternalTemperatureSetting.FanSetting);
+                    var fanFanToken = PlatinumDevicePathTokenParser.Instance.CreateToken(ExternalTemperatureSetting.Fan);
                     return GetExternalTemperatureCommunicationData(sensor, settings, fanFanToken);
                 }
                 case SensorType.Led:
                 {
-                    var ledFanToken = PlatinumDevicePathTokenParser.Instance.CreateToken(ExternalTemperatureSetting.LedSetting);
+                    var ledFanToken = PlatinumDevicePathTokenParser.Instance.CreateToken(ExternalTemperatureSetting.Led);
                     return GetExternalTemperatureCommunicationData(sensor, settings, ledFanToken);
                 }
                 default:

@@ -139,12 +139,12 @@ namespace CyvaVan.DeviceCache.Items.Devices
             {
                 case SensorType.Fan:
                 {
-                    var fanFanToken = ProDevicePathTokenParser.Instance.CreateToken(ExternalTemperatureSetting.FanSetting);
+                    var fanFanToken = ProDevicePathTokenParser.Instance.CreateToken(ExternalTemperatureSetting.Fan);
                     return GetExternalTemperatureCommunicationData(sensor, settings, fanFanToken);
                 }
                 case SensorType.Led:
                 {
-                    var ledFanToken = ProDevicePathTokenParser.Instance.CreateToken(ExternalTemperatureSetting.LedSetting);
+                    var ledFanToken = ProDevicePathTokenParser.Instance.CreateToken(ExternalTemperatureSetting.Led);
                     return GetExternalTemperatureCommunicationData(sensor, settings, ledFanToken);
                 }
                 default:
@@ -203,7 +203,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
             HandleChannelDirectLight(directLight.ChannelTwo, ref data, ref offset);
 
             return new DeviceCommunicationData(GetDeviceInstance(),
-                ProDevicePathTokenParser.Instance.CreateToken(ProDeviceControllerType.Wireless), data);
+                ProDevicePathTokenParser.Instance.CreateToken(ProDeviceControllerType.DirectLight), data);
         }
 
         private void HandleChannelDirectLight(ProDeviceDirectLightChannel channel, ref byte[] data, ref int offset)
@@ -230,7 +230,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
             {
                 case ProDeviceLedChannelType.SpFan:
                 {
-                    return LedStripMode.Fan;
+                    return LedStripMode.RGBLedSpFan;
                 }
                 case ProDeviceLedChannelType.Disconnected:
                 {
@@ -239,7 +239,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
                 // Every channel type other than SP fan and disconnected is sent as a plain LED
                 // strip.
                 default:
-                    return LedStripMode.Led;
+                    return LedStripMode.RGBLedStrip;
             }
         }
 
@@ -250,7 +250,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
         private DeviceCommunicationData HandleFirmwareUpdate(string path)
         {
             return new DeviceCommunicationData(GetDeviceInstance(),
-                ProDevicePathTokenParser.Instance.CreateToken(ProDeviceControllerType.Connection), new byte[0]);
+                ProDevicePathTokenParser.Instance.CreateToken(ProDeviceControllerType.StartFirmwareUpdate), new byte[0]);
         }
 
         #endregion

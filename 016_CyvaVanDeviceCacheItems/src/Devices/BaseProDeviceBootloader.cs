@@ -49,7 +49,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
                 switch (updateType)
                 {
-                    case ProDeviceFirmwareUpdateProgressType.DeviceInfo:
+                    case ProDeviceFirmwareUpdateProgressType.Idle:
                         ProDeviceSensorType infoType = ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceSensorType>(deviceData.DevicePathToken);
 
                         // Other device-info entries are skipped; only the loader version is kept.
@@ -59,7 +59,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
                         }
                         break;
 
-                    case ProDeviceFirmwareUpdateProgressType.Progress:
+                    case ProDeviceFirmwareUpdateProgressType.Percents:
 
                         int progress = ByteDataDeserializer.ConvertIntFromBytes(deviceData.Data);
 

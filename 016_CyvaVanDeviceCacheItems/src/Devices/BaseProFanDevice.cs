@@ -66,7 +66,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
 				switch (sensor)
 				{
-					case ProDeviceSensorType.Fan:
+					case ProDeviceSensorType.FanSpeed:
 						var fanIndex = ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceFanIndexType>(deviceCommunicationData.DevicePathToken);
 						// Fan speed arrives as a 16-bit unsigned value. Temperature and voltage
 						// arrive as doubles and are narrowed to float.
@@ -96,10 +96,10 @@ namespace CyvaVan.DeviceCache.Items.Devices
 					case ProDeviceSensorType.FansState:
 						ProcessDataFansState(Array.ConvertAll(deviceCommunicationData.Data, (value) => (ProDeviceFanStateCode) value));
 						break;
-					case ProDeviceSensorType.TemperaturesState:
+					case ProDeviceSensorType.TempState:
 						ProcessDataTempState(Array.ConvertAll(deviceCommunicationData.Data, (value) => (ProDeviceTempStateCode) value));
 						break;
-					case ProDeviceSensorType.CurrentState:
+					case ProDeviceSensorType.ConnectionState:
 						State = (BaseDeviceConnectionState) deviceCommunicationData.Data[0];
 						break;
 				}
@@ -116,7 +116,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 		{
 			for (var i = 0; i < states.Length; i++)
 			{
-				if (states[i] == ProDeviceFanStateCode.NotConnected || states[i] == ProDeviceFanStateCode.None)
+				if (states[i] == ProDeviceFanStateCode.FAN_STATE_UNAVAILABLE)
 				{
 					var sensorToRemove = Sensors.FirstOrDefault(s => s.Value != null && s.Value.SensorType.IsFan() && s.Value.Index == i).Value;
 
@@ -136,7 +136,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 		{
 			for (var i = 0; i < states.Length; i++)
 			{
-				if (states[i] == ProDeviceTempStateCode.None)
+				if (states[i] == ProDeviceTempStateCode.TEMP_SENSOR_STATE_UNAVAILABLE)
 				{
 					var sensorToRemove = Sensors.FirstOrDefault(s => s.Value != null && s.Value.SensorType.IsTemp() && s.Value.Index == i).Value;
 
@@ -162,22 +162,22 @@ namespace CyvaVan.DeviceCache.Items.Devices
 				var instance = GetDeviceInstance();
 
 				yield return new DeviceCommunicationData(instance,
-					ProDevicePathTokenParser.Instance.CreateToken(ProDeviceFanIndexType.Fan0, ProDeviceControllerType.SlotFanType), new[] {(byte) s.FanTypesSettings.Fan0});
+					ProDevicePathTokenParser.Instance.CreateToken(ProDeviceFanIndexType.Index0, ProDeviceControllerType.FanDetectionType), new[] {(byte) s.FanTypesSettings.Fan0});
 
 				yield return new DeviceCommunicationData(instance,
-					ProDevicePathTokenParser.Instance.CreateToken(ProDeviceFanIndexType.Fan1, ProDeviceControllerType.SlotFanType), new[] {(byte) s.FanTypesSettings.Fan1});
+					ProDevicePathTokenParser.Instance.CreateToken(ProDeviceFanIndexType.Index1, ProDeviceControllerType.FanDetectionType), new[] {(byte) s.FanTypesSettings.Fan1});
 
 				yield return new DeviceCommunicationData(instance,
-					ProDevicePathTokenParser.Instance.CreateToken(ProDeviceFanIndexType.Fan2, ProDeviceControllerType.SlotFanType), new[] {(byte) s.FanTypesSettings.Fan2});
+					ProDevicePathTokenParser.Instance.CreateToken(ProDeviceFanIndexType.Index2, ProDeviceControllerType.FanDetectionType), new[] {(byte) s.FanTypesSettings.Fan2});
 
 				yield return new DeviceCommunicationData(instance,
-					ProDevicePathTokenParser.Instance.CreateToken(ProDeviceFanIndexType.Fan3, ProDeviceControllerType.SlotFanType), new[] {(byte) s.FanTypesSettings.Fan3});
+					ProDevicePathTokenParser.Instance.CreateToken(ProDeviceFanIndexType.Index3, ProDeviceControllerType.FanDetectionType), new[] {(byte) s.FanTypesSettings.Fan3});
 
 				yield return new DeviceCommunicationData(instance,
-					ProDevicePathTokenParser.Instance.CreateToken(ProDeviceFanIndexType.Fan4, ProDeviceControllerType.SlotFanType), new[] {(byte) s.FanTypesSettings.Fan4});
+					ProDevicePathTokenParser.Instance.CreateToken(ProDeviceFanIndexType.Index4, ProDeviceControllerType.FanDetectionType), new[] {(byte) s.FanTypesSettings.Fan4});
 
 				yield return new DeviceCommunicationData(instance,
-					ProDevicePathTokenParser.Instance.CreateToken(ProDeviceFanIndexType.Fan5, ProDeviceControllerType.SlotFanType), new[] {(byte) s.FanTypesSettings.Fan5});
+					ProDevicePathTokenParser.Instance.CreateToken(ProDeviceFanIndexType.Index5, ProDeviceControllerType.FanDetectionType), new[] {(byte) s.FanTypesSettings.Fan5});
 			}
 		}
 
@@ -227,28 +227,28 @@ namespace CyvaVan.DeviceCache.Items.Devices
 			{
 				case BarbudaFanMode.FixedRpm: {
 					yield return new DeviceCommunicationData(instance,
-						ProDevicePathTokenParser.Instance.CreateToken(ind, ProDeviceControllerType.SlotFanRpmIndex), ByteDataSerializer.ConvertToBytes(settingsFan.Rpm));
+						ProDevicePathTokenParser.Instance.CreateToken(ind, ProDeviceControllerType.FanFixedRpmControlType), ByteDataSerializer.ConvertToBytes(settingsFan.Rpm));
 
 					break;
 				}
 				// Full power is sent as a fixed PWM of 100 percent, not as a speed target.
 				case BarbudaFanMode.Max: {
 					yield return new DeviceCommunicationData(instance,
-						ProDevicePathTokenParser.Instance.CreateToken(ind, ProDeviceControllerType.FanPwm), ByteDataSerializer.ConvertToBytes(100));
+						ProDevicePathTokenParser.Instance.CreateToken(ind, ProDeviceControllerType.FanFixedDutyControlType), ByteDataSerializer.ConvertToBytes(100));
 
 					break;
 				}
 
 				case BarbudaFanMode.FixedPwm: {
 					yield return new DeviceCommunicationData(instance,
-						ProDevicePathTokenParser.Instance.CreateToken(ind, ProDeviceControllerType.FanPwm), ByteDataSerializer.ConvertToBytes(settingsFan.Percents));
+						ProDevicePathTokenParser.Instance.CreateToken(ind, ProDeviceControllerType.FanFixedDutyControlType), ByteDataSerializer.ConvertToBytes(settingsFan.Percents));
 
 					break;
 				}
 
 				// Every mode not handled above is sent as a temperature-to-speed curve. The preset
 				// or custom points and the temperature source travel together under a single
-				// SlotFanJson token.
+				// PresetFanSpeedTemp token.
 				default:
 
 					var data = ByteDataSerializer.ConvertToBytes(
@@ -263,7 +263,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 					yield return new DeviceCommunicationData(instance,
 						ProDevicePathTokenParser.Instance.CreateToken(ind,
 							tempSensorData.IsExternal ? (ProDeviceTempIndexType) byte.MaxValue : (ProDeviceTempIndexType) tempSensorData.InternalSensorIndex,
-							ProDeviceControllerType.SlotFanJson), data);
+							ProDeviceControllerType.PresetFanSpeedTemp), data);
 
 					break;
 			}

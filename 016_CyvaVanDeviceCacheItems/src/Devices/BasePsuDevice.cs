@@ -145,7 +145,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
       if (!AlertState)
       {
         return GetExternalTemperatureCommunicationData(sensor, settings,
-          PowerSupplyUnitPathTokenParser.Instance.CreateToken(ExternalTemperatureSetting.Temperature));
+          PowerSupplyUnitPathTokenParser.Instance.CreateToken(ExternalTemperatureSetting.Fan));
       }
 
       // With the alert set this returns null, not a command, and callers must allow for that.

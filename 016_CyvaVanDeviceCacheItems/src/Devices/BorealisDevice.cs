@@ -72,7 +72,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
                     case ProDeviceSensorType.BootloaderVersion:
                         this.BootloaderVersion = ByteDataDeserializer.ConvertStringFromBytes(item.Data);
                         break;
-                    case ProDeviceSensorType.ProtocolVersion:
+                    case ProDeviceSensorType.Protocol:
                         // Only the first byte of the payload is read; an empty payload makes the
                         // index throw.
                         this.Capabilities["protocol"] = this.GetProtocol(item.Data[0]);

@@ -188,15 +188,15 @@ namespace CyvaVan.DeviceCache.Items.Devices
 			{
 				case SensorType.Fan:
 				{
-					// Fan external temperatures go to the Temperature3 slot, while LED ones go to
-					// Temperature2.
-					var token = CoolitPathTokenParser.Instance.CreateToken( new Enum[] { ExternalTemperatureSetting.Temperature3 } );
+					// Fan external temperatures go to the fan slot, while LED ones go to the LED
+					// slot.
+					var token = CoolitPathTokenParser.Instance.CreateToken( new Enum[] { ExternalTemperatureSetting.Fan } );
 					return GetExternalTemperatureCommunicationData( sensor, settings, token );
 				}
 
 				case SensorType.Led:
 				{
-					var token = CoolitPathTokenParser.Instance.CreateToken( new Enum[] { ExternalTemperatureSetting.Temperature2 } );
+					var token = CoolitPathTokenParser.Instance.CreateToken( new Enum[] { ExternalTemperatureSetting.Led } );
 					return GetExternalTemperatureCommunicationData( sensor, settings, token );
 				}
 

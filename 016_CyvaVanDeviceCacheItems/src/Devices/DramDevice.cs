@@ -259,9 +259,9 @@ namespace CyvaVan.DeviceCache.Items.Devices
         protected internal override DeviceCommunicationData ProcessExternalTemperatureForSensor(
             BaseSensor sensor, ITemperatureBasedSettings settings)
         {
-            // External temperature always goes to the single-channel token.
+            // External temperature always goes to the LED token.
             return GetExternalTemperatureCommunicationData(sensor, settings,
-                DramPathTokenParser.Instance.CreateToken(ExternalTemperatureSetting.SingleChannel));
+                DramPathTokenParser.Instance.CreateToken(ExternalTemperatureSetting.Led));
         }
 
         protected override void OnFirmwareUpdate(string path)

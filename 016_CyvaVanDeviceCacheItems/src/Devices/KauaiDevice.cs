@@ -48,12 +48,12 @@ namespace CyvaVan.DeviceCache.Items.Devices
                     case ProDeviceSensorType.BootloaderVersion:
                         BootloaderVersion = ByteDataDeserializer.ConvertStringFromBytes(communicationData.Data);
                         break;
-                    case ProDeviceSensorType.Capabilities:
-                        // Capabilities, State and Model each read only the first data byte, so an
+                    case ProDeviceSensorType.Protocol:
+                        // Protocol, ConnectionState and Model each read only the first data byte, so an
                         // empty payload for these tokens throws.
                         Capabilities["protocol"] = GetProtocol(communicationData.Data[0]);
                         break;
-                    case ProDeviceSensorType.State:
+                    case ProDeviceSensorType.ConnectionState:
                         State = (BaseDeviceConnectionState)communicationData.Data[0];
                         break;
                     case ProDeviceSensorType.Model:
@@ -88,10 +88,10 @@ namespace CyvaVan.DeviceCache.Items.Devices
         {
             switch (model)
             {
-                // Models Two and Three get their own PIDs; every other model value, including
+                // The two Vengeance PC models get their own PIDs; every other model value, including
                 // unknown ones, maps to 0x210000.
-                case KauaiModel.Two: return 0x210001;
-                case KauaiModel.Three: return 0x210002;
+                case KauaiModel.VengeancePCPennywise: return 0x210001;
+                case KauaiModel.VengeancePCBradbury: return 0x210002;
             }
 
             return 0x210000;

@@ -39,26 +39,21 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
                 switch (sensorType)
                 {
-                    case ProDeviceSensorType.Autodetect:
-                        // Autodetect tokens carry no cached value and are skipped; the outcome
-                        // arrives later as a LedAmount report.
-                        continue;
-
                     case ProDeviceSensorType.FirmwareVersion:
                         FirmwareVersion = ByteDataDeserializer.ConvertStringFromBytes(communicationData.Data);
                         break;
                     case ProDeviceSensorType.BootloaderVersion:
                         BootloaderVersion = ByteDataDeserializer.ConvertStringFromBytes(communicationData.Data);
                         break;
-                    case ProDeviceSensorType.Capabilities:
+                    case ProDeviceSensorType.Protocol:
                         Capabilities["protocol"] = GetProtocol(communicationData.Data[0]);
                         break;
-                    case ProDeviceSensorType.State:
+                    case ProDeviceSensorType.ConnectionState:
                         State = (BaseDeviceConnectionState)communicationData.Data[0];
                         break;
-                    // A LedAmount report ends autodetection: its first byte is the detected LED
+                    // An AutodetectResult report ends autodetection: its first byte is the detected LED
                     // count, which is raised with this device's Id. An empty payload throws here.
-                    case ProDeviceSensorType.LedAmount:
+                    case ProDeviceSensorType.AutodetectResult:
                         GlobalLocator.DeviceCache.RaiseAutodetectCompleted(new AutodetectResultInfo(Id, communicationData.Data[0]));
                         break;
                 }
@@ -85,7 +80,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
         public void Autodetect()
         {
             // The command is only sent from here; the detected count comes back later through
-            // ProcessData as a LedAmount report.
+            // ProcessData as an AutodetectResult report.
             SendCommunicationData(HandleAutodetect());
         }
 

@@ -46,10 +46,10 @@ namespace CyvaVan.DeviceCache.Items.Devices
                 switch (proDeviceSensorType)
                 {
                     // Firmware
-                    case ProDeviceSensorType.Firmware:
+                    case ProDeviceSensorType.FirmwareVersion:
                         FirmwareVersion = ByteDataDeserializer.ConvertStringFromBytes(communicationData.Data);
                         break;
-                    case ProDeviceSensorType.Bootloader:
+                    case ProDeviceSensorType.BootloaderVersion:
                         BootloaderVersion = ByteDataDeserializer.ConvertStringFromBytes(communicationData.Data);
                         break;
                     case ProDeviceSensorType.Protocol:
@@ -57,7 +57,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
                         // IndexOutOfRangeException. The same applies to State below.
                         Capabilities["protocol"] = GetProtocol(communicationData.Data[0]);
                         break;
-                    case ProDeviceSensorType.State:
+                    case ProDeviceSensorType.ConnectionState:
                         // The raw byte is cast straight to the enum, so an unknown byte value is
                         // stored as an undefined enum value without error.
                         State = (Settings.Device.Enums.BaseDeviceConnectionState)communicationData.Data[0];

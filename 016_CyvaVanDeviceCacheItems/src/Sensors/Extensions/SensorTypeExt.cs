@@ -12,11 +12,11 @@ namespace CyvaVan.DeviceCache.Items.Sensors.Extensions
         {
             switch (barbudaVoltage)
             {
-                case ProDeviceVoltageIndexType.V_3V3:
+                case ProDeviceVoltageIndexType.Voltage3V:
                     return SensorType.Voltage3V;
-                case ProDeviceVoltageIndexType.V_5V:
+                case ProDeviceVoltageIndexType.Voltage5V:
                     return SensorType.Voltage5V;
-                case ProDeviceVoltageIndexType.V_12V:
+                case ProDeviceVoltageIndexType.Voltage12V:
                     return SensorType.Voltage12V;
             }
 
