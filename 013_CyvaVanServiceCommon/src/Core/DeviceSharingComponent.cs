@@ -25,7 +25,7 @@ namespace CyvaVan.Service.Common.Core
             var data = sharedId.Select(id =>
                 new DeviceCommunicationData(
                     new DeviceInstance("cue-device", "1b1c", id.Key),
-                    parser.CreateToken(DeviceAliveStatus.ServicePc),
+                    parser.CreateToken(DeviceAliveStatus.Alive),
                     id.Value != null ? ByteDataSerializer.ConvertToBytes(id.Value) : new byte[0])).ToArray();
 
             visitor.Visit(data);

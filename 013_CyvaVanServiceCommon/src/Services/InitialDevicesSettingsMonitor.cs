@@ -107,7 +107,7 @@ namespace CyvaVan.Service.Common.Services
 
             // Only the power-controller page carries the model string. Other tokens return without
             // marking the device, so its later data is still handled.
-            if (tokenParser.GetEnumValue<FlextronicsSensorType>(data.DevicePathToken) != FlextronicsSensorType.DevicePowerControllerPage)
+            if (tokenParser.GetEnumValue<FlextronicsSensorType>(data.DevicePathToken) != FlextronicsSensorType.DeviceModel)
                 return;
 
             string deviceModel = ByteDataDeserializer.ConvertStringFromBytes(data.Data);
@@ -127,14 +127,14 @@ namespace CyvaVan.Service.Common.Services
                 {
                     DeviceCommunicationData requestNoOCP = deviceDataFactory.CreateData(
                         ocpSettings.EnableOCP,
-                        FlextronicsControllerType.OCPEnable, output);
+                        FlextronicsControllerType.Output12VOverCurrentPotectionEnabled, output);
                     devicesMonitor.OnControllerData(requestNoOCP);
                 }
                 else
                 {
                     DeviceCommunicationData requestOCPValue = deviceDataFactory.CreateData(
                         ocpSettings.FaultLimit,
-                        FlextronicsControllerType.OCPCurrent, output);
+                        FlextronicsControllerType.Output12VOverCurrentLimit, output);
                     devicesMonitor.OnControllerData(requestOCPValue);
                 }
             }
@@ -158,7 +158,7 @@ namespace CyvaVan.Service.Common.Services
             PSUOCPSettings ocpSettings = ReadPSUOCPSettings(data.DeviceInfo, 0);
             // The enable flag is always sent, whatever its value, and only index 0 is read for
             // this PSU.
-            DeviceCommunicationData requestOCP = deviceDataFactory.CreateData(ocpSettings.EnableOCP, PowerSupplyUnitControllerType.OCPEnable);
+            DeviceCommunicationData requestOCP = deviceDataFactory.CreateData(ocpSettings.EnableOCP, PowerSupplyUnitControllerType.OCPMode);
             devicesMonitor.OnControllerData(requestOCP);
 
             // Handle Fan.
@@ -181,12 +181,12 @@ namespace CyvaVan.Service.Common.Services
             devicesMonitor.OnControllerData(ledRequest);
 
             // Handle Fan.
-            ConfigurableFanSetting fanSetting = ReadConfigurableFanSettings(device, "Fan", FanPumpType.RegularFan);
+            ConfigurableFanSetting fanSetting = ReadConfigurableFanSettings(device, "Fan", FanPumpType.AsetekFan);
             var fanRequest = AsetekCommunicationDataHelper.CreateFanCommunicationDataFromSettings(fanSetting);
             devicesMonitor.OnControllerData(fanRequest);
 
             // Handle Pump.
-            ConfigurableFanSetting pumpSetting = ReadConfigurableFanSettings(device, "Pump", FanPumpType.Pump);
+            ConfigurableFanSetting pumpSetting = ReadConfigurableFanSettings(device, "Pump", FanPumpType.AsetekPump);
             var pumpRequest = AsetekCommunicationDataHelper.CreatePumpCommunicationDataFromSettings(pumpSetting);
             devicesMonitor.OnControllerData(pumpRequest);
 
@@ -211,13 +211,13 @@ namespace CyvaVan.Service.Common.Services
             for (byte fanIndex = 0; fanIndex < fanCount; fanIndex++)
             {
                 string fanName = string.Format("{0} #{1}", "Fan", fanIndex + 1);
-                ConfigurableFanSetting fanSetting = ReadConfigurableFanSettings(device, fanName, FanPumpType.RegularFan);
+                ConfigurableFanSetting fanSetting = ReadConfigurableFanSettings(device, fanName, FanPumpType.AsetekFan);
                 var fanRequest = AsetekProCommunicationDataHelper.CreateFanCommunicationDataFromSettings(fanSetting, fanIndex);
                 devicesMonitor.OnControllerData(fanRequest);
             }
 
             // Handle Pump.
-            ConfigurableFanSetting pumpSetting = ReadConfigurableFanSettings(device, "Pump", FanPumpType.Pump);
+            ConfigurableFanSetting pumpSetting = ReadConfigurableFanSettings(device, "Pump", FanPumpType.AsetekProPump);
             var pumpRequest = AsetekProCommunicationDataHelper.CreatePumpCommunicationDataFromSettings(pumpSetting);
             devicesMonitor.OnControllerData(pumpRequest);
 
@@ -233,7 +233,7 @@ namespace CyvaVan.Service.Common.Services
         {
             DeviceInstance deviceInstance = data.DeviceInfo;
 
-            foreach (var ledsSensor in CreateInstances(CoolitSensorType.RGBDevice, deviceInstance))
+            foreach (var ledsSensor in CreateInstances(CoolitSensorType.Led, deviceInstance))
             {
                 // When nothing is saved for a sensor, the LED defaults for that sensor are sent,
                 // so every RGB address gets a command.
@@ -373,11 +373,11 @@ namespace CyvaVan.Service.Common.Services
             }
 
             var dramLedType = DramPathTokenParser.Instance.GetEnumValue<DramLedType>(data.DevicePathToken);
-            if (dramLedType == DramLedType.RGB)
+            if (dramLedType == DramLedType.Rgb)
             {
                 HandleDramLedRgbData(sensor, data);
             }
-            else if (dramLedType == DramLedType.Single)
+            else if (dramLedType == DramLedType.SingleColor)
             {
                 HandleDramLedSingleData(sensor, data);
             }
@@ -419,7 +419,7 @@ namespace CyvaVan.Service.Common.Services
         {
             DeviceInstance device = data.DeviceInfo;
             DramLedRgbSyncSetSettings ledSettings = settingsSource.GetDramLedRgbSyncSetSettings(sensor);
-            DeviceCommunicationData deviceCommunicationData = DramCommunicationDataHelper.CreateLedCommunicationDataFromSettings((DramBaseLedSyncSetSettings)ledSettings, data.DeviceInfo, DramLedType.RGB);
+            DeviceCommunicationData deviceCommunicationData = DramCommunicationDataHelper.CreateLedCommunicationDataFromSettings((DramBaseLedSyncSetSettings)ledSettings, data.DeviceInfo, DramLedType.Rgb);
             devicesMonitor.OnControllerData(deviceCommunicationData);
 
             // From offset 28 on, each byte of the built RGB request holds a zero-based DIMM index
@@ -435,7 +435,7 @@ namespace CyvaVan.Service.Common.Services
         {
             DeviceInstance device = data.DeviceInfo;
             DramLedSyncSetSettings ledSettings = settingsSource.GetDramLedSyncSetSettings(sensor);
-            DeviceCommunicationData deviceCommunicationData = DramCommunicationDataHelper.CreateLedCommunicationDataFromSettings((DramBaseLedSyncSetSettings)ledSettings, data.DeviceInfo, DramLedType.Single);
+            DeviceCommunicationData deviceCommunicationData = DramCommunicationDataHelper.CreateLedCommunicationDataFromSettings((DramBaseLedSyncSetSettings)ledSettings, data.DeviceInfo, DramLedType.SingleColor);
             devicesMonitor.OnControllerData(deviceCommunicationData);
 
             // The single-colour request lists its covered DIMM indices from offset 7 on. They are
@@ -569,14 +569,14 @@ namespace CyvaVan.Service.Common.Services
             for (byte fanChannel = 0, count = 2; fanChannel < count; fanChannel++)
             {
                 string fanName = string.Format("{0} #{1}", "Fan", fanChannel + 1);
-                ConfigurableFanSetting fanSetting = ReadConfigurableFanSettings(device, fanName, FanPumpType.PlatinumFan);
+                ConfigurableFanSetting fanSetting = ReadConfigurableFanSettings(device, fanName, FanPumpType.PlatinumDeviceFan);
                 // Reset is not required.
                 var fanRequest = PlatinumCoolerCommunicationDataHelper.CreateFanCommunicationDataFromSettings(fanSetting, fanChannel, false);
                 devicesMonitor.OnControllerData(fanRequest);
             }
 
             // Handle Pump.
-            ConfigurableFanSetting pumpSetting = ReadConfigurableFanSettings(device, "Pump", FanPumpType.LiquidPump);
+            ConfigurableFanSetting pumpSetting = ReadConfigurableFanSettings(device, "Pump", FanPumpType.PlatinumDevicePump);
             var pumpRequest = PlatinumCoolerCommunicationDataHelper.CreatePumpCommunicationDataFromSettings(pumpSetting);
             devicesMonitor.OnControllerData(pumpRequest);
 

@@ -78,11 +78,11 @@ namespace CyvaVan.Service.Common.Services
             DeviceCommunicationData dataLed = AsetekCommunicationDataHelper.CreateInitialCommunicationDataFromSettings(liquidSettings);
             this.devicesMonitor.OnControllerData(dataLed);
 
-            ConfigurableFanSetting settingsFan = this.ReadConfigurableFanSettings(device, "Fan", CyvaVan.Common.Shared.Utils.FanPumpType.Fan);
+            ConfigurableFanSetting settingsFan = this.ReadConfigurableFanSettings(device, "Fan", CyvaVan.Common.Shared.Utils.FanPumpType.AsetekFan);
             DeviceCommunicationData dataFan = AsetekCommunicationDataHelper.CreateFanCommunicationDataFromSettings(settingsFan);
             this.devicesMonitor.OnControllerData(dataFan);
 
-            ConfigurableFanSetting settingsPump = this.ReadConfigurableFanSettings(device, "Pump", CyvaVan.Common.Shared.Utils.FanPumpType.Pump);
+            ConfigurableFanSetting settingsPump = this.ReadConfigurableFanSettings(device, "Pump", CyvaVan.Common.Shared.Utils.FanPumpType.AsetekPump);
             DeviceCommunicationData dataPump = AsetekCommunicationDataHelper.CreatePumpCommunicationDataFromSettings(settingsPump);
             this.devicesMonitor.OnControllerData(dataPump);
 

@@ -65,18 +65,18 @@ namespace CyvaVan.Service.Common.Services
 
         public SensorValueProvider(IGroupsService groupsService)
         {
-            this.flextonicsSupportedMap = this.CreateSupportedSensorsMap(FlextronicsSensorType.Temperature, FlextronicsSensorType.Fan, null).AsReadOnly();
-            this.psuSupportedMap = this.CreateSupportedSensorsMap(PowerSupplyUnitSensorType.Temperature, PowerSupplyUnitSensorType.Fan, null).AsReadOnly();
-            this.cpuIdSupportedMap = this.CreateSupportedSensorsMap(CpuIdDeviceSensorType.Temperature, CpuIdDeviceSensorType.Fan, null).AsReadOnly();
-            this.asetekCoolerIdSupportedMap = this.CreateSupportedSensorsMap(AsetekCoolerSensorType.Temperature, AsetekCoolerSensorType.Fan, AsetekCoolerSensorType.Pump).AsReadOnly();
-            this.asetekCoolerProIdSupportedMap = this.CreateSupportedSensorsMap(AsetekCoolerProSensorType.Temperature, AsetekCoolerProSensorType.Fan, AsetekCoolerProSensorType.Pump).AsReadOnly();
-            this.coolitCoolerIdSupportedMap = this.CreateSupportedSensorsMap(CoolitSensorType.Temperature, CoolitSensorType.Fan, CoolitSensorType.Pump).AsReadOnly();
+            this.flextonicsSupportedMap = this.CreateSupportedSensorsMap<FlextronicsSensorType>(FlextronicsSensorType.Temperature, FlextronicsSensorType.FanSpeed, null).AsReadOnly();
+            this.psuSupportedMap = this.CreateSupportedSensorsMap<PowerSupplyUnitSensorType>(PowerSupplyUnitSensorType.Temperature, PowerSupplyUnitSensorType.FanSpeed, null).AsReadOnly();
+            this.cpuIdSupportedMap = this.CreateSupportedSensorsMap<CpuIdDeviceSensorType>(CpuIdDeviceSensorType.Temperature, CpuIdDeviceSensorType.Fan, null).AsReadOnly();
+            this.asetekCoolerIdSupportedMap = this.CreateSupportedSensorsMap<AsetekCoolerSensorType>(AsetekCoolerSensorType.Temperature, AsetekCoolerSensorType.FanRpm, AsetekCoolerSensorType.PumpRpm).AsReadOnly();
+            this.asetekCoolerProIdSupportedMap = this.CreateSupportedSensorsMap<AsetekCoolerProSensorType>(AsetekCoolerProSensorType.Temperature, AsetekCoolerProSensorType.FanRpm, AsetekCoolerProSensorType.PumpRpm).AsReadOnly();
+            this.coolitCoolerIdSupportedMap = this.CreateSupportedSensorsMap<CoolitSensorType>(CoolitSensorType.Temperature, CoolitSensorType.FanRpm, CoolitSensorType.PumpRpm).AsReadOnly();
             // Ixsavo PSU data only publishes fan readings.
-            this.ixsavoPsuSupportedMap = this.CreateSupportedSensorsMap(null, IxsavoPsuSensorType.Fan, null).AsReadOnly();
-            this.proDeviceIdSupportedMap = this.CreateSupportedSensorsMap(ProDeviceSensorType.Temperature, ProDeviceSensorType.Fan, null).AsReadOnly();
+            this.ixsavoPsuSupportedMap = this.CreateSupportedSensorsMap<IxsavoPsuSensorType>(null, IxsavoPsuSensorType.FanRpm, null).AsReadOnly();
+            this.proDeviceIdSupportedMap = this.CreateSupportedSensorsMap<ProDeviceSensorType>(ProDeviceSensorType.Temperature, ProDeviceSensorType.FanSpeed, null).AsReadOnly();
             // DRAM only publishes temperatures.
-            this.dramSupportedMap = this.CreateSupportedSensorsMap(DramSensorType.Temperature, null, null).AsReadOnly();
-            this.displayAdapterSupportedMap = this.CreateSupportedSensorsMap(CpuIdDeviceSensorType.Temperature, CpuIdDeviceSensorType.Fan, null).AsReadOnly();
+            this.dramSupportedMap = this.CreateSupportedSensorsMap<DramSensorType>(DramSensorType.Temperature, null, null).AsReadOnly();
+            this.displayAdapterSupportedMap = this.CreateSupportedSensorsMap<CpuIdDeviceSensorType>(CpuIdDeviceSensorType.Temperature, CpuIdDeviceSensorType.Fan, null).AsReadOnly();
 
             this.groups = groupsService;
             // The settings are taken from the groups service once, when the provider is built.
@@ -143,7 +143,7 @@ namespace CyvaVan.Service.Common.Services
             // Path tokens of any other sensor type match no case and are ignored.
             switch (sensorType)
             {
-                case AsetekCoolerProSensorType.Fan:
+                case AsetekCoolerProSensorType.FanRpm:
 
                     // The fan number is only read for Fan tokens; temperature and pump sensors
                     // keep the default name from the type map.
@@ -170,7 +170,7 @@ namespace CyvaVan.Service.Common.Services
 
                     break;
 
-                case AsetekCoolerProSensorType.Pump:
+                case AsetekCoolerProSensorType.PumpRpm:
 
                     this.DoHandleData(
                         data,
@@ -241,7 +241,7 @@ namespace CyvaVan.Service.Common.Services
             var voltageIndex = ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceVoltageIndexType>(data.DevicePathToken);
             // Passing the LED strip placeholder with index 0 makes the name depend only on the
             // sensor type and its fan, temperature or voltage index.
-            var name = CyvaVan.Common.DevicesDefinitions.ProDevices.ProDeviceUtils.GetSensorName(sensorType, fanIndex, tempIndex, voltageIndex, ProDeviceLedStripIndexType.DummyNone, 0x00);
+            var name = CyvaVan.Common.DevicesDefinitions.ProDevices.ProDeviceUtils.GetSensorName(sensorType, fanIndex, tempIndex, voltageIndex, ProDeviceLedStripIndexType.Index0, 0x00);
 
             this.DoHandleData(
                 data,

@@ -84,21 +84,21 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
                 switch (tokenItem)
                 {
-                    case AsetekCoolerSensorType.TemperatureSensorValue:
+                    case AsetekCoolerSensorType.Temperature:
                         {
                             // Temperature arrives as a 4-byte float read at offset 0 in machine
                             // byte order.
                             ProcessSensor(SensorType.Temperature, 0, BitConverter.ToSingle(dataItem.Data, 0));
                             break;
                         }
-                    case AsetekCoolerSensorType.FanSpeedSensorValue:
+                    case AsetekCoolerSensorType.FanRpm:
                         {
                             // Fan and pump speeds arrive as 2-byte unsigned values and are widened
                             // to float for the sensor.
                             ProcessSensor<float>(SensorType.Fan, 0, BitConverter.ToUInt16(dataItem.Data, 0));
                             break;
                         }
-                    case AsetekCoolerSensorType.PumpSenorValue:
+                    case AsetekCoolerSensorType.PumpRpm:
                         {
                             ProcessSensor<float>(SensorType.Pump, 0, BitConverter.ToUInt16(dataItem.Data, 0));
                             break;
@@ -116,7 +116,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
                             break;
                         }
-                    case AsetekCoolerSensorType.RgbColor:
+                    case AsetekCoolerSensorType.LedColor:
                         {
                             // Needs at least three bytes, read in red, green, blue order.
                             ProcessSensor(SensorType.Led, 0, CyvaVan.Common.Shared.Settings.RgbColor.ConvertToStringFormat(dataItem.Data[0], dataItem.Data[1], dataItem.Data[2]));
@@ -210,7 +210,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
         private DeviceCommunicationData HandleSaveSettings()
         {
-            var dataItem = new DeviceCommunicationData(GetDeviceInstance(), AsetekCoolerPathTokenParser.Instance.CreateToken(AsetekCoolerControllerType.SaveToEEPROM), new byte[] { });
+            var dataItem = new DeviceCommunicationData(GetDeviceInstance(), AsetekCoolerPathTokenParser.Instance.CreateToken(AsetekCoolerControllerType.StoreSettings), new byte[] { });
 
             return dataItem;
         }
@@ -247,7 +247,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
             data[15] = warningIsChanging ? (byte)1 : (byte)0;
            
             // Every LED setting change yields exactly one CustomRgb command.
-            yield return new DeviceCommunicationData(GetDeviceInstance(), AsetekCoolerPathTokenParser.Instance.CreateToken(AsetekCoolerControllerType.CustomRgb), data);
+            yield return new DeviceCommunicationData(GetDeviceInstance(), AsetekCoolerPathTokenParser.Instance.CreateToken(AsetekCoolerControllerType.Led), data);
             yield break;
         }
 
@@ -259,7 +259,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
             // The payload is only the serialized mode; no other pump values are sent.
             var data = ByteDataSerializer.ConvertToBytes(mode);
 
-            yield return new DeviceCommunicationData(GetDeviceInstance(), AsetekCoolerPathTokenParser.Instance.CreateToken(AsetekCoolerControllerType.CustomPump), data);
+            yield return new DeviceCommunicationData(GetDeviceInstance(), AsetekCoolerPathTokenParser.Instance.CreateToken(AsetekCoolerControllerType.PumpMode), data);
             yield break;
         }
 
@@ -287,7 +287,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
                 data = data.Concat(ByteDataSerializer.ConvertToBytes(settings.Percents)).ToArray();
             }
 
-            yield return new DeviceCommunicationData(GetDeviceInstance(), AsetekCoolerPathTokenParser.Instance.CreateToken(AsetekCoolerControllerType.CustomFan), data.ToArray());
+            yield return new DeviceCommunicationData(GetDeviceInstance(), AsetekCoolerPathTokenParser.Instance.CreateToken(AsetekCoolerControllerType.FanMode), data.ToArray());
             yield break;
         }
         #endregion

@@ -95,33 +95,33 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
                 switch (sensorType)
                 {
-                    case AsetekCoolerProSensorType.TemperatureSensor:
+                    case AsetekCoolerProSensorType.Temperature:
                         // Temperature arrives as a 4-byte float read from the start of the
                         // payload.
                         this.ProcessSensor(SensorType.Temperature, 0, BitConverter.ToSingle(deviceCommunicationData.Data, 0));
                         break;
-                    case AsetekCoolerProSensorType.FanSensor:
+                    case AsetekCoolerProSensorType.FanRpm:
                         var fanNumber = AsetekCoolerProPathTokenParser.Instance.GetEnumValue<AsetekCoolerProFanNumber>(deviceCommunicationData.DevicePathToken);
                         // Fan speed is an unsigned 16-bit value, and the fan index comes from the
                         // same path token.
                         this.ProcessSensor<float>(SensorType.Fan, (int)fanNumber, BitConverter.ToUInt16(deviceCommunicationData.Data, 0));
                         break;
-                    case AsetekCoolerProSensorType.PumpSensor:
+                    case AsetekCoolerProSensorType.PumpRpm:
                         this.ProcessSensor<float>(SensorType.Pump, 0, BitConverter.ToUInt16(deviceCommunicationData.Data, 0));
                         break;
                     case AsetekCoolerProSensorType.DeviceName:
                         this.DeviceName = ByteDataDeserializer.ConvertStringFromBytes(deviceCommunicationData.Data);
                         break;
-                    case AsetekCoolerProSensorType.FirmwareRevisionNumber:
+                    case AsetekCoolerProSensorType.FirmwareVersion:
                         // Joins each payload byte as a decimal number, so bytes 1, 2, 3 become
                         // "1.2.3".
                         this.FirmwareVersion = string.Join(".", deviceCommunicationData.Data);
                         break;
-                    case AsetekCoolerProSensorType.DirectLight:
+                    case AsetekCoolerProSensorType.LedColor:
                         // Needs at least three payload bytes, read as red, green and blue.
                         this.ProcessSensor(SensorType.Led, 0, RgbColor.ConvertToStringFormat(deviceCommunicationData.Data[0], deviceCommunicationData.Data[1], deviceCommunicationData.Data[2]));
                         break;
-                    case AsetekCoolerProSensorType.FirmwareUpdateStatus:
+                    case AsetekCoolerProSensorType.FirmwarePercentage:
                         var progress = deviceCommunicationData.Data[0];
                         // A progress value of exactly 100 means completion; any other value is
                         // reported as ongoing progress.
@@ -135,7 +135,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
                         }
 
                         break;
-                    case AsetekCoolerProSensorType.FirmwareUpdateError:
+                    case AsetekCoolerProSensorType.FirmwareError:
                         GlobalLocator.DeviceCache.FirmwareUpdateError(this, "Update error");
                         break;
                 }
@@ -211,7 +211,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
         private DeviceCommunicationData HandleSaveSettings()
         {
-            return new DeviceCommunicationData(this.GetDeviceInstance(), AsetekCoolerProPathTokenParser.Instance.CreateToken(AsetekCoolerProCommandType.Save), new byte[0]);
+            return new DeviceCommunicationData(this.GetDeviceInstance(), AsetekCoolerProPathTokenParser.Instance.CreateToken(AsetekCoolerProCommandType.StoreInEEPROM), new byte[0]);
         }
 
         private IEnumerable<DeviceCommunicationData> HandlePump(SensorSettingPair setting)
@@ -276,7 +276,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
             data[8] = color.Red;
             data[9] = color.Green;
             data[10] = color.Blue;
-            return new DeviceCommunicationData(this.GetDeviceInstance(), AsetekCoolerProPathTokenParser.Instance.CreateToken(AsetekCoolerProCommandType.DirectLightColor),
+            return new DeviceCommunicationData(this.GetDeviceInstance(), AsetekCoolerProPathTokenParser.Instance.CreateToken(AsetekCoolerProCommandType.DirectLight),
                 data);
         }
 
@@ -284,7 +284,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
         {
             // The firmware file path is sent as the payload, and the path string is serialized
             // into bytes.
-            return new DeviceCommunicationData(this.GetDeviceInstance(), AsetekCoolerProPathTokenParser.Instance.CreateToken(AsetekCoolerProCommandType.FirmwareUpdate), ByteDataSerializer.ConvertToBytes(path));
+            return new DeviceCommunicationData(this.GetDeviceInstance(), AsetekCoolerProPathTokenParser.Instance.CreateToken(AsetekCoolerProCommandType.UpdateFirmware), ByteDataSerializer.ConvertToBytes(path));
         }
     }
 }

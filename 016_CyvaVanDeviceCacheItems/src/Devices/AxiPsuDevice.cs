@@ -68,14 +68,14 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
                 switch (sensorType)
                 {
-                    case FlextronicsSensorType.DevModel:
+                    case FlextronicsSensorType.DeviceModel:
                         DeviceName = ByteDataDeserializer.ConvertStringFromBytes(response.Data);
                         // The capability value packs the base product id with a per-model number:
                         // for Pid 5 and "AX860i" it is 5 * 256 + 3 = 1283. An unlisted model name
                         // adds 0.
                         Capabilities["cue-pid"] = Pid * 256 + GetModel(DeviceName);
                         break;
-                    case FlextronicsSensorType.SensorTemperature:
+                    case FlextronicsSensorType.Temperature:
                         ProcessSensor<float>(SensorType.Temperature, 0, (float)ByteDataDeserializer.ConvertDoubleFromBytes(response.Data));
                         break;
                     case FlextronicsSensorType.VoltageIn:
@@ -84,46 +84,46 @@ namespace CyvaVan.DeviceCache.Items.Devices
                     case FlextronicsSensorType.PowerIn:
                         ProcessSensor<float>(SensorType.PowerIn, 0, (float)ByteDataDeserializer.ConvertDoubleFromBytes(response.Data));
                         break;
-                    case FlextronicsSensorType.IoutUv:
+                    case FlextronicsSensorType.CurrentOut:
                         switch (pageType)
                         {
-                            case FlextronicsPageType.OUT_12V:
+                            case FlextronicsPageType.Plus12V:
                                 ProcessSensor<float>(SensorType.Current12V, 0, (float)ByteDataDeserializer.ConvertDoubleFromBytes(response.Data));
                                 break;
-                            case FlextronicsPageType.OUT_5V:
+                            case FlextronicsPageType.Plus5V:
                                 ProcessSensor<float>(SensorType.Current5V, 0, (float)ByteDataDeserializer.ConvertDoubleFromBytes(response.Data));
                                 break;
-                            case FlextronicsPageType.OUT_33V:
+                            case FlextronicsPageType.Plus3Dot3V:
                                 ProcessSensor<float>(SensorType.Current3V, 0, (float)ByteDataDeserializer.ConvertDoubleFromBytes(response.Data));
                                 break;
                         }
 
                         break;
-                    case FlextronicsSensorType.VoutUv:
+                    case FlextronicsSensorType.VoltageOut:
                         switch (pageType)
                         {
-                            case FlextronicsPageType.OUT_12V:
+                            case FlextronicsPageType.Plus12V:
                                 ProcessSensor<float>(SensorType.Voltage12V, 0, (float)ByteDataDeserializer.ConvertDoubleFromBytes(response.Data));
                                 break;
-                            case FlextronicsPageType.OUT_5V:
+                            case FlextronicsPageType.Plus5V:
                                 ProcessSensor<float>(SensorType.Voltage5V, 0, (float)ByteDataDeserializer.ConvertDoubleFromBytes(response.Data));
                                 break;
-                            case FlextronicsPageType.OUT_33V:
+                            case FlextronicsPageType.Plus3Dot3V:
                                 ProcessSensor<float>(SensorType.Voltage3V, 0, (float)ByteDataDeserializer.ConvertDoubleFromBytes(response.Data));
                                 break;
                         }
 
                         break;
-                    case FlextronicsSensorType.PoutUv:
+                    case FlextronicsSensorType.PowerOut:
                         switch (pageType)
                         {
-                            case FlextronicsPageType.OUT_12V:
+                            case FlextronicsPageType.Plus12V:
                                 ProcessSensor<float>(SensorType.Power12V, 0, (float)ByteDataDeserializer.ConvertDoubleFromBytes(response.Data));
                                 break;
-                            case FlextronicsPageType.OUT_5V:
+                            case FlextronicsPageType.Plus5V:
                                 ProcessSensor<float>(SensorType.Power5V, 0, (float)ByteDataDeserializer.ConvertDoubleFromBytes(response.Data));
                                 break;
-                            case FlextronicsPageType.OUT_33V:
+                            case FlextronicsPageType.Plus3Dot3V:
                                 ProcessSensor<float>(SensorType.Power3V, 0, (float)ByteDataDeserializer.ConvertDoubleFromBytes(response.Data));
 
                                 // Total output power is the sum of the three rail readings cached
@@ -148,13 +148,13 @@ namespace CyvaVan.DeviceCache.Items.Devices
                     case FlextronicsSensorType.FanSpeed:
                         ProcessSensor<float>(SensorType.Fan, 0, (float)ByteDataDeserializer.ConvertDoubleFromBytes(response.Data));
                         break;
-                    case FlextronicsSensorType.Iout12V:
+                    case FlextronicsSensorType.Current12V:
                         var indexType = FlextronicsPathTokenParser.Instance.GetEnumValue<FlextronicsOutput12VIndexType>(response.DevicePathToken);
-                        if (indexType == FlextronicsOutput12VIndexType.OUT12V_ATX)
+                        if (indexType == FlextronicsOutput12VIndexType.ATX)
                         {
                             ProcessSensor<float>(SensorType.CurrentItemAtx, 0, (float)ByteDataDeserializer.ConvertDoubleFromBytes(response.Data));
                         }
-                        else if (indexType == FlextronicsOutput12VIndexType.OUT12V_SATA)
+                        else if (indexType == FlextronicsOutput12VIndexType.SATA)
                         {
                             ProcessSensor<float>(SensorType.CurrentItemSata, 0, (float)ByteDataDeserializer.ConvertDoubleFromBytes(response.Data));
                         }
@@ -166,7 +166,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
                             ProcessSensor<float>(SensorType.CurrentItem12V, (int)indexType, (float)ByteDataDeserializer.ConvertDoubleFromBytes(response.Data));
                         }
                         break;
-                    case FlextronicsSensorType.Single12VOcpEnabledSupported:
+                    case FlextronicsSensorType.SingleRailCompatible:
                         SingleRailCompatible = ByteDataDeserializer.ConvertBooleanFromBytes(response.Data);
                         break;
                 }
@@ -188,9 +188,9 @@ namespace CyvaVan.DeviceCache.Items.Devices
                 case SensorType.CurrentItem12V:
                     return this.HandleCurrentItem12V(settingPair, (FlextronicsOutput12VIndexType)settingPair.Sensor.Index);
                 case SensorType.CurrentItemAtx:
-                    return this.HandleCurrentItem12V(settingPair, FlextronicsOutput12VIndexType.OUT12V_ATX);
+                    return this.HandleCurrentItem12V(settingPair, FlextronicsOutput12VIndexType.ATX);
                 case SensorType.CurrentItemSata:
-                    return this.HandleCurrentItem12V(settingPair, FlextronicsOutput12VIndexType.OUT12V_SATA);
+                    return this.HandleCurrentItem12V(settingPair, FlextronicsOutput12VIndexType.SATA);
                 case SensorType.Fan:
                     return this.HandleFan(settingPair);
                 case SensorType.Current12V:
@@ -241,7 +241,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
             // enable command below.
             if (axiItemSettings.OverCurrentProtectionEnabled)
             {
-                var currentControl = new DeviceCommunicationData(GetDeviceInstance(), FlextronicsPathTokenParser.Instance.CreateToken(FlextronicsControllerType.AF_ITEM_12V_SET_OCP, indexType), ByteDataSerializer.ConvertToBytes(axiItemSettings.OverCurrentProtectionLimit));
+                var currentControl = new DeviceCommunicationData(GetDeviceInstance(), FlextronicsPathTokenParser.Instance.CreateToken(FlextronicsControllerType.Output12VOverCurrentLimit, indexType), ByteDataSerializer.ConvertToBytes(axiItemSettings.OverCurrentProtectionLimit));
                 yield return currentControl;
             }
 
@@ -250,7 +250,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
             var currentOffControl = new DeviceCommunicationData(
                                         GetDeviceInstance(),
                                         FlextronicsPathTokenParser.Instance.CreateToken(
-                                            FlextronicsControllerType.AF_ITEM_12V_OCP_ENABLED,
+                                            FlextronicsControllerType.Output12VOverCurrentPotectionEnabled,
                                             indexType),
                                         ByteDataSerializer.ConvertToBytes(false));
             yield return currentOffControl;
@@ -265,7 +265,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
                 var railSettings = settings.Settings as PsuCurrentSettings;
                 // The protection mode enum is sent as a single byte, so its values must fit in
                 // 0..255.
-                yield return new DeviceCommunicationData(GetDeviceInstance(), FlextronicsPathTokenParser.Instance.CreateToken(FlextronicsControllerType.AF_SINGLE_12V_OCP_ENABLED), new[] { (byte)railSettings.OverCurrentProtectionMode });
+                yield return new DeviceCommunicationData(GetDeviceInstance(), FlextronicsPathTokenParser.Instance.CreateToken(FlextronicsControllerType.OCPMode), new[] { (byte)railSettings.OverCurrentProtectionMode });
             }
         }
     }

@@ -94,7 +94,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
                         break;
                     }
-                    case PlatinumDeviceSensorType.TemperaturePump:
+                    case PlatinumDeviceSensorType.Temperature:
                     {
                         // The pump index is parsed from the same token and used as the sensor
                         // index. A temperature reading is stored per pump.
@@ -103,7 +103,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
                         break;
                     }
-                    case PlatinumDeviceSensorType.PumpRpm:
+                    case PlatinumDeviceSensorType.PumpSpeed:
                     {
                         PlatinumDevicePumpIndexType pumpIndexType = PlatinumDevicePathTokenParser.Instance.GetEnumValue<PlatinumDevicePumpIndexType>(communicationData.DevicePathToken);
                             // RPM arrives as an unsigned 16-bit value and is widened to float, so
@@ -112,14 +112,14 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
                         break;
                     }
-                    case PlatinumDeviceSensorType.FanRpm:
+                    case PlatinumDeviceSensorType.FanSpeed:
                     {
                         PlatinumDeviceFanIndexType fanIndexType = PlatinumDevicePathTokenParser.Instance.GetEnumValue<PlatinumDeviceFanIndexType>(communicationData.DevicePathToken);
                         ProcessSensor(SensorType.Fan, (int)fanIndexType, (float)ByteDataDeserializer.ConvertUInt16FromBytes(communicationData.Data));
 
                         break;
                     }
-                    case PlatinumDeviceSensorType.LedField:
+                    case PlatinumDeviceSensorType.Led:
                     {
                         // A LED report carries no usable value. It only makes sure LED sensor 0
                         // exists.
@@ -127,13 +127,13 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
                         break;
                     }
-                    case PlatinumDeviceSensorType.FirmwareUpdateError:
+                    case PlatinumDeviceSensorType.FirmwareError:
                     {
                         GlobalLocator.DeviceCache.FirmwareUpdateError(this, "Update error");
 
                         break;
                     }
-                    case PlatinumDeviceSensorType.FirmwareUpdateProgress:
+                    case PlatinumDeviceSensorType.FirmwarePercentage:
                     {
                         // Only the first byte is read, so an empty payload throws here.
                         byte progress = communicationData.Data[0];
@@ -151,7 +151,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
                         break;
                     }
-                    case PlatinumDeviceSensorType.BlockingCall:
+                    case PlatinumDeviceSensorType.NotifyLongRunningTask:
                     {
                         // A nonzero first byte starts a blocking call and zero ends it. Each start
                         // needs a matching end, or the shared counter drifts.
@@ -253,7 +253,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
         protected virtual DeviceCommunicationData HandleFirmwareUpdate(string path)
         {
             return new DeviceCommunicationData(GetDeviceInstance(),
-                                   PlatinumDevicePathTokenParser.Instance.CreateToken(PlatinumDeviceCommandType.UpdateFirmware), ByteDataSerializer.ConvertToBytes(path));
+                                   PlatinumDevicePathTokenParser.Instance.CreateToken(PlatinumDeviceCommandType.PlatinumFirmwaresData), ByteDataSerializer.ConvertToBytes(path));
         }
 
         protected virtual DeviceCommunicationData HandleDirectLight(SensorDirectLightPair settings)
@@ -279,13 +279,13 @@ namespace CyvaVan.DeviceCache.Items.Devices
             }
 
             return new DeviceCommunicationData(GetDeviceInstance(),
-                PlatinumDevicePathTokenParser.Instance.CreateToken(PlatinumDeviceCommandType.Colors), data);
+                PlatinumDevicePathTokenParser.Instance.CreateToken(PlatinumDeviceCommandType.DirectLed), data);
         }
 
         protected virtual DeviceCommunicationData HandleSaveSettings()
         {
             return new DeviceCommunicationData(GetDeviceInstance(),
-                PlatinumDevicePathTokenParser.Instance.CreateToken(PlatinumDeviceCommandType.SaveSettingsToDevice), new byte[] { });
+                PlatinumDevicePathTokenParser.Instance.CreateToken(PlatinumDeviceCommandType.StoreInEEPROM), new byte[] { });
         }
 
         #endregion

@@ -116,27 +116,27 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
       // Every mode except Default hands the fan to the host, so FanModeMax and Percent both send
       // Host before any speed command.
-      var modeType = fanSettings.Mode == PsuFanMode.Default ? PowerSupplyUnitNativeFanModeType.Firmware : PowerSupplyUnitNativeFanModeType.Host;
+      var modeType = fanSettings.Mode == PsuFanMode.Default ? PowerSupplyUnitNativeFanModeType.Normal : PowerSupplyUnitNativeFanModeType.Manual;
 
       yield return factory.CreateData(modeType,
-        PowerSupplyUnitControllerType.Fan);
+        PowerSupplyUnitControllerType.FanMode);
 
       // Only FanModeMax sets the alert flag, and any later fan settings pass clears it. While it
       // is set, CreateExternalTemperatureCommunicationData sends no temperature data.
       AlertState = fanSettings.Mode == PsuFanMode.FanModeMax;
 
       // Default sends only the Firmware mode command, with no speed value.
-      if (fanSettings.Mode == PsuFanMode.Percent)
+      if (fanSettings.Mode == PsuFanMode.Fixed)
       {
         // The percent is cast straight to byte, so it is expected in 0..100; a larger value wraps
         // around instead of being clamped.
         yield return factory.CreateData((byte)fanSettings.Percents,
-          PowerSupplyUnitControllerType.FanSpeed);
+          PowerSupplyUnitControllerType.FanPower);
       }
       else if (fanSettings.Mode == PsuFanMode.FanModeMax)
       {
         yield return factory.CreateData((byte)100,
-          PowerSupplyUnitControllerType.FanSpeed);
+          PowerSupplyUnitControllerType.FanPower);
       }
     }
 

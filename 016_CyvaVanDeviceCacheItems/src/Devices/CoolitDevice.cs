@@ -47,14 +47,14 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
 				switch ( type )
 				{
-					case CoolitSensorType.Fan:
+					case CoolitSensorType.FanRpm:
 					{
 						// The fan speed is read as an integer and stored as a Single value.
 						ProcessSensor<Single>( SensorType.Fan, ( Int32 )address, ByteDataDeserializer.ConvertIntFromBytes( temp.Data ) );
 						break;
 					}
 
-					case CoolitSensorType.Pump:
+					case CoolitSensorType.PumpRpm:
 					{
 						ProcessSensor<Single>( SensorType.Pump, ( Int32 )address, ByteDataDeserializer.ConvertIntFromBytes( temp.Data ) );
 						break;
@@ -250,7 +250,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 			// The LED payload is 17 bytes: a leading zero, the mode, 12 colour bytes and 3
 			// temperature bytes.
 			IEnumerable<Byte> concatTemp = new Byte[] { alwaysZero }.Concat( data );
-			yield return new DeviceCommunicationData( GetDeviceInstance(), CoolitPathTokenParser.Instance.CreateToken( new[] { ( Enum )( CoolitSensorAddress )setting.Sensor.Index, CoolitControllerType.Color } ), concatTemp.ToArray() );
+			yield return new DeviceCommunicationData( GetDeviceInstance(), CoolitPathTokenParser.Instance.CreateToken( new[] { ( Enum )( CoolitSensorAddress )setting.Sensor.Index, CoolitControllerType.LedMode } ), concatTemp.ToArray() );
 		}
 
 		private IEnumerable<DeviceCommunicationData> HandlePump( SensorSettingPair setting )
@@ -262,7 +262,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
 			Byte alwaysZero = 0;
 
-			DeviceCommunicationData con = new DeviceCommunicationData( GetDeviceInstance(), CoolitPathTokenParser.Instance.CreateToken( new[] { ( Enum )( CoolitSensorAddress )setting.Sensor.Index, CoolitControllerType.Curve } ),
+			DeviceCommunicationData con = new DeviceCommunicationData( GetDeviceInstance(), CoolitPathTokenParser.Instance.CreateToken( new[] { ( Enum )( CoolitSensorAddress )setting.Sensor.Index, CoolitControllerType.FanMode } ),
 				 new Byte[] { alwaysZero }.Concat( ByteDataSerializer.ConvertToBytes( mode ) ).ToArray() );
 			yield return con;
 		}
@@ -276,7 +276,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 			Byte alwaysZero = 0;
 			IEnumerable<Byte> data = new Byte[] { alwaysZero }.Concat( ByteDataSerializer.ConvertToBytes( mode ) );
 
-			CoolitControllerType type = CoolitControllerType.Curve;
+			CoolitControllerType type = CoolitControllerType.FanMode;
 
 			if ( mode == CoolitFanMode.Custom )
 			{
@@ -293,18 +293,18 @@ namespace CyvaVan.DeviceCache.Items.Devices
 			{
 				// The fixed modes replace the whole payload, so it has no leading zero and no mode
 				// byte.
-				type = CoolitControllerType.FixedPwm;
+				type = CoolitControllerType.FanPWM;
 				data = new Byte[] { ( Byte )settings.Percents };
 			}
 			else if ( mode == CoolitFanMode.FixedRpm )
 			{
-				type = CoolitControllerType.FixedRpm;
+				type = CoolitControllerType.FanRPM;
 				data = ByteDataSerializer.ConvertToBytes( settings.Rpm );
 			}
 			else if ( mode == CoolitFanMode.FanModeMax )
 			{
 				// Max mode is sent as a fixed PWM of 100 percent.
-				type = CoolitControllerType.FixedPwm;
+				type = CoolitControllerType.FanPWM;
 				data = new Byte[] { 100 };
 			}
 

@@ -83,7 +83,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
                     case CpuIdDeviceSensorType.Voltage:
                         // Only the exact name "VBat" is filed as battery voltage; every other
                         // voltage is a plain voltage.
-                        ProcessSensor(name == "VBat" ? SensorType.VoltageBattery : SensorType.Voltage, index, ByteDataDeserializer.ConvertFloatFromBytes(item.Data));
+                        ProcessSensor(name == "VBat" ? SensorType.VoltageBat : SensorType.VoltageCore, index, ByteDataDeserializer.ConvertFloatFromBytes(item.Data));
                         break;
                     case CpuIdDeviceSensorType.Fan:
                         ProcessSensor(SensorType.Fan, index, ByteDataDeserializer.ConvertFloatFromBytes(item.Data));
@@ -91,7 +91,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
                     case CpuIdDeviceSensorType.Load:
                         ProcessSensor(SensorType.Load, index, ByteDataDeserializer.ConvertFloatFromBytes(item.Data));
                         break;
-                    case CpuIdDeviceSensorType.Battery:
+                    case CpuIdDeviceSensorType.BatteryCharge:
                         ProcessSensor(SensorType.BatteryCharge, index, ByteDataDeserializer.ConvertFloatFromBytes(item.Data));
                         break;
                     case CpuIdDeviceSensorType.BatteryStatus:

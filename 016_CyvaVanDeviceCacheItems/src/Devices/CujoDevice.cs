@@ -51,40 +51,40 @@ namespace CyvaVan.DeviceCache.Items.Devices
                     case PlatinumDeviceSensorType.FirmwareVersion:
                         this.FirmwareVersion = ByteDataDeserializer.ConvertStringFromBytes(item.Data);
                         break;
-                    case PlatinumDeviceSensorType.DeviceModel:
+                    case PlatinumDeviceSensorType.Model:
                         this.Capabilities["cue-pid"] = this.GetCuePid((CujoModel)item.Data[0]);
                         break;
-                    case PlatinumDeviceSensorType.GpuStatus:
+                    case PlatinumDeviceSensorType.CujoGPUStatus:
                         // Only the first payload byte is read and cast to the status enum; an
                         // empty payload throws.
                         this.ProcessSensor<CujoGPUStatus>(SensorType.CujoGPUStatus, 0, (CujoGPUStatus)item.Data[0]);
                         break;
-                    case PlatinumDeviceSensorType.FanSpeedRpm:
+                    case PlatinumDeviceSensorType.FanSpeed:
                         // The fan index comes from the same path token as the sensor type.
                         PlatinumDeviceFanIndexType fanIndex = PlatinumDevicePathTokenParser.Instance.GetEnumValue<PlatinumDeviceFanIndexType>(item.DevicePathToken);
                         this.ProcessSensor<float>(SensorType.Fan, (int)fanIndex, ByteDataDeserializer.ConvertUInt16FromBytes(item.Data));
                         break;
-                    case PlatinumDeviceSensorType.PumpSpeedRpm:
+                    case PlatinumDeviceSensorType.PumpSpeed:
                         PlatinumDevicePumpIndexType pumpSpeedIndex = PlatinumDevicePathTokenParser.Instance.GetEnumValue<PlatinumDevicePumpIndexType>(item.DevicePathToken);
                         // Pump index 0 maps to the first pump sensor and any other index to the
                         // second, while the raw index is still passed on as the sensor index.
-                        this.ProcessSensor<float>(pumpSpeedIndex == 0 ? SensorType.FanPump1 : SensorType.FanPump2, (int)pumpSpeedIndex, ByteDataDeserializer.ConvertUInt16FromBytes(item.Data));
+                        this.ProcessSensor<float>(pumpSpeedIndex == 0 ? SensorType.CujoCPUPump : SensorType.CujoGPUPump, (int)pumpSpeedIndex, ByteDataDeserializer.ConvertUInt16FromBytes(item.Data));
                         break;
-                    case PlatinumDeviceSensorType.PumpVoltageMillivolts:
+                    case PlatinumDeviceSensorType.PumpPower:
                         PlatinumDevicePumpIndexType pumpVoltageIndex = PlatinumDevicePathTokenParser.Instance.GetEnumValue<PlatinumDevicePumpIndexType>(item.DevicePathToken);
                         // The millivolt reading is decoded as a float and stored without unit
                         // conversion.
                         this.ProcessSensor<float>(pumpVoltageIndex == 0 ? SensorType.FanVoltage1 : SensorType.FanVoltage2, (int)pumpVoltageIndex, ByteDataDeserializer.ConvertFloatFromBytes(item.Data));
                         break;
-                    case PlatinumDeviceSensorType.LightingConfiguration:
+                    case PlatinumDeviceSensorType.Led:
                         // No value is decoded here; the LED sensor is only registered or
                         // refreshed.
                         this.ProcessSensor<string>(SensorType.Led, 0, null);
                         break;
-                    case PlatinumDeviceSensorType.FirmwareUpdateError:                        
+                    case PlatinumDeviceSensorType.FirmwareError:                        
                         GlobalLocator.DeviceCache.FirmwareUpdateError(this, "Update error");
                         break;
-                    case PlatinumDeviceSensorType.FirmwareUpdateProgress:
+                    case PlatinumDeviceSensorType.FirmwarePercentage:
                         byte value = (byte)item.Data[0];
                         // Progress 100 is reported as completion instead of progress, so listeners
                         // never see a 100 percent progress event.
@@ -97,7 +97,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
                             GlobalLocator.DeviceCache.FirmwareUpdateProgress(this, value);
                         }
                         break;
-                    case PlatinumDeviceSensorType.LongRunningTaskInfo:
+                    case PlatinumDeviceSensorType.NotifyLongRunningTask:
                         // A nonzero first byte counts as a task starting and zero as one ending;
                         // the shared counter relies on start and end reports pairing up.
                         GlobalLocator.DeviceCache.LongRunningTaskCount += ((UInt16)item.Data[0] != 0x00 ? 1 : -1);
@@ -173,9 +173,9 @@ namespace CyvaVan.DeviceCache.Items.Devices
             List<int> temperatures = (ledSettings.Temperatures ?? new List<int>()).ToList();
             PlatinumDeviceLedPreferences prefs = new PlatinumDeviceLedPreferences()
             {
-                FanType = PlatinumCoolerFanType.FanTypeQ,
+                FanType = PlatinumCoolerFanType.ML,
                 EffectType = ledSettings.EffectType.ToPlatinumDeviceLedEffectType(),
-                ColorMode = colors.Count > 0 ? PlatinumDeviceLedColorMode.Manual : PlatinumDeviceLedColorMode.LinkDefault,
+                ColorMode = colors.Count > 0 ? PlatinumDeviceLedColorMode.Alternating : PlatinumDeviceLedColorMode.Random,
                 Speed = ledSettings.Speed.ToPlatinumDeviceLedEffectSpeed(),
                 Direction = ledSettings.Direction.ToPlatinumDeviceLedEffectDirection(),
                 Brightness = (byte)ledSettings.Brightness,
@@ -185,7 +185,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
             yield return new DeviceCommunicationData(
                 this.GetDeviceInstance(),
-                PlatinumDevicePathTokenParser.Instance.CreateToken(PlatinumDeviceCommandType.LedConfiguration),
+                PlatinumDevicePathTokenParser.Instance.CreateToken(PlatinumDeviceCommandType.HardwareLed),
                 prefs.ConvertToBytes());
 
             yield break;

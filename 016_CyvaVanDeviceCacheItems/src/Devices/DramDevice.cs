@@ -82,7 +82,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
                             response.Data.ConvertFloatFromBytes());
                         break;
 
-                    case DramSensorType.LedType:
+                    case DramSensorType.Led:
                         // The LED type is read from the path token, not from the payload bytes.
                         LedType = DramPathTokenParser.Instance.GetEnumValue<DramLedType>(response.DevicePathToken);
                         Capabilities[CuePidKey] = GetCuePid(LedType);
@@ -90,17 +90,17 @@ namespace CyvaVan.DeviceCache.Items.Devices
                         ProcessSensor<string>(SensorType.Led, 0, null);
                         break;
 
-                    case DramSensorType.HandshakeState:
+                    case DramSensorType.SlotIndex:
                         // The handshake payload must hold at least two bytes: the slot index
                         // first, then the slot count.
                         Capabilities[SlotIndexKey] = response.Data[0];
                         Capabilities[SlotsCountKey] = response.Data[1];
                         break;
 
-                    case DramSensorType.UpdateError:
+                    case DramSensorType.FirmwareError:
                         GlobalLocator.DeviceCache.FirmwareUpdateError(this, "Update error");
                         break;
-                    case DramSensorType.UpdateProgress:
+                    case DramSensorType.FirmwareProgress:
                         var progress = response.Data[0];
 
                         // A value of 100 is reported only as completion, so the progress callback
@@ -135,7 +135,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
             var ts = GetTimestamp(timestamp);
 
             var data = new DeviceCommunicationData(GetDeviceInstance(), 
-                DramPathTokenParser.Instance.CreateToken(DramControllerType.TimestampSync, LedType), 
+                DramPathTokenParser.Instance.CreateToken(DramControllerType.Sync, LedType), 
                 System.BitConverter.GetBytes(ts));
 
             SendCommunicationData(data);
@@ -151,7 +151,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
             System.Buffer.BlockCopy(ByteDataSerializer.ConvertToBytes(waveIndex), 0, bytes, 8, 4);
 
             var data = new DeviceCommunicationData(GetDeviceInstance(), 
-                DramPathTokenParser.Instance.CreateToken(DramControllerType.Action, LedType),
+                DramPathTokenParser.Instance.CreateToken(DramControllerType.TriggerAction, LedType),
                 bytes);
 
             SendCommunicationData(data);
@@ -172,7 +172,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
             bytes[8] = (byte)columnHeight;
 
             var data = new DeviceCommunicationData(GetDeviceInstance(),
-                DramPathTokenParser.Instance.CreateToken(DramControllerType.Visualizer, LedType),
+                DramPathTokenParser.Instance.CreateToken(DramControllerType.TriggerVisualizer, LedType),
                 bytes);
 
             SendCommunicationData(data);
@@ -206,12 +206,12 @@ namespace CyvaVan.DeviceCache.Items.Devices
                     // LED types not listed here fall through, so the method returns null.
                     switch (LedType)
                     {
-                        case DramLedType.RgbPro2v2:
-                        case DramLedType.RgbPro2:
+                        case DramLedType.RgbProSp:
+                        case DramLedType.RgbPro:
                             return typeof(DramRgbProLedSettings);
                         case DramLedType.Rgb:
                             return typeof(DramRgbLedSettings);
-                        case DramLedType.Single:
+                        case DramLedType.SingleColor:
                             return typeof(DramSingleLedSettings);
                     }
                     break;
@@ -239,14 +239,14 @@ namespace CyvaVan.DeviceCache.Items.Devices
                     // An unlisted LED type falls through to the empty result below.
                     switch (LedType)
                     {
-                        case DramLedType.RgbPro2v2:
-                        case DramLedType.RgbPro2:
+                        case DramLedType.RgbProSp:
+                        case DramLedType.RgbPro:
                             return HandleRgbProLed(settingPair);
 
                         case DramLedType.Rgb:
                             return HandleRgbLed(settingPair);
 
-                        case DramLedType.Single:
+                        case DramLedType.SingleColor:
                             return HandleSingleLed(settingPair);
                     }
                     break;
@@ -318,7 +318,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
             // lighting.
             var settings = new DramRgbProSettings
             {
-                ColorMode = colors.Count > 0 ? DramRgbProColorMode.Static : DramRgbProColorMode.Effect,
+                ColorMode = colors.Count > 0 ? DramRgbProColorMode.Static : DramRgbProColorMode.Random,
                 RandomSeed = ledSettings.RandomSeed,
                 Direction = (DramRgbProDirection)(byte)ledSettings.Direction,
                 EffectType = (DramRgbProEffectType)(byte)ledSettings.EffectType,
@@ -341,7 +341,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
             yield return new DeviceCommunicationData(
                 GetDeviceInstance(), 
-                DramPathTokenParser.Instance.CreateToken(DramControllerType.Setting, LedType), 
+                DramPathTokenParser.Instance.CreateToken(DramControllerType.Led, LedType), 
                 settings.ConvertToBytes());
         }
 
@@ -392,7 +392,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
             }
 
             yield return new DeviceCommunicationData(GetDeviceInstance(), 
-                DramPathTokenParser.Instance.CreateToken(DramControllerType.Setting, DramLedType.Rgb), buffer);
+                DramPathTokenParser.Instance.CreateToken(DramControllerType.Led, DramLedType.Rgb), buffer);
         }
 
         private IEnumerable<DeviceCommunicationData> HandleSingleLed(SensorSettingPair setting)
@@ -422,7 +422,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
             }
 
             yield return new DeviceCommunicationData(GetDeviceInstance(), 
-                DramPathTokenParser.Instance.CreateToken(DramControllerType.Setting, DramLedType.Single), buffer);
+                DramPathTokenParser.Instance.CreateToken(DramControllerType.Led, DramLedType.SingleColor), buffer);
         }
 
         private DeviceCommunicationData HandleFirmwareUpdate(string path)
@@ -474,7 +474,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
             }
 
             return new DeviceCommunicationData(GetDeviceInstance(),
-                DramPathTokenParser.Instance.CreateToken(DramControllerType.DirectLight, LedType),
+                DramPathTokenParser.Instance.CreateToken(DramControllerType.DirectLed, LedType),
                 data);
         }
     }

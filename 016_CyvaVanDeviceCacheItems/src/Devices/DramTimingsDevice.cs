@@ -45,7 +45,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
                 switch (type)
                 {
-                    case Common.DevicesDefinitions.Dram.DramTimingsType.Frequency:
+                    case Common.DevicesDefinitions.Dram.DramTimingsType.DramFrequency:
                         {
                             // Every timing sensor uses index 0, so there is one sensor per timing
                             // kind on this device.
@@ -53,31 +53,31 @@ namespace CyvaVan.DeviceCache.Items.Devices
                         }
                         break;
 
-                    case Common.DevicesDefinitions.Dram.DramTimingsType.CAS:
+                    case Common.DevicesDefinitions.Dram.DramTimingsType.CasLatency:
                         {
                             ProcessSensor(SensorType.CasLatency, 0, ByteDataDeserializer.ConvertFloatFromBytes(d.Data));
                         }
                         break;
 
-                    case Common.DevicesDefinitions.Dram.DramTimingsType.RAS_TO_CAS:
+                    case Common.DevicesDefinitions.Dram.DramTimingsType.RasToCasDelay:
                         {
                             ProcessSensor(SensorType.RasToCasDelay, 0, ByteDataDeserializer.ConvertFloatFromBytes(d.Data));
                         }
                         break;
 
-                    case Common.DevicesDefinitions.Dram.DramTimingsType.RAS_PRECHARGE:
+                    case Common.DevicesDefinitions.Dram.DramTimingsType.RasPrecharge:
                         {
                             ProcessSensor(SensorType.RasPrecharge, 0, ByteDataDeserializer.ConvertFloatFromBytes(d.Data));
                         }
                         break;
 
-                    case Common.DevicesDefinitions.Dram.DramTimingsType.CYCLE:
+                    case Common.DevicesDefinitions.Dram.DramTimingsType.CycleTime:
                         {
                             ProcessSensor(SensorType.CycleTime, 0, ByteDataDeserializer.ConvertFloatFromBytes(d.Data));
                         }
                         break;
 
-                    case Common.DevicesDefinitions.Dram.DramTimingsType.COMMAND_RATE:
+                    case Common.DevicesDefinitions.Dram.DramTimingsType.CommandRate:
                         {
                             ProcessSensor(SensorType.CommandRate, 0, ByteDataDeserializer.ConvertFloatFromBytes(d.Data));
                         }

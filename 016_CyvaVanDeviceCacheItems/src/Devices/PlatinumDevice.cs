@@ -117,7 +117,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
             {
                 FanType = settings.FanType.ToPlatinumCoolerFanType(),
                 EffectType = settings.EffectType.ToPlatinumDeviceLedEffectType(),
-                ColorMode = colors.Count > 0 ? PlatinumDeviceLedColorMode.CL_PL_COLOR_MODE_FIXED_COLOR : PlatinumDeviceLedColorMode.CL_PL_COLOR_MODE_TEMPERATURE,
+                ColorMode = colors.Count > 0 ? PlatinumDeviceLedColorMode.Alternating : PlatinumDeviceLedColorMode.Random,
                 Speed = settings.Speed.ToPlatinumDeviceLedEffectSpeed(),
                 Direction = settings.Direction.ToPlatinumDeviceLedEffectDirection(),
                 Brightness = (byte)settings.Brightness,
@@ -127,7 +127,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
             var command = new DeviceCommunicationData(
                 GetDeviceInstance(),
-                PlatinumDevicePathTokenParser.Instance.CreateToken(PlatinumDeviceCommandType.LedsPreferences),
+                PlatinumDevicePathTokenParser.Instance.CreateToken(PlatinumDeviceCommandType.HardwareLed),
                 preferences.ConvertToBytes());
 
             yield return command;
@@ -145,7 +145,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
             var command = new DeviceCommunicationData(
                 GetDeviceInstance(),
-                PlatinumDevicePathTokenParser.Instance.CreateToken(PlatinumDeviceCommandType.PumpSettings),
+                PlatinumDevicePathTokenParser.Instance.CreateToken(PlatinumDeviceCommandType.PumpChange),
                 data);
 
             yield return command;

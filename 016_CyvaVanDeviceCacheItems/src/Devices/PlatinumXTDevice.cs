@@ -51,9 +51,9 @@ namespace CyvaVan.DeviceCache.Items.Devices
             var temperatures = (ledSettings.Temperatures ?? new List<int>()).ToList();
             var platinumDeviceLedPreferences = new PlatinumDeviceLedPreferences
             {
-                FanType = PlatinumCoolerFanType.SP120,
+                FanType = PlatinumCoolerFanType.None,
                 EffectType = PlatinumLedModeExt.ToPlatinumDeviceLedEffectType(ledSettings.EffectType),
-                ColorMode = colors.Count > 0 ? PlatinumDeviceLedColorMode.Static : PlatinumDeviceLedColorMode.Dynamic,
+                ColorMode = colors.Count > 0 ? PlatinumDeviceLedColorMode.Alternating : PlatinumDeviceLedColorMode.Random,
                 Speed = PlatinumLedModeSpeedExt.ToPlatinumDeviceLedEffectSpeed(ledSettings.Speed),
                 Direction = PlatinumLedModeDirectionExt.ToPlatinumDeviceLedEffectDirection(ledSettings.Direction),
                 Brightness = ((byte) ledSettings.Brightness),
@@ -63,7 +63,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
             var commandData = new DeviceCommunicationData(
                 GetDeviceInstance(),
-                PlatinumDevicePathTokenParser.Instance.CreateToken(PlatinumDeviceCommandType.SetLedForSingleCooler),
+                PlatinumDevicePathTokenParser.Instance.CreateToken(PlatinumDeviceCommandType.HardwareLed),
                 platinumDeviceLedPreferences.ConvertToBytes());
 
             // Iterator method: the command is built only when the caller enumerates the result.

@@ -35,7 +35,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
                 switch (type)
                 {
-                    case PowerSupplyUnitSensorType.VoltageIn:
+                    case PowerSupplyUnitSensorType.InputVoltage:
                         {
                             ProcessSensor<float>(SensorType.VoltageIn, 0, (float)ByteDataDeserializer.ConvertDoubleFromBytes(d.Data));
                         }
@@ -47,19 +47,19 @@ namespace CyvaVan.DeviceCache.Items.Devices
                         }
                         break;
 
-                    case PowerSupplyUnitSensorType.Fan:
+                    case PowerSupplyUnitSensorType.FanSpeed:
                         {
                             ProcessSensor<float>(SensorType.Fan, 0, (float)ByteDataDeserializer.ConvertDoubleFromBytes(d.Data));
                         }
                         break;
 
-                    case PowerSupplyUnitSensorType.DeviceName:
+                    case PowerSupplyUnitSensorType.ManufacturersModel:
                         {
                             DeviceName = ByteDataDeserializer.ConvertStringFromBytes(d.Data);
                         }
                         break;
 
-                    case PowerSupplyUnitSensorType.Voltage:
+                    case PowerSupplyUnitSensorType.OutputVoltage:
                         {
                             double value = ByteDataDeserializer.ConvertDoubleFromBytes(d.Data);
 
@@ -67,7 +67,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
                             // arrives, using the last stored value of the other one.
                             switch (pageAddress)
                             {
-                                case PowerSupplyUnitPageAddress.OutputRail12V:
+                                case PowerSupplyUnitPageAddress.Output12V:
                                     {
                                         ProcessSensor(SensorType.Voltage12V, 0, (float)value);
 
@@ -77,7 +77,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
                                     }
                                     break;
 
-                                case PowerSupplyUnitPageAddress.OutputRail5V:
+                                case PowerSupplyUnitPageAddress.Output5V:
                                     {
                                         ProcessSensor(SensorType.Voltage5V, 0, (float)value);
 
@@ -85,7 +85,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
                                     }
                                     break;
 
-                                case PowerSupplyUnitPageAddress.OutputRail3V:
+                                case PowerSupplyUnitPageAddress.Output3V:
                                     {
                                         ProcessSensor(SensorType.Voltage3V, 0, (float)value);
 
@@ -109,13 +109,13 @@ namespace CyvaVan.DeviceCache.Items.Devices
                         }
                         break;
 
-                    case PowerSupplyUnitSensorType.Current:
+                    case PowerSupplyUnitSensorType.OutputCurrent:
                         {
                             float value = (float)ByteDataDeserializer.ConvertDoubleFromBytes(d.Data);
 
                             switch (pageAddress)
                             {
-                                case PowerSupplyUnitPageAddress.OutputRail12V:
+                                case PowerSupplyUnitPageAddress.Output12V:
                                     {
                                         ProcessSensor(SensorType.Current12V, 0, value);
 
@@ -125,7 +125,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
                                     }
                                     break;
 
-                                case PowerSupplyUnitPageAddress.OutputRail5V:
+                                case PowerSupplyUnitPageAddress.Output5V:
                                     {
                                         ProcessSensor(SensorType.Current5V, 0, value);
 
@@ -133,7 +133,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
                                     }
                                     break;
 
-                                case PowerSupplyUnitPageAddress.OutputRail3V:
+                                case PowerSupplyUnitPageAddress.Output3V:
                                     {
                                         ProcessSensor(SensorType.Current3V, 0, value);
 
@@ -182,7 +182,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
             var current = (PsuCurrentSettings)settings.Settings;
             // The mode enum is cast straight to a byte, so its numeric values must fit in 0-255
             // and match what the device expects.
-            yield return new DeviceCommunicationData(GetDeviceInstance(),PowerSupplyUnitPathTokenParser.Instance.CreateToken(PowerSupplyUnitControllerType.OverCurrentProtectionMode), new[] { (byte)current.OverCurrentProtectionMode });
+            yield return new DeviceCommunicationData(GetDeviceInstance(),PowerSupplyUnitPathTokenParser.Instance.CreateToken(PowerSupplyUnitControllerType.OCPMode), new[] { (byte)current.OverCurrentProtectionMode });
         }
     }
 }

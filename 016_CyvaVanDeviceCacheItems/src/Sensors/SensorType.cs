@@ -77,6 +77,10 @@ namespace CyvaVan.DeviceCache.Items.Sensors
         [EnumMember(Value = "gpu-pump")]
         CujoGPUPump,
         [EnumMember(Value = "gpu-temperature")]
-        CujoGPUTemperature
+        CujoGPUTemperature,
+        [EnumMember(Value = "cpu-pump-voltage")]
+        FanVoltage1,
+        [EnumMember(Value = "gpu-pump-voltage")]
+        FanVoltage2
     }
 }

@@ -130,24 +130,24 @@ namespace CyvaVan.DeviceCache.Items.Settings.Fan.Enums
             switch (mode)
             {
                 case PlatinumFanMode.Balanced:
-                    return CyvaVan.Common.Shared.Settings.ConfigurableFanMode.ModeBalanced;
+                    return CyvaVan.Common.Shared.Settings.ConfigurableFanMode.FanModeBalanced;
                 case PlatinumFanMode.Custom:
-                    return CyvaVan.Common.Shared.Settings.ConfigurableFanMode.ModeCustom;
+                    return CyvaVan.Common.Shared.Settings.ConfigurableFanMode.FanModeCustom;
                 case PlatinumFanMode.FixedPercentage:
-                    return CyvaVan.Common.Shared.Settings.ConfigurableFanMode.ModeFixedPercentage;
+                    return CyvaVan.Common.Shared.Settings.ConfigurableFanMode.FanModeFixed;
                 case PlatinumFanMode.FixedRpm:
-                    return CyvaVan.Common.Shared.Settings.ConfigurableFanMode.ModeFixedRPM;
+                    return CyvaVan.Common.Shared.Settings.ConfigurableFanMode.FanModeFixedRpm;
                 case PlatinumFanMode.Max:
-                    return CyvaVan.Common.Shared.Settings.ConfigurableFanMode.ModeMax;
+                    return CyvaVan.Common.Shared.Settings.ConfigurableFanMode.FanModeMax;
                 case PlatinumFanMode.Performance:
-                    return CyvaVan.Common.Shared.Settings.ConfigurableFanMode.ModePerf;
+                    return CyvaVan.Common.Shared.Settings.ConfigurableFanMode.FanModePerformance;
                 case PlatinumFanMode.Quiet:
-                    return CyvaVan.Common.Shared.Settings.ConfigurableFanMode.ModeQuiet;
+                    return CyvaVan.Common.Shared.Settings.ConfigurableFanMode.FanModeQuiet;
                 case PlatinumFanMode.ZeroRpm:
-                    return CyvaVan.Common.Shared.Settings.ConfigurableFanMode.ModeZero;
+                    return CyvaVan.Common.Shared.Settings.ConfigurableFanMode.FanModeZeroRpm;
             }
 
-            return CyvaVan.Common.Shared.Settings.ConfigurableFanMode.ModeDefault;
+            return CyvaVan.Common.Shared.Settings.ConfigurableFanMode.FanModeDefault;
         }
     }
 }

@@ -328,7 +328,7 @@ namespace CyvaVan.DeviceCache.Items.Settings.Led
                 ColorFirst = group.Colors.Count > 0 ? RgbColor.ConvertFromStringFormat(group.Colors[0]) : default(RgbColor),
                 ColorSecond = group.Colors.Count > 1 ? RgbColor.ConvertFromStringFormat(group.Colors[1]) : default(RgbColor),
                 ColorThird = group.Colors.Count > 2 ? RgbColor.ConvertFromStringFormat(group.Colors[2]) : default(RgbColor),
-                ColorType = group.Colors.Count == 0 ? LedStripColorType.Rainbow : LedStripColorType.Manual,
+                ColorType = group.Colors.Count == 0 ? LedStripColorType.Random : LedStripColorType.Static,
                 Direction = (LedStripGroupDirection)(byte)group.Direction,
                 Length = (byte)group.Length,
                 StartIndex = (byte)group.StartIndex,

@@ -19,25 +19,25 @@ namespace CyvaVan.DeviceCache.Items.Settings.Fan.Enums
             switch (mode)
             {
                 case AsetekProFanMode.Balanced:
-                    return ConfigurableFanMode.ModeBalanced;
+                    return ConfigurableFanMode.FanModeBalanced;
                 case AsetekProFanMode.Custom:
-                    return ConfigurableFanMode.ModeCustom;
+                    return ConfigurableFanMode.FanModeCustom;
                 case AsetekProFanMode.FixedPercentage:
-                    return ConfigurableFanMode.ModeFixedPercentage;
+                    return ConfigurableFanMode.FanModeFixed;
                 case AsetekProFanMode.FixedRpm:
-                    return ConfigurableFanMode.ModeFixedRPM;
+                    return ConfigurableFanMode.FanModeFixedRpm;
                 case AsetekProFanMode.Max:
-                    return ConfigurableFanMode.ModeMax;
+                    return ConfigurableFanMode.FanModeMax;
                 case AsetekProFanMode.Performance:
-                    return ConfigurableFanMode.ModePerf;
+                    return ConfigurableFanMode.FanModePerformance;
                 case AsetekProFanMode.Quiet:
-                    return ConfigurableFanMode.ModeQuiet;
+                    return ConfigurableFanMode.FanModeQuiet;
                 case AsetekProFanMode.ZeroRpm:
-                    return ConfigurableFanMode.ModeZero;
+                    return ConfigurableFanMode.FanModeZeroRpm;
             }
 
             // Default and any unlisted value map to ModeDefault.
-            return ConfigurableFanMode.ModeDefault;
+            return ConfigurableFanMode.FanModeDefault;
         }
     }
 }

@@ -17,12 +17,12 @@ namespace CyvaVan.DeviceCache.Items.Settings.Fan.Enums
             switch (mode)
             {
                 case CujoFanMode.FixedPercentage:
-                    return ConfigurableFanMode.ModeFixedPercentage;
+                    return ConfigurableFanMode.FanModeFixed;
                 case CujoFanMode.Max:
-                    return ConfigurableFanMode.ModeMax;
+                    return ConfigurableFanMode.FanModeMax;
             }
 
-            return ConfigurableFanMode.ModeDefault;
+            return ConfigurableFanMode.FanModeDefault;
         }
     }
 }
