@@ -102,6 +102,9 @@ namespace CyvaVan.Common.Shared
             }
             catch(Exception)
             {
+                // The half-built watcher is released here; left to its finalizer it ends the
+                // process where WMI is missing (Mono).
+                result?.Dispose();
                 result = null;
             }
 
