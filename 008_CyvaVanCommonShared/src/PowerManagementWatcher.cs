@@ -102,9 +102,12 @@ namespace CyvaVan.Common.Shared
             }
             catch(Exception)
             {
-                // The half-built watcher is released here; left to its finalizer it ends the
-                // process where WMI is missing (Mono).
-                result?.Dispose();
+                // A half-built watcher must not reach its finalizer: where WMI is missing (Mono)
+                // the finalizer throws and ends the process.
+                if(result != null)
+                {
+                    GC.SuppressFinalize(result);
+                }
                 result = null;
             }
 
