@@ -227,21 +227,21 @@ namespace CyvaVan.DeviceCache.Items.Devices
 			{
 				case BarbudaFanMode.FixedRpm: {
 					yield return new DeviceCommunicationData(instance,
-						ProDevicePathTokenParser.Instance.CreateToken(ind, ProDeviceControllerType.FanFixedRpmControlType), ByteDataSerializer.ConvertToBytes(settingsFan.Rpm));
+						ProDevicePathTokenParser.Instance.CreateToken(ind, ProDeviceControllerType.FanSpeed), ByteDataSerializer.ConvertToBytes(settingsFan.Rpm));
 
 					break;
 				}
 				// Full power is sent as a fixed PWM of 100 percent, not as a speed target.
 				case BarbudaFanMode.Max: {
 					yield return new DeviceCommunicationData(instance,
-						ProDevicePathTokenParser.Instance.CreateToken(ind, ProDeviceControllerType.FanFixedDutyControlType), ByteDataSerializer.ConvertToBytes(100));
+						ProDevicePathTokenParser.Instance.CreateToken(ind, ProDeviceControllerType.FanPower), ByteDataSerializer.ConvertToBytes(100));
 
 					break;
 				}
 
 				case BarbudaFanMode.FixedPwm: {
 					yield return new DeviceCommunicationData(instance,
-						ProDevicePathTokenParser.Instance.CreateToken(ind, ProDeviceControllerType.FanFixedDutyControlType), ByteDataSerializer.ConvertToBytes(settingsFan.Percents));
+						ProDevicePathTokenParser.Instance.CreateToken(ind, ProDeviceControllerType.FanPower), ByteDataSerializer.ConvertToBytes(settingsFan.Percents));
 
 					break;
 				}
