@@ -211,7 +211,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
         private DeviceCommunicationData HandleSaveSettings()
         {
-            return new DeviceCommunicationData(this.GetDeviceInstance(), AsetekCoolerProPathTokenParser.Instance.CreateToken(AsetekCoolerProCommandType.StoreInEEPROM), new byte[0]);
+            return new DeviceCommunicationData(this.GetDeviceInstance(), AsetekCoolerProPathTokenParser.Instance.CreateToken(AsetekCoolerProCommandType.StoreSettings), new byte[0]);
         }
 
         private IEnumerable<DeviceCommunicationData> HandlePump(SensorSettingPair setting)
