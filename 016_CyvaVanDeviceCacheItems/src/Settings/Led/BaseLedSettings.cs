@@ -7,7 +7,8 @@ namespace CyvaVan.DeviceCache.Items.Settings.Led
     using CyvaVan.Common.Shared.Settings.Led;
     using CyvaVan.DeviceCache.Items.Devices;
     using CyvaVan.DeviceCache.Items.Settings.Led.Enums;
-    using Extensions;
+    using DramLedSpeedDirection = CyvaVan.DeviceCache.Items.Settings.Led.Enums.DramLedSpeedDirection;
+    using DramLedSyncDelay = CyvaVan.DeviceCache.Items.Settings.Led.Enums.DramLedSyncDelay;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Converters;
 
@@ -327,7 +328,7 @@ namespace CyvaVan.DeviceCache.Items.Settings.Led
                 ColorFirst = group.Colors.Count > 0 ? RgbColor.ConvertFromStringFormat(group.Colors[0]) : default(RgbColor),
                 ColorSecond = group.Colors.Count > 1 ? RgbColor.ConvertFromStringFormat(group.Colors[1]) : default(RgbColor),
                 ColorThird = group.Colors.Count > 2 ? RgbColor.ConvertFromStringFormat(group.Colors[2]) : default(RgbColor),
-                ColorType = group.Colors.Count == 0 ? LedStripColorType.Rainbow : LedStripColorType.Manual,
+                ColorType = group.Colors.Count == 0 ? LedStripColorType.Random : LedStripColorType.Static,
                 Direction = (LedStripGroupDirection)(byte)group.Direction,
                 Length = (byte)group.Length,
                 StartIndex = (byte)group.StartIndex,

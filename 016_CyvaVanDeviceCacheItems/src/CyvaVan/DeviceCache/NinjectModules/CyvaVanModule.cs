@@ -10,7 +10,6 @@ using CyvaVan.Module.Dram;
 using CyvaVan.Module.HidDevices;
 using CyvaVan.Module.PlatinumDevices.Common;
 using CyvaVan.Module.ProDevices;
-using CyvaVan.DeviceCache.Components;
 using CyvaVan.Service.Common.Components;
 using CyvaVan.Service.Common.Core;
 using CyvaVan.Service.Common.Interfaces;
@@ -147,6 +146,10 @@ namespace CyvaVan.DeviceCache.NinjectModules
 			Bind<IHidDeviceComponent>().ToConstant(hidComponent);
 			Bind<IDramComponent>().ToConstant(dramComponent);
 			Bind<ICpuIdComponent>().ToConstant(cpuIdComponent);
+			Bind<IProDevicesComponent>().To<ProDevicesComponent>();
+			Bind<IClientSpecificDevicesComponent>().To<ClientSpecificDevicesComponent>();
+			Bind<IPlatinumDeviceComponent>().To<PlatinumDeviceComponent>();
+			Bind<IVirtualDeviceComponent>().To<VirtualDeviceComponent>();
 		}
 
 		private void SetupAllTestDevices()
