@@ -64,23 +64,30 @@ namespace CyvaVan.Tests
         public void SettingsStoreSavesAndReadsAProfile()
         {
             var folder = Path.Combine(Path.GetTempPath(), "cyvavan-settings-" + Guid.NewGuid().ToString("N"));
-            var factory = new KeyValueStoreFactory(new FolderSettingsCollection(folder), new FolderSettingsCollection(folder));
-            var settings = new ReadableSettings(factory);
+            try
+            {
+                var factory = new KeyValueStoreFactory(new FolderSettingsCollection(folder), new FolderSettingsCollection(folder));
+                var settings = new ReadableSettings(factory);
 
-            var profiles = settings.GetProfiles();
-            Assert.Equal(new[] { ProfileType.Performance, ProfileType.Balanced, ProfileType.Quiet }, profiles.OrderBy(p => p.Order).Select(p => p.Type).ToArray());
-            Assert.True(File.Exists(Path.Combine(folder, "CLink4App.config")));
+                var profiles = settings.GetProfiles();
+                Assert.Equal(new[] { ProfileType.Performance, ProfileType.Balanced, ProfileType.Quiet }, profiles.OrderBy(p => p.Order).Select(p => p.Type).ToArray());
+                Assert.True(File.Exists(Path.Combine(folder, "CLink4App.config")));
 
-            var store = factory.GetGeneralStore();
-            profiles.Add(new ProfileSettings { Id = "mine", Title = "Mine", Type = ProfileType.Custom, BaseType = ProfileType.Quiet });
-            store.Set("Profiles", profiles);
-            store.UpdateConfig();
+                var store = factory.GetGeneralStore();
+                profiles.Add(new ProfileSettings { Id = "mine", Title = "Mine", Type = ProfileType.Custom, BaseType = ProfileType.Quiet });
+                store.Set("Profiles", profiles);
+                store.UpdateConfig();
 
-            var reread = new ReadableSettings(new KeyValueStoreFactory(new FolderSettingsCollection(folder), new FolderSettingsCollection(folder)));
-            var mine = reread.GetProfileSetting("mine");
-            Assert.Equal("Mine", mine.Title);
-            Assert.Equal(ProfileType.Quiet, mine.BaseType);
-            Assert.Equal(4, reread.GetProfiles().Count);
+                var reread = new ReadableSettings(new KeyValueStoreFactory(new FolderSettingsCollection(folder), new FolderSettingsCollection(folder)));
+                var mine = reread.GetProfileSetting("mine");
+                Assert.Equal("Mine", mine.Title);
+                Assert.Equal(ProfileType.Quiet, mine.BaseType);
+                Assert.Equal(4, reread.GetProfiles().Count);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
         }
     }
 }
