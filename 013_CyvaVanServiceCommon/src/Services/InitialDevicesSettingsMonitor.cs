@@ -8,25 +8,19 @@ using CyvaVan.Common.DevicesDefinitions.Common;
 using CyvaVan.Common.DevicesDefinitions.Dram;
 using CyvaVan.Common.DevicesDefinitions.ProDevices;
 using CyvaVan.Common.DevicesDefinitions.ProDevices.Enums;
-using CyvaVan.Common.DevicesDefinitions.ProDevices.Led;
-using CyvaVan.Common.DevicesDefinitions.ProDevices.Led.Enums;
 using CyvaVan.Common.DevicesDefinitions.Zalvivo;
 using CyvaVan.Common.DevicesDefinitions.PowerSupplyUnit;
 using CyvaVan.Common.Shared.Communication;
 using CyvaVan.Common.Shared.DataSerialization;
 using CyvaVan.Common.Shared.DataSerialization.Dram;
 using CyvaVan.Common.Shared.DataSerialization.Flextronics;
-using CyvaVan.Common.Shared.DataSerialization.Led;
 using CyvaVan.Common.Shared.DataSerialization.PowerSupplyUnit;
 using CyvaVan.Common.Shared.DevicesData;
-using CyvaVan.Common.Shared.DevicesData.Led;
-using CyvaVan.Common.Shared.RequestBlock.Led;
 using CyvaVan.Common.Shared.Settings;
 using CyvaVan.Common.Shared.Settings.CachedSettings;
 using CyvaVan.Common.Shared.Settings.Led;
 using CyvaVan.Common.Shared.Utils;
 using CyvaVan.Module.HidDevices.Coolit;
-using CyvaVan.Service.Common.Events;
 using CyvaVan.Service.Common.Interfaces;
 
 namespace CyvaVan.Service.Common.Services
@@ -113,7 +107,7 @@ namespace CyvaVan.Service.Common.Services
 
             // Only the power-controller page carries the model string. Other tokens return without
             // marking the device, so its later data is still handled.
-            if (tokenParser.GetEnumValue<FlextronicsSensorType>(data.DevicePathToken) != FlextronicsSensorType.DevicePowerControllerPage)
+            if (tokenParser.GetEnumValue<FlextronicsSensorType>(data.DevicePathToken) != FlextronicsSensorType.DeviceModel)
                 return;
 
             string deviceModel = ByteDataDeserializer.ConvertStringFromBytes(data.Data);
@@ -133,14 +127,14 @@ namespace CyvaVan.Service.Common.Services
                 {
                     DeviceCommunicationData requestNoOCP = deviceDataFactory.CreateData(
                         ocpSettings.EnableOCP,
-                        FlextronicsControllerType.OCPEnable, output);
+                        FlextronicsControllerType.Output12VOverCurrentPotectionEnabled, output);
                     devicesMonitor.OnControllerData(requestNoOCP);
                 }
                 else
                 {
                     DeviceCommunicationData requestOCPValue = deviceDataFactory.CreateData(
                         ocpSettings.FaultLimit,
-                        FlextronicsControllerType.OCPCurrent, output);
+                        FlextronicsControllerType.Output12VOverCurrentLimit, output);
                     devicesMonitor.OnControllerData(requestOCPValue);
                 }
             }
@@ -164,7 +158,7 @@ namespace CyvaVan.Service.Common.Services
             PSUOCPSettings ocpSettings = ReadPSUOCPSettings(data.DeviceInfo, 0);
             // The enable flag is always sent, whatever its value, and only index 0 is read for
             // this PSU.
-            DeviceCommunicationData requestOCP = deviceDataFactory.CreateData(ocpSettings.EnableOCP, PowerSupplyUnitControllerType.OCPEnable);
+            DeviceCommunicationData requestOCP = deviceDataFactory.CreateData(ocpSettings.EnableOCP, PowerSupplyUnitControllerType.OCPMode);
             devicesMonitor.OnControllerData(requestOCP);
 
             // Handle Fan.
@@ -187,12 +181,12 @@ namespace CyvaVan.Service.Common.Services
             devicesMonitor.OnControllerData(ledRequest);
 
             // Handle Fan.
-            ConfigurableFanSetting fanSetting = ReadConfigurableFanSettings(device, "Fan", FanPumpType.RegularFan);
+            ConfigurableFanSetting fanSetting = ReadConfigurableFanSettings(device, "Fan", FanPumpType.AsetekFan);
             var fanRequest = AsetekCommunicationDataHelper.CreateFanCommunicationDataFromSettings(fanSetting);
             devicesMonitor.OnControllerData(fanRequest);
 
             // Handle Pump.
-            ConfigurableFanSetting pumpSetting = ReadConfigurableFanSettings(device, "Pump", FanPumpType.Pump);
+            ConfigurableFanSetting pumpSetting = ReadConfigurableFanSettings(device, "Pump", FanPumpType.AsetekPump);
             var pumpRequest = AsetekCommunicationDataHelper.CreatePumpCommunicationDataFromSettings(pumpSetting);
             devicesMonitor.OnControllerData(pumpRequest);
 
@@ -217,13 +211,13 @@ namespace CyvaVan.Service.Common.Services
             for (byte fanIndex = 0; fanIndex < fanCount; fanIndex++)
             {
                 string fanName = string.Format("{0} #{1}", "Fan", fanIndex + 1);
-                ConfigurableFanSetting fanSetting = ReadConfigurableFanSettings(device, fanName, FanPumpType.RegularFan);
+                ConfigurableFanSetting fanSetting = ReadConfigurableFanSettings(device, fanName, FanPumpType.AsetekFan);
                 var fanRequest = AsetekProCommunicationDataHelper.CreateFanCommunicationDataFromSettings(fanSetting, fanIndex);
                 devicesMonitor.OnControllerData(fanRequest);
             }
 
             // Handle Pump.
-            ConfigurableFanSetting pumpSetting = ReadConfigurableFanSettings(device, "Pump", FanPumpType.Pump);
+            ConfigurableFanSetting pumpSetting = ReadConfigurableFanSettings(device, "Pump", FanPumpType.AsetekProPump);
             var pumpRequest = AsetekProCommunicationDataHelper.CreatePumpCommunicationDataFromSettings(pumpSetting);
             devicesMonitor.OnControllerData(pumpRequest);
 
@@ -239,7 +233,7 @@ namespace CyvaVan.Service.Common.Services
         {
             DeviceInstance deviceInstance = data.DeviceInfo;
 
-            foreach (var ledsSensor in CreateInstances(CoolitSensorType.RGBDevice, deviceInstance))
+            foreach (var ledsSensor in CreateInstances(CoolitSensorType.Led, deviceInstance))
             {
                 // When nothing is saved for a sensor, the LED defaults for that sensor are sent,
                 // so every RGB address gets a command.
@@ -261,7 +255,7 @@ namespace CyvaVan.Service.Common.Services
             AddHandled(device);
 
             var type = DeviceTypeDetector.GetDeviceType(device);
-            if (type == DeviceType.H150i || type == DeviceType.H100i)
+            if (type == DeviceType.Barbuda)
             {
                 // The helper takes the device by ref. handledDevices keeps the instance that was
                 // passed in before this call.
@@ -292,8 +286,8 @@ namespace CyvaVan.Service.Common.Services
             AddHandled(device);
 
             var type = DeviceTypeDetector.GetDeviceType(device);
-            // Only the H115i type gets an LED init. Other Crystal devices are only marked handled.
-            if (type == DeviceType.H115i)
+            // Only the Crystal type gets an LED init. Other Crystal devices are only marked handled.
+            if (type == DeviceType.Crystal)
             {
                 DeviceCommunicationData request = ProDeviceCommunicationDataHelper.CreateInitCrystalLedCommunicationDataFromSettings(ref device, settingsSource);
                 devicesMonitor.OnControllerData(request);
@@ -307,8 +301,8 @@ namespace CyvaVan.Service.Common.Services
             AddHandled(device);
 
             var type = DeviceTypeDetector.GetDeviceType(device);
-            // Only the H150iCapellix type gets an LED init.
-            if (type == DeviceType.H150iCapellix)
+            // Only the Revenant type gets an LED init.
+            if (type == DeviceType.Revenant)
             {
                 DeviceCommunicationData request = ProDeviceCommunicationDataHelper.CreateInitRevenantLedCommunicationDataFromSettings(ref device, settingsSource);
                 devicesMonitor.OnControllerData(request);
@@ -379,11 +373,11 @@ namespace CyvaVan.Service.Common.Services
             }
 
             var dramLedType = DramPathTokenParser.Instance.GetEnumValue<DramLedType>(data.DevicePathToken);
-            if (dramLedType == DramLedType.RGB)
+            if (dramLedType == DramLedType.Rgb)
             {
                 HandleDramLedRgbData(sensor, data);
             }
-            else if (dramLedType == DramLedType.Single)
+            else if (dramLedType == DramLedType.SingleColor)
             {
                 HandleDramLedSingleData(sensor, data);
             }
@@ -425,7 +419,7 @@ namespace CyvaVan.Service.Common.Services
         {
             DeviceInstance device = data.DeviceInfo;
             DramLedRgbSyncSetSettings ledSettings = settingsSource.GetDramLedRgbSyncSetSettings(sensor);
-            DeviceCommunicationData deviceCommunicationData = DramCommunicationDataHelper.CreateLedCommunicationDataFromSettings((DramBaseLedSyncSetSettings)ledSettings, data.DeviceInfo, DramLedType.RGB);
+            DeviceCommunicationData deviceCommunicationData = DramCommunicationDataHelper.CreateLedCommunicationDataFromSettings((DramBaseLedSyncSetSettings)ledSettings, data.DeviceInfo, DramLedType.Rgb);
             devicesMonitor.OnControllerData(deviceCommunicationData);
 
             // From offset 28 on, each byte of the built RGB request holds a zero-based DIMM index
@@ -441,7 +435,7 @@ namespace CyvaVan.Service.Common.Services
         {
             DeviceInstance device = data.DeviceInfo;
             DramLedSyncSetSettings ledSettings = settingsSource.GetDramLedSyncSetSettings(sensor);
-            DeviceCommunicationData deviceCommunicationData = DramCommunicationDataHelper.CreateLedCommunicationDataFromSettings((DramBaseLedSyncSetSettings)ledSettings, data.DeviceInfo, DramLedType.Single);
+            DeviceCommunicationData deviceCommunicationData = DramCommunicationDataHelper.CreateLedCommunicationDataFromSettings((DramBaseLedSyncSetSettings)ledSettings, data.DeviceInfo, DramLedType.SingleColor);
             devicesMonitor.OnControllerData(deviceCommunicationData);
 
             // The single-colour request lists its covered DIMM indices from offset 7 on. They are
@@ -526,9 +520,9 @@ namespace CyvaVan.Service.Common.Services
             // Strip settings are read from the parent device of the first queued sensor, using
             // strip zero.
             SensorInstance sensor = sensors[0];
-            string stripSensorName = ProDeviceUtils.GetSensorName(ProDeviceSensorType.Led, ProDeviceFanIndexType.Zero,
-                ProDeviceTempIndexType.Zero, ProDeviceVoltageIndexType.Led,
-                ProDeviceLedStripIndexType.StripZero, 0);
+            string stripSensorName = ProDeviceUtils.GetSensorName(ProDeviceSensorType.LedStrip, ProDeviceFanIndexType.Index0,
+                ProDeviceTempIndexType.Index0, ProDeviceVoltageIndexType.Voltage3V,
+                ProDeviceLedStripIndexType.Index0, 0);
             var instance = new SensorInstance(sensor.ParentDevice, stripSensorName);
             var ledStripGeneralSettings = this.settingsSource.GetLedStripGeneralSettings(instance) ?? LedStripGeneralSettings.CreateDefault(sensor, 0);
             var dramRgbProLedStripExtraSettings = this.settingsSource.GetDramRgbProLedStripExtraSettings(instance);
@@ -575,14 +569,14 @@ namespace CyvaVan.Service.Common.Services
             for (byte fanChannel = 0, count = 2; fanChannel < count; fanChannel++)
             {
                 string fanName = string.Format("{0} #{1}", "Fan", fanChannel + 1);
-                ConfigurableFanSetting fanSetting = ReadConfigurableFanSettings(device, fanName, FanPumpType.PlatinumFan);
+                ConfigurableFanSetting fanSetting = ReadConfigurableFanSettings(device, fanName, FanPumpType.PlatinumDeviceFan);
                 // Reset is not required.
                 var fanRequest = PlatinumCoolerCommunicationDataHelper.CreateFanCommunicationDataFromSettings(fanSetting, fanChannel, false);
                 devicesMonitor.OnControllerData(fanRequest);
             }
 
             // Handle Pump.
-            ConfigurableFanSetting pumpSetting = ReadConfigurableFanSettings(device, "Pump", FanPumpType.LiquidPump);
+            ConfigurableFanSetting pumpSetting = ReadConfigurableFanSettings(device, "Pump", FanPumpType.PlatinumDevicePump);
             var pumpRequest = PlatinumCoolerCommunicationDataHelper.CreatePumpCommunicationDataFromSettings(pumpSetting);
             devicesMonitor.OnControllerData(pumpRequest);
 

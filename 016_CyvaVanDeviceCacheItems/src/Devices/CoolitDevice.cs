@@ -11,11 +11,12 @@ namespace CyvaVan.DeviceCache.Items.Devices
 	using Common.Shared.Utils;
 	using Items.Sensors;
 	using Items.Settings;
-	using Items.Settings.Common;
 	using Items.Settings.Fan;
 	using Items.Settings.Fan.Enums;
 	using Items.Settings.Led;
 	using Items.Settings.Pump;
+	using CoolitLedSettings = Items.Settings.Led.CoolitLedSettings;
+	using CoolitFanMode = Items.Settings.Fan.Enums.CoolitFanMode;
 	using System;
 	using System.Collections.Generic;
 	using System.Linq;
@@ -46,14 +47,14 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
 				switch ( type )
 				{
-					case CoolitSensorType.Fan:
+					case CoolitSensorType.FanRpm:
 					{
 						// The fan speed is read as an integer and stored as a Single value.
 						ProcessSensor<Single>( SensorType.Fan, ( Int32 )address, ByteDataDeserializer.ConvertIntFromBytes( temp.Data ) );
 						break;
 					}
 
-					case CoolitSensorType.Pump:
+					case CoolitSensorType.PumpRpm:
 					{
 						ProcessSensor<Single>( SensorType.Pump, ( Int32 )address, ByteDataDeserializer.ConvertIntFromBytes( temp.Data ) );
 						break;
@@ -187,15 +188,15 @@ namespace CyvaVan.DeviceCache.Items.Devices
 			{
 				case SensorType.Fan:
 				{
-					// Fan external temperatures go to the Temperature3 slot, while LED ones go to
-					// Temperature2.
-					String token = CoolitPathTokenParser.Instance.CreateToken( new Enum[] { ExternalTemperatureSetting.Temperature3 } );
+					// Fan external temperatures go to the fan slot, while LED ones go to the LED
+					// slot.
+					var token = CoolitPathTokenParser.Instance.CreateToken( new Enum[] { ExternalTemperatureSetting.Fan } );
 					return GetExternalTemperatureCommunicationData( sensor, settings, token );
 				}
 
 				case SensorType.Led:
 				{
-					String token = CoolitPathTokenParser.Instance.CreateToken( new Enum[] { ExternalTemperatureSetting.Temperature2 } );
+					var token = CoolitPathTokenParser.Instance.CreateToken( new Enum[] { ExternalTemperatureSetting.Led } );
 					return GetExternalTemperatureCommunicationData( sensor, settings, token );
 				}
 
@@ -249,7 +250,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 			// The LED payload is 17 bytes: a leading zero, the mode, 12 colour bytes and 3
 			// temperature bytes.
 			IEnumerable<Byte> concatTemp = new Byte[] { alwaysZero }.Concat( data );
-			yield return new DeviceCommunicationData( GetDeviceInstance(), CoolitPathTokenParser.Instance.CreateToken( new[] { ( Enum )( CoolitSensorAddress )setting.Sensor.Index, CoolitControllerType.Color } ), concatTemp.ToArray() );
+			yield return new DeviceCommunicationData( GetDeviceInstance(), CoolitPathTokenParser.Instance.CreateToken( new[] { ( Enum )( CoolitSensorAddress )setting.Sensor.Index, CoolitControllerType.LedMode } ), concatTemp.ToArray() );
 		}
 
 		private IEnumerable<DeviceCommunicationData> HandlePump( SensorSettingPair setting )
@@ -261,7 +262,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
 			Byte alwaysZero = 0;
 
-			DeviceCommunicationData con = new DeviceCommunicationData( GetDeviceInstance(), CoolitPathTokenParser.Instance.CreateToken( new[] { ( Enum )( CoolitSensorAddress )setting.Sensor.Index, CoolitControllerType.Curve } ),
+			DeviceCommunicationData con = new DeviceCommunicationData( GetDeviceInstance(), CoolitPathTokenParser.Instance.CreateToken( new[] { ( Enum )( CoolitSensorAddress )setting.Sensor.Index, CoolitControllerType.FanMode } ),
 				 new Byte[] { alwaysZero }.Concat( ByteDataSerializer.ConvertToBytes( mode ) ).ToArray() );
 			yield return con;
 		}
@@ -275,7 +276,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
 			Byte alwaysZero = 0;
 			IEnumerable<Byte> data = new Byte[] { alwaysZero }.Concat( ByteDataSerializer.ConvertToBytes( mode ) );
 
-			CoolitControllerType type = CoolitControllerType.Curve;
+			CoolitControllerType type = CoolitControllerType.FanMode;
 
 			if ( mode == CoolitFanMode.Custom )
 			{
@@ -292,18 +293,18 @@ namespace CyvaVan.DeviceCache.Items.Devices
 			{
 				// The fixed modes replace the whole payload, so it has no leading zero and no mode
 				// byte.
-				type = CoolitControllerType.FixedPwm;
+				type = CoolitControllerType.FanPWM;
 				data = new Byte[] { ( Byte )settings.Percents };
 			}
 			else if ( mode == CoolitFanMode.FixedRpm )
 			{
-				type = CoolitControllerType.FixedRpm;
+				type = CoolitControllerType.FanRPM;
 				data = ByteDataSerializer.ConvertToBytes( settings.Rpm );
 			}
 			else if ( mode == CoolitFanMode.FanModeMax )
 			{
 				// Max mode is sent as a fixed PWM of 100 percent.
-				type = CoolitControllerType.FixedPwm;
+				type = CoolitControllerType.FanPWM;
 				data = new Byte[] { 100 };
 			}
 
