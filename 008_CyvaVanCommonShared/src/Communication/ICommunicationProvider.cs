@@ -9,7 +9,7 @@ namespace CyvaVan.Common.Shared.Communication
     /// The service's link between the device components and the clients: control data and
     /// queries come in, device data and requests to the clients go out.
     /// </summary>
-    public interface ICommunicationProvider
+    public interface ICommunicationProvider : ISensorVisitor
     {
         IObservable<DeviceCommunicationData> ControlData { get; }
 
@@ -59,7 +59,7 @@ namespace CyvaVan.Common.Shared.Communication
     /// <summary>
     /// Forgets the initial settings of removed devices, so they are applied again on return.
     /// </summary>
-    public interface IInitialDevicesSettingsMonitor
+    public interface IInitialDevicesSettingsMonitor : ISensorVisitor
     {
         void RemoveInitialSettings(DeviceInstance device);
 
