@@ -62,22 +62,17 @@ namespace CyvaVan.Service.Common.Services {
             string val = DefaultValue;
             switch(sensorType) {
                 case PowerSupplyUnitSensorType.FanSpeed:
-                case PowerSupplyUnitSensorType.Power:
+                case PowerSupplyUnitSensorType.OutputPower:
                 case PowerSupplyUnitSensorType.Temperature:
-                case PowerSupplyUnitSensorType.Input_volts:
-                case PowerSupplyUnitSensorType.Voltage_5V:
-                case PowerSupplyUnitSensorType.Voltage_12V:
-                case PowerSupplyUnitSensorType.Voltage_3p3V:
-                case PowerSupplyUnitSensorType.Output_volts:
-                case PowerSupplyUnitSensorType.Current_5V:
-                case PowerSupplyUnitSensorType.Current_12V:
-                case PowerSupplyUnitSensorType.Current_3p3V:
+                case PowerSupplyUnitSensorType.InputVoltage:
+                case PowerSupplyUnitSensorType.OutputVoltage:
+                case PowerSupplyUnitSensorType.OutputCurrent:
                     val = DoubleToString(data.Data.ConvertDoubleFromBytes());
                     break;
-                case PowerSupplyUnitSensorType.Device_model:
+                case PowerSupplyUnitSensorType.ManufacturersModel:
                     val = data.Data.ConvertStringFromBytes();
                     break;
-                case PowerSupplyUnitSensorType.SerialNumber:
+                case PowerSupplyUnitSensorType.ManufacturersID:
                     // The serial number is printed as a plain integer, not through the two-decimal
                     // format used for measurements.
                     val = data.Data.ConvertIntFromBytes().ToString();
@@ -104,29 +99,27 @@ namespace CyvaVan.Service.Common.Services {
 
             string val = DefaultValue;
             switch(sensorType) {
-                case FlextronicsSensorType.Name:
+                case FlextronicsSensorType.DeviceModel:
                     val = data.Data.ConvertStringFromBytes();
                     break;
-                case FlextronicsSensorType.AIntakeTmp:
-                case FlextronicsSensorType.ARadiatorOut:
-                case FlextronicsSensorType.ARadiatorIn:
-                case FlextronicsSensorType.BIntakeTmp:
-                case FlextronicsSensorType.BRadiatorIn:
-                case FlextronicsSensorType.AFlowRate:
-                case FlextronicsSensorType.BFlowRate:
-                case FlextronicsSensorType.PumpSpeed:
-                case FlextronicsSensorType.PumpMode:
-                case FlextronicsSensorType.BRadiatorOut:
+                case FlextronicsSensorType.Temperature:
+                case FlextronicsSensorType.CurrentIn:
+                case FlextronicsSensorType.VoltageIn:
+                case FlextronicsSensorType.PowerIn:
+                case FlextronicsSensorType.PowerOutTotal:
+                case FlextronicsSensorType.CurrentOut:
+                case FlextronicsSensorType.VoltageOut:
+                case FlextronicsSensorType.PowerOut:
                 case FlextronicsSensorType.FanSpeed:
-                case FlextronicsSensorType.FanMode:
+                case FlextronicsSensorType.FanPower:
                     val = DoubleToString(data.Data.ConvertDoubleFromBytes());
                     break;
-                case FlextronicsSensorType.TempCtrlParam0:
+                case FlextronicsSensorType.FanMode:
                     // This parameter holds a fan mode, so it is shown by its enum name rather than
                     // as a number.
                     val = data.Data.ConvertEnumFromBytes<FlextronicsFanModeType>().ToString();
                     break;
-                case FlextronicsSensorType.TempCtrlParam1:
+                case FlextronicsSensorType.Output12VOverCurrentPotectionEnabled:
                     // Only a single byte is decoded for this parameter.
                     val = data.Data.ConvertSingleByteFromBytes().ToString();
                     break;
@@ -148,8 +141,8 @@ namespace CyvaVan.Service.Common.Services {
                     val = DoubleToString(data.Data.ConvertFloatFromBytes());
                     break;
                 }
-                case AsetekCoolerSensorType.FanSpeed:
-                case AsetekCoolerSensorType.PumpSpeed: {
+                case AsetekCoolerSensorType.FanRpm:
+                case AsetekCoolerSensorType.PumpRpm: {
                     // ToUInt16 reads only the first two bytes in the machine's byte order
                     // (little-endian on x86), so bytes E8 03 log as 1000. A payload shorter than
                     // two bytes throws; any extra bytes are ignored.
@@ -172,8 +165,8 @@ namespace CyvaVan.Service.Common.Services {
 
             var val = DefaultValue;
             switch(sensorType) {
-                case CoolitSensorType.FanSpeed:
-                case CoolitSensorType.PumpSpeed:
+                case CoolitSensorType.FanRpm:
+                case CoolitSensorType.PumpRpm:
                     // Unlike the other coolers, speeds here are read as a signed 32-bit value, so
                     // the payload needs at least four bytes or ToInt32 throws.
                     val = BitConverter.ToInt32(data.Data, 0).ToString();
@@ -183,9 +176,9 @@ namespace CyvaVan.Service.Common.Services {
                     break;
                 // Colour data has no readable scalar form, so these kinds keep the placeholder
                 // value.
-                case CoolitSensorType.ExtendedColors:
+                case CoolitSensorType.LedColor:
                     break;
-                case CoolitSensorType.InternalColors:
+                case CoolitSensorType.Led:
                     break;
             }
 
@@ -201,21 +194,21 @@ namespace CyvaVan.Service.Common.Services {
 
             var val = DefaultValue;
             switch(sensorType) {
-                case IxsavoPsuSensorType.LedColorPalette:
+                case IxsavoPsuSensorType.Current:
                     // The palette is decoded straight from the first eight bytes with
                     // BitConverter, unlike the other doubles, which go through
                     // ConvertDoubleFromBytes.
                     val = DoubleToString(BitConverter.ToDouble(data.Data, 0));
                     break;
 
-                case IxsavoPsuSensorType.LedColor:
+                case IxsavoPsuSensorType.FanRpm:
                     // Math.Round with no mode uses banker's rounding, so 2.5 logs as 2 and 3.5 as
                     // 4. The value is logged without decimals.
                     val = Math.Round(BitConverter.ToDouble(data.Data, 0)).ToString();
                     break;
 
                 // The Guid is not decoded here and is logged as the placeholder.
-                case IxsavoPsuSensorType.Guid:
+                case IxsavoPsuSensorType.DeviceName:
                     break;
             }
 
@@ -234,7 +227,6 @@ namespace CyvaVan.Service.Common.Services {
             var val = DefaultValue;
             switch(sensorType) {
                 case ProDeviceSensorType.FanSpeed:
-                case ProDeviceSensorType.PumpSpeed:
                     val = BitConverter.ToUInt16(data.Data, 0).ToString();
                     break;
 
@@ -242,8 +234,8 @@ namespace CyvaVan.Service.Common.Services {
                     val = DoubleToString(data.Data.ConvertDoubleFromBytes());
                     break;
 
-                case ProDeviceSensorType.Guid:
-                case ProDeviceSensorType.Information:
+                case ProDeviceSensorType.FirmwareVersion:
+                case ProDeviceSensorType.BootloaderVersion:
                     val = data.Data.ConvertStringFromBytes();
                     break;
             }
@@ -260,7 +252,6 @@ namespace CyvaVan.Service.Common.Services {
             var val = DefaultValue;
             switch(sensorType) {
                 case ProDeviceSensorType.FanSpeed:
-                case ProDeviceSensorType.PumpSpeed:
                     val = BitConverter.ToUInt16(data.Data, 0).ToString();
                     break;
 
@@ -268,8 +259,8 @@ namespace CyvaVan.Service.Common.Services {
                     val = DoubleToString(data.Data.ConvertDoubleFromBytes());
                     break;
 
-                case ProDeviceSensorType.Guid:
-                case ProDeviceSensorType.Information:
+                case ProDeviceSensorType.FirmwareVersion:
+                case ProDeviceSensorType.BootloaderVersion:
                     val = data.Data.ConvertStringFromBytes();
                     break;
             }
@@ -285,7 +276,6 @@ namespace CyvaVan.Service.Common.Services {
             var val = DefaultValue;
             switch(sensorType) {
                 case ProDeviceSensorType.FanSpeed:
-                case ProDeviceSensorType.PumpSpeed:
                     val = BitConverter.ToUInt16(data.Data, 0).ToString();
                     break;
 
@@ -293,8 +283,8 @@ namespace CyvaVan.Service.Common.Services {
                     val = DoubleToString(data.Data.ConvertDoubleFromBytes());
                     break;
 
-                case ProDeviceSensorType.Guid:
-                case ProDeviceSensorType.Information:
+                case ProDeviceSensorType.FirmwareVersion:
+                case ProDeviceSensorType.BootloaderVersion:
                     val = data.Data.ConvertStringFromBytes();
                     break;
             }
@@ -310,7 +300,6 @@ namespace CyvaVan.Service.Common.Services {
             var val = DefaultValue;
             switch(sensorType) {
                 case ProDeviceSensorType.FanSpeed:
-                case ProDeviceSensorType.PumpSpeed:
                     val = BitConverter.ToUInt16(data.Data, 0).ToString();
                     break;
 
@@ -318,8 +307,8 @@ namespace CyvaVan.Service.Common.Services {
                     val = DoubleToString(data.Data.ConvertDoubleFromBytes());
                     break;
 
-                case ProDeviceSensorType.Guid:
-                case ProDeviceSensorType.Information:
+                case ProDeviceSensorType.FirmwareVersion:
+                case ProDeviceSensorType.BootloaderVersion:
                     val = data.Data.ConvertStringFromBytes();
                     break;
             }
@@ -365,23 +354,23 @@ namespace CyvaVan.Service.Common.Services {
 
             var val = DefaultValue;
             switch(sensorType) {
-                // FanPump is a float, while the RPM-style kinds below are 16-bit integers.
-                case PlatinumDeviceSensorType.FanPump: {
+                // PumpPower is a float, while the RPM-style kinds below are 16-bit integers.
+                case PlatinumDeviceSensorType.PumpPower: {
                     val = DoubleToString(data.Data.ConvertFloatFromBytes());
                     break;
                 }
-                case PlatinumDeviceSensorType.Coolant:
-                // FanYaxis and Coolant are decoded the same way as the RPM values, from the first
-                // two bytes as an unsigned 16-bit number.
-                case PlatinumDeviceSensorType.FanYaxis:
-                case PlatinumDeviceSensorType.PumpRpm:
-                case PlatinumDeviceSensorType.FanRpm:
+                case PlatinumDeviceSensorType.Temperature:
+                // FanPower and Temperature are decoded the same way as the RPM values, from the
+                // first two bytes as an unsigned 16-bit number.
+                case PlatinumDeviceSensorType.FanPower:
+                case PlatinumDeviceSensorType.PumpSpeed:
+                case PlatinumDeviceSensorType.FanSpeed:
                 {
                     val = BitConverter.ToUInt16(data.Data, 0).ToString();
                     break;
                 }
-                case PlatinumDeviceSensorType.Guid:
-                case PlatinumDeviceSensorType.DeviceUsbDescription: {
+                case PlatinumDeviceSensorType.DeviceName:
+                case PlatinumDeviceSensorType.FirmwareVersion: {
                     val = data.Data.ConvertStringFromBytes();
                     break;
                 }
@@ -401,20 +390,20 @@ namespace CyvaVan.Service.Common.Services {
 
             var val = DefaultValue;
             switch(sensorType) {
-                case PlatinumDeviceSensorType.FanPump: {
+                case PlatinumDeviceSensorType.PumpPower: {
                     val = DoubleToString(data.Data.ConvertFloatFromBytes());
                     break;
                 }
-                case PlatinumDeviceSensorType.Coolant:
-                case PlatinumDeviceSensorType.FanYaxis:
-                case PlatinumDeviceSensorType.PumpRpm:
-                case PlatinumDeviceSensorType.FanRpm:
+                case PlatinumDeviceSensorType.Temperature:
+                case PlatinumDeviceSensorType.FanPower:
+                case PlatinumDeviceSensorType.PumpSpeed:
+                case PlatinumDeviceSensorType.FanSpeed:
                 {
                     val = BitConverter.ToUInt16(data.Data, 0).ToString();
                     break;
                 }
-                case PlatinumDeviceSensorType.Guid:
-                case PlatinumDeviceSensorType.DeviceUsbDescription: {
+                case PlatinumDeviceSensorType.DeviceName:
+                case PlatinumDeviceSensorType.FirmwareVersion: {
                     val = data.Data.ConvertStringFromBytes();
                     break;
                 }

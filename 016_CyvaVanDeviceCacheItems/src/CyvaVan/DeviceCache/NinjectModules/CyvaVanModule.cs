@@ -7,6 +7,7 @@ using CyvaVan.Module.AsetekCooler;
 using CyvaVan.Module.AsetekCooler.AsetekPro;
 using CyvaVan.Module.CpuIdDevice;
 using CyvaVan.Module.Dram;
+using CyvaVan.Module.DisplayAdapter;
 using CyvaVan.Module.HidDevices;
 using CyvaVan.Module.PlatinumDevices.Common;
 using CyvaVan.Module.ProDevices;
