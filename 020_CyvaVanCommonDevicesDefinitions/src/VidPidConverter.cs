@@ -44,6 +44,9 @@ namespace CyvaVan.Common.DevicesDefinitions
                     return (Int32)Pids.CpuIdBattery;
                 case "display":
                     return (Int32)Pids.CpuIdDisplayAdapter;
+                // "cpuid" is the pid 010's devices and the GPU data carry (the detector reads it as
+                // CpuId); they are read as processor-class CPUID devices.
+                case "cpuid":
                 case "proc":
                     return (Int32)Pids.CpuIdProcessor;
                 case "drive":
