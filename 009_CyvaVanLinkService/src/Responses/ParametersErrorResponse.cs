@@ -9,7 +9,7 @@ namespace CyvaVan.LinkService.Responses
 		{
 			Error = new ResponseError
 			{
-				Code = ErrorCode.UnknownMethod,
+				Code = ErrorCode.ParseParameters,
 				Text = "Exception while parsing parameters: " + message
 			};
 		}
