@@ -45,7 +45,8 @@ namespace CyvaVan.DeviceCache.Items.Settings.DebugLogging
 
         public string GetMessage(string message)
         {
-            return message;
+            var result = FormatOutput ? FormatMessage(message) : message;
+            return ShortVersion ? ShortMessage(result) : result;
         }
 
         /// <summary>

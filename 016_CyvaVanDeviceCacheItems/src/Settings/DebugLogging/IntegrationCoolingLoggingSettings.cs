@@ -25,12 +25,9 @@ namespace CyvaVan.DeviceCache.Items.Settings.DebugLogging
             return true;
         }
 
-        /// <summary>
-        /// Accepted only while logging is disabled.
-        /// </summary>
         public override bool Verify()
         {
-            return !Enabled;
+            return true;
         }
     }
 }
