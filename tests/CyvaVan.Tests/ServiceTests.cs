@@ -80,6 +80,8 @@ namespace CyvaVan.Tests
             return value;
         }
 
+        private static void Ok(JObject reply) => Assert.Equal(JTokenType.Null, reply["error"].Type);
+
         private static JArray Devices() => (JArray)Call("GetDevices")["result"];
 
         private static string SensorId() =>
@@ -110,12 +112,60 @@ namespace CyvaVan.Tests
         }
 
         [Fact]
+        public void FanSettingsDriveTheFanAndDefaultSettingsApplyToo()
+        {
+            var fan = WaitFor(() => Devices().SelectMany(d => (JArray)Call("GetSensors", d["id"])["result"][(string)d["id"]])
+                .Where(s => (string)s["sensor-type"] == "fan").Select(s => (string)s["id"]).FirstOrDefault(), id => id != null);
+            Func<float> speed = () => (float)Call("GetSensorValues", fan)["result"][fan];
+
+            Ok(Call("SetSensorSettings", new JObject { [fan] = new JObject { ["mode"] = "fixed", ["percents"] = 100 } }));
+            var full = WaitFor(speed, v => v > 1500);
+            Ok(Call("SetSensorDefaultSettings", new JObject { [fan] = new JObject { ["mode"] = "fixed", ["percents"] = 30 } }));
+            WaitFor(speed, v => v < full - 300);
+        }
+
+        [Fact]
+        public void NotificationOnAVirtualSensorIsBroadcastWhenCrossedAndSuppressed()
+        {
+            var sensor = "vid<1b1c>pid<fffffe>serial<>index<0>senstype<Temperature>sensindex<7>";
+            Call("SetVirtualSensor", new JObject { ["sensor-id"] = sensor, ["sensor-value"] = 20 });
+            Ok(Call("SetNotifications", new JObject { [sensor] = new JObject { ["leds-action"] = new JObject { ["active"] = true, ["value"] = 50, ["color"] = "#ff0000" } } }));
+
+            using (var listener = new NamedPipeClientStream(".", "CLinkPipeService", PipeDirection.InOut))
+            {
+                listener.Connect(5000);
+                var broadcast = System.Threading.Tasks.Task.Run(() => JObject.Parse(Encoding.UTF8.GetString(Read(listener, BitConverter.ToInt32(Read(listener, 4), 0)))));
+                // The service holds back the first triggers after a start or a suppression.
+                for (int i = 0; i < 30 && !broadcast.Wait(500); i++)
+                {
+                    Call("SetVirtualSensor", new JObject { ["sensor-id"] = sensor, ["sensor-value"] = 60 + i });
+                }
+
+                Assert.Equal("NotificationTriggered", (string)broadcast.Result["method"]);
+                Assert.Equal(sensor, (string)broadcast.Result["parameters"]["sensor-id"]);
+            }
+
+            Ok(Call("SuppressNotification"));
+        }
+
+        [Fact]
+        public void CoolingLoggingCanBeTurnedOn()
+        {
+            Ok(Call("CoolingLoggingSetup", new JObject { ["enabled"] = true }));
+            Ok(Call("CoolingLoggingSetup", new JObject { ["enabled"] = false }));
+        }
+
+        [Fact]
         public void UnknownIdsMethodsAndParametersGetTheirErrors()
         {
             Assert.Equal("unknown-device-id", (string)Call("GetSensors", "nodevice")["error"]["code"]);
             Assert.Equal("unknown-sensor-id", (string)Call("GetSensorValues", "nosensor")["error"]["code"]);
             Assert.Equal("unknown-method", (string)Call("NoSuchMethod")["error"]["code"]);
             Assert.Equal("parse-parameters", (string)Call("GetSensors", new JObject())["error"]["code"]);
+            Assert.Equal("parse-parameters", (string)Call("SetVirtualSensor", new JObject { ["sensor-id"] = "x", ["sensor-value"] = "warm" })["error"]["code"]);
+            Assert.Equal("unknown-sensor-id", (string)Call("SetSensorSettings", new JObject { ["nosensor"] = new JObject() })["error"]["code"]);
+            var device = (string)WaitFor(Devices, d => d.Count > 0).First()["id"];
+            Assert.Equal("incorrect-device", (string)Call("SaveToDevice", device)["error"]["code"]);
         }
     }
 }
