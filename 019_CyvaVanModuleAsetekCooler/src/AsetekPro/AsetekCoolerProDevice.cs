@@ -156,7 +156,7 @@ namespace CyvaVan.Module.AsetekCooler.AsetekPro
                     // The payload is four threshold bytes, then seven temperatures at offsets 4-10
                     // and seven speeds at offsets 11-17.
                     return SetFanSafetyProfile(data[0], data[1], data[2], data[3], data.Skip(4).Take(7).ToArray(), data.Skip(11).Take(7).ToArray());
-                case AsetekCoolerProCommandType.ApplyColorPaletteSlots:
+                case AsetekCoolerProCommandType.SetLedEffect:
                     {
                         // Byte 0 is the colour count, followed by three bytes per colour. For
                         // example, a count of 2 needs 7 bytes, with colours at 1-3 and 4-6.
@@ -169,7 +169,7 @@ namespace CyvaVan.Module.AsetekCooler.AsetekPro
 
                         return SetLedColorShift(array);
                     }
-                case AsetekCoolerProCommandType.LedTempModeSettings:
+                case AsetekCoolerProCommandType.SetTemperatureColors:
                     {
                         float[] array2 = new float[3];
                         RgbColor[] array3 = new RgbColor[3];
@@ -185,17 +185,17 @@ namespace CyvaVan.Module.AsetekCooler.AsetekPro
 
                         return SetLedTempMode(array2, array3);
                     }
-                case AsetekCoolerProCommandType.LedSpeedSettings:
+                case AsetekCoolerProCommandType.SetColorAlteringSpeed:
                     return SetLedBreathing(data[0]);
-                case AsetekCoolerProCommandType.LedSetBreathing:
+                case AsetekCoolerProCommandType.ApplyPulseColors:
                     // Direct-light mode is switched off first. The && chain stops at the first
                     // failure, so nothing is stored after a failed write.
                     return SetDirectLightEnabled(false) && SetEnabled(AsetekCoolerProCommand.SetLedBreathing, BitConverter.ToBoolean(data, 0)) && StoreToEEPROM(sendMessageToClient);
-                case AsetekCoolerProCommandType.LedSetColorShift:
+                case AsetekCoolerProCommandType.ApplyColorPaletteSlots:
                     return SetDirectLightEnabled(false) && SetEnabled(AsetekCoolerProCommand.SetLedColorShift, BitConverter.ToBoolean(data, 0)) && StoreToEEPROM(sendMessageToClient);
-                case AsetekCoolerProCommandType.LedSetStrobe:
+                case AsetekCoolerProCommandType.ApplyVisibleColors:
                     return SetDirectLightEnabled(false) && SetEnabled(AsetekCoolerProCommand.SetLedStrobe, BitConverter.ToBoolean(data, 0)) && StoreToEEPROM(sendMessageToClient);
-                case AsetekCoolerProCommandType.LedSetTempMode:
+                case AsetekCoolerProCommandType.ApplyTemperatureColors:
                     return SetDirectLightEnabled(false) && SetEnabled(AsetekCoolerProCommand.SetLedTempMode, BitConverter.ToBoolean(data, 0)) && StoreToEEPROM(sendMessageToClient);
                 case AsetekCoolerProCommandType.UpdateFirmware:
                     return RunFirmwareUpdate(ByteDataDeserializer.ConvertStringFromBytes(communicationData.Data));
