@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using CyvaVan.Common.DevicesDefinitions.Common;
 using CyvaVan.Common.DevicesDefinitions.DevicesSharing;
 using CyvaVan.Common.Shared.Communication;
@@ -8,7 +9,6 @@ using CyvaVan.Common.Shared.DevicesData;
 using CyvaVan.Common.Shared.Settings;
 using CyvaVan.Common.Shared.Settings.CachedSettings;
 using CyvaVan.Module.AsetekCooler.AsetekPro;
-using Microsoft.Win32;
 using Xunit;
 
 namespace CyvaVan.Tests
@@ -23,19 +23,14 @@ namespace CyvaVan.Tests
     }
 
     /// <summary>
-    /// Outside the link service a device is used only when the link shares it: its pid is listed
-    /// under CLinkPids, which DevicesSharingService reads from the registry.
+    /// The test host stands where the link service runs, which uses every device the link does not
+    /// leave to another program (none here).
     /// </summary>
     public class SharedDevices
     {
         public SharedDevices()
         {
-            using (var key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).CreateSubKey(@"SOFTWARE\Elmetec\Elmetec Utility Engine"))
-            {
-                key.SetValue("CLinkPids", "0x0c02;0x0c08;0x0c12;0x1c00;0x1c02");
-            }
-
-            DevicesSharingService.Instance.ActualizeSharingSettings();
+            typeof(DevicesSharingService).GetField("isLink", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(DevicesSharingService.Instance, true);
         }
     }
 
