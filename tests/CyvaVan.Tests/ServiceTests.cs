@@ -3,6 +3,7 @@ using System.IO.Pipes;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using CyvaVan.Common.DevicesDefinitions.DevicesSharing;
 using CyvaVan.DeviceCache;
 using CyvaVan.LinkService.Service;
 using CyvaVan.Service.Common.Interfaces;
@@ -35,9 +36,16 @@ namespace CyvaVan.Tests
         {
             Server.Stop();
             Monitor.Stop();
+            Monitor.Dispose();
+            // The monitor read the shared-device list from the registry; the device tests after
+            // these expect none.
+            ((System.Collections.IDictionary)typeof(DevicesSharingService).GetField("clinkPids", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(DevicesSharingService.Instance)).Clear();
         }
     }
 
+    // The test module's monitor polls the Platinum and Asetek stand-ins too, so it shares their collection.
+    [Collection("SiUSBXp")]
     public class ServiceTests : IClassFixture<ServiceFixture>
     {
         private static JObject Call(string method, JToken parameters = null)
