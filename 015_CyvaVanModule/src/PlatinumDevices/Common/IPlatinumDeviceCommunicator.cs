@@ -4,6 +4,6 @@ namespace CyvaVan.Module.PlatinumDevices.Common
 {
     public interface IPlatinumDeviceCommunicator
     {
-        void SendVisitData(DeviceCommunicationData[] data);
+        void SendVisitData(params DeviceCommunicationData[] data);
     }
 }

@@ -27,7 +27,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common
         /// Casts the provider directly, so a provider that does not implement ISensorVisitor throws
         /// InvalidCastException.
         /// </summary>
-        public void SendVisitData(DeviceCommunicationData[] data)
+        public void SendVisitData(params DeviceCommunicationData[] data)
         {
             ((ISensorVisitor)commProvider).Visit(data);
         }

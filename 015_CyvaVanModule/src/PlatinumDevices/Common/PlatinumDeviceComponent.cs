@@ -79,7 +79,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common
         {
             return DoDeviceAction(delegate(IPlatinumDevice device)
             {
-                device.Accept(visitor);
+                device.Accept(visitor).GetAwaiter().GetResult();
             });
         }
 

@@ -1,5 +1,6 @@
 using System;
 using CyvaVan.Common.Shared;
+using CyvaVan.Common.Shared.Settings;
 using CyvaVan.Module.PlatinumDevices.Common;
 using CyvaVan.Module.PlatinumDevices.Common.Settings;
 using PlatinumDevices = CyvaVan.Common.DevicesDefinitions.PlatinumDevices;

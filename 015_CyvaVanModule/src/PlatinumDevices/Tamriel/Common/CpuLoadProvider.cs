@@ -79,7 +79,7 @@ namespace CyvaVan.Module.PlatinumDevices.Tamriel.Common {
             var value = 0F;
             var active = 0;
 
-            if (CpuIdRemoteProvider.Sdk.GetSensorInfos(deviceIndex, sensorIndex, sensorClass, out instanceValue, out overload, out active, out value, out min, out max)) {
+            if (CpuIdRemoteProvider.Sdk.GetSensorInfos(deviceIndex, sensorIndex, sensorClass, ref instanceValue, ref overload, ref active, ref value, ref min, ref max)) {
                 return new CpuId.SensorReadingInfo(sensorClass, sensorIndex, overload, value);
             } else {
                 return null;
