@@ -9,7 +9,7 @@ namespace CyvaVan.Service.Common.Utils
 {
     public static class DeviceControlExtentions
     {
-        private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
+        private static readonly NLog.Logger Logger = LogManager.GetCurrentClassLogger();
         private static readonly TimeSpan WaitInterval = TimeSpan.FromMilliseconds(100);
         private const int RetriesCount = 5;
 

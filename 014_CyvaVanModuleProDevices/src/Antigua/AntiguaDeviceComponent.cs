@@ -6,7 +6,8 @@ using CyvaVan.Common.Shared;
 using CyvaVan.Common.Shared.Communication;
 using CyvaVan.Common.Shared.DataSerialization;
 using CyvaVan.Common.Shared.DevicesData;
-using CyvaVan.Common.Shared.Non_Dependency;
+using CyvaVan.Common.Shared.Settings;
+using CyvaVan.Common.DevicesDefinitions.Common;
 using CyvaVan.Common.Shared.Settings.CachedSettings;
 using CyvaVan.Common.Shared.Utils;
 using CyvaVan.Module.ProDevices.Common;
@@ -152,8 +153,8 @@ namespace CyvaVan.Module.ProDevices.Antigua
             // Progress and the final result message go back to the visitor under the bootloader's
             // identity, not the device's.
             bootloader.RunFirmwareUpdate(firmwarePath, 
-                p => visitor.Visit(factory.CreateData(p, ProDeviceFirmwareUpdateProgressType.Progress)),
-                s => visitor.Visit(factory.CreateData(s, ProDeviceFirmwareUpdateProgressType.HumanReadableUpdateResult)));
+                p => visitor.Visit(factory.CreateData(p, ProDeviceFirmwareUpdateProgressType.Percents)),
+                s => visitor.Visit(factory.CreateData(s, ProDeviceFirmwareUpdateProgressType.Error)));
         }
 
 

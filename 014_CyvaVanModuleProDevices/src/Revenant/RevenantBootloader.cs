@@ -11,7 +11,6 @@ using CyvaVan.Module.ProDevices.Common;
 using CyvaVan.Module.ProDevices.Common.FanDevice;
 using FirmwareUpdateLib.FirmwareUpdate;
 using HidSharp;
-using FirmwareUpdateCode = FirmwareUpdateLib.Barbuda.FirmwareUpdateException.Error;
 using FirmwareUpdateImpl = FirmwareUpdateLib.Barbuda.BarbudaFirmwareUpdateProcess;
 using FirmwareUpdateException = FirmwareUpdateLib.Barbuda.FirmwareUpdateException;
 using System.Threading.Tasks;
@@ -60,7 +59,7 @@ namespace CyvaVan.Module.ProDevices.Revenant
         protected override IEnumerable<DeviceCommunicationData> GetDeviceData()
         {
             DeviceCommunicationDataFactory dataFactory = new DeviceCommunicationDataFactory(InstanceKey, ProDevicePathTokenParser.Instance);
-            yield return dataFactory.CreateData(BootloaderVersion, ProDeviceSensorType.Bootloader);
+            yield return dataFactory.CreateData(BootloaderVersion, ProDeviceSensorType.BootloaderVersion);
         }
     }
 }

@@ -76,8 +76,8 @@ namespace CyvaVan.DeviceCache.Items.Devices
     protected float GetPowerInValue()
     {
       // A missing sensor reads as 0, and that 0 goes into the power curve lookup.
-      float voltageIn = GetSensorValue(SensorType.VoltageIn, 0.0f);
-      float powerOut = GetSensorValue(SensorType.PowerOut, 0.0f);
+      float voltageIn = GetSensorValue<float>(SensorType.VoltageIn, 0);
+      float powerOut = GetSensorValue<float>(SensorType.PowerOut, 0);
 
       return (float)PowerCurves.InterpolatePowerIn(powerOut, voltageIn, DeviceName);
     }
@@ -116,27 +116,27 @@ namespace CyvaVan.DeviceCache.Items.Devices
 
       // Every mode except Default hands the fan to the host, so FanModeMax and Percent both send
       // Host before any speed command.
-      var modeType = fanSettings.Mode == PsuFanMode.Default ? PowerSupplyUnitNativeFanModeType.Firmware : PowerSupplyUnitNativeFanModeType.Host;
+      var modeType = fanSettings.Mode == PsuFanMode.Default ? PowerSupplyUnitNativeFanModeType.Normal : PowerSupplyUnitNativeFanModeType.Manual;
 
       yield return factory.CreateData(modeType,
-        PowerSupplyUnitControllerType.Fan);
+        PowerSupplyUnitControllerType.FanMode);
 
       // Only FanModeMax sets the alert flag, and any later fan settings pass clears it. While it
       // is set, CreateExternalTemperatureCommunicationData sends no temperature data.
       AlertState = fanSettings.Mode == PsuFanMode.FanModeMax;
 
       // Default sends only the Firmware mode command, with no speed value.
-      if (fanSettings.Mode == PsuFanMode.Percent)
+      if (fanSettings.Mode == PsuFanMode.Fixed)
       {
         // The percent is cast straight to byte, so it is expected in 0..100; a larger value wraps
         // around instead of being clamped.
         yield return factory.CreateData((byte)fanSettings.Percents,
-          PowerSupplyUnitControllerType.FanSpeed);
+          PowerSupplyUnitControllerType.FanPower);
       }
       else if (fanSettings.Mode == PsuFanMode.FanModeMax)
       {
         yield return factory.CreateData((byte)100,
-          PowerSupplyUnitControllerType.FanSpeed);
+          PowerSupplyUnitControllerType.FanPower);
       }
     }
 
@@ -145,7 +145,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
       if (!AlertState)
       {
         return GetExternalTemperatureCommunicationData(sensor, settings,
-          PowerSupplyUnitPathTokenParser.Instance.CreateToken(ExternalTemperatureSetting.Temperature));
+          PowerSupplyUnitPathTokenParser.Instance.CreateToken(ExternalTemperatureSetting.Fan));
       }
 
       // With the alert set this returns null, not a command, and callers must allow for that.
