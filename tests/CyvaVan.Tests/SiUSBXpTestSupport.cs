@@ -32,7 +32,7 @@ namespace CyvaVan.Tests
         {
             using (var key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).CreateSubKey(@"SOFTWARE\Elmetec\Elmetec Utility Engine"))
             {
-                key.SetValue("CLinkPids", "0x0c02;0x0c08;0x0c12;0x1c00;0x1c02");
+                key.SetValue("CLinkPids", "0x0c02;0x0c08;0x0c12;0x1c00;0x1c02;0x0c18");
             }
 
             DevicesSharingService.Instance.ActualizeSharingSettings();
