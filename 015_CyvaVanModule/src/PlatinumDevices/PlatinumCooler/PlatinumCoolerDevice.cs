@@ -146,7 +146,7 @@ namespace CyvaVan.Module.PlatinumDevices.PlatinumCooler
 					break;
 				case PlatinumDeviceCommandType.FanMax:
 					//This method does not save them on EEPROM, it just changes in RAM and once device boots it loads EEPROM data.
-					DataHelper.SetFanMode((PlatinumDeviceFanIndexType)value[0], FanMode.FixedPWM, MaxFanPwm, 0);
+					DataHelper.SetFanMode((PlatinumDeviceFanIndexType)value[0], FanMode.FixedPWM, 100, 0);
 					break;
 				default:
 					break;
@@ -165,8 +165,7 @@ namespace CyvaVan.Module.PlatinumDevices.PlatinumCooler
 
 		internal virtual void SetPumpMode(PlatinumDevicePumpMode value)
 		{
-			// Only the three pump modes that end in Reached are applied; any other value is
-			// ignored.
+			// Only the three fixed pump modes are applied; any other value is ignored.
 			if (value == PlatinumDevicePumpMode.Quiet ||
 				value == PlatinumDevicePumpMode.Balanced ||
 				value == PlatinumDevicePumpMode.Performance)
