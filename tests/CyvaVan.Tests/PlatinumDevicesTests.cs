@@ -22,9 +22,11 @@ namespace CyvaVan.Tests
 {
     /// <summary>
     /// 015 through PlatinumDeviceComponent, as the devices monitor drives it, on a stand-in cooler.
-    /// Outside the service the device-sharing list must name the cooler (SharedDevices).
+    /// Outside the service the device-sharing list must name the cooler: the collection's
+    /// SharedDevices writes that list once for all device tests.
     /// </summary>
-    public class PlatinumDevicesTests : IClassFixture<SharedDevices>, IDisposable
+    [Collection("SiUSBXp")]
+    public class PlatinumDevicesTests : IDisposable
     {
         private static readonly PlatinumDevicePathTokenParser Parser = PlatinumDevicePathTokenParser.Instance;
 
