@@ -102,13 +102,12 @@ namespace CyvaVan.Common.Shared
             }
             catch(Exception)
             {
-                // A watcher left half-built must not be finalized: its finalizer throws where WMI
-                // queries are not implemented (Mono) and ends the process.
+                // A half-built watcher must not reach its finalizer: where WMI is missing (Mono)
+                // the finalizer throws and ends the process.
                 if(result != null)
                 {
                     GC.SuppressFinalize(result);
                 }
-
                 result = null;
             }
 
