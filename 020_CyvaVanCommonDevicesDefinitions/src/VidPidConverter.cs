@@ -166,6 +166,28 @@ namespace CyvaVan.Common.DevicesDefinitions
                     return (Int32)Pids.CoolitH110iGT;
                 case "0c0442":
                     return (Int32)Pids.CoolitH110i;
+                case "0c0443":
+                    return (Int32)Pids.CoolitH80i_V2;
+                case "0c0444":
+                    return (Int32)Pids.CoolitH100i_V2;
+                case "0c0445":
+                    return (Int32)Pids.CoolitCoolingNode16;
+                case "0c0446":
+                    return (Int32)Pids.CoolitCoolingNode32;
+                case "0c0447":
+                    return (Int32)Pids.CoolitEliteAcPump;
+                case "0c0448":
+                    return (Int32)Pids.CoolitEliteAcPumpH80i;
+                case "0c0449":
+                    return (Int32)Pids.CoolitEliteAcPumpH100;
+                case "0c044a":
+                    return (Int32)Pids.CoolitEliteAcPumpH100i;
+                case "0c044b":
+                    return (Int32)Pids.CoolitEliteAcPumpH115;
+                case "0c044c":
+                    return (Int32)Pids.CoolitEliteAcPumpH115i;
+                case "0c044d":
+                    return (Int32)Pids.CoolitEliteAcPumpH150i;
 
                 case "0c12":
                     return (Int32)Pids.AsetekProH150iPro;
@@ -384,6 +406,28 @@ namespace CyvaVan.Common.DevicesDefinitions
                     return "0c0441";
                 case Pids.CoolitH110i:
                     return "0c0442";
+                case Pids.CoolitH80i_V2:
+                    return "0c0443";
+                case Pids.CoolitH100i_V2:
+                    return "0c0444";
+                case Pids.CoolitCoolingNode16:
+                    return "0c0445";
+                case Pids.CoolitCoolingNode32:
+                    return "0c0446";
+                case Pids.CoolitEliteAcPump:
+                    return "0c0447";
+                case Pids.CoolitEliteAcPumpH80i:
+                    return "0c0448";
+                case Pids.CoolitEliteAcPumpH100:
+                    return "0c0449";
+                case Pids.CoolitEliteAcPumpH100i:
+                    return "0c044a";
+                case Pids.CoolitEliteAcPumpH115:
+                    return "0c044b";
+                case Pids.CoolitEliteAcPumpH115i:
+                    return "0c044c";
+                case Pids.CoolitEliteAcPumpH150i:
+                    return "0c044d";
 
                 case Pids.AsetekProH150iPro:
                     return "0c12";

@@ -72,6 +72,17 @@ namespace CyvaVan.Common.DevicesDefinitions.Common
                     case "0c0440":
                     case "0c0441":
                     case "0c0442":
+                    case "0c0443":
+                    case "0c0444":
+                    case "0c0445":
+                    case "0c0446":
+                    case "0c0447":
+                    case "0c0448":
+                    case "0c0449":
+                    case "0c044a":
+                    case "0c044b":
+                    case "0c044c":
+                    case "0c044d":
                         return DeviceType.Coolit;
                 }
             }
