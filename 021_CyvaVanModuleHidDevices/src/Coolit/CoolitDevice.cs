@@ -49,7 +49,14 @@ namespace CyvaVan.Module.HidDevices.Coolit
 
         public override void ProcessControlData(DeviceCommunicationData data)
         {
-            if (TokenParser.GetEnumValue<ExternalTemperatureSetting>(data.DevicePathToken) != ExternalTemperatureSetting.None)
+            var externalTemperature = TokenParser.GetEnumValue<ExternalTemperatureSetting>(data.DevicePathToken);
+            if (externalTemperature == ExternalTemperatureSetting.Led)
+            {
+                // The LED follows the liquid temperature only; the device takes no other.
+                return;
+            }
+
+            if (externalTemperature == ExternalTemperatureSetting.Fan)
             {
                 // External temperature: the port index, then the temperature as a double.
                 var temperature = ByteDataDeserializer.ConvertDoubleFromBytes(data.Data.Skip(1).ToArray());
