@@ -84,8 +84,16 @@ namespace CyvaVan.Module.HidDevices
             foreach (var hid in HidDeviceCachedProvider.GetDevices(vid, Convert.ToInt32(CoolitUtils.CoolitPid, 16)))
             {
                 var registers = new HidRegisters(hid);
-                // The model decides the product id the device is known by.
-                var pid = CoolitUtils.CoolitPid + registers.Identify().ToString("x2");
+                // The model decides the product id the device is known by; models without a
+                // CoolitModel are not handled here.
+                var model = registers.Identify();
+                if (!Enum.IsDefined(typeof(CoolitModel), model))
+                {
+                    registers.Dispose();
+                    continue;
+                }
+
+                var pid = CoolitUtils.CoolitPid + model.ToString("x2");
                 yield return new CoolitDevice(new DeviceInstance(pid, "1b1c", GetSerial(hid)), registers);
             }
 

@@ -71,7 +71,7 @@ namespace CyvaVan.Module.HidDevices.Coolit
 
         private IEnumerable<CoolitSensorAddress> Ports(CoolitSensorType type)
         {
-            return Enumerable.Range(0, CoolitUtils.GetMaxSensorsCount(Model, type)).Select(i => (CoolitSensorAddress)i);
+            return Enumerable.Range(CoolitUtils.GetFirstPort(Model, type), CoolitUtils.GetMaxSensorsCount(Model, type)).Select(i => (CoolitSensorAddress)i);
         }
 
         /// <summary>

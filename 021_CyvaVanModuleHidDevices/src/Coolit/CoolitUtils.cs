@@ -59,7 +59,15 @@ namespace CyvaVan.Module.HidDevices.Coolit
             }
 
             // Models with one sensor of a kind name it without a number.
-            return GetMaxSensorsCount(model, type) > 1 ? string.Format("{0} #{1}", name, (int)address + 1) : name;
+            return GetMaxSensorsCount(model, type) > 1 ? string.Format("{0} #{1}", name, (int)address - GetFirstPort(model, type) + 1) : name;
+        }
+
+        /// <summary>
+        /// Fans and pumps share one set of speed channels: the pump's channel follows the fans'.
+        /// </summary>
+        public static int GetFirstPort(CoolitModel model, CoolitSensorType type)
+        {
+            return type == CoolitSensorType.PumpRpm ? GetMaxSensorsCount(model, CoolitSensorType.FanRpm) : 0;
         }
 
         /// <summary>

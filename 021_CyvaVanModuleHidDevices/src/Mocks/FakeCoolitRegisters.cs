@@ -7,12 +7,14 @@ namespace CyvaVan.Module.HidDevices.Mocks
 {
     /// <summary>
     /// A simulated Coolit device. Fans follow their fixed duty or speed, or their mode's curve
-    /// over the liquid temperature (or the temperature written for the port); LEDs show the
-    /// colours of their mode.
+    /// over the liquid temperature (or the temperature written for the port); the pump follows
+    /// its mode; LEDs show the colours of their mode.
     /// </summary>
     public class FakeCoolitRegisters : FakeHidRegisters
     {
         private const int FanMaxRpm = 2000;
+
+        private const int PumpMaxRpm = 2900;
 
         private readonly CoolitModel model;
 
@@ -29,7 +31,8 @@ namespace CyvaVan.Module.HidDevices.Mocks
         protected override byte[] ReadValue(Enum register, int index)
         {
             var type = (CoolitSensorType)register;
-            if (index >= Math.Max(1, CoolitUtils.GetMaxSensorsCount(model, type)))
+            var first = CoolitUtils.GetFirstPort(model, type);
+            if (index < first || index >= first + Math.Max(1, CoolitUtils.GetMaxSensorsCount(model, type)))
             {
                 throw new ArgumentOutOfRangeException(nameof(index));
             }
@@ -45,7 +48,7 @@ namespace CyvaVan.Module.HidDevices.Mocks
                 case CoolitSensorType.FanRpm:
                     return Number(FanRpm(index));
                 case CoolitSensorType.PumpRpm:
-                    return Number(2100 + 20 * (LiquidTemperature() - 30));
+                    return Number(ModeRpm(Setting(CoolitControllerType.FanMode, index), LiquidTemperature(), PumpMaxRpm));
                 case CoolitSensorType.LedColor:
                     return LedColor(index);
                 default:
@@ -79,9 +82,9 @@ namespace CyvaVan.Module.HidDevices.Mocks
                     var rpm = Setting(CoolitControllerType.FanRPM, port);
                     return rpm.Length >= 4 ? BitConverter.ToInt32(rpm, 0) : BitConverter.ToInt16(rpm, 0);
                 case CoolitControllerType.FanMode:
-                    return ModeRpm(Setting(CoolitControllerType.FanMode, port), temperature);
+                    return ModeRpm(Setting(CoolitControllerType.FanMode, port), temperature, FanMaxRpm);
                 default:
-                    return ModeRpm(null, temperature);
+                    return ModeRpm(null, temperature, FanMaxRpm);
             }
         }
 
@@ -90,7 +93,7 @@ namespace CyvaVan.Module.HidDevices.Mocks
         /// curve's temperatures (one byte each) and their values (2 bytes each, a percentage up
         /// to 100, else rpm).
         /// </summary>
-        private static double ModeRpm(byte[] data, double temperature)
+        private static double ModeRpm(byte[] data, double temperature, int maxRpm)
         {
             var mode = data != null && data.Length >= 5 ? (CoolitFanMode)BitConverter.ToInt32(data, 1) : CoolitFanMode.Default;
             if (mode == CoolitFanMode.Custom)
@@ -98,7 +101,7 @@ namespace CyvaVan.Module.HidDevices.Mocks
                 var count = (data.Length - 5) / 3;
                 var temperatures = data.Skip(5).Take(count).Select(t => (double)t).ToArray();
                 var values = Enumerable.Range(0, count).Select(i => (double)BitConverter.ToInt16(data, 5 + count + i * 2))
-                    .Select(v => v <= 100 ? FanMaxRpm * v / 100 : v).ToArray();
+                    .Select(v => v <= 100 ? maxRpm * v / 100 : v).ToArray();
                 return Interpolate(temperatures, values, temperature);
             }
 
@@ -117,7 +120,7 @@ namespace CyvaVan.Module.HidDevices.Mocks
                     break;
             }
 
-            return FanMaxRpm * Math.Max(20, Math.Min(100, percent)) / 100;
+            return maxRpm * Math.Max(20, Math.Min(100, percent)) / 100;
         }
 
         private static double Interpolate(double[] xs, double[] ys, double x)
