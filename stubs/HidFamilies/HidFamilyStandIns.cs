@@ -1,18 +1,18 @@
 // Stand-in for the USB HID devices of the Coolit coolers and the HX and Ixsavo power supplies,
-// which are not on these machines. Each device is a HidSharp HidDevice that HidSharp's own
-// DeviceList.Local lists (the list is widened once to hold them), so 017's HID provider finds it
-// and 021's HidRegisters opens, writes and reads it through HidSharp's Open() like a real one.
+// which are not on these machines. Each device is a HidSharp HidDevice in the device list that
+// 017's HID provider reads (its list is widened once to hold them), so the provider finds it and
+// 021's HidRegisters opens, writes and reads it through HidSharp's Open() like a real one.
 // The device speaks 021's register protocol (see HidRegisters) and answers from a simulated
 // device state (021's FakeHidRegisters): a fan set to 60 % reports the speed that follows.
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using CyvaVan.Common.DevicesDefinitions;
 using CyvaVan.Common.DevicesDefinitions.Coolit;
 using CyvaVan.Common.DevicesDefinitions.Ixsavo;
 using CyvaVan.Common.DevicesDefinitions.PowerSupplyUnit;
+using CyvaVan.Module.Common.HID;
 using CyvaVan.Module.HidDevices;
 using CyvaVan.Module.HidDevices.Coolit;
 using CyvaVan.Module.HidDevices.Mocks;
@@ -42,7 +42,7 @@ namespace HidFamilies
     }
 
     /// <summary>
-    /// HidSharp's local device list with the stand-in devices added to it.
+    /// The HID provider's device list with the stand-in devices added to it.
     /// </summary>
     public class StandInDeviceList : DeviceList
     {
@@ -61,10 +61,10 @@ namespace HidFamilies
         {
             lock (devices)
             {
-                if (!(Local is StandInDeviceList))
+                if (!(HidDeviceCachedProvider.DeviceList is StandInDeviceList))
                 {
-                    // Local has a private setter: the widened list keeps the platform's devices.
-                    typeof(DeviceList).GetProperty("Local").GetSetMethod(true).Invoke(null, new object[] { new StandInDeviceList(Local) });
+                    // The widened list keeps the devices of the list it takes the place of.
+                    HidDeviceCachedProvider.DeviceList = new StandInDeviceList(HidDeviceCachedProvider.DeviceList);
                 }
 
                 devices.Add(device);
