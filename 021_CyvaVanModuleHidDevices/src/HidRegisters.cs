@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using CyvaVan.Common;
 using HidSharp;
 
 namespace CyvaVan.Module.HidDevices
@@ -31,6 +32,8 @@ namespace CyvaVan.Module.HidDevices
 
         private readonly HidStream stream;
 
+        private readonly OnlyDeviceGuardWrapper guard;
+
         #endregion
 
         #region Constructors
@@ -38,6 +41,7 @@ namespace CyvaVan.Module.HidDevices
         public HidRegisters(HidDevice device)
         {
             this.device = device;
+            guard = new OnlyDeviceGuardWrapper(device.DevicePath);
             stream = device.Open();
             stream.ReadTimeout = Timeout;
             stream.WriteTimeout = Timeout;
@@ -65,6 +69,7 @@ namespace CyvaVan.Module.HidDevices
         public void Dispose()
         {
             stream.Dispose();
+            guard.Dispose();
         }
 
         #endregion
@@ -85,8 +90,10 @@ namespace CyvaVan.Module.HidDevices
             request[4] = (byte)data.Length;
             data.CopyTo(request, 5);
 
-            // One request at a time per device, so each reply belongs to its request.
-            lock (stream)
+            // One request at a time per device (readings and settings come from different
+            // threads), so each reply belongs to its request.
+            guard.Wait();
+            try
             {
                 stream.Write(request);
                 var reply = stream.Read();
@@ -96,6 +103,10 @@ namespace CyvaVan.Module.HidDevices
                 }
 
                 return reply.Skip(3).Take(reply[2]).ToArray();
+            }
+            finally
+            {
+                guard.Release();
             }
         }
 
