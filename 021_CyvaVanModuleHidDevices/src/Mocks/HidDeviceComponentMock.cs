@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using CyvaVan.Common;
 using CyvaVan.Common.DevicesDefinitions;
 using CyvaVan.Common.DevicesDefinitions.Common;
 using CyvaVan.Common.Shared.Communication;
@@ -48,19 +49,22 @@ namespace CyvaVan.Module.HidDevices.Mocks
             groupsService = groups;
         }
 
-        public Task Accept(ISensorVisitor visitor)
+        public async Task Accept(ISensorVisitor visitor)
         {
-            foreach (var device in Devices())
-            {
-                visitor.Visit(device.ReadData(groupsService).ToArray());
-            }
-
-            return Task.FromResult(0);
+            // As with real devices, one device's failure does not keep the others from the visitor.
+            var errors = await DeviceAcceptHelper.Accept(Devices, AcceptDevice, visitor);
+            new AggregateExceptionBuilder(errors).ThrowIfExists();
         }
 
         public Task ProcessControlData(DeviceCommunicationData data)
         {
             Devices().FirstOrDefault(d => d.Instance == data.DeviceInfo)?.ProcessControlData(data);
+            return Task.FromResult(0);
+        }
+
+        private Task AcceptDevice(HidDeviceBase device, ISensorVisitor visitor)
+        {
+            visitor.Visit(device.ReadData(groupsService).ToArray());
             return Task.FromResult(0);
         }
 
