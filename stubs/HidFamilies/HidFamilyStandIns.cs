@@ -61,13 +61,20 @@ namespace HidFamilies
         {
             lock (devices)
             {
-                if (!(HidDeviceCachedProvider.DeviceList is StandInDeviceList))
-                {
-                    // The widened list keeps the devices of the list it takes the place of.
-                    HidDeviceCachedProvider.DeviceList = new StandInDeviceList(HidDeviceCachedProvider.DeviceList);
-                }
-
                 devices.Add(device);
+                Install();
+            }
+        }
+
+        /// <summary>
+        /// Puts the stand-in devices into the provider's list again where another list has taken
+        /// its place; the widened list keeps the devices of the list it takes the place of.
+        /// </summary>
+        public static void Install()
+        {
+            if (!(HidDeviceCachedProvider.DeviceList is StandInDeviceList))
+            {
+                HidDeviceCachedProvider.DeviceList = new StandInDeviceList(HidDeviceCachedProvider.DeviceList);
             }
         }
 

@@ -23,6 +23,8 @@ using Xunit;
 
 namespace CyvaVan.Tests
 {
+    // The HID provider's device list is process-wide: tests that set it run one after another.
+    [Collection("HID device list")]
     public class HidDevicesTests
     {
         internal class CollectingVisitor : ISensorVisitor
@@ -47,6 +49,11 @@ namespace CyvaVan.Tests
             HidFamilyStandIns.AddCoolit(CoolitModel.H100i, "coolit-1");
             HidFamilyStandIns.AddPowerSupplyUnit(Pids.PsuHx850i, "hx-1");
             HidFamilyStandIns.AddIxsavo("ixsavo-1");
+        }
+
+        public HidDevicesTests()
+        {
+            StandInDeviceList.Install();
         }
 
         [Fact]
