@@ -1,12 +1,11 @@
 // Stand-in for attached USB HID devices, at the boundary between the modules and HidSharp.
 // HidSharp finds no devices here (no hardware). A StandInHidDevice is a HidSharp HidDevice whose
 // stream hands each output report to the device's own logic and queues the input reports it
-// answers with; StandInDeviceList puts such devices on HidSharp's local device list, which is what
-// 017's HidDeviceLoader reads, so the modules find and open them through HidSharp's own Open().
+// answers with; put on the HID provider's device list (HidFamilies' StandInDeviceList), the
+// modules find and open it through HidSharp's own Open().
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using HidSharp;
 
@@ -164,71 +163,6 @@ namespace CyvaVan.StandIns.Hid
             {
                 throw new ObjectDisposedException("StandInHidStream");
             }
-        }
-    }
-
-    /// <summary>
-    /// HidSharp's local device list with the stand-in devices added to what the platform finds.
-    /// It replaces DeviceList.Local the first time a device is added.
-    /// </summary>
-    public class StandInDeviceList : DeviceList
-    {
-        private static readonly object locker = new object();
-        private static readonly List<Device> standIns = new List<Device>();
-        private static DeviceList platformList;
-
-        private StandInDeviceList()
-        {
-        }
-
-        public static void Add(StandInHidDevice device)
-        {
-            lock (locker)
-            {
-                Install();
-                standIns.Add(device);
-            }
-
-            Local.RaiseChanged();
-        }
-
-        public static void Remove(StandInHidDevice device)
-        {
-            lock (locker)
-            {
-                standIns.Remove(device);
-            }
-
-            Local.RaiseChanged();
-        }
-
-        public override IEnumerable<Device> GetAllDevices()
-        {
-            List<Device> result;
-            lock (locker)
-            {
-                result = standIns.ToList();
-            }
-
-            return platformList.GetAllDevices().Concat(result).ToList();
-        }
-
-        public override bool AreDriversBeingInstalled
-        {
-            get { return platformList.AreDriversBeingInstalled; }
-        }
-
-        private static void Install()
-        {
-            if (Local is StandInDeviceList)
-            {
-                return;
-            }
-
-            platformList = Local;
-            typeof(DeviceList).GetProperty("Local", BindingFlags.Public | BindingFlags.Static)
-                .GetSetMethod(true)
-                .Invoke(null, new object[] { new StandInDeviceList() });
         }
     }
 }

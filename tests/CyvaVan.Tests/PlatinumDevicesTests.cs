@@ -14,19 +14,18 @@ using CyvaVan.Common.Shared.DevicesData;
 using CyvaVan.Common.Shared.Settings;
 using CyvaVan.Common.Shared.Settings.CachedSettings;
 using CyvaVan.Module.PlatinumDevices.Common;
-using CyvaVan.StandIns.Hid;
 using CyvaVan.StandIns.PlatinumCooler;
+using HidFamilies;
 using Xunit;
 
 namespace CyvaVan.Tests
 {
     /// <summary>
     /// 015 through PlatinumDeviceComponent, as the devices monitor drives it, on a stand-in cooler.
-    /// Outside the service the device-sharing list must name the cooler: the collection's
-    /// SharedDevices writes that list once for all device tests.
+    /// The collection's fixture runs the tests as the link service, which uses every device.
     /// </summary>
     [Collection("SiUSBXp")]
-    public class PlatinumDevicesTests : IDisposable
+    public class PlatinumDevicesTests
     {
         private static readonly PlatinumDevicePathTokenParser Parser = PlatinumDevicePathTokenParser.Instance;
 
@@ -41,15 +40,11 @@ namespace CyvaVan.Tests
             cooler = new PlatinumCoolerStandIn(0x0c18, serial);
             instance = new DeviceInstance("0c18", "1b1c", serial);
             StandInDeviceList.Add(cooler);
+            StandInDeviceList.Install();
             Thread.Sleep(1000); // the HID list is re-read once its 900 ms cache runs out
 
             component = new PlatinumDeviceComponent(recorder, null);
             component.OnDeviceArrival().Wait();
-        }
-
-        public void Dispose()
-        {
-            StandInDeviceList.Remove(cooler);
         }
 
         [Fact]
