@@ -193,8 +193,8 @@ namespace CyvaVan.Module.PlatinumDevices.Common
                 else if (e.State == FirmwareUpdateState.Success)
                 {
                     DoOnFirmwareUpdateEnd(e.InstanceKey);
-                    // After a successful update the client gets a device reboot notice with a
-                    // single payload byte of 100.
+                    // After a successful update the client gets the firmware progress 100, a
+                    // single payload byte.
                     communicator.SendVisitData(new DeviceCommunicationData(e.InstanceKey, PlatinumDevicePathTokenParser.Instance.CreateToken(PlatinumDeviceSensorType.FirmwarePercentage), new byte[1]
                     {
                         100
@@ -203,8 +203,8 @@ namespace CyvaVan.Module.PlatinumDevices.Common
                 else if (e.State == FirmwareUpdateState.Fail)
                 {
                     DoOnFirmwareUpdateEnd(e.InstanceKey);
-                    // A failed update ends the update state on the device and tells the client the
-                    // update finished, with an empty payload.
+                    // A failed update ends the update state on the device and tells the client of
+                    // the firmware error, with an empty payload.
                     communicator.SendVisitData(new DeviceCommunicationData(e.InstanceKey, PlatinumDevicePathTokenParser.Instance.CreateToken(PlatinumDeviceSensorType.FirmwareError), new byte[0]));
                 }
             }

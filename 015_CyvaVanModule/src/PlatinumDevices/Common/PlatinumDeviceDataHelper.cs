@@ -377,7 +377,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common
                     WriteLedSettings(ledSettings, id);
                 }
 
-                // Only the System effect reacts to temperature, so only it needs the animation
+                // Only the TemperatureProportional effect reacts to temperature, so only it needs the animation
                 // timer.
                 if (settings.EffectType == PlatinumDeviceLedEffectType.TemperatureProportional)
                 {
@@ -602,7 +602,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common
                     if (colors != null && colors.Length > 0)
                     {
                         // DifferentCount means the LED count changed, so indexes go back to
-                        // defaults before the palette is sent; EqualColors skips the palette
+                        // defaults before the palette is sent; Equals skips the palette
                         // write.
                         DirectLedCacheState ret = directLightCache.IsDifferent(colors);
                         SetDirectLedEnable(true, 100, ret == DirectLedCacheState.DifferentCount, atomicId);

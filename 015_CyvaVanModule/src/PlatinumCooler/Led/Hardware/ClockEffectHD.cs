@@ -12,7 +12,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
     internal static class ClockEffectHD
     {
         /// <summary>
-        /// FixedColor builds the single-colour effect, and every other colour mode falls through to
+        /// Alternating builds the single-colour effect, and every other colour mode falls through to
         /// the random variant.
         /// </summary>
         public static OutgoingLedSettings GetSettings(PlatinumDeviceLedPreferences preferences)
@@ -86,7 +86,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
                  20, 47, 46, 45, 44, 43, 42, 41, 40, 39, 38, 37, 36 
            };
 
-            // Clockwise uses the table as written; any other direction uses
+            // Forward uses the table as written; any other direction uses
             // HardwareLedHelper.Mirror with count-1 (47) as the bound.
             return new OutgoingLedPaletteIndexSettings(effectDirection == PlatinumDeviceLedEffectDirection.Forward ? indexes : HardwareLedHelper.Mirror(indexes, (byte)(count-1)));
                                      

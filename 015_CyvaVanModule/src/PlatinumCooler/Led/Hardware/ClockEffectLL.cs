@@ -16,7 +16,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
     {
         public static OutgoingLedSettings GetSettings(PlatinumDeviceLedPreferences preferences)
         {
-            // Only Fixed gets the fixed layout; every other colour mode, including any added
+            // Only Alternating gets the fixed layout; every other colour mode, including any added
             // later, falls through to the random layout.
             if (preferences.ColorMode == PlatinumDeviceLedColorMode.Alternating)
                 return GetFixedSettings(preferences);

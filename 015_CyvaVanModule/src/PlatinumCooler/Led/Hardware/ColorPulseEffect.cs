@@ -15,7 +15,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
     {
         public static OutgoingLedSettings GetSettings(PlatinumDeviceLedPreferences preferences)
         {
-            // The Fixed colour mode alternates through the user's colours; all other modes use the
+            // The Alternating colour mode alternates through the user's colours; all other modes use the
             // single random-colour layout.
             if (preferences.ColorMode == PlatinumDeviceLedColorMode.Alternating)
                 return GetAlternatingSettings(preferences);

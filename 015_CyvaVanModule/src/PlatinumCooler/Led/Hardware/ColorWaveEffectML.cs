@@ -56,7 +56,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
             var modeSettings = new OutgoingLedModeSettings(preferences.Brightness);
             modeSettings.EffectType = preferences.EffectType;
 
-            // Downwards shifts up and any other direction shifts down, so the index map is never
+            // Forward shifts up and any other direction shifts down, so the index map is never
             // mirrored.
             modeSettings.Cycles.Add(new LedCycleSettings
             {

@@ -9,7 +9,7 @@ using System;
 namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
 {
     /// <summary>
-    /// Visor settings for HighDynamicRange fans: a 44-entry palette whose slots 1..42 are swept by
+    /// Visor settings for HD fans: a 44-entry palette whose slots 1..42 are swept by
     /// a ping-pong cycle, with slots 0 and 43 as the outer endpoints.
     /// </summary>
     internal static class VisorEffectHD

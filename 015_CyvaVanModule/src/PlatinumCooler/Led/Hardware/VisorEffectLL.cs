@@ -9,7 +9,7 @@ using System;
 namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
 {
     /// <summary>
-    /// Visor settings for LowLevel fans. It uses the same scheme as the HD model, scaled to a
+    /// Visor settings for LL fans. It uses the same scheme as the HD model, scaled to a
     /// 52-entry palette with a ping-pong range of 1..50 and outer slots 0 and 51.
     /// </summary>
     internal static class VisorEffectLL

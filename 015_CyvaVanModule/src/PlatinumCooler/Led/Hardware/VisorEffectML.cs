@@ -9,7 +9,7 @@ using System;
 namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
 {
     /// <summary>
-    /// Visor settings for LongLife fans. This is the smallest layout: a 28-entry palette, a sweep
+    /// Visor settings for ML fans. This is the smallest layout: a 28-entry palette, a sweep
     /// over slots 1..26, and endpoints at 0 and 27.
     /// </summary>
     internal static class VisorEffectML
@@ -81,7 +81,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
             return settings;
         }
         /// <summary>
-        /// Speed table for LongLife. An unlisted speed gives 0.
+        /// Speed table for ML. An unlisted speed gives 0.
         /// </summary>
         private static UInt16 GetLFO(PlatinumDeviceLedEffectSpeed speed)
         {
@@ -151,7 +151,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
         }
 
         /// <summary>
-        /// Ping-pong rate per speed for LongLife. Fast 6950, Normal 4350, Slow 2300, and 0
+        /// Ping-pong rate per speed for ML. Fast 6950, Medium 4350, Slow 2300, and 0
         /// otherwise.
         /// </summary>
         private static UInt16 GetRandomLFO(PlatinumDeviceLedEffectSpeed speed)

@@ -28,7 +28,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
         /// <returns>Settings created according to specified preferences.</returns>
         public static SettingsLocal.OutgoingLedSettings GetSettings(PlatinumDeviceLedPreferences preferences)
         {
-            // Only AlternatingFlat takes the alternating path; every other colour mode, Random
+            // Only Alternating takes the alternating path; every other colour mode, Random
             // included, falls through to the random settings.
             if (preferences.ColorMode == PlatinumDevices.PlatinumDeviceLedColorMode.Alternating)
             {

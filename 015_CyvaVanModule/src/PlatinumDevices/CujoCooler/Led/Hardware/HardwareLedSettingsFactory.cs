@@ -18,7 +18,7 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.Led.Hardware
         public OutgoingLedSettings CreateSettings(PlatinumDeviceLedPreferences preferences, PlatinumDeviceLedEffectType effectType)
         {
             OutgoingLedSettings settings = null;
-            // Static mode reads at least two colors, so a missing or one-entry array is replaced
+            // Random mode reads at least two colors, so a missing or one-entry array is replaced
             // by two random colors; this writes back into the caller's preferences object.
             if (preferences.ColorMode == PlatinumDeviceLedColorMode.Random)
             {

@@ -144,7 +144,7 @@ namespace CyvaVan.Module.PlatinumDevices.Tamriel.Led.Hardware {
                     break;
             }
 
-            // FirstOutSecondIn uses the table as written, and every other direction uses
+            // Forward uses the table as written, and every other direction uses
             // HardwareLedHelper.Mirror of it.
             return new OutgoingLedPaletteIndexSettings(direction == PlatinumDeviceLedEffectDirection.Forward ? result :
                 HardwareLedHelper.Mirror(result));

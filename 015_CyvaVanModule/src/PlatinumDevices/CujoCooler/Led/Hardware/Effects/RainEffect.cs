@@ -16,7 +16,7 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.Led.Hardware.Effects
   {
     public static OutgoingLedSettings GetSettings(PlatinumDeviceLedPreferences preferences)
     {
-      // Every colour mode other than TwoColors falls through to the random variant.
+      // Every colour mode other than Alternating falls through to the random variant.
       if (preferences.ColorMode == PlatinumDeviceLedColorMode.Alternating)
       {
         return GetAlternatingSettings(preferences);

@@ -84,7 +84,7 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.Led.Hardware.Effects
     }
 
     /// <summary>
-    /// Rates double from Normal to Fast and triple at Faster; unknown speed values give 0.
+    /// Rates double from Slow to Medium and triple at Fast; unknown speed values give 0.
     /// </summary>
     private static UInt16 GetLFO(PlatinumDeviceLedEffectSpeed speed)
     {
