@@ -6,5 +6,6 @@ namespace CyvaVan.Common.Shared.Settings.Led
         Backward,
         Left,
         Right,
+        Clockwise,
     }
 }

@@ -28,5 +28,13 @@ namespace CyvaVan.Common.Shared.Settings.Led
         RearBrandPicture,
         RearHdrGamma,
         RearFanSpeed,
+        Flash,
+        Twinkling,
+        DoubleColorTwinkling,
+        StaticRainbow,
+        DefaultDoubleColor,
+        DoubleColorRainbow,
+        RainbowCycle,
+        Direct,
     }
 }

@@ -12,5 +12,6 @@ namespace CyvaVan.Common.Shared.Settings.Led
         CpuCoolingBlock,
         GpuCoolingBlock,
         PumpReservoir,
+        Empty,
     }
 }

@@ -15,5 +15,12 @@ namespace CyvaVan.Common.Shared.Settings.Led
         PerLedGroup,
         PerLedDevice,
         RainbowWaveSequential,
+        RainbowInverted,
+        Fixed,
+        Default,
+        SmartDevice,
+        NoLed,
+        LedCluster,
+        User,
     }
 }
