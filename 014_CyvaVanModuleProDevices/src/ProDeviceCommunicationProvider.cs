@@ -19,7 +19,7 @@ namespace CyvaVan.Module.ProDevices
 
         public void SendLedColorData(DeviceCommunicationData[] data)
         {
-            commProvider.OnLedColor(data);
+            ((ILedColorCommunicationProvider)commProvider).OnLedColor(data);
         }
 
         public void SendVisitData(DeviceCommunicationData[] data)

@@ -9,6 +9,8 @@ namespace CyvaVan.Module.ProDevices.Barbuda
 	using CyvaVan.Common.Shared.DevicesData;
 	using CyvaVan.Common.Shared.Settings;
 	using CyvaVan.Common.Shared.Settings.CachedSettings;
+	using CyvaVan.Module.ProDevices.Common;
+	using CyvaVan.Module.ProDevices.Common.FanDevice;
 
 	/// <summary>
 	/// Barbuda fan and LED controller. It keeps two instance keys on the same serial, one for fan
@@ -32,63 +34,11 @@ namespace CyvaVan.Module.ProDevices.Barbuda
 		#region ProDeviceBase overrides
 
 		/// <summary>
-		/// Yields LED colours first, then temperature states, then fan states, then RPM and speed
-		/// percent. When the speed mode is ErrorCode, enumeration stops after the fan states.
+		/// Yields the LED group colours, then the fan controller readings of ProFanDevice.
 		/// </summary>
 		protected override IEnumerable<DeviceCommunicationData> GetDeviceData(IGroupsService groupsService)
 		{
-			foreach (ProDeviceLedStripIndexType ledStripType in this.ledStrips.DeviceIndexies)
-			{
-				ProDeviceLedColorContainer ledState = this.ledStrips.StripsData[ledStripType].LedState;
-
-				yield return this.ledDataFactory.CreateData<byte[]>(this.GetStripColor(ledState), ledStripType, ProDeviceLedColorType.Native);
-			}
-
-			ProDeviceTempStateCode[] tempState = this.temperatures.TemperaturesState;
-
-			foreach (ProDeviceTempIndexType tempType in this.temperatures.DeviceIndexies)
-			{
-				yield return this.dataFactory.CreateData<byte>(BarbudaDevice.ConvertTempStateToCode(tempState[(int)tempType]), tempType);
-			}
-
-			ProDeviceFanStateCode[] fanState = this.fans.FansState;
-
-			foreach (ProDeviceFanIndexType fanType in this.fans.DeviceIndexies)
-			{
-				ProDeviceFanStateCode deviceFanState = fanState[(int)fanType];
-
-				// A fan reported as NoFan has its RPM sensor forced to 0, so no stale reading is
-				// kept.
-				if (deviceFanState == ProDeviceFanStateCode.NoFan)
-				{
-					this.fans.SetRpmSensorValue(fanType, 0);
-				}
-
-				// Speed percent is reset to 0 for every fan on each pass, whatever its state.
-				this.fans.SetSpeedPercentSensorValue(fanType, 0);
-
-				yield return this.dataFactory.CreateData<byte>(BarbudaDevice.ConvertFanStateToCode(deviceFanState), fanType);
-			}
-
-			// In ErrorCode mode no RPM or speed percent data is yielded at all.
-			if (this.fans.FanDeviceSpeedMode == ProDeviceFanSpeedModeType.ErrorCode)
-			{
-				yield break;
-			}
-
-			foreach (ProDeviceFanIndexType fanType in this.fans.DeviceIndexies)
-			{
-				// FansState is read again here instead of reusing the earlier array.
-				ProDeviceFanStateCode deviceFanState = this.fans.FansState[(int)fanType];
-
-				// Sensor values are sent only for active fans that belong to at least one group.
-				if (deviceFanState == ProDeviceFanStateCode.Active && groupsService.DeviceSearch(this.Id, fanType).Any())
-				{
-					yield return this.dataFactory.CreateData<int>(this.fans.RpmSensors.GetSensor(fanType).Value, fanType, ProDeviceSensorType.Rpm);
-
-					yield return this.dataFactory.CreateData<int>(this.fans.SpeedPercentSensors.GetSensor(fanType).Value, fanType, ProDeviceSensorType.SpeedPercent);
-				}
-			}
+			return this.GetLedColorData(groupsService).Concat(this.GetFanDeviceData());
 		}
 
 		#endregion

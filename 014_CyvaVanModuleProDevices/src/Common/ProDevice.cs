@@ -321,7 +321,7 @@ namespace CyvaVan.Module.ProDevices.Common
                     if (groupSetting != null)
                     {
                         var group = groupSetting.StripGroup;
-                        if (group.Mode == LedStripGroupMode.InternalTempController)
+                        if (group.Mode == LedStripGroupMode.Temperature)
                         {
                             var temp = groupsService.GetGroupSetting(groupSensorInstance);
                             if (temp != null)
@@ -368,7 +368,7 @@ namespace CyvaVan.Module.ProDevices.Common
             if (groupSetting != null)
             {
                 var group = groupSetting.StripGroup;
-                if (group.Mode == LedStripGroupMode.InternalTempController)
+                if (group.Mode == LedStripGroupMode.Temperature)
                 {
                     var groupSetting2 = groupsService.GetGroupSetting(groupSensorInstance);
                     if (groupSetting2 != null)
@@ -479,7 +479,7 @@ namespace CyvaVan.Module.ProDevices.Common
                     return fixParts;
                 }
 
-                case LedStripMode.TemperatureController:
+                case LedStripMode.RGBAirflow:
                 {
                     // We support only one temperature sensor for channel
                     var needFillCount = LedStripModeHelper.GetLedPartCreationCount(mode);
@@ -591,7 +591,7 @@ namespace CyvaVan.Module.ProDevices.Common
         {
             // Temperature updates are only wired up when at least one group is temperature-driven
             // and the channel is not Off.
-            bool isAnyTemp = parts.Any(item => item.Mode == LedStripGroupMode.InternalTempController) && (mode != LedStripMode.Off);
+            bool isAnyTemp = parts.Any(item => item.Mode == LedStripGroupMode.Temperature) && (mode != LedStripMode.Off);
 
             // Temperature routing is reset to the no-op before writing, and only switched to
             // hardware or effects-controller updates if a temperature group is active and the
@@ -617,7 +617,7 @@ namespace CyvaVan.Module.ProDevices.Common
 
         protected virtual void WriteNativeChannel(ProDeviceLedStripIndexType ledStripIndex, LedNativeGroup[] groups, LedNativeMode mode, byte brightness)
         {
-            bool isAnyTemp = groups.Any(item => item.Mode == LedStripGroupMode.InternalTempController) && (mode != LedNativeMode.None);
+            bool isAnyTemp = groups.Any(item => item.Mode == LedStripGroupMode.Temperature) && (mode != LedNativeMode.None);
 
             this.updateChannelTemperatureActions[ledStripIndex] = this.updateTemperatureActions[ProDeviceLedMode.Off];
 
@@ -962,7 +962,7 @@ namespace CyvaVan.Module.ProDevices.Common
         private ProDeviceColorEffectFrame RemapDeviceDependentFrame(ProDeviceColorEffectFrame frame)
         {
             var result = frame;
-            if (frame.FirstMode == LedStripMode.TemperatureController || frame.SecondMode == LedStripMode.TemperatureController)
+            if (frame.FirstMode == LedStripMode.RGBAirflow || frame.SecondMode == LedStripMode.RGBAirflow)
             {
                 result = new ProDeviceColorEffectFrame(
                     this.RemapAirflowFrameChannel(frame.FirstChannel, frame.FirstGroupModes, frame.FirstMode), frame.FirstGroupModes, frame.FirstMode,
@@ -977,7 +977,7 @@ namespace CyvaVan.Module.ProDevices.Common
             var result = colors;
 
             // remap the last 12 colors
-            if (mode == LedStripMode.TemperatureController && colors != null && colors.Length >= 12)
+            if (mode == LedStripMode.RGBAirflow && colors != null && colors.Length >= 12)
             {
                 // Only the last 12 colours are reordered; everything before them is copied
                 // unchanged. Example: 20 colours gives prefixCount 8, so colours 8..19 are

@@ -56,80 +56,11 @@ namespace CyvaVan.Module.ProDevices.Crystal
         #region Protected methods
 
         /// <summary>
-        /// Get device data.
+        /// Yields the LED group colours, then the fan controller readings of ProFanDevice.
         /// </summary>
-        /// <param name="groupsService"> Group service. </param>
-        /// <returns> List of device data. </returns>
         protected override IEnumerable<DeviceCommunicationData> GetDeviceData(IGroupsService groupsService)
         {
-            // Each state code is sorted by its byte value and cast to the matching index type.
-            // Distinct drops repeats, so an index that several codes share is requested only once.
-            foreach (var tempIndex in ((ProDeviceTempStateCode[])Enum.GetValues(typeof(ProDeviceTempStateCode))).OrderBy(Convert.ToByte).Cast<ProDeviceTempIndexType>().Distinct())
-            {
-                yield return this.dataFactory.GetData(ProDeviceSensorType.TempState, tempIndex);
-            }
-
-            // Fan state is only read on protocols newer than Version_1. The User fan index is
-            // requested after the per-code indexes.
-            if (this.protocol > ProDeviceProtocol.VerP01)
-            {
-                foreach (var fanIndex in ((ProDeviceFanStateCode[])Enum.GetValues(typeof(ProDeviceFanStateCode))).OrderBy(Convert.ToByte).Cast<ProDeviceFanIndexType>().Distinct())
-                {
-                    yield return this.dataFactory.GetData(ProDeviceSensorType.FanState, fanIndex);
-                }
-
-                yield return this.dataFactory.GetData(ProDeviceSensorType.FanState, ProDeviceFanIndexType.User);
-            }
-
-            // Each byte of the firmware version is requested as an info byte, in the order
-            // BitConverter returns them.
-            foreach (var b in BitConverter.GetBytes(DataReader.ReadFirmwareVersion()))
-            {
-                yield return this.dataFactory.GetData(ProDeviceSensorType.InfoByte, b);
-            }
-
-            yield return this.dataFactory.GetData(ProDeviceSensorType.InfoByte, 6);
-            yield return this.dataFactory.GetData(ProDeviceSensorType.InfoByte, 7);
-
-            yield return this.dataFactory.GetData(ProDeviceSensorType.InfoByte, ProDeviceInfoByteType.UniqueId0);
-            yield return this.dataFactory.GetData(ProDeviceSensorType.InfoByte, ProDeviceInfoByteType.UniqueId1);
-            yield return this.dataFactory.GetData(ProDeviceSensorType.InfoByte, ProDeviceInfoByteType.UniqueId2);
-            yield return this.dataFactory.GetData(ProDeviceSensorType.InfoByte, ProDeviceInfoByteType.UniqueId3);
-            yield return this.dataFactory.GetData(ProDeviceSensorType.InfoByte, ProDeviceInfoByteType.UniqueId4);
-
-            // Voltage state is read only from Version_3 on.
-            if (this.protocol >= ProDeviceProtocol.VerP03)
-            {
-                foreach (var voltageIndex in ((ProDeviceVoltageStateCode[])Enum.GetValues(typeof(ProDeviceVoltageStateCode))).OrderBy(Convert.ToByte).Cast<ProDeviceVoltageIndexType>().Distinct())
-                {
-                    yield return this.dataFactory.GetData(ProDeviceSensorType.VoltageState, voltageIndex);
-                }
-            }
-
-            // Without a groups service, no LED data is produced at all; only sensor and info data
-            // is returned.
-            if (groupsService != null)
-            {
-                foreach (var ledIndex in new[] { ProDeviceLedStripIndexType.Index0, ProDeviceLedStripIndexType.Index1 })
-                {
-                    // The external strip is only addressed from Version_4. On older protocols only
-                    // the first strip is cleared and coloured.
-                    if (ledIndex == ProDeviceLedStripIndexType.Index1 && this.protocol < ProDeviceProtocol.VerP04)
-                    {
-                        continue;
-                    }
-
-                    // Colour and LED clears are yielded before that strip's ColorSet entries, so
-                    // the clears come ahead of the new colours in the sequence.
-                    yield return this.ledDataFactory.GetData(ProDeviceSensorType.ColorClear, ledIndex);
-                    yield return this.ledDataFactory.GetData(ProDeviceSensorType.LedClear, ledIndex);
-
-                    foreach (var colorContainer in this.GetColorContainerData(groupsService, ledIndex))
-                    {
-                        yield return this.ledDataFactory.GetData(ProDeviceSensorType.ColorSet, colorContainer);
-                    }
-                }
-            }
+            return this.GetLedColorData(groupsService).Concat(this.GetFanDeviceData());
         }
 
         /// <summary>
@@ -153,15 +84,15 @@ namespace CyvaVan.Module.ProDevices.Crystal
                 var ring = new LedStripGroup
                                 {
                                     ColorFirst = color,
-                                    Mode = LedStripGroupMode.Single,
-                                    Type = LedStripGroupType.Ring,
+                                    Mode = LedStripGroupMode.Static,
+                                    Type = LedStripGroupType.CrystalLogoLed,
                                 };
 
                 var illumination = new LedStripGroup
                                        {
                                            ColorFirst = color,
-                                           Mode = LedStripGroupMode.Single,
-                                           Type = LedStripGroupType.Illumination
+                                           Mode = LedStripGroupMode.Static,
+                                           Type = LedStripGroupType.CrystalIoLed
                                        };
 
                 // The order ring, illumination, then base groups matters to the preset commands,
@@ -191,7 +122,7 @@ namespace CyvaVan.Module.ProDevices.Crystal
                     {
                         Index = 0,
                         Length = 1,
-                        Speed = LedStripGroupSpeed.Medium,
+                        Speed = LedStripGroupSpeed.Middle,
                         Direction = LedStripGroupDirection.Clockwise
                     };
 
@@ -199,7 +130,7 @@ namespace CyvaVan.Module.ProDevices.Crystal
                     {
                         Index = 1,
                         Length = 5,
-                        Speed = LedStripGroupSpeed.Medium,
+                        Speed = LedStripGroupSpeed.Middle,
                         Direction = LedStripGroupDirection.Clockwise
                     };
 
@@ -216,7 +147,7 @@ namespace CyvaVan.Module.ProDevices.Crystal
                             Index = 6,
                             Length = (byte)(mode.GetLedCount() * crystalsCount),
                             Direction = LedStripGroupDirection.Clockwise,
-                            Speed = LedStripGroupSpeed.Medium
+                            Speed = LedStripGroupSpeed.Middle
                         };
                 }
 
@@ -241,10 +172,10 @@ namespace CyvaVan.Module.ProDevices.Crystal
         {
             // Crystal mode is on when any ring or illumination group is present.
             var isCrystalMode =
-                parts.Any(p => p.Type == LedStripGroupType.Ring || p.Type == LedStripGroupType.Illumination);
+                parts.Any(p => p.Type == LedStripGroupType.CrystalLogoLed || p.Type == LedStripGroupType.CrystalIoLed);
 
-            var illumination = parts.FirstOrDefault(p => p.Type == LedStripGroupType.Illumination);
-            var ring = parts.FirstOrDefault(p => p.Type == LedStripGroupType.Ring);
+            var illumination = parts.FirstOrDefault(p => p.Type == LedStripGroupType.CrystalIoLed);
+            var ring = parts.FirstOrDefault(p => p.Type == LedStripGroupType.CrystalLogoLed);
 
             // Order of writes: groups are cleared, then LEDs, then brightness, port type and mode
             // are set. Group data comes only after all of these.
@@ -252,7 +183,7 @@ namespace CyvaVan.Module.ProDevices.Crystal
             DataWriter.WriteLedClear(ledStripIndex);
             DataWriter.WriteLedBrightness(ledStripIndex, brightness);
             // Port type is only written from Version_2 on.
-            if (this.protocol >= ProDeviceProtocol.Version_2)
+            if (this.protocol >= ProDeviceProtocol.VerP02)
             {
                 DataWriter.WritePortType(ledStripIndex, mode);
             }
@@ -341,8 +272,8 @@ namespace CyvaVan.Module.ProDevices.Crystal
                 {
                     // The ring and illumination containers come before the base containers. A null
                     // result means that group has no graph colour, and it is skipped.
-                    var ringColorContainer = this.GetColorContainerDataForJotun(groupsService, ledIndex, ProDeviceLedGroupIndexType.JotunRing);
-                    var illuminationColorContainer = this.GetColorContainerDataForJotun(groupsService, ledIndex, ProDeviceLedGroupIndexType.JotunIllumination);
+                    var ringColorContainer = this.GetColorContainerDataForJotun(groupsService, ledIndex, ProDeviceLedGroupIndexType.Logo);
+                    var illuminationColorContainer = this.GetColorContainerDataForJotun(groupsService, ledIndex, ProDeviceLedGroupIndexType.IoPanel);
 
                     if (ringColorContainer != null)
                     {
@@ -403,7 +334,7 @@ namespace CyvaVan.Module.ProDevices.Crystal
         {
             // Illumination maps to "Front" 1 and the ring to "Front" 2, matching the names used in
             // UpdateExternalTemperatureLed.
-            var tempValue = type == ProDeviceLedGroupIndexType.JotunIllumination ? 1 : 2;
+            var tempValue = type == ProDeviceLedGroupIndexType.IoPanel ? 1 : 2;
 
             var sensorInstance = new SensorInstance(this.LedInstanceKey, LedStripNamingRule.GetName("Front", tempValue), tempValue.ToString());
 
@@ -411,7 +342,7 @@ namespace CyvaVan.Module.ProDevices.Crystal
 
             // Only groups in Graph mode are coloured from temperature. Any other mode, or missing
             // settings, gives null.
-            if (currnetGroupSettings != null && currnetGroupSettings.StripGroup.Mode == LedStripGroupMode.Graph)
+            if (currnetGroupSettings != null && currnetGroupSettings.StripGroup.Mode == LedStripGroupMode.Temperature)
             {
                 var groupSettings = groupsService.GetGroupSetting(sensorInstance);
                 if (groupSettings != null)

@@ -35,6 +35,14 @@ namespace CyvaVan.Module.ProDevices.Jotun
             ReadProtocol(InstanceKey.DeviceTypeInfo);
         }
 
+        /// <summary>
+        /// Yields the LED group colours, then the fan controller readings of ProFanDevice.
+        /// </summary>
+        protected override IEnumerable<DeviceCommunicationData> GetDeviceData(IGroupsService groupsService)
+        {
+            return GetLedColorData(groupsService).Concat(GetFanDeviceData());
+        }
+
         protected override void GetAllLeds(IReadableSettings settings, RgbColor color, ProDeviceLedStripIndexType ledIndex, out List<LedStripGroup> groups, out byte brightness, out LedStripMode mode)
         {
             base.GetAllLeds(settings, color, ledIndex, out groups, out brightness, out mode);
@@ -47,14 +55,14 @@ namespace CyvaVan.Module.ProDevices.Jotun
             var item = new LedStripGroup
             {
                 ColorFirst = color,
-                Mode = LedStripGroupMode.Solid,
-                Type = LedStripGroupType.JotunExt18
+                Mode = LedStripGroupMode.Static,
+                Type = LedStripGroupType.IoLed
             };
             var item2 = new LedStripGroup
             {
                 ColorFirst = color,
-                Mode = LedStripGroupMode.Solid,
-                Type = LedStripGroupType.JotunExt4
+                Mode = LedStripGroupMode.Static,
+                Type = LedStripGroupType.LogoLed
             };
             // The fixed front zones go ahead of the user groups, so consumers of this list see
             // them first on channel 1.
@@ -109,16 +117,16 @@ namespace CyvaVan.Module.ProDevices.Jotun
 
         protected override void WritePreset(ProDeviceLedStripIndexType ledStripIndex, List<LedStripGroup> parts, byte brightness, LedStripMode mode)
         {
-            var extParts = parts.Any((LedStripGroup p) => p.Type == LedStripGroupType.JotunExt18 || p.Type == LedStripGroupType.JotunExt4);
-            var ext = parts.FirstOrDefault((LedStripGroup p) => p.Type == LedStripGroupType.JotunExt18);
-            var ext2 = parts.FirstOrDefault((LedStripGroup p) => p.Type == LedStripGroupType.JotunExt4);
+            var extParts = parts.Any((LedStripGroup p) => p.Type == LedStripGroupType.IoLed || p.Type == LedStripGroupType.LogoLed);
+            var ext = parts.FirstOrDefault((LedStripGroup p) => p.Type == LedStripGroupType.IoLed);
+            var ext2 = parts.FirstOrDefault((LedStripGroup p) => p.Type == LedStripGroupType.LogoLed);
             // Clearing the groups and LEDs first keeps groups from an earlier preset from
             // surviving beside the new ones.
             DataWriter.WriteLedGroupsClear(ledStripIndex);
             DataWriter.WriteLedClear(ledStripIndex);
             DataWriter.WriteLedBrightness(ledStripIndex, brightness);
             // The port type is only written for protocol 2 and above.
-            if (protocol >= 2)
+            if (protocol >= ProDeviceProtocol.VerP02)
             {
                 DataWriter.WritePortType(ledStripIndex, mode);
             }
@@ -161,7 +169,7 @@ namespace CyvaVan.Module.ProDevices.Jotun
             var groupsService = GroupsServiceProvider.Instance.GroupsService;
             // With protocol below 4, temperature colours are only pushed after the first LED
             // initialisation.
-            if (groupsService == null || (protocol < 4 && !firstTimeLedInitialized))
+            if (groupsService == null || (protocol < ProDeviceProtocol.VerP04 && !firstTimeLedInitialized))
             {
                 return;
             }
@@ -199,8 +207,8 @@ namespace CyvaVan.Module.ProDevices.Jotun
             // of the base class containers. A zone without a colour is skipped.
             if (ledIndex == ProDeviceLedStripIndexType.Index0)
             {
-                ProDeviceLedColorContainer dataForJotun = GetColorContainerDataForJotun(groupsService, ledIndex, ProDeviceLedGroupIndexType.External4);
-                ProDeviceLedColorContainer dataForJotun2 = GetColorContainerDataForJotun(groupsService, ledIndex, ProDeviceLedGroupIndexType.External18);
+                ProDeviceLedColorContainer dataForJotun = GetColorContainerDataForJotun(groupsService, ledIndex, ProDeviceLedGroupIndexType.Logo);
+                ProDeviceLedColorContainer dataForJotun2 = GetColorContainerDataForJotun(groupsService, ledIndex, ProDeviceLedGroupIndexType.IoPanel);
                 if (dataForJotun != null)
                 {
                     yield return dataForJotun;
@@ -233,12 +241,12 @@ namespace CyvaVan.Module.ProDevices.Jotun
         {
             // The 4-LED zone maps to "Front" 1 and the 18-LED zone to "Front" 2, matching
             // UpdateExternalTemperatureLed.
-            int num = (type == ProDeviceLedGroupIndexType.External4) ? 1 : 2;
+            int num = (type == ProDeviceLedGroupIndexType.Logo) ? 1 : 2;
             var key = new SensorInstance(LedInstanceKey, LedStripNamingRule.GetName("Front", num), num.ToString());
             var ledStripGroupSettings = groupsService.Settings.GetLedStripGroupSettings(key);
             // A colour is produced only for a zone in TempGradient mode whose group setting
             // exists. In every other case this returns null and the zone is left out.
-            if (ledStripGroupSettings != null && ledStripGroupSettings.StripGroup.Mode == LedStripGroupMode.TempGradient)
+            if (ledStripGroupSettings != null && ledStripGroupSettings.StripGroup.Mode == LedStripGroupMode.Temperature)
             {
                 var groupSetting = groupsService.GetGroupSetting(key);
                 if (groupSetting != null)

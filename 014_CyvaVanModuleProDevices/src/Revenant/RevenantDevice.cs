@@ -30,63 +30,12 @@ namespace CyvaVan.Module.ProDevices.Revenant
             // info.
             ReadProtocol(InstanceKey.DeviceTypeInfo);
         }
+        /// <summary>
+        /// Yields the LED group colours, then the fan controller readings of ProFanDevice.
+        /// </summary>
         protected override IEnumerable<DeviceCommunicationData> GetDeviceData(IGroupsService groupsService)
         {
-            // Leds
-            foreach (ProDeviceLedStripIndexType ledStrip in LedsManager.LedStrips)
-            {
-                ProDeviceLedColorContainer ledColorsArr = LedsManager.ComputeDeviceLedsColorFromFlyweightToBuffer(groupsService, ledStrip);
-                // One data item per LED strip, holding the colours for that whole strip.
-                yield return ledDataFactory.CreateData(ledColorsArr.AsIEnumerable().ToArray(), ProDeviceLedColorType.LedData, ledStrip);
-            }
-            // Temperatures
-            ProDeviceTempStateCode[] tempStates = GetAllTemperaturesStates(CachedSettings.TemperatureAlertService, TempProtector.GetSensorSafetyValue);
-            foreach (ProDeviceTempIndexType tempInd in CachedSettings.DeviceBaseModifyService.TempSensors)
-            {
-                // Assumes every configured sensor index is within the state array returned above.
-                yield return dataFactory.CreateData((byte)tempStates[(int)tempInd], ProDeviceSensorType.TempState, tempInd);
-            }
-            // CPU temperature only if device has internal sensor. Get last temperature value.
-            if (LedsManager.IsInternalSensorInitialized)
-            {
-                yield return dataFactory.CreateData(GetTemperature(ProDeviceTempSensorType.CpuBuiltInTempSensor), ProDeviceSensorType.TempValue, ProDeviceTempIndexType.TempSensor_Cpu);
-            }
-            if (GetIsExternalTempSensorExist())
-            {
-                yield return dataFactory.CreateData(GetTemperature(ProDeviceTempSensorType.External), ProDeviceSensorType.TempValue, ProDeviceTempIndexType.TempSensor_External);
-            }
-            // Fans
-            ProDeviceFanStateCode[] allfanState = GetAllFansStates(CachedSettings.FanAlertService, TempProtector.GetShutdownSafetyValues());
-            foreach (ProDeviceFanIndexType fanInd in CachedSettings.DeviceBaseModifyService.FanHeaders)
-            {
-                ProDeviceFanStateCode fanState = allfanState[(int)fanInd];
-                // A fan not in the Ok state reports its state and a value of 0 instead of its
-                // percent reading.
-                if (fanState != ProDeviceFanStateCode.Ok)
-                {
-                    yield return dataFactory.CreateData(fanState, ProDeviceSensorType.FanState, fanInd);
-                    yield return dataFactory.CreateData((byte)0, ProDeviceSensorType.FanValue, fanInd);
-                }
-                else
-                {
-                    yield return dataFactory.CreateData(GetAlertAndSafetyRangePercents(fanState, fanInd), ProDeviceSensorType.FanValue, fanInd);
-                }
-            }
-            //Voltages
-            byte[] voltages = GetVoltages();
-            foreach (ProDeviceVoltageIndexType voltInd in CachedSettings.DeviceBaseModifyService.Voltages)
-            {
-                // The voltage array is indexed by enum value, so it must cover every configured
-                // voltage index.
-                yield return dataFactory.CreateData(voltages[(int)voltInd], ProDeviceSensorType.VoltageValue, voltInd);
-            }
-            // serial number
-            yield return dataFactory.CreateData(SerialNumber, ProDeviceSensorType.FwSerialNum);
-            // fw version
-            yield return dataFactory.CreateData(HardMajorVersion, ProDeviceSensorType.HwMajorVersion);
-            yield return dataFactory.CreateData(HardMinorVersion, ProDeviceSensorType.HwMinorVersion);
-            yield return dataFactory.CreateData(SoftMajorVersion, ProDeviceSensorType.FwMajorVersion);
-            yield return dataFactory.CreateData(SoftMinorVersion, ProDeviceSensorType.FwMinorVersion);
+            return this.GetLedColorData(groupsService).Concat(this.GetFanDeviceData());
         }
         /// <summary>
         /// These casts give the raw byte of a state code.

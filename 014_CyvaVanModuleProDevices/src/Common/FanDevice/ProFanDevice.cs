@@ -1,12 +1,15 @@
 namespace CyvaVan.Module.ProDevices.Common.FanDevice
 {
     using System;
+    using System.Collections.Generic;
     using CyvaVan.Common.DevicesDefinitions.Common;
     using CyvaVan.Common.DevicesDefinitions.ProDevices;
     using CyvaVan.Common.DevicesDefinitions.ProDevices.Enums;
     using CyvaVan.Common.Shared.DataSerialization;
     using CyvaVan.Common.Shared.DataSerialization.ProDevices;
     using CyvaVan.Common.Shared.DevicesData;
+    using CyvaVan.Common.Shared.Settings;
+    using CyvaVan.Common.Shared.Utils;
 
     /// <summary>
     /// ProFanDevice class.
@@ -50,6 +53,65 @@ namespace CyvaVan.Module.ProDevices.Common.FanDevice
         public IProFanDeviceDataWriter ExtDataWriter
         {
             get { return this.dataProcessor as IProFanDeviceDataWriter; }
+        }
+
+        /// <summary>
+        /// The colour of each LED group of both strips, as the group settings give it. Nothing is
+        /// produced without a groups service.
+        /// </summary>
+        protected IEnumerable<DeviceCommunicationData> GetLedColorData(IGroupsService groupsService)
+        {
+            if (groupsService == null)
+            {
+                yield break;
+            }
+
+            foreach (var ledIndex in EnumsUtil.GetAllValuesEnum<ProDeviceLedStripIndexType>())
+            {
+                foreach (var container in this.GetColorContainerData(groupsService, ledIndex))
+                {
+                    yield return this.ledDataFactory.CreateData(container.RgbColor.ToByteArray(), ProDeviceSensorType.LedColor, container.LedStripIndex, container.LedGroupIndex);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Readings of the fan controller through the data reader: the temperature port states and
+        /// the value of each port with a sensor, the fan port states and the speed of each fan that
+        /// is connected, the voltage rails, then versions, protocol and connection state.
+        /// </summary>
+        protected IEnumerable<DeviceCommunicationData> GetFanDeviceData()
+        {
+            var tempState = this.ExtDataReader.ReadTempState();
+            yield return this.dataFactory.CreateData(Array.ConvertAll(tempState, state => (byte)state), ProDeviceSensorType.TempState);
+            for (var i = 0; i < tempState.Length; i++)
+            {
+                if (tempState[i] == ProDeviceTempStateCode.TEMP_SENSOR_STATE_AVAILABLE)
+                {
+                    yield return this.dataFactory.CreateData(this.ExtDataReader.ReadTempValue((ProDeviceTempIndexType)i), ProDeviceSensorType.Temperature, (ProDeviceTempIndexType)i);
+                }
+            }
+
+            var fanState = this.ExtDataReader.ReadFanState();
+            yield return this.dataFactory.CreateData(Array.ConvertAll(fanState, state => (byte)state), ProDeviceSensorType.FansState);
+            for (var i = 0; i < fanState.Length; i++)
+            {
+                // A fan still being detected has no speed to report yet.
+                if (fanState[i] == ProDeviceFanStateCode.FAN_STATE_3PIN || fanState[i] == ProDeviceFanStateCode.FAN_STATE_4PIN)
+                {
+                    yield return this.dataFactory.CreateData(this.ExtDataReader.ReadFanSpeed((ProDeviceFanIndexType)i), ProDeviceSensorType.FanSpeed, (ProDeviceFanIndexType)i);
+                }
+            }
+
+            foreach (var voltageIndex in EnumsUtil.GetAllValuesEnum<ProDeviceVoltageIndexType>())
+            {
+                yield return this.dataFactory.CreateData(this.ExtDataReader.ReadVoltageValue(voltageIndex), ProDeviceSensorType.Voltage, voltageIndex);
+            }
+
+            yield return this.dataFactory.CreateData(this.FirmwareVersion, ProDeviceSensorType.FirmwareVersion);
+            yield return this.dataFactory.CreateData(this.BootloaderVersion, ProDeviceSensorType.BootloaderVersion);
+            yield return this.dataFactory.CreateData((byte)this.protocol, ProDeviceSensorType.Protocol);
+            yield return this.dataFactory.CreateData((byte)this.State, ProDeviceSensorType.ConnectionState);
         }
 
         /// <summary>
