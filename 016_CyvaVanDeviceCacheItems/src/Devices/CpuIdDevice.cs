@@ -7,6 +7,7 @@ using CyvaVan.Common.Shared.DataSerialization.CpuId;
 using CyvaVan.Common.Shared.DevicesData;
 using CyvaVan.DeviceCache.Items.Sensors;
 using CyvaVan.DeviceCache.Items.Settings;
+using BatteryStatus = CyvaVan.DeviceCache.Items.Sensors.BatteryStatus;
 
 namespace CyvaVan.DeviceCache.Items.Devices
 {
@@ -82,7 +83,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
                     case CpuIdDeviceSensorType.Voltage:
                         // Only the exact name "VBat" is filed as battery voltage; every other
                         // voltage is a plain voltage.
-                        ProcessSensor(name == "VBat" ? SensorType.VoltageBattery : SensorType.Voltage, index, ByteDataDeserializer.ConvertFloatFromBytes(item.Data));
+                        ProcessSensor(name == "VBat" ? SensorType.VoltageBat : SensorType.VoltageCore, index, ByteDataDeserializer.ConvertFloatFromBytes(item.Data));
                         break;
                     case CpuIdDeviceSensorType.Fan:
                         ProcessSensor(SensorType.Fan, index, ByteDataDeserializer.ConvertFloatFromBytes(item.Data));
@@ -90,7 +91,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
                     case CpuIdDeviceSensorType.Load:
                         ProcessSensor(SensorType.Load, index, ByteDataDeserializer.ConvertFloatFromBytes(item.Data));
                         break;
-                    case CpuIdDeviceSensorType.Battery:
+                    case CpuIdDeviceSensorType.BatteryCharge:
                         ProcessSensor(SensorType.BatteryCharge, index, ByteDataDeserializer.ConvertFloatFromBytes(item.Data));
                         break;
                     case CpuIdDeviceSensorType.BatteryStatus:
