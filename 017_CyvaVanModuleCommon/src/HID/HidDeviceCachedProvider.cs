@@ -14,7 +14,7 @@ namespace CyvaVan.Module.Common.HID
     public class HidDeviceCachedProvider
     {
         private static int validityPeriodMs = 900;
-        private static HidDeviceLoader loader;
+        private static DeviceList deviceList = DeviceList.Local;
         private static List<Tuple<int, int>> supportedDevicesCredentials;
         private static SemaphoreSlim internalSemaphore = new SemaphoreSlim(1);
         private static DateTime timestamp = DateTime.MinValue;
@@ -26,8 +26,25 @@ namespace CyvaVan.Module.Common.HID
         /// </summary>
         static HidDeviceCachedProvider()
         {
-            loader = new HidDeviceLoader();
             supportedDevicesCredentials = HidDeviceCredentialsProvider.GetHidDeviceCredentials();
+        }
+
+        /// <summary>
+        /// The device list read on each refresh: HidSharp's list of this machine's devices, or a
+        /// list of stand-in devices where the devices are missing. Setting it drops the cached scan.
+        /// </summary>
+        public static DeviceList DeviceList
+        {
+            get
+            {
+                return deviceList;
+            }
+
+            set
+            {
+                deviceList = value;
+                timestamp = DateTime.MinValue;
+            }
         }
 
         public static IEnumerable<HidDevice> GetDevices(int vid, int pid)
@@ -87,7 +104,7 @@ namespace CyvaVan.Module.Common.HID
         /// </summary>
         public static IEnumerable<HidDevice> GetSupportedDevices()
         {
-            return loader.GetDevices().Where(d => supportedDevicesCredentials.Any(c => c.Item1 == d.VendorID && c.Item2 == d.ProductID));
+            return deviceList.GetHidDevices().Where(d => supportedDevicesCredentials.Any(c => c.Item1 == d.VendorID && c.Item2 == d.ProductID));
         }
     }
 }
