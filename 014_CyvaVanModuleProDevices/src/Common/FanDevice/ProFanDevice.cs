@@ -152,12 +152,15 @@ namespace CyvaVan.Module.ProDevices.Common.FanDevice
             switch (parser.GetEnumValue<ProDeviceControllerType>(token))
             {
                 case ProDeviceControllerType.FanPower:
+                case ProDeviceControllerType.FanFixedDutyControlType:
                     this.ExtDataWriter.WriteFanPower(fanIndex, ByteDataDeserializer.ConvertByteFromBytes(rawData));
                     break;
                 case ProDeviceControllerType.FanSpeed:
+                case ProDeviceControllerType.FanFixedRpmControlType:
                     this.ExtDataWriter.WriteFanSpeed(fanIndex, ByteDataDeserializer.ConvertUInt16FromBytes(rawData));
                     break;
                 case ProDeviceControllerType.PresetFanSpeedTemp:
+                case ProDeviceControllerType.PresetDataControlType:
                     this.ExtDataWriter.WriteFanCurve(tempIndex, fanIndex, ByteDataDeserializer.ConvertFanSpeedTempPresetDataFromBytes(rawData));
                     break;
                 case ProDeviceControllerType.FanDetectionType:
