@@ -103,6 +103,15 @@ namespace CyvaVan.Common.DevicesDefinitions
         Borealis = 0x00000c1e,
         BorealisBootloader = 0x00000c1f,
 
+        Revenant = 0x00001d02,
+        RevenantBootloader = 0x00001d03,
+        Snark = 0x00001d06,
+        SnarkBootloader = 0x00001d07,
+        Surtur = 0x00001d08,
+        SurturBootloader = 0x00001d09,
+        Crystal = 0x00001d0a,
+        CrystalBootloader = 0x00001d0b,
+
         /// <summary>
         /// The upper digits 0x000c stay part of the value. Dropping them would collide with short
         /// ids such as 0x0437 in the same numbering.

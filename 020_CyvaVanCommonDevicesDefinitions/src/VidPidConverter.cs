@@ -144,6 +144,29 @@ namespace CyvaVan.Common.DevicesDefinitions
                 case "0c1b":
                     return (Int32)Pids.KauaiBootloader;
 
+                case "1d02":
+                case "1d02led":
+                    return (Int32)Pids.Revenant;
+                case "1d03":
+                    return (Int32)Pids.RevenantBootloader;
+
+                case "1d06":
+                    return (Int32)Pids.Snark;
+                case "1d07":
+                    return (Int32)Pids.SnarkBootloader;
+
+                case "1d08":
+                case "1d08led":
+                    return (Int32)Pids.Surtur;
+                case "1d09":
+                    return (Int32)Pids.SurturBootloader;
+
+                case "1d0a":
+                case "1d0aled":
+                    return (Int32)Pids.Crystal;
+                case "1d0b":
+                    return (Int32)Pids.CrystalBootloader;
+
                 // These ids have six digits. For example, "0c0437" is 0x000c0437, which is 787511,
                 // and it needs no special parsing.
                 case "0c0437":
@@ -363,6 +386,26 @@ namespace CyvaVan.Common.DevicesDefinitions
                     return "0c1a";
                 case Pids.KauaiBootloader:
                     return "0c1b";
+
+                case Pids.Revenant:
+                    return "1d02";
+                case Pids.RevenantBootloader:
+                    return "1d03";
+
+                case Pids.Snark:
+                    return "1d06";
+                case Pids.SnarkBootloader:
+                    return "1d07";
+
+                case Pids.Surtur:
+                    return "1d08";
+                case Pids.SurturBootloader:
+                    return "1d09";
+
+                case Pids.Crystal:
+                    return "1d0a";
+                case Pids.CrystalBootloader:
+                    return "1d0b";
 
                 case Pids.CoolitH80:
                     return "0c0437";
