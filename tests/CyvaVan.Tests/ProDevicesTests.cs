@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using CyvaVan.Common.DevicesDefinitions.Common;
-using CyvaVan.Common.DevicesDefinitions.DevicesSharing;
 using CyvaVan.Common.DevicesDefinitions.ProDevices;
 using CyvaVan.Common.DevicesDefinitions.ProDevices.Enums;
 using CyvaVan.Common.Shared.Communication;
@@ -17,58 +16,31 @@ using CyvaVan.Common.Shared.Settings.Led;
 using CyvaVan.Module.Common.HID;
 using CyvaVan.Module.ProDevices;
 using CyvaVan.Stubs.HidDevices;
-using Microsoft.Win32;
 using Xunit;
 
 namespace CyvaVan.Tests
 {
     /// <summary>
     /// The Pro devices module as the service joins it (ProDevicesComponent, family component, device) on a
-    /// stand-in Barbuda controller listed in 017's HID device list.
+    /// stand-in Barbuda controller listed in 017's HID device list. The collection's fixture runs the
+    /// tests as the link service, which uses every device.
     /// </summary>
     [Collection("SiUSBXp")]
-    public class ProDevicesTests : IDisposable
+    public class ProDevicesTests
     {
-        private const string SharingPath = @"SOFTWARE\Elmetec\Elmetec Utility Engine";
         private const string HidSerial = "SN0C10";
 
-        private readonly object previousSharing;
         private readonly StandInProDevice device = new StandInProDevice(BarbudaDeviceDefinition.DistinguishInfo, BarbudaDeviceDefinition.BootloaderDistinguishInfo, HidSerial);
         private readonly ProDevicesComponent component = new ProDevicesComponent(new Communicator(), null);
         private readonly Visitor visitor = new Visitor();
 
         public ProDevicesTests()
         {
-            // The devices the user shares with the service (the installer's registry list): Barbuda and its bootloader.
-            using (var key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).CreateSubKey(SharingPath))
-            {
-                this.previousSharing = key.GetValue("CLinkPids");
-                key.SetValue("CLinkPids", this.previousSharing + ";0x0c10;0x0c11");
-            }
-
-            DevicesSharingService.Instance.ActualizeSharingSettings();
             var list = new StandInDeviceList();
             list.Add(this.device);
             HidDeviceCachedProvider.DeviceList = list;
             this.component.RegisterGroups(new Groups());
             this.component.OnDeviceArrival().Wait();
-        }
-
-        public void Dispose()
-        {
-            using (var key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).CreateSubKey(SharingPath))
-            {
-                if (this.previousSharing == null)
-                {
-                    key.DeleteValue("CLinkPids", false);
-                }
-                else
-                {
-                    key.SetValue("CLinkPids", this.previousSharing);
-                }
-            }
-
-            DevicesSharingService.Instance.ActualizeSharingSettings();
         }
 
         [Fact]
