@@ -6,5 +6,7 @@ namespace CyvaVan.Common.Shared.Settings
         Quiet,
         Balanced,
         Performance,
+        ManageProfiles,
+        Root,
     }
 }

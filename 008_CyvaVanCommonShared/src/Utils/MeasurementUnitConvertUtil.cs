@@ -5,7 +5,7 @@ namespace CyvaVan.Common.Shared.Utils
         //https://www.metric-conversions.org/temperature/celsius-to-fahrenheit.htm
         public const double FahrenheitScale = 1.8;
         public const double FahrenheitOffset = 32;
-        public static double ConvertToFahrenheit(double celsius)
+        public static double ConvertToFahrenheit(this double celsius)
         {
             return celsius * FahrenheitScale + FahrenheitOffset; 
         }

@@ -14,6 +14,7 @@ namespace CyvaVan.Common.DevicesDefinitions.CpuId
         BatteryCharge,
         BatteryStatus,
         SouthBridgeModel,
-        NorthBridgeModel
+        NorthBridgeModel,
+        Unknown,
     }
 }

@@ -19,6 +19,8 @@ namespace CyvaVan.Common.DevicesDefinitions.Dram
         SlotIndex,
         FirmwareProgress,
         FirmwareError,
-        Manufacturer
+        Manufacturer,
+        LedDialogTimestamp,
+        None,
     }
 }

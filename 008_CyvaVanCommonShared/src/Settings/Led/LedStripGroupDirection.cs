@@ -7,5 +7,8 @@ namespace CyvaVan.Common.Shared.Settings.Led
         Left,
         Right,
         Clockwise,
+        CounterClockwise,
+        BottomToTop,
+        TopToBottom,
     }
 }

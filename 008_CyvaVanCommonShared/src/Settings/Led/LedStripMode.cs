@@ -22,5 +22,16 @@ namespace CyvaVan.Common.Shared.Settings.Led
         NoLed,
         LedCluster,
         User,
+        ThreePinCommon,
+        FourPinCommon,
+        ThreePinLed,
+        ChassisStrip,
+        ColorShift,
+        ColorPulse,
+        TempColor,
+        StaticColor,
+        CPULoadColor,
+        MultiLedMultiTempColor,
+        TempColorLiquidNvidiaLed,
     }
 }
