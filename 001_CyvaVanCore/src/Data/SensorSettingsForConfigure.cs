@@ -1,5 +1,4 @@
 using CyvaVan.Common.DevicesDefinitions.Common;
-using CyvaVan.Common.DevicesDefinitions.Sensor;
 using CyvaVan.Core.ViewModels.Sensors;
 using System;
 using CyvaVan.Common.Shared.Settings;

@@ -1,5 +1,4 @@
 using CyvaVan.Common.DevicesDefinitions.Common;
-using CyvaVan.Common.DevicesDefinitions.Sensor;
 using CyvaVan.Common.Shared.Settings.CachedSettings;
 using CyvaVan.Common.Shared.Utils;
 using CyvaVan.Core.ViewModels;

@@ -1,7 +1,6 @@
 using CyvaVan.Common.Shared.Logger;
 using CyvaVan.Core.Services.Update;
 using CyvaVan.Core.ViewModels;
-using CyvaVan.Core.ViewModels.Users;
 using Ninject;
 
 namespace CyvaVan.Core.Services

@@ -218,7 +218,7 @@ namespace CyvaVan.Core.Services
         {
             logger.Trace("PowerManagementStatusChanged, PowerManagementStatus = {0}", e.PowerManagementStatus.ToString());
 
-            if (e.PowerManagementStatus == PowerManagementWatcher.PowerStatus.ResumeAutomatic)
+            if (e.PowerManagementStatus == PowerManagementWatcher.PowerStatus.Awake)
             {
                 Reconnect();
             }

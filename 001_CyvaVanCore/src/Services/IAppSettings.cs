@@ -22,6 +22,16 @@ namespace CyvaVan.Core.Services
         bool IsNeverCheckUpdates { get; set; }
 
         /// <summary>
+        /// Gets the debug logging settings (one value for every base interface that declares it).
+        /// </summary>
+        new IDebugLoggingSettings DebugLogging { get; }
+
+        /// <summary>
+        /// Gets the storage monitoring settings (one value for every base interface that declares it).
+        /// </summary>
+        new IStorageMonitoringSettings StorageMonitoring { get; }
+
+        /// <summary>
         /// Gets or sets the current identifier of the profile.
         /// </summary>
         string CurrentProfile { get; set; }

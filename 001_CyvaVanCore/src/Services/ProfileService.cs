@@ -1,6 +1,5 @@
 using CyvaVan.Common.Shared.Logger;
 using CyvaVan.Common.Shared.Extensions;
-using CyvaVan.Core.Extensions;
 using CyvaVan.Core.ViewModels;
 using CyvaVan.Core.ViewModels.Sensors;
 using CyvaVan.Core.ViewModels.Sensors.Fans;
@@ -8,11 +7,8 @@ using CyvaVan.Core.ViewModels.Sensors.Fans;
 using System;
 using System.Linq;
 using System.Reactive.Linq;
-using CyvaVan.Common.Shared.Constants;
-using CyvaVan.Common.Shared.Firmware.Common.Extensions;
 using CyvaVan.Common.Shared.Settings;
 using CyvaVan.Common.Shared.Settings.CachedSettings;
-using CyvaVan.Core.ViewModels.Additional;
 using CyvaVan.Core.ViewModels.PSU;
 
 namespace CyvaVan.Core.Services

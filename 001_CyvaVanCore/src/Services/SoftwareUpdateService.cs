@@ -28,7 +28,7 @@ namespace CyvaVan.Core.Services
             this.appSettings = settings;
             // The progress callback goes through the Percentage setter, so every downloader tick
             // raises PercentageChanged. Downloader states are mapped onto this service's Status.
-            this.fileDownloader = new FileDownloader(FileType.VersionedFile, InstallerFile, VersionFile, ChecksumFile, i => this.Percentage = i, this.FileDownloaderStatusChanged);
+            this.fileDownloader = new FileDownloader(FileType.Software, InstallerFile, VersionFile, ChecksumFile, i => this.Percentage = i, this.FileDownloaderStatusChanged);
         }
 
         public event EventHandler StatusChanged;
@@ -130,7 +130,7 @@ namespace CyvaVan.Core.Services
                 this.LatestVersion = latestVersion;
                 // An update is offered only when the local version is strictly lower. An equal or
                 // newer local version gives NotAvailable.
-                this.Status = this.CurrentVersion != null && this.CurrentVersion < this.LatestVersion ? SoftwareUpdateStatus.Available : SoftwareUpdateStatus.NotAvailable;
+                this.Status = this.CurrentVersion != null && this.CurrentVersion < this.LatestVersion ? SoftwareUpdateStatus.Available : SoftwareUpdateStatus.LatestVersion;
             }
             catch (WebException)
             {

@@ -1,6 +1,5 @@
 namespace CyvaVan.Core.Settings {
     using CyvaVan.Common.DevicesDefinitions.Common;
-    using CyvaVan.Common.Shared.Collections;
     using CyvaVan.Common.Shared.Settings;
     using CyvaVan.Common.Shared.Settings.CachedSettings;
     using CyvaVan.Common.Shared.Settings.Led;
@@ -223,6 +222,14 @@ namespace CyvaVan.Core.Settings {
             }
 
             this.WriteValueAsync(current, profile, "DramLedRgbSyncSetSettings");
+        }
+
+        /// <summary>
+        /// Replaces the entry equal to the item (by the setting's own Equals), or adds it.
+        /// </summary>
+        private void SaveBaseDramLedSettings<T>(List<T> list, T item)
+        {
+            ListHelper<T>.AddOrUpdate(list, item, s => s.Equals(item));
         }
 
         public void SaveDramLedSyncSetSettings(DramLedSyncSetSettings settings)

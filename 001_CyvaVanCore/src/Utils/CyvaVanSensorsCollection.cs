@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CyvaVan.Common.Shared.Logger;
-using CyvaVan.Core.Extensions;
 
 namespace CyvaVan.Core.Utils
 {

@@ -1,5 +1,4 @@
 using CyvaVan.Common.Shared.Logger;
-using CyvaVan.Core.Extensions;
 using CyvaVan.Core.ViewModels;
 
 using System.Collections.Generic;

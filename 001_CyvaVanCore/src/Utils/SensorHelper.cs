@@ -1,6 +1,7 @@
 namespace CyvaVan.Core.Utils
 {
 
+    using CyvaVan.Common.DevicesDefinitions.Coolit;
     using CyvaVan.Common.Shared.Settings;
     using CyvaVan.Common.Shared.Settings.Led;
     using CyvaVan.Core.Services;
@@ -51,9 +52,9 @@ namespace CyvaVan.Core.Utils
             {
                 case CoolitLedMode.Static:
                     return loc.GetString("CoolitLed.Static");
-                case CoolitLedMode.Cycle2:
+                case CoolitLedMode.TwoColor:
                     return loc.GetString("CoolitLed.Cycle2");
-                case CoolitLedMode.Cycle4:
+                case CoolitLedMode.FourColor:
                     return loc.GetString("CoolitLed.Cycle4");
                 default:
                     return loc.GetString("CoolitLed.TempBased");
@@ -67,17 +68,17 @@ namespace CyvaVan.Core.Utils
         {
             switch (mode)
             {
-                case LedStripMode.RgbLedStrip:
+                case LedStripMode.RGBLedStrip:
                     return loc.GetString("LedStripMode.RGBLedStrip");
-                case LedStripMode.RgbLedFan:
+                case LedStripMode.RGBLedFan:
                     return loc.GetString("LedStripMode.RGBLedFan");
-                case LedStripMode.RgbLedLlFan:
+                case LedStripMode.RGBLedLlFan:
                     return loc.GetString("LedStripMode.RGBLedLlFan");
-                case LedStripMode.RgbLedMlFan:
+                case LedStripMode.RGBLedMlFan:
                     return loc.GetString("LedStripMode.RGBLedMlFan");
-                case LedStripMode.RgbLedSpFan:
+                case LedStripMode.RGBLedSpFan:
                     return loc.GetString("LedStripMode.RGBLedSpFan");
-                case LedStripMode.RgbAirflow:
+                case LedStripMode.RGBAirflow:
                     return loc.GetString("LedStripMode.RGBAirflow");
                 case LedStripMode.Disconnected:
                     return loc.GetString("LedStripMode.Disconnected");
@@ -124,7 +125,7 @@ namespace CyvaVan.Core.Utils
                 case LedStripGroupMode.ColorWaveSequential:
                     return loc.GetString("LedStripGroupMode.ColorWaveSequential");
                 // The Spiral mode uses the "SpiralRainbow" resource key, not "Spiral".
-                case LedStripGroupMode.Spiral:
+                case LedStripGroupMode.SpiralRainbow:
                     return loc.GetString("LedStripGroupMode.SpiralRainbow");
                 default:
                     return string.Empty;

@@ -5,7 +5,6 @@ namespace CyvaVan.Core.Utils
     using System.ComponentModel;
     using System.Windows.Data;
     using CyvaVan.Common.Shared.DevicesData;
-    using CyvaVan.Common.Shared.Enums;
     using CyvaVan.Core.Services;
     using CyvaVan.Core.ViewModels;
     using CyvaVan.Core.ViewModels.Sensors;

@@ -171,18 +171,17 @@ namespace CyvaVan.Core.ViewModels
             AsetekCoolerProSensorType type = AsetekCoolerProPathTokenParser.Instance.GetEnumValue<AsetekCoolerProSensorType>(data.DevicePathToken);
             switch (type)
             {
-                case AsetekCoolerProSensorType.None:
+                case AsetekCoolerProSensorType.DeviceName:
                     break;
 
-                case AsetekCoolerProSensorType.VersionInfo:
+                case AsetekCoolerProSensorType.FirmwareVersion:
                     // Each version byte becomes one number, for example bytes 1,2,3 give "1.2.3".
                     FirmwareVersion = string.Join(".", data.Data);
                     break;
                     
                 case AsetekCoolerProSensorType.Temperature:
-                case AsetekCoolerProSensorType.Pump:
-                case AsetekCoolerProSensorType.Rpm:
-                case AsetekCoolerProSensorType.VoltageInfo:
+                case AsetekCoolerProSensorType.PumpRpm:
+                case AsetekCoolerProSensorType.FanRpm:
                     SensorsCollection.ProcessData(data);
                     break;
                     
@@ -190,10 +189,10 @@ namespace CyvaVan.Core.ViewModels
                     UpdateLedColor(data);
                     break;
                 // A FirmwareLoaded token raises FirmwareUpdateError, not FirmwareLoaded.
-                case AsetekCoolerProSensorType.FirmwareLoaded:
+                case AsetekCoolerProSensorType.FirmwareError:
                     if (FirmwareUpdateError != null) FirmwareUpdateError(this, null);
                     break;
-                case AsetekCoolerProSensorType.FirmwareLoadingProcess:
+                case AsetekCoolerProSensorType.FirmwarePercentage:
                     { 
                         // The first byte is progress; the value 100 counts as finished and raises
                         // FirmwareLoaded instead of a progress event.

@@ -72,7 +72,7 @@ namespace CyvaVan.Core.ViewModels
             AsetekCoolerSensorType type = tokenParser.GetEnumValue<AsetekCoolerSensorType>(communicationData.DevicePathToken);
             switch (type)
             {
-                case AsetekCoolerSensorType.None:
+                case AsetekCoolerSensorType.DeviceName:
                     break;
 
                 case AsetekCoolerSensorType.Temperature:
@@ -82,13 +82,13 @@ namespace CyvaVan.Core.ViewModels
                     Temperature.Value = t;
                     break;
                     
-                case AsetekCoolerSensorType.Fan:
+                case AsetekCoolerSensorType.FanRpm:
                     // Fan and pump speeds come as a 16-bit unsigned value at offset 0.
                     ushort f = BitConverter.ToUInt16(communicationData.Data, 0);
                     Fan.Value = f;
                     break;
                     
-                case AsetekCoolerSensorType.Pump:
+                case AsetekCoolerSensorType.PumpRpm:
                     ushort p = BitConverter.ToUInt16(communicationData.Data, 0);
                     Pump.Value = p;
                     break;

@@ -1,6 +1,5 @@
 using CyvaVan.Common.DevicesDefinitions.Common;
 using CyvaVan.Common.Shared.DataSerialization;
-using CyvaVan.Common.Shared.DataSerialization.Cue;
 using CyvaVan.Common.Shared.DevicesData;
 using CyvaVan.Core.DeviceDefinitions;
 using CyvaVan.Core.Services;

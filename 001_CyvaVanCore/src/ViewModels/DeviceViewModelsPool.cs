@@ -7,7 +7,6 @@ using CyvaVan.Common.DevicesDefinitions.Common;
 using CyvaVan.Common.Shared.DataSerialization;
 using CyvaVan.Common.Shared.DevicesData;
 using CyvaVan.Common.Shared.Settings;
-using CyvaVan.Core.DevicesData.CommunicationData;
 using CyvaVan.Core.Services;
 using GalaSoft.MvvmLight;
 using CyvaVan.Core.Utils;
@@ -91,7 +90,7 @@ namespace CyvaVan.Core.ViewModels
             // A Disconnected status removes the device. Any other status adds the device only if
             // it is not already in the pool, so repeated status messages do not create duplicates.
             DeviceAliveStatus status = BaseDevicePathTokenParser.DevicesStatusParserInstance.GetEnumValue<DeviceAliveStatus>(data.DevicePathToken);
-            if (status == DeviceAliveStatus.Disconnected)
+            if (status == DeviceAliveStatus.Dead)
             {
                 RemoveDevice(data);
                 return;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Input;
 using CyvaVan.Common.Shared.Logger;
 using CyvaVan.Common.Shared.Settings;
-using CyvaVan.Core.Controls;
 using CyvaVan.Core.Services;
 using CyvaVan.Core.ViewModels.Sensors;
 using CyvaVan.Core.ViewModels.Sensors.Charts;

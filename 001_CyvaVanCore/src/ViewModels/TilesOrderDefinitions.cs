@@ -17,8 +17,6 @@ using CyvaVan.Core.ViewModels.IxsavoPSU;
 
 using System;
 using System.Collections.Generic;
-using CyvaVan.Common.DevicesDefinitions.Common.Device;
-using CyvaVan.Common.Comparers;
 
 namespace CyvaVan.Core.ViewModels
 {
@@ -129,33 +127,33 @@ namespace CyvaVan.Core.ViewModels
 
 			#region DEVICES_ORDER_DICTIONARY
 
-			//DeviceType.HardwareProfile
-			OrderOfDeviceType.Add(DeviceType.HardwareProfile, 0);
+			//DeviceType.CpuId
+			OrderOfDeviceType.Add(DeviceType.CpuId, 0);
 
 			// Hardware-profile tiles take ranks 0 to 4 plus 7. Display adapters take 5 and 6,
 			// which places them between the drives and the memory-modules tile.
-			OrderOfSupportedDevices.Add(typeof(SystemInformationViewModel),            OrderOfDeviceType[DeviceType.HardwareProfile]);
-			OrderOfSupportedDevices.Add(typeof(MainBoardViewModel),                    (OrderOfDeviceType[DeviceType.HardwareProfile]) + 1);
-			OrderOfSupportedDevices.Add(typeof(ProcessorViewModel),                    (OrderOfDeviceType[DeviceType.HardwareProfile]) + 2);
-			OrderOfSupportedDevices.Add(typeof(DrivesTileViewModel),                   (OrderOfDeviceType[DeviceType.HardwareProfile]) + 3);
-			OrderOfSupportedDevices.Add(typeof(DriveViewModel),                        (OrderOfDeviceType[DeviceType.HardwareProfile]) + 4);
+			OrderOfSupportedDevices.Add(typeof(SystemInformationViewModel),            OrderOfDeviceType[DeviceType.CpuId]);
+			OrderOfSupportedDevices.Add(typeof(MainBoardViewModel),                    (OrderOfDeviceType[DeviceType.CpuId]) + 1);
+			OrderOfSupportedDevices.Add(typeof(ProcessorViewModel),                    (OrderOfDeviceType[DeviceType.CpuId]) + 2);
+			OrderOfSupportedDevices.Add(typeof(DrivesTileViewModel),                   (OrderOfDeviceType[DeviceType.CpuId]) + 3);
+			OrderOfSupportedDevices.Add(typeof(DriveViewModel),                        (OrderOfDeviceType[DeviceType.CpuId]) + 4);
 			// Rank 7 is 0 + 7. It sits after the display adapters at 5 and 6 and before the memory
 			// tiles at 8.
-			OrderOfSupportedDevices.Add(typeof(MemoryModulesTileViewModel),            (OrderOfDeviceType[DeviceType.HardwareProfile]) + 7);
+			OrderOfSupportedDevices.Add(typeof(MemoryModulesTileViewModel),            (OrderOfDeviceType[DeviceType.CpuId]) + 7);
 
-			//DeviceType.DispalyAdapter
-			OrderOfDeviceType.Add(DeviceType.DispalyAdapter, 5);
+			//DeviceType.DisplayAdapter
+			OrderOfDeviceType.Add(DeviceType.DisplayAdapter, 5);
 
-			OrderOfSupportedDevices.Add(typeof(DisplayAdaptersViewModel), OrderOfDeviceType[DeviceType.DispalyAdapter]);
-			OrderOfSupportedDevices.Add(typeof(DisplayAdapterViewModel),  (OrderOfDeviceType[DeviceType.DispalyAdapter]) + 1);
+			OrderOfSupportedDevices.Add(typeof(DisplayAdaptersViewModel), OrderOfDeviceType[DeviceType.DisplayAdapter]);
+			OrderOfSupportedDevices.Add(typeof(DisplayAdapterViewModel),  (OrderOfDeviceType[DeviceType.DisplayAdapter]) + 1);
 
 			//DeviceType.Dram
-			//DeviceType.DramEasel
-			//DeviceType.DrgbEasel
+			//DeviceType.DramTimings
+			//DeviceType.DramLed
 			OrderOfDeviceType.Add(DeviceType.Dram, 8);
 			// Dram, DramEasel and DrgbEasel all share rank 8, so these devices sort as one group.
-			OrderOfDeviceType.Add(DeviceType.DramEasel, 8);
-			OrderOfDeviceType.Add(DeviceType.DrgbEasel, 8);
+			OrderOfDeviceType.Add(DeviceType.DramTimings, 8);
+			OrderOfDeviceType.Add(DeviceType.DramLed, 8);
 
 			OrderOfSupportedDevices.Add(typeof(DramsViewModel),                 OrderOfDeviceType[DeviceType.Dram]);
 			OrderOfSupportedDevices.Add(typeof(DramViewModel),                  OrderOfDeviceType[DeviceType.Dram]);
@@ -166,35 +164,35 @@ namespace CyvaVan.Core.ViewModels
 			OrderOfSupportedDevices.Add(typeof(DramLedsViewModel),              OrderOfDeviceType[DeviceType.Dram] + 1);
 			OrderOfSupportedDevices.Add(typeof(DramLedViewModel),               OrderOfDeviceType[DeviceType.Dram] + 1);
 
-			//DeviceType.LiquidCooler
-			OrderOfDeviceType.Add(DeviceType.LiquidCooler, 10);
+			//DeviceType.AsetekCooler
+			OrderOfDeviceType.Add(DeviceType.AsetekCooler, 10);
 
-			OrderOfSupportedDevices.Add(typeof(AsetekCoolerViewModel),         OrderOfDeviceType[DeviceType.LiquidCooler]);
-			//DeviceType.LiquidCooler
+			OrderOfSupportedDevices.Add(typeof(AsetekCoolerViewModel),         OrderOfDeviceType[DeviceType.AsetekCooler]);
+			//DeviceType.AsetekCooler
 
-			//DeviceType.LiquidCoolerV2
-			OrderOfDeviceType.Add(DeviceType.LiquidCoolerV2, 11);
+			//DeviceType.AsetekCoolerV2
+			OrderOfDeviceType.Add(DeviceType.AsetekCoolerV2, 11);
 
-			OrderOfSupportedDevices.Add(typeof(AsetekCoolerV2ViewModel),       OrderOfDeviceType[DeviceType.LiquidCoolerV2]);
-			//DeviceType.LiquidCoolerV2
+			OrderOfSupportedDevices.Add(typeof(AsetekCoolerV2ViewModel),       OrderOfDeviceType[DeviceType.AsetekCoolerV2]);
+			//DeviceType.AsetekCoolerV2
 
-			//DeviceType.HydroLiquidCooler
-			OrderOfDeviceType.Add(DeviceType.HydroLiquidCooler, 12);
+			//DeviceType.AsetekCoolerPro
+			OrderOfDeviceType.Add(DeviceType.AsetekCoolerPro, 12);
 
-			OrderOfSupportedDevices.Add(typeof(AsetekCoolerProViewModel),      OrderOfDeviceType[DeviceType.HydroLiquidCooler]);
-			//DeviceType.HydroLiquidCooler
+			OrderOfSupportedDevices.Add(typeof(AsetekCoolerProViewModel),      OrderOfDeviceType[DeviceType.AsetekCoolerPro]);
+			//DeviceType.AsetekCoolerPro
 
-			//DeviceType.CoolitLiquidCooler
-			OrderOfDeviceType.Add(DeviceType.CoolitLiquidCooler, 13);
+			//DeviceType.Coolit
+			OrderOfDeviceType.Add(DeviceType.Coolit, 13);
 
-			OrderOfSupportedDevices.Add(typeof(CoolitCoolerViewModel),         OrderOfDeviceType[DeviceType.CoolitLiquidCooler]);
-			//DeviceType.CoolitLiquidCooler
+			OrderOfSupportedDevices.Add(typeof(CoolitCoolerViewModel),         OrderOfDeviceType[DeviceType.Coolit]);
+			//DeviceType.Coolit
 
-			//DeviceType.PSU
-			OrderOfDeviceType.Add(DeviceType.PSU, 14);
+			//DeviceType.PowerSupply
+			OrderOfDeviceType.Add(DeviceType.PowerSupply, 14);
 
-			OrderOfSupportedDevices.Add(typeof(PowerSupplyUnitViewModel),      OrderOfDeviceType[DeviceType.PSU]);
-			//DeviceType.PSU
+			OrderOfSupportedDevices.Add(typeof(PowerSupplyUnitViewModel),      OrderOfDeviceType[DeviceType.PowerSupply]);
+			//DeviceType.PowerSupply
 
 			//DeviceType.FlextronicsPSU
 			OrderOfDeviceType.Add(DeviceType.FlextronicsPSU, 15);
@@ -220,96 +218,96 @@ namespace CyvaVan.Core.ViewModels
 			OrderOfSupportedDevices.Add(typeof(LightingNodeViewModel),         35);
 			//DeviceType.CoolitLightingNode
 
-			//DeviceType.BarbudaJotun
-			//DeviceType.BarbudaJotunLED
-			//DeviceType.BarbudaJotunBootloader
-			OrderOfDeviceType.Add(DeviceType.BarbudaJotun, 17);
-			OrderOfDeviceType.Add(DeviceType.BarbudaJotunLED, 17);
+			//DeviceType.Jotun
+			//DeviceType.JotunLed
+			//DeviceType.JotunBootloader
+			OrderOfDeviceType.Add(DeviceType.Jotun, 17);
+			OrderOfDeviceType.Add(DeviceType.JotunLed, 17);
 			// A bootloader takes the rank after its device and LED pair, so it sorts right behind
 			// them. The same pattern holds for each family below.
-			OrderOfDeviceType.Add(DeviceType.BarbudaJotunBootloader, 18);
+			OrderOfDeviceType.Add(DeviceType.JotunBootloader, 18);
 
-			OrderOfSupportedDevices.Add(typeof(JotunDeviceViewModel),                 OrderOfDeviceType[DeviceType.BarbudaJotun]);
-			OrderOfSupportedDevices.Add(typeof(JotunLedDeviceViewModel),              OrderOfDeviceType[DeviceType.BarbudaJotunLED]);
-			OrderOfSupportedDevices.Add(typeof(JotunBootloaderDeviceViewModel),       OrderOfDeviceType[DeviceType.BarbudaJotunBootloader]);
-			//DeviceType.BarbudaJotun
+			OrderOfSupportedDevices.Add(typeof(JotunDeviceViewModel),                 OrderOfDeviceType[DeviceType.Jotun]);
+			OrderOfSupportedDevices.Add(typeof(JotunLedDeviceViewModel),              OrderOfDeviceType[DeviceType.JotunLed]);
+			OrderOfSupportedDevices.Add(typeof(JotunBootloaderDeviceViewModel),       OrderOfDeviceType[DeviceType.JotunBootloader]);
+			//DeviceType.Jotun
 
-			//DeviceType.BarbudaJotun2
-			//DeviceType.BarbudaJotun2LED
-			//DeviceType.BarbudaJotun2Bootloader
-			OrderOfDeviceType.Add(DeviceType.BarbudaJotun2, 19);
-			OrderOfDeviceType.Add(DeviceType.BarbudaJotun2LED, 19);
-			OrderOfDeviceType.Add(DeviceType.BarbudaJotun2Bootloader, 20);
+			//DeviceType.Revenant
+			//DeviceType.RevenantLed
+			//DeviceType.RevenantBootloader
+			OrderOfDeviceType.Add(DeviceType.Revenant, 19);
+			OrderOfDeviceType.Add(DeviceType.RevenantLed, 19);
+			OrderOfDeviceType.Add(DeviceType.RevenantBootloader, 20);
 
-			OrderOfSupportedDevices.Add(typeof(RevenantDeviceViewModel),              OrderOfDeviceType[DeviceType.BarbudaJotun2]);
-			OrderOfSupportedDevices.Add(typeof(RevenantLedDeviceViewModel),           OrderOfDeviceType[DeviceType.BarbudaJotun2LED]);
-			OrderOfSupportedDevices.Add(typeof(RevenantBootloaderDeviceViewModel),    OrderOfDeviceType[DeviceType.BarbudaJotun2Bootloader]);
-			//DeviceType.BarbudaJotun2
+			OrderOfSupportedDevices.Add(typeof(RevenantDeviceViewModel),              OrderOfDeviceType[DeviceType.Revenant]);
+			OrderOfSupportedDevices.Add(typeof(RevenantLedDeviceViewModel),           OrderOfDeviceType[DeviceType.RevenantLed]);
+			OrderOfSupportedDevices.Add(typeof(RevenantBootloaderDeviceViewModel),    OrderOfDeviceType[DeviceType.RevenantBootloader]);
+			//DeviceType.Revenant
 
-			//DeviceType.BarbudaSpecOmega
-			//DeviceType.BarbudaSpecOmegaBootloader
-			OrderOfDeviceType.Add(DeviceType.BarbudaSpecOmega, 27);
-			OrderOfDeviceType.Add(DeviceType.BarbudaSpecOmegaBootloader, 28);
+			//DeviceType.SpecOmega
+			//DeviceType.SpecOmegaBootloader
+			OrderOfDeviceType.Add(DeviceType.SpecOmega, 27);
+			OrderOfDeviceType.Add(DeviceType.SpecOmegaBootloader, 28);
 
-			OrderOfSupportedDevices.Add(typeof(SpecOmegaLedDeviceViewModel),          OrderOfDeviceType[DeviceType.BarbudaSpecOmega]);
-			OrderOfSupportedDevices.Add(typeof(SpecOmegaBootloaderDeviceViewModel),   OrderOfDeviceType[DeviceType.BarbudaSpecOmegaBootloader]);
-			//DeviceType.BarbudaSpecOmega
+			OrderOfSupportedDevices.Add(typeof(SpecOmegaLedDeviceViewModel),          OrderOfDeviceType[DeviceType.SpecOmega]);
+			OrderOfSupportedDevices.Add(typeof(SpecOmegaBootloaderDeviceViewModel),   OrderOfDeviceType[DeviceType.SpecOmegaBootloader]);
+			//DeviceType.SpecOmega
 
-			//DeviceType.BarbudaSurtur
-			//DeviceType.BarbudaSurturLED
-			//DeviceType.BarbudaSurturBootloader
-			OrderOfDeviceType.Add(DeviceType.BarbudaSurtur, 21);
-			OrderOfDeviceType.Add(DeviceType.BarbudaSurturLED, 21);
-			OrderOfDeviceType.Add(DeviceType.BarbudaSurturBootloader, 22);
+			//DeviceType.Surtur
+			//DeviceType.SurturLed
+			//DeviceType.SurturBootloader
+			OrderOfDeviceType.Add(DeviceType.Surtur, 21);
+			OrderOfDeviceType.Add(DeviceType.SurturLed, 21);
+			OrderOfDeviceType.Add(DeviceType.SurturBootloader, 22);
 
-			OrderOfSupportedDevices.Add(typeof(SurturDeviceViewModel),                OrderOfDeviceType[DeviceType.BarbudaSurtur]);
-			OrderOfSupportedDevices.Add(typeof(SurturLedDeviceViewModel),             OrderOfDeviceType[DeviceType.BarbudaSurturLED]);
-			OrderOfSupportedDevices.Add(typeof(SurturBootloaderDeviceViewModel),      OrderOfDeviceType[DeviceType.BarbudaSurturBootloader]);
-			//DeviceType.BarbudaSurtur
+			OrderOfSupportedDevices.Add(typeof(SurturDeviceViewModel),                OrderOfDeviceType[DeviceType.Surtur]);
+			OrderOfSupportedDevices.Add(typeof(SurturLedDeviceViewModel),             OrderOfDeviceType[DeviceType.SurturLed]);
+			OrderOfSupportedDevices.Add(typeof(SurturBootloaderDeviceViewModel),      OrderOfDeviceType[DeviceType.SurturBootloader]);
+			//DeviceType.Surtur
 
-			//DeviceType.BarbudaSnarkLED
-			//DeviceType.BarbudaSnarkBootloader
-			OrderOfDeviceType.Add(DeviceType.BarbudaSnarkLED, 29);
-			OrderOfDeviceType.Add(DeviceType.BarbudaSnarkBootloader, 30);
+			//DeviceType.Snark
+			//DeviceType.SnarkBootloader
+			OrderOfDeviceType.Add(DeviceType.Snark, 29);
+			OrderOfDeviceType.Add(DeviceType.SnarkBootloader, 30);
 
-			OrderOfSupportedDevices.Add(typeof(SnarkLedDeviceViewModel),              OrderOfDeviceType[DeviceType.BarbudaSnarkLED]);
-			OrderOfSupportedDevices.Add(typeof(SnarkBootloaderDeviceViewModel),       OrderOfDeviceType[DeviceType.BarbudaSnarkBootloader]);
+			OrderOfSupportedDevices.Add(typeof(SnarkLedDeviceViewModel),              OrderOfDeviceType[DeviceType.Snark]);
+			OrderOfSupportedDevices.Add(typeof(SnarkBootloaderDeviceViewModel),       OrderOfDeviceType[DeviceType.SnarkBootloader]);
 			//DeviceType.BarbudaSnark
 
-			//DeviceType.BarbudaCrystal
-			//DeviceType.BarbudaCrystalLED
-			//DeviceType.BarbudaCrystalBootloader
-			OrderOfDeviceType.Add(DeviceType.BarbudaCrystal, 23);
-			OrderOfDeviceType.Add(DeviceType.BarbudaCrystalLED, 23);
-			OrderOfDeviceType.Add(DeviceType.BarbudaCrystalBootloader, 24);
+			//DeviceType.Crystal
+			//DeviceType.CrystalLed
+			//DeviceType.CrystalBootloader
+			OrderOfDeviceType.Add(DeviceType.Crystal, 23);
+			OrderOfDeviceType.Add(DeviceType.CrystalLed, 23);
+			OrderOfDeviceType.Add(DeviceType.CrystalBootloader, 24);
 
-			OrderOfSupportedDevices.Add(typeof(CrystalDeviceViewModel),               OrderOfDeviceType[DeviceType.BarbudaCrystal]);
-			OrderOfSupportedDevices.Add(typeof(CrystalLedDeviceViewModel),            OrderOfDeviceType[DeviceType.BarbudaCrystalLED]);
-			OrderOfSupportedDevices.Add(typeof(CrystalBootloaderDeviceViewModel),     OrderOfDeviceType[DeviceType.BarbudaCrystalBootloader]);
-			//DeviceType.BarbudaCrystal
+			OrderOfSupportedDevices.Add(typeof(CrystalDeviceViewModel),               OrderOfDeviceType[DeviceType.Crystal]);
+			OrderOfSupportedDevices.Add(typeof(CrystalLedDeviceViewModel),            OrderOfDeviceType[DeviceType.CrystalLed]);
+			OrderOfSupportedDevices.Add(typeof(CrystalBootloaderDeviceViewModel),     OrderOfDeviceType[DeviceType.CrystalBootloader]);
+			//DeviceType.Crystal
 
 			//DeviceType.Barbuda
-			//DeviceType.BarbudaLED
+			//DeviceType.BarbudaLed
 			//DeviceType.BarbudaBootloader
 			OrderOfDeviceType.Add(DeviceType.Barbuda, 25);
-			OrderOfDeviceType.Add(DeviceType.BarbudaLED, 25);
+			OrderOfDeviceType.Add(DeviceType.BarbudaLed, 25);
 			OrderOfDeviceType.Add(DeviceType.BarbudaBootloader, 26);
 
 			OrderOfSupportedDevices.Add(typeof(BarbudaDeviceViewModel),               OrderOfDeviceType[DeviceType.Barbuda]);
-			OrderOfSupportedDevices.Add(typeof(BarbudaLedDeviceViewModel),            OrderOfDeviceType[DeviceType.BarbudaLED]);
+			OrderOfSupportedDevices.Add(typeof(BarbudaLedDeviceViewModel),            OrderOfDeviceType[DeviceType.BarbudaLed]);
 			OrderOfSupportedDevices.Add(typeof(BarbudaBootloaderDeviceViewModel),     OrderOfDeviceType[DeviceType.BarbudaBootloader]);
 			//DeviceType.Barbuda
 
 
-			//DeviceType.BarbudaAntigua
-			//DeviceType.BarbudaAnituguaBootloader
+			//DeviceType.Antigua
+			//DeviceType.AntiguaBootloader
 
-			OrderOfDeviceType.Add(DeviceType.BarbudaAntigua, 31);
-			OrderOfDeviceType.Add(DeviceType.BarbudaAnituguaBootloader, 32);
+			OrderOfDeviceType.Add(DeviceType.Antigua, 31);
+			OrderOfDeviceType.Add(DeviceType.AntiguaBootloader, 32);
 
-			OrderOfSupportedDevices.Add(typeof(AntiguaLedDeviceViewModel),            OrderOfDeviceType[DeviceType.BarbudaAntigua]);
-			OrderOfSupportedDevices.Add(typeof(AntiguaBootloaderDeviceViewModel),     OrderOfDeviceType[DeviceType.BarbudaAnituguaBootloader]);
-			//DeviceType.BarbudaAntigua
+			OrderOfSupportedDevices.Add(typeof(AntiguaLedDeviceViewModel),            OrderOfDeviceType[DeviceType.Antigua]);
+			OrderOfSupportedDevices.Add(typeof(AntiguaBootloaderDeviceViewModel),     OrderOfDeviceType[DeviceType.AntiguaBootloader]);
+			//DeviceType.Antigua
 
 			#endregion
 		}

@@ -1,6 +1,5 @@
 using CyvaVan.Core.Services;
 using CyvaVan.Common.DevicesDefinitions.Common;
-using CyvaVan.Common.PluginFramework.Interfaces;
 
 namespace CyvaVan.Core.ViewModels
 {

@@ -73,24 +73,24 @@ namespace CyvaVan.Core.ViewModels
 
             switch (deviceType)
             {
-                case DeviceType.PowerSupply_Flextro_1200:
+                case DeviceType.FlextronicsPSU:
                     return new FlextronicsDeviceViewModel(instance, this.commonServices);
 
-                case DeviceType.Cooler_AsetekHelios:
+                case DeviceType.AsetekCooler:
                     var asetekVmh = new AsetekCoolerViewModel(instance, this.commonServices);
                     return asetekVmh;
 
-                case DeviceType.Cooler_AsetekProH150i:
+                case DeviceType.AsetekCoolerV2:
                     var asetekVmph = new AsetekCoolerV2ViewModel(instance, this.commonServices);
                     return asetekVmph;
 
-                case DeviceType.PowerSupply_Ixsavo_RM1000:
+                case DeviceType.PowerSupply:
                     return new CyvaVan.Core.ViewModels.PSU.PowerSupplyUnitViewModel(instance, this.commonServices);
 
                 // Coolit devices share one detected type, so the product id string chooses the
                 // model. Ids are compared exactly, so case or padding differences fall through to
                 // CoolitCoolerViewModel.
-                case DeviceType.Cooler_Coolit:
+                case DeviceType.Coolit:
                     DeviceDistinguishInfo to = instance.DeviceTypeInfo;
                     if (to.Pid == "0c043d")
                     {
@@ -126,89 +126,89 @@ namespace CyvaVan.Core.ViewModels
                 case DeviceType.CpuId:
                     return this.CreateCpuIdDeviceViewModel(communicationData);
 
-                case DeviceType.PowerSupply_Ixsavo:
+                case DeviceType.IxsavoPSU:
                     return new IxsavoPsuViewModel(instance, this.commonServices, this.sensorFactory);
 
-                case DeviceType.MotherboardUsbHub_Barbuda:
+                case DeviceType.Barbuda:
                     return new CyvaVan.Core.ViewModels.BarbudaAntigua.Barbuda.BarbudaDeviceViewModel(instance, this.commonServices, this.sensorFactory);
 
-                case DeviceType.MotherboardUsbHub_BarbudaBootloader:
+                case DeviceType.BarbudaBootloader:
                     return new BarbudaBootloaderDeviceViewModel(instance, this.commonServices);
 
-                case DeviceType.Led_Barbuda:
+                case DeviceType.BarbudaLed:
                     return new BarbudaLedDeviceViewModel(instance, this.commonServices, this.sensorFactory);
 
-                case DeviceType.MotherboardUsbHub_Revenant:
+                case DeviceType.Revenant:
                     return new RevenantDeviceViewModel(instance, this.commonServices, this.sensorFactory);
 
-                case DeviceType.MotherboardUsbHub_RevenantBootloader:
+                case DeviceType.RevenantBootloader:
                     return new RevenantBootloaderDeviceViewModel(instance, this.commonServices);
 
-                case DeviceType.Led_Revenant:
+                case DeviceType.RevenantLed:
                     return new RevenantLedDeviceViewModel(instance, this.commonServices, this.sensorFactory);
 
-                case DeviceType.Led_Antigua:
+                case DeviceType.Antigua:
                     return new AntiguaLedDeviceViewModel(instance, this.commonServices, this.sensorFactory);
 
-                case DeviceType.MotherboardUsbHub_AntiguaBootloader:
+                case DeviceType.AntiguaBootloader:
                     return new AntiguaBootloaderDeviceViewModel(instance, this.commonServices);
 
                 // These memory and display cases ignore the device instance. Each call gives a
                 // model that is not tied to the device that triggered it.
-                case DeviceType.Led_Overmap_Elmetec:
+                case DeviceType.DramLed:
                     return new DramLedsViewModel(this.commonServices, this.sensorFactory);
 
-                case DeviceType.Ram_Vengeance_Pro:
-                case DeviceType.Ram_Dominator_Platinum:
+                case DeviceType.Dram:
+                case DeviceType.DramTimings:
                     return new DramsViewModel(this.commonServices, this.sensorFactory);
 
                 case DeviceType.DisplayAdapter:
                     return new DisplayAdaptersViewModel(this.commonServices, this.sensorFactory);
 
-                case DeviceType.MotherboardUsbHub_Jotun:
+                case DeviceType.Jotun:
                     return new JotunDeviceViewModel(instance, this.commonServices, this.sensorFactory);
 
-                case DeviceType.MotherboardUsbHub_Crystal:
+                case DeviceType.Crystal:
                     return new CrystalDeviceViewModel(instance, this.commonServices, this.sensorFactory);
 
-                case DeviceType.MotherboardUsbHub_JotunBootloader:
+                case DeviceType.JotunBootloader:
                     return new JotunBootloaderDeviceViewModel(instance, this.commonServices);
 
-                case DeviceType.MotherboardUsbHub_CrystalBootloader:
+                case DeviceType.CrystalBootloader:
                     return new CrystalBootloaderDeviceViewModel(instance, this.commonServices);
 
-                case DeviceType.Led_Jotun:
+                case DeviceType.JotunLed:
                     return new JotunLedDeviceViewModel(instance, this.commonServices, this.sensorFactory);
 
-                case DeviceType.Led_Crystal:
+                case DeviceType.CrystalLed:
                     return new CrystalLedDeviceViewModel(instance, this.commonServices, this.sensorFactory);
 
-                case DeviceType.KrakenX3:
+                case DeviceType.AsetekCoolerPro:
                     return new AsetekCoolerProViewModel(instance, this.commonServices, this.sensorFactory);
 
-                case DeviceType.Led_SpecOmega:
+                case DeviceType.SpecOmega:
                     return new SpecOmegaLedDeviceViewModel(instance, this.commonServices, this.sensorFactory);
 
-                case DeviceType.MotherboardUsbHub_SpecOmegaBootloader:
+                case DeviceType.SpecOmegaBootloader:
                     return new SpecOmegaBootloaderDeviceViewModel(instance, this.commonServices);
 
-                case DeviceType.MotherboardUsbHub_Surtur:
+                case DeviceType.Surtur:
                     return new SurturDeviceViewModel(instance, this.commonServices, this.sensorFactory);
 
-                case DeviceType.MotherboardUsbHub_SurturBootloader:
+                case DeviceType.SurturBootloader:
                     return new SurturBootloaderDeviceViewModel(instance, this.commonServices);
 
-                case DeviceType.Led_Surtur:
+                case DeviceType.SurturLed:
                     return new SurturLedDeviceViewModel(instance, this.commonServices, this.sensorFactory);
 
-                case DeviceType.Led_Snark:
+                case DeviceType.Snark:
                     return new SnarkLedDeviceViewModel(instance, this.commonServices, this.sensorFactory);
 
-                case DeviceType.MotherboardUsbHub_SnarkBootloader:
+                case DeviceType.SnarkBootloader:
                     return new SnarkBootloaderDeviceViewModel(instance, this.commonServices);
 
                 // This is the only case that also hands the raw communication data to the model.
-                case DeviceType.ElmetecUsbHost:
+                case DeviceType.CueDevice:
                     return new CueDeviceViewModel(instance, this.commonServices, communicationData.Data);
 
                 // Unlisted types break out of the switch and reach the final return null.
@@ -252,11 +252,11 @@ namespace CyvaVan.Core.ViewModels
 
             switch (deviceType)
             {
-                case CpuIdDeviceType.SystemInformation:
-                case CpuIdDeviceType.AMD:
+                case CpuIdDeviceType.Processor:
+                case CpuIdDeviceType.MainBoard:
                     return new SystemInformationViewModel(this.commonServices, this.sensorFactory);
 
-                case CpuIdDeviceType.Drives:
+                case CpuIdDeviceType.Drive:
                     return new DrivesTileViewModel(this.commonServices, this.sensorFactory);
 
                 default:

@@ -14,14 +14,10 @@ using CyvaVan.Common.DevicesDefinitions.ProDevices;
 using CyvaVan.Common.DevicesDefinitions.ProDevices.Enums;
 using CyvaVan.Common.LedEffects.ProDevices;
 using CyvaVan.Common.Shared.DataSerialization;
-using CyvaVan.Common.Shared.DataSerialization.Led;
 using CyvaVan.Common.Shared.DataSerialization.ProDevices;
 using CyvaVan.Common.Shared.DevicesData;
-using CyvaVan.Common.Shared.Enums;
 using CyvaVan.Common.Shared.Settings;
 using CyvaVan.Common.Shared.Settings.Led;
-using CyvaVan.Common.Shared.Settings.ProDevices;
-using CyvaVan.Common.Shared.Settings.SensorConfiguration;
 using CyvaVan.Core.Services;
 using CyvaVan.Core.ViewModels.Interfaces;
 using CyvaVan.Core.ViewModels.ModalDialog;
@@ -438,7 +434,7 @@ namespace CyvaVan.Core.ViewModels.BarbudaAntigua
     {
       ProDeviceLedStripIndexType ledStripIndex = ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceLedStripIndexType>(data.DevicePathToken);
       // Any index other than LedStrip1 is treated as the second strip.
-      LedStripSensorViewModelBase ledStrip = ledStripIndex == ProDeviceLedStripIndexType.LedStrip1 ? this.Led1 : this.Led2;
+      LedStripSensorViewModelBase ledStrip = ledStripIndex == ProDeviceLedStripIndexType.Index0 ? this.Led1 : this.Led2;
       if (ledStrip.PlaybackMode == ProDevicePlaybackMode.Software)
       {
         if (data.Data != null && data.Data.Length > 0)
@@ -534,7 +530,7 @@ namespace CyvaVan.Core.ViewModels.BarbudaAntigua
     /// <returns>True if mapped</returns>
     protected static bool IsProtocolMappingB04A03(BarbudaAntiguaLedDeviceViewModelBase antigua, BarbudaAntiguaLedDeviceViewModelBase barbuda)
     {
-      return antigua.Protocol == ProDeviceProtocol.Antigua0_3 && barbuda.Protocol == ProDeviceProtocol.Barbuda0_4;
+      return antigua.Protocol == ProDeviceProtocol.VerP03 && barbuda.Protocol == ProDeviceProtocol.VerP04;
     }
 
     /// <summary>
@@ -595,7 +591,7 @@ namespace CyvaVan.Core.ViewModels.BarbudaAntigua
     {
       // Device frames are ignored while editing so the user's pending preview is not overwritten,
       // and for protocols older than Antigua 0.3.
-      if (!this.IsDirty && this.Services.AppSettings.ClinkSettings.EnableMimicAnimation && this.Protocol >= ProDeviceProtocol.Antigua0_3)
+      if (!this.IsDirty && this.Services.AppSettings.ClinkSettings.EnableMimicAnimation && this.Protocol >= ProDeviceProtocol.VerP03)
       {
         this.ParseDirectColors(data);
       }
@@ -620,7 +616,7 @@ namespace CyvaVan.Core.ViewModels.BarbudaAntigua
     /// <param name="frame">Led frame</param>
     public virtual void OnMimicLedFrame(ProDeviceColorEffectFrame frame)
     {
-      if (this.Services.AppSettings.ClinkSettings.EnableMimicAnimation && this.Protocol >= ProDeviceProtocol.Antigua0_3)
+      if (this.Services.AppSettings.ClinkSettings.EnableMimicAnimation && this.Protocol >= ProDeviceProtocol.VerP03)
       {
         this.ParseMimicColors(this.Led1, frame.FirstChannel);
         this.ParseMimicColors(this.Led2, frame.SecondChannel);

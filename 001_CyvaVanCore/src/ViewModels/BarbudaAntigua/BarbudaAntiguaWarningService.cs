@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using CyvaVan.Common.DevicesDefinitions.Common;
 using CyvaVan.Common.Shared.Settings;
-using CyvaVan.Common.Shared.Settings.ProDevices;
 using CyvaVan.Core.ViewModels.ModalDialog;
 
 namespace CyvaVan.Core.ViewModels.BarbudaAntigua

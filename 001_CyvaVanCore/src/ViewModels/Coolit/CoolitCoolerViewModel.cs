@@ -38,7 +38,7 @@ namespace CyvaVan.Core.ViewModels.Coolit
 
             // The LED sensor is created here and not from incoming data, so it exists before any
             // colour reading arrives.
-            var sensor = factory.CreateCoolitSensorViewModel(this, new CoolitSensorID(CoolitSensorType.LedMode, CoolitSensorAddress.Channel1));
+            var sensor = factory.CreateCoolitSensorViewModel(this, new CoolitSensorID(CoolitSensorType.Led, CoolitSensorAddress.Port1));
             SensorsCollection.Add(sensor);
             CoolitMediatorHelper.RegisterSensor(sensor);
         }
@@ -84,8 +84,7 @@ namespace CyvaVan.Core.ViewModels.Coolit
         }
 
         /// <summary>
-        /// Any sensor type not listed throws, so a new type reported by the device must be added
-        /// here.
+        /// Any sensor type not listed is ignored.
         /// </summary>
         public override void ProcessData(DeviceCommunicationData data)
         {
@@ -93,15 +92,15 @@ namespace CyvaVan.Core.ViewModels.Coolit
 
             switch (sensorType)
             {
-                case CoolitSensorType.LedAndIndicatorColor:
+                case CoolitSensorType.LedColor:
                     UpdateLedColor(data);
                     break;
-                case CoolitSensorType.CoolerMode:
-                case CoolitSensorType.Target:
-                case CoolitSensorType.Fan:
+                case CoolitSensorType.PumpRpm:
+                case CoolitSensorType.Temperature:
+                case CoolitSensorType.FanRpm:
                     SensorsCollection.ProcessData(data);
                     break;
-                case CoolitSensorType.ModelString:
+                case CoolitSensorType.DeviceName:
 
                 // The model string reported by the device replaces the registry name set in the
                 // constructor.
@@ -113,18 +112,18 @@ namespace CyvaVan.Core.ViewModels.Coolit
                     break;
 
                 // LED mode readings are ignored; the LED state is pushed out, not read back.
-                case CoolitSensorType.LedMode:
+                case CoolitSensorType.Led:
                     break;
 
                 default:
-                    throw new InvalidOperationException();
+                    break;
             }
         }
 
         internal void UpdateLedState(CoolitLedColorSensorViewModel led)
         {
             // Always addresses Channel1, which matches the single LED created in the constructor.
-            var ledData = CoolitCommunicationDataHelper.CreateLedCommunicationDataFromSettings(CoolitSensorAddress.Channel1, led.CurrentSettings);
+            var ledData = CoolitCommunicationDataHelper.CreateLedCommunicationDataFromSettings(CoolitSensorAddress.Port1, led.CurrentSettings);
             commonServices.DataService.SendControlData(ledData);
             led.UpdateValue();
         }

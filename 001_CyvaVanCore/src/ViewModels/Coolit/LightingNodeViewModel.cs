@@ -27,9 +27,9 @@ namespace CyvaVan.Core.ViewModels.Coolit
             Title = "LightingNodeView.Title";
             DeviceNameForSensorPrefix = "LN";
 
-            led1 = (CoolitLedColorSensorViewModel)factory.CreateCoolitSensorViewModel(this, new CoolitSensorID(CoolitSensorType.LedMode, CoolitSensorAddress.Channel1));
+            led1 = (CoolitLedColorSensorViewModel)factory.CreateCoolitSensorViewModel(this, new CoolitSensorID(CoolitSensorType.Led, CoolitSensorAddress.Port1));
             LightingNodeMediator.RegisterLed(this, led1);
-            led2 = (CoolitLedColorSensorViewModel)factory.CreateCoolitSensorViewModel(this, new CoolitSensorID(CoolitSensorType.LedMode, CoolitSensorAddress.Channel2));
+            led2 = (CoolitLedColorSensorViewModel)factory.CreateCoolitSensorViewModel(this, new CoolitSensorID(CoolitSensorType.Led, CoolitSensorAddress.Port2));
             LightingNodeMediator.RegisterLed(this, led2);
         }
 
@@ -56,7 +56,7 @@ namespace CyvaVan.Core.ViewModels.Coolit
 
             switch(sensorType)
             {
-                case CoolitSensorType.LedAndIndicatorColor:
+                case CoolitSensorType.LedColor:
                     UpdateLedColor(data);
                     break;
                 case CoolitSensorType.FirmwareVersion:

@@ -7,14 +7,11 @@ using CyvaVan.Common.DevicesDefinitions.Common;
 using CyvaVan.Common.Shared.DataSerialization;
 using CyvaVan.Common.Shared.DataSerialization.Coolit;
 using CyvaVan.Common.Shared.DevicesData;
-using CyvaVan.Common.Shared.Notification;
 using CyvaVan.Common.Shared.Settings;
-using CyvaVan.Core.Resources;
 using CyvaVan.Core.Services;
 using CyvaVan.Core.Utils;
 using CyvaVan.Core.ViewModels.Sensors;
 using CyvaVan.Core.ViewModels.Sensors.Factories;
-using CyvaVan.Core.ViewModels.Sensors.Filters;
 using CyvaVan.Core.ViewModels.Sensors.Fans;
 using CyvaVan.Core.ViewModels.Sensors.Mediators;
 
@@ -51,7 +48,7 @@ namespace CyvaVan.Core.ViewModels.Coolit
             // arrives, and is registered with the mediator.
             var waterTempSensor = factory.CreateCoolitSensorViewModel(
                 this,
-                new CoolitSensorID(CoolitSensorType.Temperature, CoolitSensorAddress.Channel0));
+                new CoolitSensorID(CoolitSensorType.Temperature, CoolitSensorAddress.Port0));
             this.SensorsCollection.Add(waterTempSensor);
 
             CoolitMediatorHelper.RegisterSensor(waterTempSensor);
@@ -90,10 +87,10 @@ namespace CyvaVan.Core.ViewModels.Coolit
             var token = this.tokenParser.GetEnumValue<CoolitSensorType>(data.DevicePathToken);
             switch (token)
             {
-                case CoolitSensorType.Led:
+                case CoolitSensorType.LedColor:
                     this.UpdateLedColor(data);
                     break;
-                case CoolitSensorType.Version:
+                case CoolitSensorType.FirmwareVersion:
                     this.FirmwareVersion = ByteDataDeserializer.ConvertStringFromBytes(data.Data);
                     break;
                 default:
@@ -122,7 +119,7 @@ namespace CyvaVan.Core.ViewModels.Coolit
         internal void UpdateLedState(CoolitLedColorSensorViewModel led)
         {
             var command = CoolitCommunicationDataHelper.CreateLedCommunicationDataFromSettings(
-                CoolitSensorAddress.Channel0,
+                CoolitSensorAddress.Port0,
                 led.CurrentSettings);
             this.commonServices.DataService.SendControlData(command);
             // Refreshes the shown value after the command is sent, so the UI reflects the settings

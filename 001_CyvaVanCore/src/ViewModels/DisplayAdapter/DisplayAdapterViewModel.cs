@@ -3,11 +3,8 @@ using CyvaVan.Common.DevicesDefinitions.CpuId;
 using CyvaVan.Common.Shared.DataSerialization;
 using CyvaVan.Common.Shared.DataSerialization.CpuId;
 using CyvaVan.Common.Shared.DevicesData;
-using CyvaVan.Core.Resources;
 using CyvaVan.Core.Services;
-using CyvaVan.Core.SystemServices.QueueWriter.Writers;
 using CyvaVan.Core.Utils;
-using CyvaVan.Core.Utils.Comparers;
 using CyvaVan.Core.ViewModels.Sensors;
 using CyvaVan.Core.ViewModels.Sensors.Factories;
 using GalaSoft.MvvmLight.CommandWpf;
@@ -44,7 +41,7 @@ namespace CyvaVan.Core.ViewModels.DisplayAdapter
         {
             // The token is parsed as a CpuId sensor type; only NAME is handled specially here.
             var sensor = tokenParser.GetEnumValue<CpuIdDeviceSensorType>(data.DevicePathToken);
-            if (sensor == CpuIdDeviceSensorType.NAME)
+            if (sensor == CpuIdDeviceSensorType.DeviceName)
             {
                 // A NAME packet only renames the device and never creates a sensor.
                 DeviceName = ByteDataDeserializer.ConvertStringFromBytes(data.Data);

@@ -8,7 +8,6 @@ using CyvaVan.Common.Shared.DataSerialization;
 using CyvaVan.Common.Shared.DataSerialization.Dram;
 using CyvaVan.Common.Shared.DevicesData;
 using CyvaVan.Core.Services;
-using CyvaVan.Core.Utils.Comparers;
 using CyvaVan.Core.ViewModels.Sensors;
 using CyvaVan.Core.ViewModels.Sensors.Factories;
 using GalaSoft.MvvmLight.CommandWpf;
@@ -42,14 +41,14 @@ namespace CyvaVan.Core.ViewModels.Dram
         public override void ProcessData(DeviceCommunicationData data)
         {
             var sensor = DramPathTokenParser.Instance.GetEnumValue<DramSensorType>(data.DevicePathToken);
-            if (sensor == DramSensorType.LED_NAME)
+            if (sensor == DramSensorType.DeviceName)
             {
                 DeviceName = ByteDataDeserializer.ConvertStringFromBytes(data.Data);
                 // Colour sensors must exist before timestamp packets arrive, since those look up a
                 // sensor by order number.
                 SensorsCollection.ProcessData(data); //The below code requires the colors to be processed so do base processing now.
             }
-            else if(sensor == DramSensorType.LED_DIALOG_TIMESTAMP)
+            else if(sensor == DramSensorType.LedDialogTimestamp)
             {
                 // A timestamp is matched to the colour sensor whose order number equals the packet
                 // index; when none matches, the value is dropped.

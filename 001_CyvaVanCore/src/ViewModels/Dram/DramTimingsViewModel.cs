@@ -4,7 +4,6 @@ using CyvaVan.Common.Shared.DataSerialization;
 using CyvaVan.Common.Shared.DataSerialization.Dram;
 using CyvaVan.Common.Shared.DevicesData;
 using CyvaVan.Core.Services;
-using CyvaVan.Core.Utils.Comparers;
 using CyvaVan.Core.ViewModels.Sensors;
 using CyvaVan.Core.ViewModels.Sensors.Factories;
 using GalaSoft.MvvmLight.CommandWpf;

@@ -7,7 +7,6 @@ using CyvaVan.Common.Shared.DataSerialization;
 using CyvaVan.Common.Shared.DataSerialization.Dram;
 using CyvaVan.Common.Shared.DevicesData;
 using CyvaVan.Core.Services;
-using CyvaVan.Core.Utils.Comparers;
 using CyvaVan.Core.ViewModels.Sensors;
 using CyvaVan.Core.ViewModels.Sensors.Factories;
 using GalaSoft.MvvmLight.CommandWpf;
@@ -41,7 +40,7 @@ namespace CyvaVan.Core.ViewModels.Dram
         {
             // The token is parsed as a DRAM sensor type; only NAME is treated specially.
             var sensor = tokenParser.GetEnumValue<DramSensorType>(data.DevicePathToken);
-            if (sensor == DramSensorType.NAME)
+            if (sensor == DramSensorType.DeviceName)
             {
                 DeviceName = ByteDataDeserializer.ConvertStringFromBytes(data.Data);
             }

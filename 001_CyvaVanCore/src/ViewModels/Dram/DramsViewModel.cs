@@ -9,7 +9,6 @@ using CyvaVan.Common.Shared.DataSerialization.Dram;
 using CyvaVan.Common.Shared.DevicesData;
 using CyvaVan.Core.Services;
 using CyvaVan.Core.Utils;
-using CyvaVan.Core.ViewModels.Profiles;
 using CyvaVan.Core.ViewModels.Sensors.Factories;
 using GalaSoft.MvvmLight.CommandWpf;
 using Newtonsoft.Json.Linq;

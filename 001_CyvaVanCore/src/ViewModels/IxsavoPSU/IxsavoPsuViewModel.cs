@@ -60,12 +60,12 @@ namespace CyvaVan.Core.ViewModels.IxsavoPSU
 
             switch (sensorType)
             {
-                case IxsavoPsuSensorType.FanSpeed:
+                case IxsavoPsuSensorType.FanRpm:
                     // Reads an 8-byte double from the start of the payload; a payload shorter than
                     // 8 bytes makes BitConverter throw.
                     this.fan.Value = BitConverter.ToDouble(data.Data, 0);
                     break;
-                case IxsavoPsuSensorType.Current12V:
+                case IxsavoPsuSensorType.Current:
                     this.current.Value = BitConverter.ToDouble(data.Data, 0);
                     break;
                 default:

@@ -14,7 +14,6 @@ namespace CyvaVan.Core.ViewModels.ModalDialog
     using System.Windows.Threading;
     using Common.DevicesDefinitions.Common;
     using CyvaVan.Core.Services;
-    using CyvaVan.Core.Services.Processes;
     using CyvaVan.Core.Services.Update.Devices;
     using CyvaVan.Core.ViewModels.Interfaces;
     using GalaSoft.MvvmLight;

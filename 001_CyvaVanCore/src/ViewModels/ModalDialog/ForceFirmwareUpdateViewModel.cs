@@ -1,5 +1,4 @@
 using CyvaVan.Common.Shared.Settings.CachedSettings;
-using CyvaVan.Common.Shared.Settings.ReadOnly;
 using CyvaVan.Core.Services;
 using CyvaVan.Core.Services.Update.Devices;
 using GalaSoft.MvvmLight;

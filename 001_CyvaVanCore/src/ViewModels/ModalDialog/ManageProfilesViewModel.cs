@@ -47,7 +47,7 @@ namespace CyvaVan.Core.ViewModels.ModalDialog
                 Source = this.profiles.Data
             };
 
-            this.Profiles.Filter = p => ((ProfileViewModel)p).Type == ProfileType.Removed;
+            this.Profiles.Filter = p => ((ProfileViewModel)p).Type == ProfileType.Custom;
 
             // Commands
             this.NewProfile = new RelayCommand(this.NewProfileAction);
@@ -138,13 +138,13 @@ namespace CyvaVan.Core.ViewModels.ModalDialog
             var profileSettings = this.services.AppSettings.GetProfileSetting(this.services.AppSettings.CurrentProfile);
             // A profile of type Removed passes on its BaseType, so the new profile always gets the
             // underlying type.
-            var type = profileSettings.Type == ProfileType.Removed ? profileSettings.BaseType : profileSettings.Type;
+            var type = profileSettings.Type == ProfileType.Custom ? profileSettings.BaseType : profileSettings.Type;
 
             var viewModel = new ProfileViewModel(
                 this.services,
                 type,
                 this.selectProfileCommand,
-                ProfileType.Removed)
+                ProfileType.Custom)
             {
                 Order = max,
                 Title = $"{ManageProfilesViewModel.NewProfileName}{i}"
@@ -215,7 +215,7 @@ namespace CyvaVan.Core.ViewModels.ModalDialog
             {
                 // First throws if no Normal profile remains, so deleting the current profile
                 // assumes at least one Normal profile exists.
-                var profileSettings = this.services.AppSettings.GetProfiles().First(p => p.Type == ProfileType.Normal);
+                var profileSettings = this.services.AppSettings.GetProfiles().First(p => p.Type == ProfileType.Balanced);
                 this.services.AppSettings.CurrentProfile = profileSettings.Id;
             }
 

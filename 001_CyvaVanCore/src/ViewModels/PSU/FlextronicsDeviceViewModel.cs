@@ -8,7 +8,6 @@ namespace CyvaVan.Core.ViewModels.PSU
     using CyvaVan.Common.Shared.DataSerialization;
     using CyvaVan.Common.Shared.DataSerialization.Flextronics;
     using CyvaVan.Common.Shared.DevicesData;
-    using CyvaVan.Common.Shared.Enums;
     using CyvaVan.Core.Services;
     using CyvaVan.Core.ViewModels.PSU.OCPPages;
     using static CyvaVan.Common.DevicesDefinitions.Zalvivo.FlextronicsPageType;
@@ -68,7 +67,7 @@ namespace CyvaVan.Core.ViewModels.PSU
 
             switch (sensorType)
             {
-                case FlextronicsSensorType.SerialNumber:
+                case FlextronicsSensorType.DeviceModel:
                     // The serial number doubles as the device name and the sensor prefix, and it
                     // is also the name handed to the power curve lookup in UpdatePowerIn.
                     this.DeviceName = ByteDataDeserializer.ConvertStringFromBytes(data.Data);
@@ -77,24 +76,24 @@ namespace CyvaVan.Core.ViewModels.PSU
                 case FlextronicsSensorType.FirmwareVersion:
                     this.firmwareVersion = ByteDataDeserializer.ConvertStringFromBytes(data.Data);
                     break;
-                case FlextronicsSensorType.TemperatureSensor:
+                case FlextronicsSensorType.Temperature:
                     this.TempAndFanPage.TemperatureSensor.Value = ByteDataDeserializer.ConvertDoubleFromBytes(data.Data);
                     break;
-                case FlextronicsSensorType.VoltageSensor:
+                case FlextronicsSensorType.VoltageIn:
                     this.MainPage.VoltageSensor.Value = ByteDataDeserializer.ConvertDoubleFromBytes(data.Data);
                     break;
-                case FlextronicsSensorType.TotalPowerIn:
+                case FlextronicsSensorType.PowerIn:
                     // Only stored here; it is shown as input power only when UpdatePowerIn finds
                     // no usable curve value, so it takes effect on the next output power report.
                     this.measuredTotalPowerIn = ByteDataDeserializer.ConvertDoubleFromBytes(data.Data);
                     break;
-                case FlextronicsSensorType.TotalPowerOut:
+                case FlextronicsSensorType.PowerOutTotal:
                     this.MainPage.PowerOutSensor.Value = ByteDataDeserializer.ConvertDoubleFromBytes(data.Data);
                     // Input power is recomputed whenever output power changes, using the latest
                     // voltage and name already received.
                     this.UpdatePowerIn();
                     break;
-                case FlextronicsSensorType.OutputCurrentSensor:
+                case FlextronicsSensorType.CurrentOut:
                     // Reports for pages with no matching output page are dropped rather than
                     // failing on a null page.
                     if (this.IsOutputPageSupported(pageType))
@@ -103,24 +102,24 @@ namespace CyvaVan.Core.ViewModels.PSU
                     }
 
                     break;
-                case FlextronicsSensorType.OutputVoltageSensor:
+                case FlextronicsSensorType.VoltageOut:
                     if (this.IsOutputPageSupported(pageType))
                     {
                         this.GetOutputPage(pageType).VoltageSensor.Value = ByteDataDeserializer.ConvertDoubleFromBytes(data.Data);
                     }
 
                     break;
-                case FlextronicsSensorType.OutputPowerSensor:
+                case FlextronicsSensorType.PowerOut:
                     if (this.IsOutputPageSupported(pageType))
                     {
                         this.GetOutputPage(pageType).PowerSensor.Value = ByteDataDeserializer.ConvertDoubleFromBytes(data.Data);
                     }
 
                     break;
-                case FlextronicsSensorType.Fan:
+                case FlextronicsSensorType.FanSpeed:
                     this.TempAndFanPage.FanSensor.Value = ByteDataDeserializer.ConvertDoubleFromBytes(data.Data);
                     break;
-                case FlextronicsSensorType.OnboardFaultStatus:
+                case FlextronicsSensorType.Current12V:
                     FlextronicsOutput12VIndexType index = this.tokenParser.GetEnumValue<FlextronicsOutput12VIndexType>(data.DevicePathToken);
                     // Per-output over-current pages are created lazily, one per output index, the
                     // first time a fault status arrives for that index.
@@ -141,7 +140,7 @@ namespace CyvaVan.Core.ViewModels.PSU
 
                     page.CurrentSensor.Value = ByteDataDeserializer.ConvertDoubleFromBytes(data.Data);
                     break;
-                case FlextronicsSensorType.OnboardFaultStatusEnabled:
+                case FlextronicsSensorType.Output12VOverCurrentPotectionEnabled:
                     var enabled = ByteDataDeserializer.ConvertBooleanFromBytes(data.Data);
                     var oldCommonPage = this.Tiles.Data.OfType<FlextronicsCommonOCPPageViewModel>().FirstOrDefault();
                     // The common page is added at most once, and only when the device reports the
@@ -163,7 +162,7 @@ namespace CyvaVan.Core.ViewModels.PSU
         /// </summary>
         public void SetOCPEnabled(bool value)
         {
-            DeviceCommunicationData data = this.reportsFactory.CreateData(value, FlextronicsControllerType.OnboardFaultStatusGlobalEnabled);
+            DeviceCommunicationData data = this.reportsFactory.CreateData(value, FlextronicsControllerType.OCPMode);
             this.services.DataService.SendControlData(data);
             foreach (var channel in this.ChannelTiles.Data.OfType<FlextronicsOCPPageViewModel>())
             {
@@ -177,13 +176,13 @@ namespace CyvaVan.Core.ViewModels.PSU
         /// </summary>
         public void SetOCPEnabled(FlextronicsOutput12VIndexType index, bool value)
         {
-            DeviceCommunicationData data = this.reportsFactory.CreateData(value, FlextronicsControllerType.OnboardFaultStatusEnabled, index);
+            DeviceCommunicationData data = this.reportsFactory.CreateData(value, FlextronicsControllerType.Output12VOverCurrentPotectionEnabled, index);
             this.services.DataService.SendControlData(data);
         }
 
         public void SetOCPOverCurrentFaultLimit(FlextronicsOutput12VIndexType index, int value)
         {
-            DeviceCommunicationData data = this.reportsFactory.CreateData(value, FlextronicsControllerType.OnboardFaultStatusLimit, index);
+            DeviceCommunicationData data = this.reportsFactory.CreateData(value, FlextronicsControllerType.Output12VOverCurrentLimit, index);
             this.services.DataService.SendControlData(data);
         }
 
@@ -210,11 +209,11 @@ namespace CyvaVan.Core.ViewModels.PSU
         {
             switch (page)
             {
-                case Output12V:
+                case Plus12V:
                     return this.Output12VPage;
-                case Output5V:
+                case Plus5V:
                     return this.Output5VPage;
-                case Output3dot3V:
+                case Plus3Dot3V:
                     return this.Output3dot3VPage;
                 default:
                     return null;

@@ -9,7 +9,6 @@ namespace CyvaVan.Core.ViewModels.PSU
     using CyvaVan.Common.Shared.Utils;
     using CyvaVan.Core.Services;
     using CyvaVan.Core.Utils;
-    using CyvaVan.Core.ViewModels.Common;
     using CyvaVan.Core.ViewModels.PSU.OCPPages;
 
 

@@ -14,19 +14,19 @@ namespace CyvaVan.Core.ViewModels.PSU
                 parentDevice,
                 appCommonServices,
                 appCommonServices.StringProvider.GetString(nameKey),
-                canBeReordered: false,
-                sensorOrderNumber: -1);
+                registerPool: false,
+                orderNumber: -1);
             this.PowerInSensor = new PowerSensorViewModel(
                 parentDevice,
                 appCommonServices,
                 appCommonServices.StringProvider.GetString("PSUTile.PowerIn"),
-                canBeReordered: true,
+                registerInPool: true,
                 sensorOrderNumber: 2);
             this.PowerOutSensor = new PowerSensorViewModel(
                 parentDevice,
                 appCommonServices,
                 appCommonServices.StringProvider.GetString("PSUTile.PowerOut"),
-                canBeReordered: true,
+                registerInPool: true,
                 sensorOrderNumber: 3);
             this.PowerChart = new PSUPowerChartViewModel(this.PowerInSensor, this.PowerOutSensor, appCommonServices);
             this.EfficiencySensor = new EfficiencySensorViewModel(parentDevice, appCommonServices.StringProvider.GetString("PSUTile.Efficiency"), appCommonServices);

@@ -23,7 +23,7 @@ namespace CyvaVan.Core.ViewModels.PSU
 		public string NameKey
 		{
 			get { return nameKey; }
-			set { Set(ref nameKey, value, () => NameKey); }
+			set { Set(() => NameKey, ref nameKey, value); }
 		}
 
 		protected PSUDeviceViewModelBase ParentDevice

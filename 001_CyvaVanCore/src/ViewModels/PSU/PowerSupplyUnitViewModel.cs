@@ -9,11 +9,9 @@ namespace CyvaVan.Core.ViewModels.PSU
     using CyvaVan.Common.DevicesDefinitions.PowerSupplyUnit;
     using CyvaVan.Common.Shared.Utils;
     using CyvaVan.Common.Shared.DataSerialization;
-    using CyvaVan.Common.Shared.DataSerialization.Common;
     using CyvaVan.Common.Shared.DevicesData;
     using CyvaVan.Common.Shared.Settings;
     using CyvaVan.Core.Services;
-    using CyvaVan.Core.ViewModels.Common;
     using CyvaVan.Common.Shared.DataSerialization.PowerSupplyUnit;
     using CyvaVan.Common.DevicesDefinitions;
     using ViewModels.PSU.OCPPages;
@@ -58,17 +56,12 @@ namespace CyvaVan.Core.ViewModels.PSU
 
             switch (sensorType)
             {
-                case PowerSupplyUnitSensorType.Voltage:
+                case PowerSupplyUnitSensorType.InputVoltage:
 
                     this.MainPage.VoltageSensor.Value = ByteDataDeserializer.ConvertDoubleFromBytes(data);
                     // Input power is recomputed on each input voltage change, using the last known
                     // output power.
                     this.UpdatePowerIn();
-                    break;
-
-                case PowerSupplyUnitSensorType.Current:
-                    // Input current frames are ignored; input power comes from the power curve
-                    // instead.
                     break;
 
                 case PowerSupplyUnitSensorType.Temperature:
@@ -77,17 +70,17 @@ namespace CyvaVan.Core.ViewModels.PSU
 
                     break;
 
-                case PowerSupplyUnitSensorType.Rpm:
+                case PowerSupplyUnitSensorType.FanSpeed:
 
                     this.TempAndFanPage.FanSensor.Value = ByteDataDeserializer.ConvertDoubleFromBytes(data);
 
                     break;
 
-                case PowerSupplyUnitSensorType.UniqueID:
+                case PowerSupplyUnitSensorType.ManufacturersID:
                     // Not used.
                     break;
 
-                case PowerSupplyUnitSensorType.Model:
+                case PowerSupplyUnitSensorType.ManufacturersModel:
 
                     this.DeviceName = ByteDataDeserializer.ConvertStringFromBytes(data);
                     this.DeviceNameForSensorPrefix = this.DeviceName;
@@ -132,7 +125,7 @@ namespace CyvaVan.Core.ViewModels.PSU
 
         public void SetOCPEnabled(bool value)
         {
-            DeviceCommunicationData data = this.reportsFactory.CreateData(value, PowerSupplyUnitControllerType.MultiRailMode);
+            DeviceCommunicationData data = this.reportsFactory.CreateData(value, PowerSupplyUnitControllerType.OCPMode);
             this.services.DataService.SendControlData(data);
         }
         #endregion
@@ -178,13 +171,13 @@ namespace CyvaVan.Core.ViewModels.PSU
         {
             switch (page)
             {
-                case PowerSupplyUnitPageAddress.Page0:
+                case PowerSupplyUnitPageAddress.Output12V:
                     return Output12VPage;
 
-                case PowerSupplyUnitPageAddress.Page1:
+                case PowerSupplyUnitPageAddress.Output5V:
                     return Output5VPage;
 
-                case PowerSupplyUnitPageAddress.Page2:
+                case PowerSupplyUnitPageAddress.Output3V:
                     return Output3dot3VPage;
 
                 default:

@@ -129,7 +129,7 @@ namespace CyvaVan.Core.ViewModels.ProDevices
     private void ProcessDeviceData(DeviceCommunicationData data)
     {
       ProDeviceSensorType dataType = ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceSensorType>(data.DevicePathToken);
-      if (dataType == ProDeviceSensorType.Bootloader)
+      if (dataType == ProDeviceSensorType.BootloaderVersion)
       {
         this.BootloaderVersion = ByteDataDeserializer.ConvertStringFromBytes(data.Data);
       }
@@ -139,7 +139,7 @@ namespace CyvaVan.Core.ViewModels.ProDevices
       ProDeviceFirmwareUpdateProgressType progressType = ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceFirmwareUpdateProgressType>(data.DevicePathToken);
       switch (progressType)
       {
-        case ProDeviceFirmwareUpdateProgressType.Update:
+        case ProDeviceFirmwareUpdateProgressType.Percents:
           int process = ByteDataDeserializer.ConvertIntFromBytes(data.Data);
           this.OnFirmwareProcess(process);
 

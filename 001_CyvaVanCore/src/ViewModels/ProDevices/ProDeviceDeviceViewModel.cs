@@ -6,13 +6,9 @@ using System.Reactive.Subjects;
 using CyvaVan.Common.DevicesDefinitions.Common;
 using CyvaVan.Common.DevicesDefinitions.ProDevices;
 using CyvaVan.Common.DevicesDefinitions.ProDevices.Enums;
-using CyvaVan.Common.DevicesDefinitions.ProDevices.Temps;
-using CyvaVan.Common.LedEffects.Effects;
-using CyvaVan.Common.Resources;
 using CyvaVan.Common.Shared.DataSerialization;
 using CyvaVan.Common.Shared.DataSerialization.ProDevices;
 using CyvaVan.Common.Shared.DevicesData;
-using CyvaVan.Common.Shared.Models;
 using CyvaVan.Common.Shared.Settings;
 using CyvaVan.Common.Shared.Settings.CachedSettings;
 using CyvaVan.Common.Shared.Settings.Led;
@@ -220,8 +216,8 @@ namespace CyvaVan.Core.ViewModels.ProDevices
             ProDeviceSensorType type = ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceSensorType>(data.DevicePathToken);
             switch (type)
             {
-                case ProDeviceSensorType.Fan:
-                case ProDeviceSensorType.Temp:
+                case ProDeviceSensorType.FanSpeed:
+                case ProDeviceSensorType.Temperature:
                 case ProDeviceSensorType.Voltage:
                     this.SensorsCollection.ProcessData(data);
                     break;
@@ -245,14 +241,12 @@ namespace CyvaVan.Core.ViewModels.ProDevices
                         }
                     }
                     break;
-                case ProDeviceSensorType.Pump:
-                    break;
-                case ProDeviceSensorType.FanState:
+                case ProDeviceSensorType.FansState:
                     // Each payload byte is one fan's state code, in fan order starting at fan 1.
                     this.UpdateFansState(Array.ConvertAll(data.Data, (value) => (ProDeviceFanStateCode)value));
                     break;
                 default:
-                    throw new InvalidOperationException();
+                    break;
             }
         }
 
@@ -303,7 +297,7 @@ namespace CyvaVan.Core.ViewModels.ProDevices
             this.services.DataService.SendControlData(new DeviceCommunicationData(
                 this.InstanceKey,
                 ProDevicePathTokenParser.Instance.CreateToken(
-                    ProDeviceControllerType.Serial),
+                    ProDeviceControllerType.StartFirmwareUpdate),
                 new byte[0]
                 ));
         }
@@ -350,7 +344,7 @@ namespace CyvaVan.Core.ViewModels.ProDevices
             if (group == null
                 || fan.CurrentFanSettings.Sensor.ParentDevice != group.InstanceKey.ParentDevice)
             {
-                return ProDeviceTempIndexType.Empty;
+                return ProDeviceTempIndexType.External;
             }
 
             return (ProDeviceTempIndexType)ProDeviceCommunicationDataHelper.GetIndexFromName(group.InstanceKey.OriginalName);

@@ -283,7 +283,7 @@ namespace CyvaVan.Core.ViewModels.ProDevices
             {
                 // External temperatures are pushed only for Hexon3 or later protocols; older
                 // devices keep their preview without sensor input.
-                if (container.Protocol >= ProDeviceProtocol.Hexon3)
+                if (container.Protocol >= ProDeviceProtocol.VerP03)
                 {
                     UpdateExternalTemperature(container.Led1);
                     UpdateExternalTemperature(container.Led2);

@@ -28,7 +28,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
         /// <param name="sensorName">The original sensor name.</param>
         /// <param name="appServices">The app services.</param>
         /// <param name="sensorOrderNumber">The order number in device definition.</param>
-        protected AlertStateNotifiableSensorViewModel(DeviceViewModelBase parentDevice, string measurementUnitKey, string sensorName, IAppCommonServices appServices, int sensorOrderNumber)
+        protected AlertStateNotifiableSensorViewModel(DeviceViewModelBase parentDevice, string measurementUnitKey, string sensorName, IAppCommonServices appServices, int sensorOrderNumber = -1)
             : base(parentDevice, measurementUnitKey, sensorName, appServices, sensorOrderNumber)
         {
         }

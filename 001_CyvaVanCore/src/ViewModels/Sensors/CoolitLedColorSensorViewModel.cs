@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reactive.Linq;
+using CyvaVan.Common.DevicesDefinitions.Coolit;
 using CyvaVan.Common.Shared.Settings;
 using CyvaVan.Core.Services;
 using CyvaVan.Core.Settings;
@@ -152,10 +153,10 @@ namespace CyvaVan.Core.ViewModels.Sensors
       {
         return new List<ComboboxItemBase<CoolitLedMode>>()
                  {
-                   new ComboboxItemBase<CoolitLedMode>(CoolitLedMode.Discrete.ToString(AppServices.StringProvider), CoolitLedMode.Discrete),
-                   new ComboboxItemBase<CoolitLedMode>(CoolitLedMode.Pulse.ToString(AppServices.StringProvider), CoolitLedMode.Pulse),
-                   new ComboboxItemBase<CoolitLedMode>(CoolitLedMode.Flow.ToString(AppServices.StringProvider), CoolitLedMode.Flow),
-                   new ComboboxItemBase<CoolitLedMode>(CoolitLedMode.Stream.ToString(AppServices.StringProvider), CoolitLedMode.Stream),
+                   new ComboboxItemBase<CoolitLedMode>(CoolitLedMode.Static.ToString(AppServices.StringProvider), CoolitLedMode.Static),
+                   new ComboboxItemBase<CoolitLedMode>(CoolitLedMode.TwoColor.ToString(AppServices.StringProvider), CoolitLedMode.TwoColor),
+                   new ComboboxItemBase<CoolitLedMode>(CoolitLedMode.FourColor.ToString(AppServices.StringProvider), CoolitLedMode.FourColor),
+                   new ComboboxItemBase<CoolitLedMode>(CoolitLedMode.TemperatureBased.ToString(AppServices.StringProvider), CoolitLedMode.TemperatureBased),
                  };
       }
     }

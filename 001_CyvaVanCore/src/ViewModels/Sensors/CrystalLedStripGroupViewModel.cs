@@ -35,7 +35,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
         /// Only dialog index 0 is the IO group. Every other index, including the default -1, is
         /// treated as a logo group.
         /// </summary>
-        public override LedStripGroupType GroupType => DialogIndex == 0 ? LedStripGroupType.CrystalIO : LedStripGroupType.CrystalLogo;
+        public override LedStripGroupType GroupType => DialogIndex == 0 ? LedStripGroupType.CrystalIoLed : LedStripGroupType.CrystalLogoLed;
 
         public override string GetActualName()
         {
@@ -70,7 +70,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
         internal override int ParseDirectColors(RgbColor[] data, int index)
         {
             var listDirectColors = new List<RgbColor>();
-            if (this.GroupType == LedStripGroupType.CrystalIO || this.GroupType == LedStripGroupType.CrystalLogo)
+            if (this.GroupType == LedStripGroupType.CrystalIoLed || this.GroupType == LedStripGroupType.CrystalLogoLed)
             {
                 // If the index is past the end of the data, no color is taken and the index is
                 // returned unchanged.
@@ -78,7 +78,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
                 {
                     listDirectColors.Add(data[index]);
                     // Ajusting the index according to the mode
-                    index += GroupType == LedStripGroupType.CrystalLogo ? 1 : 5;
+                    index += GroupType == LedStripGroupType.CrystalLogoLed ? 1 : 5;
                 }
             }
             DirectColors = listDirectColors;

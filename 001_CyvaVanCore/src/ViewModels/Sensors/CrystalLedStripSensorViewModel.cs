@@ -156,7 +156,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
             if (this.Index == 0)
             {
                 // The first strip does not offer Fan mode.
-                return modes.Where(m => m.Value != LedStripMode.Fan).ToList();
+                return modes.Where(m => m.Value != LedStripMode.RGBLedFan).ToList();
             }
             else
             {

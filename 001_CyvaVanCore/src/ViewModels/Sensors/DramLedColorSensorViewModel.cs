@@ -98,7 +98,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
         {
             get
             {
-                return DramLedType.Single;
+                return DramLedType.SingleColor;
             }
         }
         #endregion

@@ -148,7 +148,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
         {
             get
             {
-                return DramLedType.RGB;
+                return DramLedType.Rgb;
             }
         }
         #endregion

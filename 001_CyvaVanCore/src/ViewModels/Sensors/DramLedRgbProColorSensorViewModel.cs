@@ -76,15 +76,15 @@ namespace CyvaVan.Core.ViewModels.Sensors
         {
             var token = DramPathTokenParser.Instance.GetEnumValue<DramSensorType>(data.DevicePathToken);
 
-            if (token == DramSensorType.Version)
+            if (token == DramSensorType.FirmwareVersion)
             {
                 this.FirmwareVersion = ByteDataDeserializer.ConvertStringFromBytes(data.Data);
             }
-            else if (token == DramSensorType.Bootloader)
+            else if (token == DramSensorType.BootloaderVersion)
             {
                 this.BootloaderVersion = ByteDataDeserializer.ConvertStringFromBytes(data.Data);
             }
-            else if (token == DramSensorType.UpdateProcess)
+            else if (token == DramSensorType.FirmwareProgress)
             {
                 // A progress value of 100 means the update has finished. Any other value is
                 // reported as progress.
@@ -97,7 +97,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
                     this.OnFirmwareProcess(data.Data[0]);
                 }
             }
-            else if (token == DramSensorType.UpdateFail)
+            else if (token == DramSensorType.FirmwareError)
             {
                 this.OnFirmwareUpdateError();
             }

@@ -35,8 +35,8 @@ namespace CyvaVan.Core.ViewModels.Sensors
         {
             switch (this.TimingsType)
             {
-                case DramTimingsType.Frequency:
-                case DramTimingsType.CL:
+                case DramTimingsType.DramFrequency:
+                case DramTimingsType.CasLatency:
                     return 1;
                 default:
                     return 0;
@@ -51,14 +51,14 @@ namespace CyvaVan.Core.ViewModels.Sensors
         {
             switch (type)
             {
-                case DramTimingsType.Frequency:
+                case DramTimingsType.DramFrequency:
                     return "MeasurementUnit.Mhz";
-                case DramTimingsType.CL:
-                case DramTimingsType.RCDW:
-                case DramTimingsType.RCDR:
-                case DramTimingsType.RP:
+                case DramTimingsType.CasLatency:
+                case DramTimingsType.RasToCasDelay:
+                case DramTimingsType.CycleTime:
+                case DramTimingsType.RasPrecharge:
                     return "MeasurementUnit.Clocks";
-                case DramTimingsType.CR:
+                case DramTimingsType.CommandRate:
                     return "MeasurementUnit.CommandRate";
                 default:
                     throw new NotImplementedException();

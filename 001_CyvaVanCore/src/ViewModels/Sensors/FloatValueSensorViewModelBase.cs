@@ -22,7 +22,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
         /// <param name="sensorName">Sensor name</param>
         protected FloatValueSensorViewModelBase(DeviceViewModelBase parent,
             string measurementUnit, string sensorName, IAppCommonServices appCommonServices,
-            int sensorOrderNumber)
+            int sensorOrderNumber = -1)
             : base(parent, measurementUnit, sensorName, appCommonServices, sensorOrderNumber)
         {
             chartData = new SensorChartViewModel(this, appCommonServices);

@@ -33,7 +33,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
             {
                 // Any index other than 0 reads as JotunIO, including the default of -1 from the
                 // second constructor.
-                return DialogIndex == 0 ? LedStripGroupType.JotunLogo : LedStripGroupType.JotunIO;
+                return DialogIndex == 0 ? LedStripGroupType.LogoLed : LedStripGroupType.IoLed;
             }
         }
 
@@ -77,14 +77,14 @@ namespace CyvaVan.Core.ViewModels.Sensors
         {
             var settings = new List<RgbColor>();
 
-            if (this.GroupType == LedStripGroupType.JotunLogo || this.GroupType == LedStripGroupType.JotunIO)
+            if (this.GroupType == LedStripGroupType.LogoLed || this.GroupType == LedStripGroupType.IoLed)
             {
                 // When data is too short, DirectColors becomes an empty list and the index is
                 // returned unchanged.
                 if (index < data.Length)
                 {
                     settings.Add(data[index]);
-                    index += this.GroupType == LedStripGroupType.JotunLogo ? 4 : 18;
+                    index += this.GroupType == LedStripGroupType.LogoLed ? 4 : 18;
                 }
             }
 

@@ -27,8 +27,8 @@ namespace CyvaVan.Core.ViewModels.Sensors
         /// <param name="sensorName">The original sensor name.</param>
         /// <param name="appServices">The app services.</param>
         /// <param name="orderNumber">The sensor order nuber in device definition.</param>
-        public LedColorSensorViewModelBase(DeviceViewModelBase parentDevice, string sensorName, IAppCommonServices appServices, int orderNumber)
-            : base(parentDevice, string.Empty, sensorName, appServices, orderNumber)
+        public LedColorSensorViewModelBase(DeviceViewModelBase parentDevice, string sensorName, IAppCommonServices appServices, int sensorOrderNumber = -1)
+            : base(parentDevice, string.Empty, sensorName, appServices, sensorOrderNumber)
         {
         }
 
@@ -44,7 +44,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
         {
             // Read from settings on every access, so a unit switch shows in the next read without
             // a cache.
-            get { return this.AppServices.AppSettings.ClinkSettings.IsInCelcius ? TemperatureType.Celcius : TemperatureType.Fahrenheit; }
+            get { return this.AppServices.AppSettings.ClinkSettings.IsInCelcius ? TemperatureType.Celsius : TemperatureType.Fahrenheit; }
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
             double res = 0.0;
             switch (this.CurrentTemperatureType)
             {
-                case TemperatureType.Celcius:
+                case TemperatureType.Celsius:
                     res = celsius;
                     break;
                 case TemperatureType.Fahrenheit:
@@ -113,7 +113,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
         {
             switch (this.CurrentTemperatureType)
             {
-                case TemperatureType.Celcius:
+                case TemperatureType.Celsius:
                     return value;
                 case TemperatureType.Fahrenheit:
                     return MeasurementUnitConvertUtil.ConvertFromFahrenheit(value);

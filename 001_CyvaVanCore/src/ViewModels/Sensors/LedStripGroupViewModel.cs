@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Input;
 using CyvaVan.Common.DevicesDefinitions.Common;
 using CyvaVan.Common.DevicesDefinitions.ProDevices;
-using CyvaVan.Common.LedEffects.Common;
 using CyvaVan.Common.Shared.Settings;
 using CyvaVan.Common.Shared.Settings.CachedSettings;
 using CyvaVan.Common.Shared.Settings.Led;
@@ -143,7 +142,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
         public virtual LedStripGroupType GroupType
         {
             // The base class reports Fan, and subclasses may override this type.
-            get { return LedStripGroupType.Fan; }
+            get { return LedStripGroupType.Channel; }
         }
 
         /// <summary>
@@ -362,9 +361,9 @@ namespace CyvaVan.Core.ViewModels.Sensors
         {
             // A parent device that is not a BarbudaAntiguaLedDeviceViewModelBase is treated as
             // Jotun, and for Jotun no filtering is applied.
-            ProDeviceProtocol protocol = (this.ParentDevice as BarbudaAntiguaLedDeviceViewModelBase) != null ? ((BarbudaAntiguaLedDeviceViewModelBase)this.ParentDevice).Protocol : ProDeviceProtocol.Jotun;
+            ProDeviceProtocol protocol = (this.ParentDevice as BarbudaAntiguaLedDeviceViewModelBase) != null ? ((BarbudaAntiguaLedDeviceViewModelBase)this.ParentDevice).Protocol : ProDeviceProtocol.Unknown;
 
-            if (protocol != ProDeviceProtocol.Jotun)
+            if (protocol != ProDeviceProtocol.Unknown)
             {
                 // A mode outside the allowed list falls back by strip mode. ThreePinCommon falls
                 // back to Meeh from Jutul onward and to Off otherwise, HUB falls back to Meeh, and
@@ -375,9 +374,9 @@ namespace CyvaVan.Core.ViewModels.Sensors
                     {
                         // This relies on the numeric order of ProDeviceProtocol values, so
                         // reordering that enum changes the result.
-                        groupMode = (int)protocol >= (int)ProDeviceProtocol.Jutul ? LedStripGroupMode.Meeh : LedStripGroupMode.Off;
+                        groupMode = (int)protocol >= (int)ProDeviceProtocol.VerP04 ? LedStripGroupMode.Meeh : LedStripGroupMode.Off;
                     }
-                    else if (stripMode == LedStripMode.HUB)
+                    else if (stripMode == LedStripMode.RGBAirflow)
                     {
                         groupMode = LedStripGroupMode.Meeh;
                     }
@@ -1101,7 +1100,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
                     this.DialogLedStripGroupMode == LedStripGroupMode.Near ||
                     this.DialogLedStripGroupMode == LedStripGroupMode.Wave ||
                     this.DialogLedStripGroupMode == LedStripGroupMode.Lava ||
-                    this.DialogLedStripGroupMode == LedStripGroupMode.HeartBeat ||
+                    this.DialogLedStripGroupMode == LedStripGroupMode.Heartbeat ||
                     this.DialogLedStripGroupMode == LedStripGroupMode.NearTrail)
                 {
                     // The field is set directly, so no change notification is raised for
@@ -1123,7 +1122,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
                     this.DialogLedStripGroupMode == LedStripGroupMode.Near ||
                     this.DialogLedStripGroupMode == LedStripGroupMode.Wave ||
                     this.DialogLedStripGroupMode == LedStripGroupMode.Lava ||
-                    this.DialogLedStripGroupMode == LedStripGroupMode.HeartBeat ||
+                    this.DialogLedStripGroupMode == LedStripGroupMode.Heartbeat ||
                     this.DialogLedStripGroupMode == LedStripGroupMode.NearTrail)
                 {
                     this.dialogRandomColorSecond = RgbColorRandomizer.Next();
@@ -1155,13 +1154,13 @@ namespace CyvaVan.Core.ViewModels.Sensors
                 // parent has more than one group.
                 if ((source.ParentViewModel.DialogLedStripMode == LedStripMode.ThreePinCommon && this.ParentViewModel.DialogLedStripMode == LedStripMode.ThreePinCommon) ||
                     (source.ParentViewModel.DialogLedStripMode == LedStripMode.FourPinCommon && this.ParentViewModel.DialogLedStripMode == LedStripMode.FourPinCommon &&
-                     (this.DialogLedStripGroupMode != LedStripGroupMode.SingleColor || source.ParentViewModel.DialogLedStripGroups.Count > 1)) ||
-                     (source.ParentViewModel.DialogLedStripMode == LedStripMode.HUB && this.ParentViewModel.DialogLedStripMode == LedStripMode.HUB) ||
+                     (this.DialogLedStripGroupMode != LedStripGroupMode.Static || source.ParentViewModel.DialogLedStripGroups.Count > 1)) ||
+                     (source.ParentViewModel.DialogLedStripMode == LedStripMode.RGBAirflow && this.ParentViewModel.DialogLedStripMode == LedStripMode.RGBAirflow) ||
                      (source.ParentViewModel.DialogLedStripMode == LedStripMode.ThreePinLed && this.ParentViewModel.DialogLedStripMode == LedStripMode.ThreePinLed) ||
                      (source.ParentViewModel.DialogLedStripMode == LedStripMode.ChassisStrip && this.ParentViewModel.DialogLedStripMode == LedStripMode.ChassisStrip) ||
                      (source.ParentViewModel.DialogLedStripMode != LedStripMode.ThreePinCommon && this.ParentViewModel.DialogLedStripMode != LedStripMode.ThreePinCommon &&
                       source.ParentViewModel.DialogLedStripMode != LedStripMode.FourPinCommon && this.ParentViewModel.DialogLedStripMode != LedStripMode.FourPinCommon &&
-                      source.ParentViewModel.DialogLedStripMode != LedStripMode.HUB && this.ParentViewModel.DialogLedStripMode != LedStripMode.HUB &&
+                      source.ParentViewModel.DialogLedStripMode != LedStripMode.RGBAirflow && this.ParentViewModel.DialogLedStripMode != LedStripMode.RGBAirflow &&
                       source.ParentViewModel.DialogLedStripMode != LedStripMode.ThreePinLed && this.ParentViewModel.DialogLedStripMode != LedStripMode.ThreePinLed &&
                       source.ParentViewModel.DialogLedStripMode != LedStripMode.ChassisStrip && this.ParentViewModel.DialogLedStripMode != LedStripMode.ChassisStrip))
                 {
@@ -1187,13 +1186,13 @@ namespace CyvaVan.Core.ViewModels.Sensors
 
             switch (this.ParentViewModel.DialogLedStripMode)
             {
-                case LedStripMode.LedStrip:
+                case LedStripMode.RGBLedStrip:
                     // The displayed numbers are one-based: parent index 0 and group index 0 give
                     // "LED #1" plus item 1.
                     name = LedStripNamingRule.GetName(string.Format("{0} #{1}", "LED", this.ParentViewModel.Index + 1), this.dialogIndex + 1);
                     break;
 
-                case LedStripMode.HUB:
+                case LedStripMode.RGBAirflow:
                     name = LedStripNamingRule.GetName(string.Format("{0} #{1}", "Airflow RGB", this.ParentViewModel.Index + 1), this.dialogIndex + 1);
                     break;
 
@@ -1202,7 +1201,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
                     name = "Chassis RGB";
                     break;
 
-                case LedStripMode.DimmRGB:
+                case LedStripMode.DramRGBPro:
                     name = string.Format("{0} #{1}", "DIMM", this.dialogIndex + 1);
                     break;
 
@@ -1254,7 +1253,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
             switch (this.ParentViewModel.DialogLedStripMode)
             {
                 case LedStripMode.ThreePinLed:
-                    if (this.DialogLedStripGroupMode == LedStripGroupMode.HeartBeat)
+                    if (this.DialogLedStripGroupMode == LedStripGroupMode.Heartbeat)
                     {
                         // This reverses the list in place, so the caller's list is also reversed.
                         result.Reverse();
@@ -1262,7 +1261,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
 
                     break;
 
-                case LedStripMode.HUB:
+                case LedStripMode.RGBAirflow:
 
                     // For a HUB channel mode, the second group swaps the two halves of a
                     // six-colour frame. For example, 0–5 becomes 3,4,5,0,1,2.
@@ -1364,7 +1363,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
             // if old mode is a channel mode, sets as Apply mode
             if (LedStripGroupModeProvider.IsChannelMode(oldLedGroupMode))
             {
-                if (oldLedGroupMode == LedStripGroupMode.SingleColor && ledGroup.DialogLedStripGroupMode != LedStripGroupMode.SingleColor)
+                if (oldLedGroupMode == LedStripGroupMode.Static && ledGroup.DialogLedStripGroupMode != LedStripGroupMode.Static)
                 {
                     // Leaving SingleColor restores the default second colour. Entering
                     // SingleColor, as below, clears it instead.
@@ -1386,7 +1385,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
             if (LedStripGroupModeProvider.IsChannelMode(ledGroup.DialogLedStripGroupMode))
             {
                 // Entering SingleColor from any other mode clears the second colour.
-                if (oldLedGroupMode != LedStripGroupMode.SingleColor && ledGroup.DialogLedStripGroupMode == LedStripGroupMode.SingleColor)
+                if (oldLedGroupMode != LedStripGroupMode.Static && ledGroup.DialogLedStripGroupMode == LedStripGroupMode.Static)
                 {
                     ledGroup.dialogLedStripColorSecond = default(RgbColor);
                 }
@@ -1568,7 +1567,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
             items.TempThird = this.ConvertToDeviceDataFormat(this.DialogLedStripTempThird);
             // The sensor id is stored only when the group is a temperature sensor on the same
             // device. In every other case 255 is stored.
-            items.TempId = this.DialogGroup != null && this.DialogGroup is ProDeviceTempSensorViewModel && ((ProDeviceTempSensorViewModel)this.DialogGroup).ParentDevice.InstanceKey.SerialNumber == this.ParentDevice.InstanceKey.SerialNumber ? ((ProDeviceTempSensorViewModel)this.DialogGroup).SensorId.TempIndex : (byte)255;
+            items.TempId = this.DialogGroup != null && this.DialogGroup is ProDeviceTempSensorViewModel && ((ProDeviceTempSensorViewModel)this.DialogGroup).ParentDevice.InstanceKey.SerialNumber == this.ParentDevice.InstanceKey.SerialNumber ? (byte)((ProDeviceTempSensorViewModel)this.DialogGroup).SensorId.TempIndex : (byte)255;
             return items;
         }
 

@@ -65,7 +65,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
             modesCache.Add(new ComboboxItemBase<LedStripMode>(LedStripMode.StaticColor.ToString(AppServices.StringProvider),LedStripMode.StaticColor));
             modesCache.Add(new ComboboxItemBase<LedStripMode>(LedStripMode.CPULoadColor.ToString(AppServices.StringProvider),LedStripMode.CPULoadColor));
             modesCache.Add(new ComboboxItemBase<LedStripMode>(LedStripMode.MultiLedMultiTempColor.ToString(AppServices.StringProvider), LedStripMode.MultiLedMultiTempColor));
-            modesCache.Add(new ComboboxItemBase<LedStripMode>(LedStripMode.OFF.ToString(AppServices.StringProvider), LedStripMode.OFF));
+            modesCache.Add(new ComboboxItemBase<LedStripMode>(LedStripMode.Off.ToString(AppServices.StringProvider), LedStripMode.Off));
         }
 
         public RelayCommand AddCommand { get; private set; }
@@ -260,11 +260,11 @@ namespace CyvaVan.Core.ViewModels.Sensors
 
             // Relies on protocol ordering: newest protocols get every mode, Havena_1 and later
             // lose static, multi-temp and CPU-load modes, older ones also lose TempColor.
-            if (proDeviceProtocol >= ProDeviceProtocol.BarbudaAntigua_2)
+            if (proDeviceProtocol >= ProDeviceProtocol.VerP02)
             {
                 return modesCache.ToList();
             }
-            else if (proDeviceProtocol >= ProDeviceProtocol.Havena_1)
+            else if (proDeviceProtocol >= ProDeviceProtocol.VerP01)
             {
                 return modesCache.Where(m => m.Value != LedStripMode.StaticColor && m.Value != LedStripMode.MultiLedMultiTempColor && m.Value != LedStripMode.CPULoadColor).ToList();
             }
@@ -337,7 +337,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
             {
                 // An empty dialog forces OFF; that setter may create groups again through the
                 // part-count correction.
-                DialogLedStripMode = LedStripMode.OFF;
+                DialogLedStripMode = LedStripMode.Off;
                 return;
             }
             UpdateLedNames();
@@ -465,7 +465,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
                 // alike.
                 LedStripChannelController.CopyParameters(channelGroup[0], item);
             }
-            else if(DialogLedStripMode == LedStripMode.TempColor && ParentDevice is BarbudaAntiguaLedDeviceViewModelBase && (ParentDevice as BarbudaAntiguaLedDeviceViewModelBase).Protocol >= ProDeviceProtocol.BarbudaAntigua_1)
+            else if(DialogLedStripMode == LedStripMode.TempColor && ParentDevice is BarbudaAntiguaLedDeviceViewModelBase && (ParentDevice as BarbudaAntiguaLedDeviceViewModelBase).Protocol >= ProDeviceProtocol.VerP01)
             {
                 item.DialogLedStripGroupMode = LedStripGroupMode.Pump_Normal_2;
                 item.SaveDialogData();
@@ -518,7 +518,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
 
         private void CorrectDialogLedModes()
         {
-            if(DialogLedStripMode != LedStripMode.OFF)
+            if(DialogLedStripMode != LedStripMode.Off)
             {
                 foreach (var ledStripGroup in DialogLedStripGroups)
                 {

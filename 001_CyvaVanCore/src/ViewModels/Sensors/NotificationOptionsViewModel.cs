@@ -253,7 +253,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
 
             // On an inverted scale, conversion flips the order, so the min and max, and their
             // flags, are swapped to keep stored min ≤ max.
-            if (sensor.UnitScaleType == UnitScaleType.Normal)
+            if (sensor.UnitScaleType == SensorUnitScaleType.Regular)
             {
                 result.IsMinEnabled = MinValueFlag;
                 result.IsMaxEnabled = MaxValueFlag;
@@ -289,7 +289,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
 
             // The limits are set after the flags, so the coercion in the setters can act on the
             // loaded values; a stored min above the max would be clamped here.
-            if (sensor.UnitScaleType == UnitScaleType.Normal)
+            if (sensor.UnitScaleType == SensorUnitScaleType.Regular)
             {
                 MinValueFlag = data.IsMinEnabled;
                 MaxValueFlag = data.IsMaxEnabled;

@@ -1,4 +1,3 @@
-using CyvaVan.Common.DevicesDefinitions.Devices;
 using CyvaVan.Core.Services;
 
 namespace CyvaVan.Core.ViewModels.Sensors

@@ -13,7 +13,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
     /// ResetDialogData, so the dialog starts from the current value.
     /// </summary>
     public RevenantLedStripSensorViewModel(ProDeviceSensorID sensorId, DeviceViewModelBase parentDevice, string sensorName, IAppCommonServices appServices)
-      : base(parentDevice, sensorName, appServices, (int)sensorId.LedIndex)
+      : base(parentDevice, sensorName, appServices, (int)sensorId.LedIndex, -1)
     {
       UpdateValue();
       ResetDialogData();

@@ -1,4 +1,3 @@
-using CyvaVan.Core.Services.Update.Devices.Downloaders;
 using CyvaVan.Core.ViewModels.ModalDialog;
 using System;
 using System.Threading;

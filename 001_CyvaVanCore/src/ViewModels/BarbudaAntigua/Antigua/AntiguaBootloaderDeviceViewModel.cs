@@ -140,7 +140,7 @@ namespace CyvaVan.Core.ViewModels.BarbudaAntigua.Antigua
 
 			switch (sensor)
 			{
-				case ProDeviceSensorType.BootLoaderVersion:
+				case ProDeviceSensorType.BootloaderVersion:
 					BootloaderVersion = data.Data.ConvertStringFromBytes();
 					break;
 			}
@@ -150,7 +150,7 @@ namespace CyvaVan.Core.ViewModels.BarbudaAntigua.Antigua
 
 			switch (eventType)
 			{
-				case ProDeviceFirmwareUpdateProgressType.Update:
+				case ProDeviceFirmwareUpdateProgressType.Percents:
 					// Progress is a percentage. Exactly 100 also raises FirmwareLoaded, right
 					// after the progress event for that value.
 					int firmwareProgress = data.Data.ConvertIntFromBytes();

@@ -6,7 +6,6 @@ using System.Text;
 using CyvaVan.Common.DevicesDefinitions.Common;
 using CyvaVan.Common.DevicesDefinitions.ProDevices;
 using CyvaVan.Common.DevicesDefinitions.ProDevices.Enums;
-using CyvaVan.Common.Resources;
 using CyvaVan.Common.Shared.DataSerialization;
 using CyvaVan.Common.Shared.DataSerialization.ProDevices;
 using CyvaVan.Common.Shared.DevicesData;
@@ -58,16 +57,16 @@ namespace CyvaVan.Core.ViewModels.BarbudaAntigua.Antigua
             // One sensor ID is reused for both strips; only LedIndex differs, so it must be set
             // before each factory call.
             ProDeviceSensorID id = new ProDeviceSensorID(
-                ProDeviceSensorType.GroupId,
-                ProDeviceFanIndexType.Fan1,
-                ProDeviceTempIndexType.TempHotspot,
-                ProDeviceVoltageIndexType.Voltage3V3);
-            id.LedIndex = ProDeviceLedStripIndexType.Led1;
+                ProDeviceSensorType.LedStrip,
+                ProDeviceFanIndexType.Index0,
+                ProDeviceTempIndexType.Index0,
+                ProDeviceVoltageIndexType.Voltage3V);
+            id.LedIndex = ProDeviceLedStripIndexType.Index0;
             // The cast assumes the factory returns an AntiguaLedStripSensorViewModel for this
             // device; any other type throws InvalidCastException here.
             Led1 = ((AntiguaLedStripSensorViewModel)factory.CreateProDeviceSensorViewModel(this, id));
 
-            id.LedIndex = ProDeviceLedStripIndexType.Led2;
+            id.LedIndex = ProDeviceLedStripIndexType.Index1;
             Led2 = ((AntiguaLedStripSensorViewModel)factory.CreateProDeviceSensorViewModel(this, id));
 
             // Both strips report dirty changes through the same handler, so an edit on either
@@ -133,8 +132,7 @@ namespace CyvaVan.Core.ViewModels.BarbudaAntigua.Antigua
         }
 
         /// <summary>
-        /// Handles every message for this device; any sensor type not listed throws
-        /// InvalidOperationException, so new types must be added here.
+        /// Handles every message for this device; any sensor type not listed is ignored.
         /// </summary>
         public override void ProcessData(DeviceCommunicationData data)
         {
@@ -157,15 +155,14 @@ namespace CyvaVan.Core.ViewModels.BarbudaAntigua.Antigua
                         Protocol = (ProDeviceProtocol)data.Data[0];
                     }
                     break;
-                case ProDeviceSensorType.Led:
+                case ProDeviceSensorType.LedColor:
                     this.UpdateLedColor(data);
                     break;
-                // GroupId messages are accepted and ignored so they do not reach the throwing
-                // default.
-                case ProDeviceSensorType.GroupId:
+                // Strip messages are accepted and ignored.
+                case ProDeviceSensorType.LedStrip:
                     break;
                 default:
-                    throw new InvalidOperationException();
+                    break;
             }
         }
 
@@ -178,7 +175,7 @@ namespace CyvaVan.Core.ViewModels.BarbudaAntigua.Antigua
             this.Services.DataService.SendControlData(new DeviceCommunicationData(
                 this.InstanceKey,
                 ProDevicePathTokenParser.Instance.CreateToken(
-                    ProDeviceControllerType.Serial),
+                    ProDeviceControllerType.StartFirmwareUpdate),
                 new byte[0]
                 ));
         }
@@ -202,14 +199,14 @@ namespace CyvaVan.Core.ViewModels.BarbudaAntigua.Antigua
             var ledGroupIndex = (int)ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceLedGroupIndexType>(data.DevicePathToken);
 
             // Any strip index other than Led1 is routed to Led2.
-            var ledStripVM = ledStripIndex == ProDeviceLedStripIndexType.Led1 ? Led1 : Led2;
+            var ledStripVM = ledStripIndex == ProDeviceLedStripIndexType.Index0 ? Led1 : Led2;
             // Colours for group indexes beyond the strip's current group count are dropped.
             if (ledStripVM != null && ledStripVM.LedStripGroups.Count > ledGroupIndex)
             {
                 var group = ledStripVM.LedStripGroups[ledGroupIndex];
                 // The reported colour is applied only to groups in temperature-reactive mode;
                 // other modes keep their own colours.
-                if (group.LedStripGroupMode == LedStripGroupMode.TemperatureReactive)
+                if (group.LedStripGroupMode == LedStripGroupMode.Temperature)
                 {
                     group.TempControllableColor = new RgbColor(data.Data);
                 }

@@ -6,10 +6,8 @@ using System.Text;
 using CyvaVan.Common.DevicesDefinitions.Common;
 using CyvaVan.Common.DevicesDefinitions.ProDevices;
 using CyvaVan.Common.DevicesDefinitions.ProDevices.Enums;
-using CyvaVan.Common.Resources;
 using CyvaVan.Common.Shared.DataSerialization.ProDevices;
 using CyvaVan.Common.Shared.DevicesData;
-using CyvaVan.Common.Shared.Models;
 using CyvaVan.Common.Shared.Settings;
 using CyvaVan.Common.Shared.Settings.Led;
 using CyvaVan.Common.Shared.Utils;
@@ -49,20 +47,20 @@ namespace CyvaVan.Core.ViewModels.BarbudaAntigua.Barbuda
             // Each strip gets its own sensor ID differing only in LedIndex; the cast assumes the
             // factory returns BarbudaLedStripSensorViewModel.
             Led1 = (BarbudaLedStripSensorViewModel)factory.CreateProDeviceSensorViewModel(this, new ProDeviceSensorID(
-                ProDeviceSensorType.GroupId,
-                ProDeviceFanIndexType.Fan1,
-                ProDeviceTempIndexType.TempHotspot,
-                ProDeviceVoltageIndexType.Voltage3V3)
+                ProDeviceSensorType.LedStrip,
+                ProDeviceFanIndexType.Index0,
+                ProDeviceTempIndexType.Index0,
+                ProDeviceVoltageIndexType.Voltage3V)
             {
-                LedIndex = ProDeviceLedStripIndexType.Led1
+                LedIndex = ProDeviceLedStripIndexType.Index0
             });
             Led2 = (BarbudaLedStripSensorViewModel)factory.CreateProDeviceSensorViewModel(this, new ProDeviceSensorID(
-                ProDeviceSensorType.GroupId,
-                ProDeviceFanIndexType.Fan1,
-                ProDeviceTempIndexType.TempHotspot,
-                ProDeviceVoltageIndexType.Voltage3V3)
+                ProDeviceSensorType.LedStrip,
+                ProDeviceFanIndexType.Index0,
+                ProDeviceTempIndexType.Index0,
+                ProDeviceVoltageIndexType.Voltage3V)
             {
-                LedIndex = ProDeviceLedStripIndexType.Led2
+                LedIndex = ProDeviceLedStripIndexType.Index1
             });
 
             // Both strips share one dirty handler, so an edit on either marks the device changed.
@@ -76,15 +74,15 @@ namespace CyvaVan.Core.ViewModels.BarbudaAntigua.Barbuda
         }
 
         /// <summary>
-        /// Sensor types not listed throw InvalidOperationException; firmware and bootloader version
-        /// messages fall into that case.
+        /// Sensor types not listed are ignored; firmware and bootloader version messages fall into
+        /// that case.
         /// </summary>
         public override void ProcessData(DeviceCommunicationData data)
         {
             ProDeviceSensorType type = ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceSensorType>(data.DevicePathToken);
             switch (type)
             {
-                case ProDeviceSensorType.Led:
+                case ProDeviceSensorType.LedColor:
                     this.UpdateLedColor(data);
                     break;
                 case ProDeviceSensorType.Protocol:
@@ -95,10 +93,10 @@ namespace CyvaVan.Core.ViewModels.BarbudaAntigua.Barbuda
                         Protocol = (ProDeviceProtocol)data.Data[0];
                     }
                     break;
-                case ProDeviceSensorType.GroupId:
+                case ProDeviceSensorType.LedStrip:
                     break;
                 default:
-                    throw new InvalidOperationException();
+                    break;
             }
         }
 
@@ -117,13 +115,13 @@ namespace CyvaVan.Core.ViewModels.BarbudaAntigua.Barbuda
             var ledGroupIndex = (int)ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceLedGroupIndexType>(data.DevicePathToken);
 
             // Any strip index other than Led1 is treated as Led2.
-            var ledStripVM = ledStripIndex == ProDeviceLedStripIndexType.Led1 ? Led1 : Led2;
+            var ledStripVM = ledStripIndex == ProDeviceLedStripIndexType.Index0 ? Led1 : Led2;
             // Out-of-range group indexes are dropped, and colours apply only to
             // temperature-reactive groups.
             if (ledStripVM != null && ledStripVM.LedStripGroups.Count > ledGroupIndex)
             {
                 var group = ledStripVM.LedStripGroups[ledGroupIndex];
-                if (group.LedStripGroupMode == LedStripGroupMode.TemperatureReactive)
+                if (group.LedStripGroupMode == LedStripGroupMode.Temperature)
                 {
                     group.TempControllableColor = new RgbColor(data.Data);
                 }

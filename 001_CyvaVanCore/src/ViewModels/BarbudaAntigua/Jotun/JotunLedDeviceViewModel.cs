@@ -41,17 +41,17 @@ namespace CyvaVan.Core.ViewModels.BarbudaAntigua.Jotun
             this.Led1 = (JotunLedStripSensorViewModel)factory.CreateProDeviceSensorViewModel(this,
                 new ProDeviceSensorID(
                     ProDeviceSensorType.LedStrip,
-                    ProDeviceFanIndexType.Fan1,
-                    ProDeviceTempIndexType.Temp1,
-                    ProDeviceVoltageIndexType.Fan2)
-                { LedIndex = ProDeviceLedStripIndexType.Strip1 });
+                    ProDeviceFanIndexType.Index0,
+                    ProDeviceTempIndexType.Index0,
+                    ProDeviceVoltageIndexType.Voltage3V)
+                { LedIndex = ProDeviceLedStripIndexType.Index0 });
             this.Led2 = (JotunLedStripSensorViewModel)factory.CreateProDeviceSensorViewModel(this,
                 new ProDeviceSensorID(
                     ProDeviceSensorType.LedStrip,
-                    ProDeviceFanIndexType.Fan1,
-                    ProDeviceTempIndexType.Temp1,
-                    ProDeviceVoltageIndexType.Fan2)
-                { LedIndex = ProDeviceLedStripIndexType.Strip2 });
+                    ProDeviceFanIndexType.Index0,
+                    ProDeviceTempIndexType.Index0,
+                    ProDeviceVoltageIndexType.Voltage3V)
+                { LedIndex = ProDeviceLedStripIndexType.Index1 });
 
             // Both strips report dirty changes to the same handler, so an edit on either channel
             // marks the device.
@@ -72,7 +72,7 @@ namespace CyvaVan.Core.ViewModels.BarbudaAntigua.Jotun
                 case ProDeviceSensorType.LedColor:
                     this.UpdateLedColor(data);
                     break;
-                case ProDeviceSensorType.ControllerModel:
+                case ProDeviceSensorType.Model:
                     // The protocol is taken once from the first data byte; later controller model
                     // packets never change it.
                     if (this.Protocol == ProDeviceProtocol.Unknown)
@@ -80,7 +80,7 @@ namespace CyvaVan.Core.ViewModels.BarbudaAntigua.Jotun
                     break;
                 case ProDeviceSensorType.LedStrip:
                     break;
-                default: throw new InvalidOperationException();
+                default: break;
             }
         }
 
@@ -190,17 +190,17 @@ namespace CyvaVan.Core.ViewModels.BarbudaAntigua.Jotun
             var channel = ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceLedStripIndexType>(data.DevicePathToken);
             var groupIndex = (Int32)ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceLedGroupIndexType>(data.DevicePathToken);
 
-            var led = channel == ProDeviceLedStripIndexType.Strip1 ? this.Led1 : this.Led2;
+            var led = channel == ProDeviceLedStripIndexType.Index0 ? this.Led1 : this.Led2;
             if (led != null)
             {
                 // Logo and IO colours always go to strip 1's groups, whichever channel the packet
                 // names.
-                if (groupIndex == (Int32)ProDeviceLedGroupIndexType.JotunLogo)
+                if (groupIndex == (Int32)ProDeviceLedGroupIndexType.Logo)
                 {
                     JotunLedDeviceViewModel.SetTempControllableColor(data, (this.Led1 as JotunLedStripSensorViewModel).JotunLogoGroup);
                     return;
                 }
-                else if (groupIndex == (Int32)ProDeviceLedGroupIndexType.JotunIO)
+                else if (groupIndex == (Int32)ProDeviceLedGroupIndexType.IoPanel)
                 {
                     JotunLedDeviceViewModel.SetTempControllableColor(data, (this.Led1 as JotunLedStripSensorViewModel).JotunIoGroup);
                     return;
@@ -218,7 +218,7 @@ namespace CyvaVan.Core.ViewModels.BarbudaAntigua.Jotun
         /// </summary>
         private static void SetTempControllableColor(DeviceCommunicationData data, LedStripGroupViewModel ledGroup)
         {
-            if (ledGroup.LedStripGroupMode == LedStripGroupMode.TempControllableColor)
+            if (ledGroup.LedStripGroupMode == LedStripGroupMode.Temperature)
                 ledGroup.TempControllableColor = new RgbColor(data.Data);
         }
     }

@@ -20,7 +20,7 @@ namespace CyvaVan.Core.ViewModels.CpuId.Tiles
         public override bool IsThisDeviceData(DeviceCommunicationData data)
         {
             // Accepts data only for the UniformSkyriver device of type SystemInformation.
-            return CheckThisDeviceinfo(data, CpuIdDeviceType.UniformSkyriver, CpuIdDeviceType.SystemInformation);
+            return CheckThisDeviceinfo(data, CpuIdDeviceType.MainBoard, CpuIdDeviceType.Processor);
         }
     }
 }

@@ -36,7 +36,7 @@ namespace CyvaVan.Core.ViewModels.PSU.OCPPages
 		public bool DisplayEnabled
 		{
 			get { return displayEnabled; }
-			set { Set( ref displayEnabled, value, () => DisplayEnabled ); }
+			set { Set(() => DisplayEnabled, ref displayEnabled, value); }
 		}
 		public bool OCPEnabled
 		{
@@ -44,7 +44,7 @@ namespace CyvaVan.Core.ViewModels.PSU.OCPPages
 			set
 			{
 				// The hook and subject fire on every assignment, even when Set made no change.
-				Set(ref ocpEnabled, value, () => OCPEnabled);
+				Set(() => OCPEnabled, ref ocpEnabled, value);
 				OnOCPEnabledChanged(value);
 				ocpEnabledSubject.OnNext(value);
 			}

@@ -7,11 +7,9 @@ namespace CyvaVan.Core.ViewModels.PSU.OCPPages
     using CyvaVan.Common.DevicesDefinitions.Common;
     using CyvaVan.Common.DevicesDefinitions.PowerSupplyUnit;
     using CyvaVan.Common.Shared.Utils;
-    using CyvaVan.Common.Shared.DataSerialization.Common;
     using CyvaVan.Common.Shared.DevicesData;
     using CyvaVan.Common.Shared.Settings;
     using CyvaVan.Core.Services;
-    using CyvaVan.Core.ViewModels.Common;
     using CyvaVan.Common.Shared.DataSerialization.PowerSupplyUnit;
 
     /// <summary>

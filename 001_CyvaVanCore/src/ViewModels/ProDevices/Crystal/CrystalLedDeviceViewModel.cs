@@ -39,23 +39,23 @@ namespace CyvaVan.Core.ViewModels.ProDevices.Crystal
 
             // True when at least one strip has no stored settings, despite the name; only then are
             // settings sent at startup below.
-            var hasStoredSettings = !LedStripChannelController.HasStoredSettings(instance, appCommonServices.AppSettings, ProDeviceLedStripIndexType.Strip1) ||
-                                    !LedStripChannelController.HasStoredSettings(instance, appCommonServices.AppSettings, ProDeviceLedStripIndexType.Strip2);
+            var hasStoredSettings = !LedStripChannelController.HasStoredSettings(instance, appCommonServices.AppSettings, ProDeviceLedStripIndexType.Index0) ||
+                                    !LedStripChannelController.HasStoredSettings(instance, appCommonServices.AppSettings, ProDeviceLedStripIndexType.Index1);
 
             this.Led1 = (CrystalLedStripSensorViewModel)factory.CreateProDeviceSensorViewModel(this,
                 new ProDeviceSensorID(
                     ProDeviceSensorType.LedStrip,
-                    ProDeviceFanIndexType.Fan1,
-                    ProDeviceTempIndexType.Temp1,
-                    ProDeviceVoltageIndexType.Fan2)
-                { LedIndex = ProDeviceLedStripIndexType.Strip1 });
+                    ProDeviceFanIndexType.Index0,
+                    ProDeviceTempIndexType.Index0,
+                    ProDeviceVoltageIndexType.Voltage3V)
+                { LedIndex = ProDeviceLedStripIndexType.Index0 });
             this.Led2 = (CrystalLedStripSensorViewModel)factory.CreateProDeviceSensorViewModel(this,
                 new ProDeviceSensorID(
                     ProDeviceSensorType.LedStrip,
-                    ProDeviceFanIndexType.Fan1,
-                    ProDeviceTempIndexType.Temp1,
-                    ProDeviceVoltageIndexType.Fan2)
-                { LedIndex = ProDeviceLedStripIndexType.Strip2 });
+                    ProDeviceFanIndexType.Index0,
+                    ProDeviceTempIndexType.Index0,
+                    ProDeviceVoltageIndexType.Voltage3V)
+                { LedIndex = ProDeviceLedStripIndexType.Index1 });
 
             // Both strips report dirty changes to the same handler, so an edit on either channel
             // marks the device.
@@ -81,14 +81,14 @@ namespace CyvaVan.Core.ViewModels.ProDevices.Crystal
         public override void ProcessData(DeviceCommunicationData data)
         {
             // Every packet is classified by the sensor type in its path token; an unexpected type
-            // throws.
+            // is ignored.
             var sensorType = ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceSensorType>(data.DevicePathToken);
             switch (sensorType)
             {
                 case ProDeviceSensorType.LedColor:
                     this.UpdateLedColor(data);
                     break;
-                case ProDeviceSensorType.ControllerModel:
+                case ProDeviceSensorType.Model:
                     // The protocol is taken once from the first data byte; later controller model
                     // packets never change it.
                     if (this.Protocol == ProDeviceProtocol.Unknown)
@@ -96,7 +96,7 @@ namespace CyvaVan.Core.ViewModels.ProDevices.Crystal
                     break;
                 case ProDeviceSensorType.LedStrip:
                     break;
-                default: throw new InvalidOperationException();
+                default: break;
             }
         }
 
@@ -207,17 +207,17 @@ namespace CyvaVan.Core.ViewModels.ProDevices.Crystal
             var channel = ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceLedStripIndexType>(data.DevicePathToken);
             var groupIndex = (Int32)ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceLedGroupIndexType>(data.DevicePathToken);
 
-            var led = channel == ProDeviceLedStripIndexType.Strip1 ? this.Led1 : this.Led2;
+            var led = channel == ProDeviceLedStripIndexType.Index0 ? this.Led1 : this.Led2;
             if (led != null)
             {
                 // Logo and IO colours always go to strip 1's groups, whichever channel the packet
                 // names.
-                if (groupIndex == (Int32)ProDeviceLedGroupIndexType.CrystalLogo)
+                if (groupIndex == (Int32)ProDeviceLedGroupIndexType.Logo)
                 {
                     CrystalLedDeviceViewModel.SetTempControllableColor(data, (this.Led1 as CrystalLedStripSensorViewModel).CrystalLogoGroup);
                     return;
                 }
-                else if (groupIndex == (Int32)ProDeviceLedGroupIndexType.CrystalIO)
+                else if (groupIndex == (Int32)ProDeviceLedGroupIndexType.IoPanel)
                 {
                     CrystalLedDeviceViewModel.SetTempControllableColor(data, (this.Led1 as CrystalLedStripSensorViewModel).CrystalIoGroup);
                     return;
@@ -235,7 +235,7 @@ namespace CyvaVan.Core.ViewModels.ProDevices.Crystal
         /// </summary>
         private static void SetTempControllableColor(DeviceCommunicationData data, LedStripGroupViewModel ledGroup)
         {
-            if (ledGroup.LedStripGroupMode == LedStripGroupMode.TempControllableColor)
+            if (ledGroup.LedStripGroupMode == LedStripGroupMode.Temperature)
                 ledGroup.TempControllableColor = new RgbColor(data.Data);
         }
     }

@@ -33,35 +33,34 @@ namespace CyvaVan.Core.ViewModels.ProDevices.Revenant
             // between finds them null; UpdateLedColor's null check covers that window.
             subscription = appCommonServices.DataService.Data.Where(IsThisDeviceData).Subscribe(ProcessData);
 
-            Led1 = (RevenantLedStripSensorViewModel)factory.CreateProDeviceSensorViewModel(this, new ProDeviceSensorID(ProDeviceSensorType.Control)
+            Led1 = (RevenantLedStripSensorViewModel)factory.CreateProDeviceSensorViewModel(this, new ProDeviceSensorID(ProDeviceSensorType.LedStrip)
                                                                                                      {
-                                                                                                         LedIndex = ProDeviceLedStripIndexType.Led1
+                                                                                                         LedIndex = ProDeviceLedStripIndexType.Index0
                                                                                                      });
-            Led2 = (RevenantLedStripSensorViewModel)factory.CreateProDeviceSensorViewModel(this, new ProDeviceSensorID(ProDeviceSensorType.Control)
+            Led2 = (RevenantLedStripSensorViewModel)factory.CreateProDeviceSensorViewModel(this, new ProDeviceSensorID(ProDeviceSensorType.LedStrip)
                                                                                                      {
-                                                                                                         LedIndex = ProDeviceLedStripIndexType.Led2
+                                                                                                         LedIndex = ProDeviceLedStripIndexType.Index1
                                                                                                      });
             Led1.IsDirtyChanged += OnIsDirtyChanged;
             Led2.IsDirtyChanged += OnIsDirtyChanged;
 
             // Runs after both strips exist and their dirty handlers are attached, so selection
             // starts from a fully built device.
-            SelectFirstItem(Led1);
+            SelectFirstItem(Led1, false);
             // Hardware playback is passed as a flag: true only if some entry in PlaybackModes is
             // Hardware, false when the list is empty.
             StartEffectController(PlaybackModes.Any(m => m == ProDevicePlaybackMode.Hardware));
         }
 
         /// <summary>
-        /// Any sensor type other than Color, Protocol or Control throws, so the token parser must
-        /// map every message for this device into one of those three.
+        /// Sensor types other than Color and Protocol are ignored.
         /// </summary>
         public override void ProcessData(DeviceCommunicationData data)
         {
             var proDeviceSensorType = ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceSensorType>(data.DevicePathToken);
             switch (proDeviceSensorType)
             {
-                case ProDeviceSensorType.Color:
+                case ProDeviceSensorType.LedColor:
                     UpdateLedColor(data);
                     break;
                 case ProDeviceSensorType.Protocol:
@@ -74,12 +73,11 @@ namespace CyvaVan.Core.ViewModels.ProDevices.Revenant
                         Protocol = (ProDeviceProtocol)data.Data[0];
                     }
                     break;
-                case ProDeviceSensorType.Control:
-                    // Control messages are accepted and ignored so that they don't reach the
-                    // throwing default branch.
+                case ProDeviceSensorType.LedStrip:
+                    // Strip messages are accepted and ignored.
                     break;
                 default:
-                    throw new InvalidOperationException();
+                    break;
             }
         }
 
@@ -98,12 +96,12 @@ namespace CyvaVan.Core.ViewModels.ProDevices.Revenant
             int groupIndex = (int)ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceLedGroupIndexType>(data.DevicePathToken);
 
             // Every index other than Led1 falls through to Led2.
-            LedStripSensorViewModelBase led = ledIndex == ProDeviceLedStripIndexType.Led1 ? Led1 : Led2;
+            LedStripSensorViewModelBase led = ledIndex == ProDeviceLedStripIndexType.Index0 ? Led1 : Led2;
             // A group index past the end of the strip's groups is dropped instead of throwing.
             if (led != null && led.LedStripGroups.Count > groupIndex)
             {
                 LedStripGroupViewModel group = led.LedStripGroups[groupIndex];
-                if (group.LedStripGroupMode == LedStripGroupMode.Temp)
+                if (group.LedStripGroupMode == LedStripGroupMode.Temperature)
                 {
                     // RgbColor is built from the whole payload, so the payload's length and byte
                     // order must match what RgbColor expects.

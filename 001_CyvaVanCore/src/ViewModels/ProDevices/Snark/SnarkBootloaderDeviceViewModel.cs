@@ -102,7 +102,7 @@ namespace CyvaVan.Core.ViewModels.ProDevices.Snark
         private void ProcessDeviceData(DeviceCommunicationData data)
         {
             var sensorType = ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceSensorType>(data.DevicePathToken);
-            if (sensorType == ProDeviceSensorType.MemorySize)
+            if (sensorType == ProDeviceSensorType.BootloaderVersion)
             {
                 BootloaderVersion = data.Data.ConvertStringFromBytes();
             }
@@ -110,7 +110,7 @@ namespace CyvaVan.Core.ViewModels.ProDevices.Snark
             var progress = ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceFirmwareUpdateProgressType>(data.DevicePathToken);
             switch (progress)
             {
-                case ProDeviceFirmwareUpdateProgressType.Progress:
+                case ProDeviceFirmwareUpdateProgressType.Percents:
                     var updateProgress = data.Data.ConvertIntFromBytes();
                     OnFirmwareProcess(updateProgress);
                     // Exactly 100 marks completion; a device that skips the value 100 never raises

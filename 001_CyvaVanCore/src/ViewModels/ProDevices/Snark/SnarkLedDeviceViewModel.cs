@@ -38,15 +38,15 @@ namespace CyvaVan.Core.ViewModels.ProDevices.Snark
             subscription = this.Services.DataService.Data.Where(IsThisDeviceData).Subscribe(ProcessData);
             // One ID object is reused for both strips; this relies on the factory not keeping the
             // reference, or Led1 would see the Led2 index.
-            var sensorID = new ProDeviceSensorID(ProDeviceSensorType.Control);
-            sensorID.LedIndex = ProDeviceLedStripIndexType.Led1;
+            var sensorID = new ProDeviceSensorID(ProDeviceSensorType.LedStrip);
+            sensorID.LedIndex = ProDeviceLedStripIndexType.Index0;
             Led1 = (SnarkLedStripSensorViewModel)factory.CreateProDeviceSensorViewModel(this, sensorID);
-            sensorID.LedIndex = ProDeviceLedStripIndexType.Led2;
+            sensorID.LedIndex = ProDeviceLedStripIndexType.Index1;
             Led2 = (SnarkLedStripSensorViewModel)factory.CreateProDeviceSensorViewModel(this, sensorID);
             Led1.IsDirtyChanged += OnIsDirtyChanged;
             Led2.IsDirtyChanged += OnIsDirtyChanged;
 
-            SelectFirstItem(Led1);
+            SelectFirstItem(Led1, false);
             StartEffectController(PlaybackModes.Any(m => m == ProDevicePlaybackMode.Hardware));
         }
 
@@ -104,14 +104,13 @@ namespace CyvaVan.Core.ViewModels.ProDevices.Snark
         public override void ProcessData(DeviceCommunicationData data)
         {
             var proDeviceSensorType = ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceSensorType>(data.DevicePathToken);
-            // The unknown-type rule is the same as in the other LED device, with the firmware
-            // version carried as FanName and the bootloader version as MemorySize.
+            // The unknown-type rule is the same as in the other LED device.
             switch (proDeviceSensorType)
             {
-                case ProDeviceSensorType.FanName:
+                case ProDeviceSensorType.FirmwareVersion:
                     FirmwareVersion = data.Data.ConvertStringFromBytes();
                     break;
-                case ProDeviceSensorType.MemorySize:
+                case ProDeviceSensorType.BootloaderVersion:
                     BootloaderVersion = data.Data.ConvertStringFromBytes();
                     break;
                 case ProDeviceSensorType.Protocol:
@@ -121,13 +120,13 @@ namespace CyvaVan.Core.ViewModels.ProDevices.Snark
                         Protocol = (ProDeviceProtocol)data.Data[0];
                     }
                     break;
-                case ProDeviceSensorType.Color:
+                case ProDeviceSensorType.LedColor:
                     UpdateLedColor(data);
                     break;
-                case ProDeviceSensorType.Control:
+                case ProDeviceSensorType.LedStrip:
                     break;
                 default:
-                    throw new InvalidOperationException();
+                    break;
             }
         }
 
@@ -138,7 +137,7 @@ namespace CyvaVan.Core.ViewModels.ProDevices.Snark
         public void StartFirmwareUpdate(string path = null)
         {
             this.Services.DataService.SendControlData(new DeviceCommunicationData(InstanceKey,
-                ProDevicePathTokenParser.Instance.CreateToken(ProDeviceControllerType.Commander),
+                ProDevicePathTokenParser.Instance.CreateToken(ProDeviceControllerType.StartFirmwareUpdate),
                 new byte[] { }));
         }
 
@@ -156,11 +155,11 @@ namespace CyvaVan.Core.ViewModels.ProDevices.Snark
             ProDeviceLedStripIndexType ledIndex = ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceLedStripIndexType>(data.DevicePathToken);
             int groupIndex = (int)ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceLedGroupIndexType>(data.DevicePathToken);
 
-            LedStripSensorViewModelBase led = ledIndex == ProDeviceLedStripIndexType.Led1 ? Led1 : Led2;
+            LedStripSensorViewModelBase led = ledIndex == ProDeviceLedStripIndexType.Index0 ? Led1 : Led2;
             if (led != null && led.LedStripGroups.Count > groupIndex)
             {
                 LedStripGroupViewModel group = led.LedStripGroups[groupIndex];
-                if (group.LedStripGroupMode == LedStripGroupMode.Temp)
+                if (group.LedStripGroupMode == LedStripGroupMode.Temperature)
                 {
                     // The whole payload becomes an RgbColor, so its layout must match that
                     // constructor.

@@ -94,12 +94,12 @@ namespace CyvaVan.Core.ViewModels.ProDevices.SpecOmega
         }
 
         /// <summary>
-        /// The MemorySize and progress checks are independent, so one message can trigger both.
+        /// The bootloader version and progress checks are independent, so one message can trigger both.
         /// </summary>
         private void ProcessDeviceData(DeviceCommunicationData data)
         {
             var sensorType = ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceSensorType>(data.DevicePathToken);
-            if (sensorType == ProDeviceSensorType.MemorySize)
+            if (sensorType == ProDeviceSensorType.BootloaderVersion)
             {
                 BootloaderVersion = data.Data.ConvertStringFromBytes();
             }
@@ -107,7 +107,7 @@ namespace CyvaVan.Core.ViewModels.ProDevices.SpecOmega
             var progress = ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceFirmwareUpdateProgressType>(data.DevicePathToken);
             switch (progress)
             {
-                case ProDeviceFirmwareUpdateProgressType.Progress:
+                case ProDeviceFirmwareUpdateProgressType.Percents:
                     var updateProgress = data.Data.ConvertIntFromBytes();
                     OnFirmwareProcess(updateProgress);
                     // Completion fires only on exactly 100; a value above 100 still counts as

@@ -44,14 +44,14 @@ namespace CyvaVan.Core.ViewModels.ProDevices.SpecOmega
 			// subscription is kept for the lifetime of the view model.
 			subscription = Services.DataService.Data.Where(IsThisDeviceData).Subscribe(ProcessData);
 
-			ProDeviceSensorID sensorId = new ProDeviceSensorID(ProDeviceSensorType.Led,
-			                                                   ProDeviceFanIndexType.Fan1,
-			                                                   ProDeviceTempIndexType.Temperature1,
-			                                                   ProDeviceVoltageIndexType.VIn) {LedIndex = ProDeviceLedStripIndexType.Ch1};
+			ProDeviceSensorID sensorId = new ProDeviceSensorID(ProDeviceSensorType.LedStrip,
+			                                                   ProDeviceFanIndexType.Index0,
+			                                                   ProDeviceTempIndexType.Index0,
+			                                                   ProDeviceVoltageIndexType.Voltage3V) {LedIndex = ProDeviceLedStripIndexType.Index0};
 			Led1 = (SpecOmegaLedStripSensorViewModel)factory.CreateProDeviceSensorViewModel(this, sensorId);
 			// The same sensor id object is reused, so Led1 must be created before its LedIndex is
 			// switched to Ch2.
-			sensorId.LedIndex = ProDeviceLedStripIndexType.Ch2;
+			sensorId.LedIndex = ProDeviceLedStripIndexType.Index1;
 			Led2 = (SpecOmegaLedStripSensorViewModel)factory.CreateProDeviceSensorViewModel(this, sensorId);
 
 			Led1.IsDirtyChanged += OnIsDirtyChanged;
@@ -68,7 +68,7 @@ namespace CyvaVan.Core.ViewModels.ProDevices.SpecOmega
 			get { return firmwareVersion; }
 			set
 			{
-				Set(ref firmwareVersion, value, false, () => FirmwareVersion);
+				Set(() => FirmwareVersion, ref firmwareVersion, value, false);
 				// Every firmware version assignment pushes an empty string to OnSetVersion, even
 				// when the value did not change.
 				onSetVersion.OnNext(string.Empty);
@@ -78,7 +78,7 @@ namespace CyvaVan.Core.ViewModels.ProDevices.SpecOmega
 		public string BootloaderVersion
 		{
 			get { return bootloaderVersion; }
-			set { Set(ref bootloaderVersion, value, false, () => BootloaderVersion); }
+			set { Set(() => BootloaderVersion, ref bootloaderVersion, value, false); }
 		}
 
 		public IObservable<string> OnSetVersion
@@ -91,7 +91,7 @@ namespace CyvaVan.Core.ViewModels.ProDevices.SpecOmega
 			get { return firmwareVersionAvailable; }
 			set
 			{
-				Set(ref firmwareVersionAvailable, value, false, () => FirmwareVersionAvailable);
+				Set(() => FirmwareVersionAvailable, ref firmwareVersionAvailable, value, false);
 				// Raising Self lets bindings to the whole view model re-evaluate once a newer
 				// firmware version is known.
 				RaisePropertyChanged(() => Self);
@@ -101,17 +101,17 @@ namespace CyvaVan.Core.ViewModels.ProDevices.SpecOmega
 		public override void ProcessData(DeviceCommunicationData data)
 		{
 			// The path token decides how the payload is read; any sensor type not listed below
-			// throws InvalidOperationException.
+			// is ignored.
 			ProDeviceSensorType sensorType = ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceSensorType>(data.DevicePathToken);
 
 			switch(sensorType)
 			{
-				case ProDeviceSensorType.Fw:
+				case ProDeviceSensorType.FirmwareVersion:
 				{
 					FirmwareVersion = ByteDataDeserializer.ConvertStringFromBytes(data.Data);
 					break;
 				}
-				case ProDeviceSensorType.Bootloader:
+				case ProDeviceSensorType.BootloaderVersion:
 				{
 					BootloaderVersion = ByteDataDeserializer.ConvertStringFromBytes(data.Data);
 					break;
@@ -127,20 +127,19 @@ namespace CyvaVan.Core.ViewModels.ProDevices.SpecOmega
 					}
 					break;
 				}
-				case ProDeviceSensorType.Led:
+				case ProDeviceSensorType.LedColor:
 				{
 					UpdateLedColor(data);
 					break;
 				}
-				case ProDeviceSensorType.Stall:
+				case ProDeviceSensorType.LedStrip:
 				{
-					// Stall reports are accepted and ignored so they do not reach the throwing
-					// default branch.
+					// Strip reports are accepted and ignored.
 					break;
 				}
 				default:
 				{
-					throw new InvalidOperationException();
+					break;
 				}
 			}
 		}
@@ -148,7 +147,7 @@ namespace CyvaVan.Core.ViewModels.ProDevices.SpecOmega
 		public void StartFirmwareUpdate(string path = null)
 		{
 			// The update command carries an empty payload; the path argument is not used.
-			Services.DataService.SendControlData(new DeviceCommunicationData(InstanceKey, ProDevicePathTokenParser.Instance.CreateToken(ProDeviceControllerType.AppFwUpdate), new byte[0]));
+			Services.DataService.SendControlData(new DeviceCommunicationData(InstanceKey, ProDevicePathTokenParser.Instance.CreateToken(ProDeviceControllerType.StartFirmwareUpdate), new byte[0]));
 		}
 
 		protected override DeviceCommunicationData PrepareCommunicationData(byte[] data)
@@ -162,7 +161,7 @@ namespace CyvaVan.Core.ViewModels.ProDevices.SpecOmega
 			int ledGroupIndex = (int)ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceLedGroupIndexType>(data.DevicePathToken);
 
 			// Any strip index other than Ch1 is routed to Led2.
-			LedStripSensorViewModelBase ledStripSensorViewModel = ledStripIndex == ProDeviceLedStripIndexType.Ch1 ? Led1 : Led2;
+			LedStripSensorViewModelBase ledStripSensorViewModel = ledStripIndex == ProDeviceLedStripIndexType.Index0 ? Led1 : Led2;
 
 			// Group indexes outside the strip's group list are dropped rather than throwing.
 			if(ledStripSensorViewModel != null && ledStripSensorViewModel.LedStripGroups.Count > ledGroupIndex)
@@ -171,7 +170,7 @@ namespace CyvaVan.Core.ViewModels.ProDevices.SpecOmega
 
 				// Device colors are applied only to groups in liquid temperature mode, where the
 				// color follows the reported temperature.
-				if(targetLedStripGroup.LedStripGroupMode == LedStripGroupMode.LiquidTemperature)
+				if(targetLedStripGroup.LedStripGroupMode == LedStripGroupMode.Temperature)
 				{
 					targetLedStripGroup.TempControllableColor = new RgbColor(data.Data);
 				}

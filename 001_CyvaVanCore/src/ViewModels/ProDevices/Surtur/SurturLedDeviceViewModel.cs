@@ -20,7 +20,7 @@ namespace CyvaVan.Core.ViewModels.ProDevices.Surtur
 {
 	/// <summary>
 	/// LED view model for a Surtur controller with two channels. It handles LED, protocol and stall
-	/// data and throws on any other sensor type.
+	/// data and ignores any other sensor type.
 	/// </summary>
 	public sealed class SurturLedDeviceViewModel : BarbudaAntiguaLedDeviceViewModelBase
 	{
@@ -34,14 +34,14 @@ namespace CyvaVan.Core.ViewModels.ProDevices.Surtur
 			// Only data for this device instance reaches ProcessData.
 			subscription = appCommonServices.DataService.Data.Where(IsThisDeviceData).Subscribe(ProcessData);
 
-			Led1 = (SurturLedStripSensorViewModel)factory.CreateProDeviceSensorViewModel(this, new ProDeviceSensorID(ProDeviceSensorType.Led,
-			                                                                                                          ProDeviceFanIndexType.Fan1,
-			                                                                                                          ProDeviceTempIndexType.Temperature1,
-			                                                                                                          ProDeviceVoltageIndexType.VIn) {LedIndex = ProDeviceLedStripIndexType.Ch1});
-			Led2 = (SurturLedStripSensorViewModel)factory.CreateProDeviceSensorViewModel(this, new ProDeviceSensorID(ProDeviceSensorType.Led,
-			                                                                                                          ProDeviceFanIndexType.Fan1,
-			                                                                                                          ProDeviceTempIndexType.Temperature1,
-			                                                                                                          ProDeviceVoltageIndexType.VIn) {LedIndex = ProDeviceLedStripIndexType.Ch2});
+			Led1 = (SurturLedStripSensorViewModel)factory.CreateProDeviceSensorViewModel(this, new ProDeviceSensorID(ProDeviceSensorType.LedStrip,
+			                                                                                                          ProDeviceFanIndexType.Index0,
+			                                                                                                          ProDeviceTempIndexType.Index0,
+			                                                                                                          ProDeviceVoltageIndexType.Voltage3V) {LedIndex = ProDeviceLedStripIndexType.Index0});
+			Led2 = (SurturLedStripSensorViewModel)factory.CreateProDeviceSensorViewModel(this, new ProDeviceSensorID(ProDeviceSensorType.LedStrip,
+			                                                                                                          ProDeviceFanIndexType.Index0,
+			                                                                                                          ProDeviceTempIndexType.Index0,
+			                                                                                                          ProDeviceVoltageIndexType.Voltage3V) {LedIndex = ProDeviceLedStripIndexType.Index1});
 
 			Led1.IsDirtyChanged += OnIsDirtyChanged;
 			Led2.IsDirtyChanged += OnIsDirtyChanged;
@@ -56,7 +56,7 @@ namespace CyvaVan.Core.ViewModels.ProDevices.Surtur
 			ProDeviceSensorType sensorType = ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceSensorType>(data.DevicePathToken);
 			switch(sensorType)
 			{
-				case ProDeviceSensorType.Led:
+				case ProDeviceSensorType.LedColor:
 				{
 					UpdateLedColor(data);
 					break;
@@ -71,15 +71,14 @@ namespace CyvaVan.Core.ViewModels.ProDevices.Surtur
 					}
 					break;
 				}
-				case ProDeviceSensorType.Stall:
+				case ProDeviceSensorType.LedStrip:
 				{
-					// Stall reports are ignored but accepted, so they do not hit the throwing
-					// default.
+					// Strip reports are ignored.
 					break;
 				}
 				default:
 				{
-					throw new InvalidOperationException();
+					break;
 				}
 			}
 		}
@@ -95,7 +94,7 @@ namespace CyvaVan.Core.ViewModels.ProDevices.Surtur
 			int ledGroupIndex = (int)ProDevicePathTokenParser.Instance.GetEnumValue<ProDeviceLedGroupIndexType>(data.DevicePathToken);
 
 			// Any strip index other than Ch1 is routed to Led2.
-			LedStripSensorViewModelBase ledStripSensorViewModel = ledStripIndex == ProDeviceLedStripIndexType.Ch1 ? Led1 : Led2;
+			LedStripSensorViewModelBase ledStripSensorViewModel = ledStripIndex == ProDeviceLedStripIndexType.Index0 ? Led1 : Led2;
 
 			// Out-of-range group indexes are ignored.
 			if(ledStripSensorViewModel != null && ledStripSensorViewModel.LedStripGroups.Count > ledGroupIndex)
@@ -103,7 +102,7 @@ namespace CyvaVan.Core.ViewModels.ProDevices.Surtur
 				LedStripGroupViewModel targetLedStripGroup = ledStripSensorViewModel.LedStripGroups[ledGroupIndex];
 
 				// Only liquid temperature groups take the reported color.
-				if(targetLedStripGroup.LedStripGroupMode == LedStripGroupMode.LiquidTemperature)
+				if(targetLedStripGroup.LedStripGroupMode == LedStripGroupMode.Temperature)
 				{
 					targetLedStripGroup.TempControllableColor = new RgbColor(data.Data);
 				}

@@ -27,7 +27,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Factories
         public AsetekProSensorID CommunicationGetId(DeviceCommunicationData data)
         {
             var sensorType = AsetekCoolerProPathTokenParser.Instance.GetEnumValue<AsetekCoolerProSensorType>(data.DevicePathToken);
-            if (sensorType == AsetekCoolerProSensorType.Fan)
+            if (sensorType == AsetekCoolerProSensorType.FanRpm)
             {
                 // Only Fan ids carry a fan number, read from the path token. All other types use
                 // index 0, so each of them maps to a single sensor.
@@ -80,13 +80,13 @@ namespace CyvaVan.Core.ViewModels.Sensors.Factories
 
             switch (type)
             {
-                case AsetekCoolerProSensorType.Fan:
-                case AsetekCoolerProSensorType.Pump:
+                case AsetekCoolerProSensorType.FanRpm:
+                case AsetekCoolerProSensorType.PumpRpm:
                     // Fan and pump readings are a 16-bit unsigned value at the start of the
                     // payload.
                     return BitConverter.ToUInt16(data.Data, 0);
 
-                case AsetekCoolerProSensorType.CoolantTemperature:
+                case AsetekCoolerProSensorType.Temperature:
                     // Coolant temperature is a 4-byte float at the start of the payload.
                     return BitConverter.ToSingle(data.Data, 0);
 

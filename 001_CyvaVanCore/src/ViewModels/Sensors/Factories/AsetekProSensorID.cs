@@ -18,15 +18,14 @@ namespace CyvaVan.Core.ViewModels.Sensors.Factories
         {
             switch (this.SensorType)
             {
-                case AsetekCoolerProSensorType.Fan:
-                case AsetekCoolerProSensorType.Fan2:
+                case AsetekCoolerProSensorType.FanRpm:
                     return $"{"Fan"} #{Index + 1}";
-                case AsetekCoolerProSensorType.Pump:
+                case AsetekCoolerProSensorType.PumpRpm:
                     return "Pump";
-                case AsetekCoolerProSensorType.CoolantTemperature:
+                case AsetekCoolerProSensorType.Temperature:
                     return "Temp";
                 case AsetekCoolerProSensorType.LedColor:
-                case AsetekCoolerProSensorType.LedNumber:
+                case AsetekCoolerProSensorType.Led:
                     return "LED";
                 default:
                     // Any other type falls back to its enum name.

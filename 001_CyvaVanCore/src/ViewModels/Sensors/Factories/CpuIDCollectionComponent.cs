@@ -138,7 +138,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Factories
             }
             if (device is MainBoardViewModel)
             {
-                return CpuIdDeviceType.MotherBoard;
+                return CpuIdDeviceType.MainBoard;
             }
             if (device is DriveViewModel)
             {

@@ -83,7 +83,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Factories
             var type = DramPathTokenParser.Instance.GetEnumValue<DramLedType>(data.DevicePathToken);
             switch (type)
             {
-                case DramLedType.Color:
+                case DramLedType.SingleColor:
                     return new DramLedColorSensorViewModel(device, name, index, services);
 
                 case DramLedType.Rgb:

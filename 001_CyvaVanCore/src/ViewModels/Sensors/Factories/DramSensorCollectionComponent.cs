@@ -123,7 +123,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Factories
             }
             else if (viewModel is FanSpeedSensorViewModel)
             {
-                return DramSensorType.FanSpeed;
+                return DramSensorType.Fan;
             }
             else if (viewModel is FanPwmSensorViewModel)
             {

@@ -75,8 +75,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Factories
 
             switch (currentSensorType)
             {
-                case ProDeviceSensorType.ConfigurableFan:
-                case ProDeviceSensorType.Tachometer:
+                case ProDeviceSensorType.FanSpeed:
                     return ByteDataDeserializer.ConvertUInt16FromBytes(data.Data);
 
                 default:

@@ -8,7 +8,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Factories
     /// </summary>
     public struct ProDeviceSensorID
     {
-        public ProDeviceSensorID(ProDeviceSensorType sensorType, ProDeviceFanIndexType fanIndex = ProDeviceFanIndexType.FanIndex1, ProDeviceTempIndexType tempIndex = ProDeviceTempIndexType.TempIndex1, ProDeviceVoltageIndexType voltageIndex = ProDeviceVoltageIndexType.Vsb)
+        public ProDeviceSensorID(ProDeviceSensorType sensorType, ProDeviceFanIndexType fanIndex = ProDeviceFanIndexType.Index0, ProDeviceTempIndexType tempIndex = ProDeviceTempIndexType.Index0, ProDeviceVoltageIndexType voltageIndex = ProDeviceVoltageIndexType.Voltage3V)
             : this()
         {
             this.FanIndex = fanIndex;

@@ -59,17 +59,16 @@ namespace CyvaVan.Core.ViewModels.Sensors.Factories
                     collection = new SensorSortedCollection<CpuIdSensorID>(device, new CpuIDCollectionComponent(this.services,this)
                         ,this.services);
                     break;
-                case DeviceType.ProDevice:
-                case DeviceType.QuadroDevice:
+                case DeviceType.Barbuda:
+                case DeviceType.Jotun:
                 case DeviceType.Revenant:
                 case DeviceType.Surtur:
-                case DeviceType.Pinnacle:
+                case DeviceType.Crystal:
                     collection = new SensorSortedCollection<ProDeviceSensorID>(device, new ProDeviceSensorCollectionComponent(this)
                         ,this.services);
                     break;
                 // These device types use the same ProDevice id and component as the group above.
-                case DeviceType.BarbudaAntigua:
-                case DeviceType.Cayenne:
+                case DeviceType.Antigua:
                 case DeviceType.SpecOmega:
                     collection = new SensorSortedCollection<ProDeviceSensorID>(device, new ProDeviceSensorCollectionComponent(this)
                         ,this.services);
@@ -90,7 +89,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Factories
                     collection = new SensorSortedCollection<DisplayAdapterSensorId>(device, new DisplayAdapterSensorCollectionComponent(this.services,this)
                         ,this.services);
                     break;
-                case DeviceType.AsetekPro:
+                case DeviceType.AsetekCoolerPro:
                     collection = new SensorSortedCollection<AsetekProSensorID>(device, new AsetekProSensorCollectionComponent(this)
                         ,services);
                     break;
@@ -103,7 +102,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Factories
 
         /// <summary>
         /// The sensor class depends on both the sensor type and the Coolit model derived from the
-        /// device PID. FlowVelocity yields null, so callers must handle a missing view model.
+        /// device PID.
         /// Non-Coolit sensor types throw ArgumentException.
         /// </summary>
         public ISensorViewModel CreateCoolitSensorViewModel(DeviceViewModelBase device, CoolitSensorID sensorId)
@@ -113,31 +112,31 @@ namespace CyvaVan.Core.ViewModels.Sensors.Factories
 
             switch (sensorId.Type)
             {
-                case CoolitSensorType.Fan:
+                case CoolitSensorType.FanRpm:
                     switch ((CoolitModel)model)
                     {
                         case CoolitModel.CoolingNode8:
                         case CoolitModel.CoolingNode16:
                         case CoolitModel.CoolingNode32:
-                            viewModel = new CoolingNodeFanSensorViewModel(sensorId, device, CoolitUtils.GetCoolitSensorName(CoolitSensorType.Fan, sensorId.PortIndex, model), this.services);
+                            viewModel = new CoolingNodeFanSensorViewModel(sensorId, device, CoolitUtils.GetCoolitSensorName(CoolitSensorType.FanRpm, sensorId.PortIndex, model), this.services);
                             break;
                         case CoolitModel.Whiptail:
-                            viewModel = new WhiptailFanSensorViewModel(sensorId, device, CoolitUtils.GetCoolitSensorName(CoolitSensorType.Fan, sensorId.PortIndex, model), this.services);
+                            viewModel = new WhiptailFanSensorViewModel(sensorId, device, CoolitUtils.GetCoolitSensorName(CoolitSensorType.FanRpm, sensorId.PortIndex, model), this.services);
                             break;
                         default:
-                            viewModel = new CoolitFanSensorViewModel(sensorId, device, CoolitUtils.GetCoolitSensorName(CoolitSensorType.Fan, sensorId.PortIndex, model), this.services);
+                            viewModel = new CoolitFanSensorViewModel(sensorId, device, CoolitUtils.GetCoolitSensorName(CoolitSensorType.FanRpm, sensorId.PortIndex, model), this.services);
                             break;
                     }
                     break;
-                case CoolitSensorType.Pump:
+                case CoolitSensorType.PumpRpm:
                     // The cast requires the parent to be a CoolitCoolerViewModel; any other parent
                     // type throws InvalidCastException.
-                    viewModel = new CoolitPumpSensorViewModel(sensorId, (CoolitCoolerViewModel)device, CoolitUtils.GetCoolitSensorName(CoolitSensorType.Pump, sensorId.PortIndex, model), this.services);
+                    viewModel = new CoolitPumpSensorViewModel(sensorId, (CoolitCoolerViewModel)device, CoolitUtils.GetCoolitSensorName(CoolitSensorType.PumpRpm, sensorId.PortIndex, model), this.services);
                     break;
                 case CoolitSensorType.Led:
                     viewModel = new CoolitLedColorSensorViewModel(sensorId, device, CoolitUtils.GetCoolitSensorName(CoolitSensorType.Led, sensorId.PortIndex, model), this.services);
                     break;
-                case CoolitSensorType.Temp:
+                case CoolitSensorType.Temperature:
                     switch ((CoolitModel)model)
                     {
                         case CoolitModel.CoolingNode8:
@@ -146,16 +145,13 @@ namespace CyvaVan.Core.ViewModels.Sensors.Factories
                         case CoolitModel.Whiptail:
                             // Cooling node and Whiptail temperature ports use a view model that
                             // can carry either a temperature or a current reading.
-                            viewModel = new CoolitTempOrCurrentSensorViewModel(sensorId, device, CoolitUtils.GetCoolitSensorName(CoolitSensorType.Temp, sensorId.PortIndex, model), this.services);
+                            viewModel = new CoolitTempOrCurrentSensorViewModel(sensorId, device, CoolitUtils.GetCoolitSensorName(CoolitSensorType.Temperature, sensorId.PortIndex, model), this.services);
                             break;
                         default:
-                            viewModel = new CoolitTemperatureSensorViewModel(sensorId, device, CoolitUtils.GetCoolitSensorName(CoolitSensorType.Temp, sensorId.PortIndex, model), this.services);
+                            viewModel = new CoolitTemperatureSensorViewModel(sensorId, device, CoolitUtils.GetCoolitSensorName(CoolitSensorType.Temperature, sensorId.PortIndex, model), this.services, -1);
                             break;
                     }
                     break;
-                case CoolitSensorType.FlowVelocity:
-                    // No view model exists here, so the profile visitor is not applied.
-                    return null;
                 default:
                     throw new ArgumentException("Use another method for not Coolit sensors");
             }
@@ -174,14 +170,13 @@ namespace CyvaVan.Core.ViewModels.Sensors.Factories
             ISensorViewModel viewModel;
             switch (sensorId.SensorType)
             {
-                case AsetekCoolerProSensorType.PrimaryFan:
-                case AsetekCoolerProSensorType.SecondaryFan:
+                case AsetekCoolerProSensorType.FanRpm:
                     viewModel = new AsetekProFanSensorViewModel(sensorId, device, name, this.services);
                     break;
                 case AsetekCoolerProSensorType.Temperature:
                     viewModel = new AsetekProTempSensorViewModel(sensorId, device, name, this.services);
                     break;
-                case AsetekCoolerProSensorType.Pump:
+                case AsetekCoolerProSensorType.PumpRpm:
                     viewModel = new AsetekProPumpSensorViewModel(sensorId, device, name, this.services);
                     break;
                 case AsetekCoolerProSensorType.Led:
@@ -202,7 +197,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Factories
             ISensorViewModel viewModel = null;
             switch (sensorId.SensorType)
             {
-                case ProDeviceSensorType.Fan:
+                case ProDeviceSensorType.FanSpeed:
                     viewModel = new ProDeviceFanSensorViewModel(sensorId, device, name, this.services);
                     break;
                 case ProDeviceSensorType.Temperature:
@@ -211,7 +206,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Factories
                 case ProDeviceSensorType.Voltage:
                     viewModel = new ProDeviceVoltageSensorViewModel(sensorId, device, name, this.services);
                     break;
-                case ProDeviceSensorType.Led:
+                case ProDeviceSensorType.LedStrip:
                     // The LED strip class follows the concrete parent device type, and the first
                     // matching check wins.
                     if (device is BarbudaLedDeviceViewModel)
@@ -274,7 +269,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Factories
                     viewModel = new TemperatureSensorViewModel(device, originalName, this.services);
                     break;
                 case CpuIdDeviceSensorType.Fan:
-                    viewModel = new Fans.FanSpeedSensorViewModel(device, originalName, this.services);
+                    viewModel = new Fans.FanSpeedSensorViewModel(device, originalName, this.services, true);
                     break;
                 case CpuIdDeviceSensorType.FanPwm:
                     viewModel = new FanPwmSensorViewModel(device, originalName, this.services);
@@ -291,7 +286,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Factories
                         viewModel = new CpuVoltageSensorViewModel(device, this.services, originalName);
                     }
                     break;
-                case CpuIdDeviceSensorType.Usage:
+                case CpuIdDeviceSensorType.Load:
                     viewModel = new LoadSensorViewModel(device, originalName, this.services);
                     break;
                 default:
@@ -313,7 +308,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Factories
                     viewModel = new TemperatureSensorViewModel(device, originalName, this.services, index);
                     break;
                 case DramSensorType.Fan:
-                    viewModel = new Fans.FanSpeedSensorViewModel(device, originalName, this.services);
+                    viewModel = new Fans.FanSpeedSensorViewModel(device, originalName, this.services, true);
                     break;
                 case DramSensorType.FanPwm:
                     viewModel = new FanPwmSensorViewModel(device, originalName, this.services);
@@ -340,7 +335,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Factories
                     viewModel = new TemperatureSensorViewModel(device, originalName, this.services, index);
                     break;
                 case CpuIdDeviceSensorType.Fan:
-                    viewModel = new Fans.FanSpeedSensorViewModel(device, originalName, this.services);
+                    viewModel = new Fans.FanSpeedSensorViewModel(device, originalName, this.services, true);
                     break;
                 case CpuIdDeviceSensorType.FanPwm:
                     viewModel = new FanPwmSensorViewModel(device, originalName, this.services);

@@ -28,14 +28,14 @@ namespace CyvaVan.Core.ViewModels.Sensors.Factories
                     return CoolitPathTokenParser.Instance;
                 case DeviceType.CpuId:
                     return CpuIdDevicePathTokenParser.Instance;
-                case DeviceType.Flextronics:
+                case DeviceType.FlextronicsPSU:
                     return FlextronicsPathTokenParser.Instance;
-                case DeviceType.PowerSupplyUnit:
+                case DeviceType.PowerSupply:
                     return PowerSupplyUnitPathTokenParser.Instance;
-                case DeviceType.IxsavoPsu:
+                case DeviceType.IxsavoPSU:
                     return IxsavoPsuPathTokenParser.Instance;
-                case DeviceType.HydraICue:
-                case DeviceType.PlatinumEatx:
+                case DeviceType.PlatinumCooler:
+                case DeviceType.CujoCooler:
                     return PlatinumDevicePathTokenParser.Instance;
                 // Every other device type, ProDevice and Dram among them, gets null, so callers
                 // must check before parsing.

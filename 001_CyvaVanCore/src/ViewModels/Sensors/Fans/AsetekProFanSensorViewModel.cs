@@ -101,15 +101,15 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
                 string pid = CurrentFanSettings.Sensor.ParentDevice.DeviceTypeInfo.Pid;
                 switch (DialogFanMode)
                 {
-                    case ConfigurableFanMode.Default:
+                    case ConfigurableFanMode.FanModeDefault:
                         return new FanChartSensorPointsCollection(AsetekCoolerProPoints.Default[pid], this, true);
-                    case ConfigurableFanMode.Quiet:
+                    case ConfigurableFanMode.FanModeQuiet:
                         return new FanChartSensorPointsCollection(AsetekCoolerProPoints.Quiet[pid], this, true);
-                    case ConfigurableFanMode.Balanced:
+                    case ConfigurableFanMode.FanModeBalanced:
                         return new FanChartSensorPointsCollection(AsetekCoolerProPoints.Balanced[pid], this, true);
-                    case ConfigurableFanMode.HighPerformance:
+                    case ConfigurableFanMode.FanModePerformance:
                         return new FanChartSensorPointsCollection(AsetekCoolerProPoints.Performance[pid], this, true);
-                    case ConfigurableFanMode.Custom:
+                    case ConfigurableFanMode.FanModeCustom:
                         return CustomModePointsCollection;
                     default:
                         return null;
@@ -158,15 +158,15 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
         {
             FanModes = new List<ComboboxItemBase<ConfigurableFanMode>>
                 {
-                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Default"), ConfigurableFanMode.Default),
-                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.ZeroRpm"), ConfigurableFanMode.Zero),
-                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Quiet"), ConfigurableFanMode.Quiet),
-                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Balanced"), ConfigurableFanMode.Balanced),
-                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Performance"), ConfigurableFanMode.HighPerformance),
-                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Custom"), ConfigurableFanMode.Custom),
-                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.FixedRpm"), ConfigurableFanMode.FixedRpm),
-                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Fixed"), ConfigurableFanMode.FixedPercent),
-                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Max"), ConfigurableFanMode.Max)
+                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Default"), ConfigurableFanMode.FanModeDefault),
+                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.ZeroRpm"), ConfigurableFanMode.FanModeZeroRpm),
+                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Quiet"), ConfigurableFanMode.FanModeQuiet),
+                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Balanced"), ConfigurableFanMode.FanModeBalanced),
+                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Performance"), ConfigurableFanMode.FanModePerformance),
+                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Custom"), ConfigurableFanMode.FanModeCustom),
+                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.FixedRpm"), ConfigurableFanMode.FanModeFixedRpm),
+                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Fixed"), ConfigurableFanMode.FanModeFixed),
+                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Max"), ConfigurableFanMode.FanModeMax)
                 };
         }
 

@@ -8,7 +8,6 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
     using CyvaVan.Core.Services;
     using CyvaVan.Core.Utils;
     using CyvaVan.Core.ViewModels.Sensors.Factories;
-    using CyvaVan.Core.ViewModels.Sensors.Fans.Factories;
 
     /// <summary>
     /// Pump view model whose fan modes are limited to Quiet, Balanced and Performance and whose
@@ -45,7 +44,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
         {
             get
             {
-                return FanPumpType.PumpAsetekPro;
+                return FanPumpType.AsetekProPump;
             }
         }
 
@@ -67,11 +66,11 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
             this.FanModes = new List<ComboboxItemBase<ConfigurableFanMode>>
                                 {
                                     new ComboboxItemBase<ConfigurableFanMode>(
-                                        this.AppServices.StringProvider.GetString("FanModeOptions.Quiet"), ConfigurableFanMode.Quiet), 
+                                        this.AppServices.StringProvider.GetString("FanModeOptions.Quiet"), ConfigurableFanMode.FanModeQuiet), 
                                     new ComboboxItemBase<ConfigurableFanMode>(
-                                        this.AppServices.StringProvider.GetString("FanModeOptions.Balanced"), ConfigurableFanMode.Balanced), 
+                                        this.AppServices.StringProvider.GetString("FanModeOptions.Balanced"), ConfigurableFanMode.FanModeBalanced), 
                                     new ComboboxItemBase<ConfigurableFanMode>(
-                                        this.AppServices.StringProvider.GetString("FanModeOptions.Performance"), ConfigurableFanMode.Performance)
+                                        this.AppServices.StringProvider.GetString("FanModeOptions.Performance"), ConfigurableFanMode.FanModePerformance)
                                 };
         }
     }

@@ -113,15 +113,15 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
             {
                 switch (DialogFanMode)
                 {
-                    case ConfigurableFanMode.Default:
+                    case ConfigurableFanMode.FanModeDefault:
                         return new FanChartSensorPointsCollection(AsetekCoolerPoints.Default, this, true);
-                    case ConfigurableFanMode.Quiet:
+                    case ConfigurableFanMode.FanModeQuiet:
                         return new FanChartSensorPointsCollection(AsetekCoolerPoints.Quiet, this, true);
-                    case ConfigurableFanMode.Balanced:
+                    case ConfigurableFanMode.FanModeBalanced:
                         return new FanChartSensorPointsCollection(AsetekCoolerPoints.Balanced, this, true);
-                    case ConfigurableFanMode.HighPerformance:
+                    case ConfigurableFanMode.FanModePerformance:
                         return new FanChartSensorPointsCollection(AsetekCoolerPoints.Performance, this, true);
-                    case ConfigurableFanMode.Custom:
+                    case ConfigurableFanMode.FanModeCustom:
                         return customModePointsCollection;
                     // Modes without a curve, such as fixed or max, have no points.
                     default:
@@ -143,7 +143,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
         #endregion
         protected override FanPumpType FanPumpType
         {
-            get { return FanPumpType.CoolerFan; }
+            get { return FanPumpType.AsetekFan; }
         }
         public override ISensorViewModel GetDefaultGroup()
         {
@@ -173,11 +173,11 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
         {
             switch (DialogFanMode)
             {
-                case ConfigurableFanMode.FixedPercent:
-                case ConfigurableFanMode.Max:
-                case ConfigurableFanMode.FixedRpm:
+                case ConfigurableFanMode.FanModeFixed:
+                case ConfigurableFanMode.FanModeMax:
+                case ConfigurableFanMode.FanModeFixedRpm:
                     return FanChartType.ValueHistory;
-                case ConfigurableFanMode.Zero:
+                case ConfigurableFanMode.FanModeZeroRpm:
                     return FanChartType.ValueHistory;
                 default:
                     return FanChartType.Interactive;
@@ -201,13 +201,13 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
         {
             FanModes = new List<ComboboxItemBase<ConfigurableFanMode>>
                 {
-                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Default"), ConfigurableFanMode.Default),
-                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Quiet"), ConfigurableFanMode.Quiet),
-                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Balanced"), ConfigurableFanMode.Balanced),
-                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Performance"), ConfigurableFanMode.HighPerformance),
-                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Custom"), ConfigurableFanMode.Custom),
-                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Fixed"), ConfigurableFanMode.FixedPercent),
-                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Max"), ConfigurableFanMode.Max)
+                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Default"), ConfigurableFanMode.FanModeDefault),
+                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Quiet"), ConfigurableFanMode.FanModeQuiet),
+                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Balanced"), ConfigurableFanMode.FanModeBalanced),
+                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Performance"), ConfigurableFanMode.FanModePerformance),
+                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Custom"), ConfigurableFanMode.FanModeCustom),
+                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Fixed"), ConfigurableFanMode.FanModeFixed),
+                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Max"), ConfigurableFanMode.FanModeMax)
                 };
         }
 

@@ -8,7 +8,6 @@ using CyvaVan.Common.Shared.Utils;
 using CyvaVan.Core.Services;
 using CyvaVan.Core.Settings;
 using CyvaVan.Core.Utils;
-using CyvaVan.Core.ViewModels.Collections;
 using GalaSoft.MvvmLight.Messaging;
 using ProfileType = CyvaVan.Common.Shared.Settings.ProfileType;
 
@@ -107,7 +106,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
         }
 
 
-        protected virtual FanPumpType FanPumpType { get { return FanPumpType.Fan; } }
+        protected virtual FanPumpType FanPumpType { get { return FanPumpType.Unknown; } }
 
         /// <summary>
         /// Copies the stored values into the dialog fields so that cancelling leaves the saved
@@ -142,7 +141,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
 
         public virtual ConfigurableFanMode GetFanModeForBuiltInProfile()
         {
-            return ConfigurableFanModeHelper.GetFanMode(FanPumpType, Profile, ConfigurableFanMode.Default);
+            return ConfigurableFanModeHelper.GetFanMode(FanPumpType, Profile, ConfigurableFanMode.FanModeDefault);
         }
 
         protected virtual ConfigurableFanSetting CreateSettingsFromCurrentState(ProfileSettings profile)
@@ -159,8 +158,8 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
         {
             FanModes = new List<ComboboxItemBase<ConfigurableFanMode>>
                 {
-                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Default"), ConfigurableFanMode.Default),
-                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Fixed"), ConfigurableFanMode.FixedPercent)
+                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Default"), ConfigurableFanMode.FanModeDefault),
+                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Fixed"), ConfigurableFanMode.FanModeFixed)
                 };
         }
 

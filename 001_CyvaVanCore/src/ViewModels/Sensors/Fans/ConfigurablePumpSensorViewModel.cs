@@ -34,7 +34,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
 
         protected override FanPumpType FanPumpType
         {
-            get { return FanPumpType.Pump; }
+            get { return FanPumpType.AsetekPump; }
         }
         protected override void InternalResetDialogData()
         {
@@ -42,16 +42,16 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
 
             // Default is not among the pump modes, so it is shown as Quiet to keep the selector on
             // an offered entry.
-            if(DialogFanMode == ConfigurableFanMode.Default)
-                DialogFanMode = ConfigurableFanMode.Quiet;
+            if(DialogFanMode == ConfigurableFanMode.FanModeDefault)
+                DialogFanMode = ConfigurableFanMode.FanModeQuiet;
         }
 
         protected override void FillFanModes()
         {
             FanModes = new List<ComboboxItemBase<ConfigurableFanMode>>
                 {
-                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Quiet"), ConfigurableFanMode.Quiet),
-                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Performance"), ConfigurableFanMode.HighPerformance)
+                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Quiet"), ConfigurableFanMode.FanModeQuiet),
+                    new ComboboxItemBase<ConfigurableFanMode>(AppServices.StringProvider.GetString("FanModeOptions.Performance"), ConfigurableFanMode.FanModePerformance)
                 };
         }
     }

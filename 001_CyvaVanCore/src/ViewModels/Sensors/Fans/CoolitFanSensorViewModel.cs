@@ -3,7 +3,6 @@ using CyvaVan.Common.DevicesDefinitions.Coolit;
 using CyvaVan.Common.Shared.Logger;
 using CyvaVan.Common.Shared.Settings;
 using CyvaVan.Common.Shared.Utils;
-using CyvaVan.Core.Resources;
 using CyvaVan.Core.Services;
 using CyvaVan.Core.ViewModels.Coolit;
 using CyvaVan.Core.ViewModels.Sensors.Factories;
@@ -68,7 +67,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
         {
             // The interactive point set exists only in Custom mode; every other mode gives null,
             // so callers must handle a missing collection.
-            get { return this.DialogFanMode == ConfigurableFanMode.Custom ? CustomModePointsCollection : null; }
+            get { return this.DialogFanMode == ConfigurableFanMode.FanModeCustom ? CustomModePointsCollection : null; }
         }
 
         public override CoolerCustomModeSettings CustomModeSettings
@@ -95,7 +94,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
 
         protected override FanPumpType FanPumpType
         {
-            get { return FanPumpType.Fan; }
+            get { return FanPumpType.CoolitFan; }
         }
 
         public override bool CanCopyToSensor(ISensorViewModel device)
@@ -107,7 +106,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
 
         public override FanChartType CurrentChartType()
         {
-            return this.DialogFanMode == ConfigurableFanMode.Custom ?
+            return this.DialogFanMode == ConfigurableFanMode.FanModeCustom ?
                 FanChartType.Interactive :
                 FanChartType.ValueHistory;
         }
@@ -139,7 +138,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
 
         protected override FanPumpType FanPumpType
         {
-            get { return FanPumpType.CoolingNodeFan; }
+            get { return FanPumpType.CoolingNodeFanPump; }
         }
 
         public override ISensorViewModel GetDefaultGroup()

@@ -58,7 +58,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
         {
             get
             {
-                return FanPumpType.Pump;
+                return FanPumpType.CoolitPump;
             }
         }
 

@@ -78,7 +78,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
         {
             get
             {
-                return FanPumpType.Fan;
+                return FanPumpType.Unknown;
             }
         }
 
@@ -98,9 +98,9 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
         /// </summary>
         public override FanChartType CurrentChartType()
         {
-            if (this.DialogFanMode == ConfigurableFanMode.Auto
-                || this.DialogFanMode == ConfigurableFanMode.Fixed
-                || this.DialogFanMode == ConfigurableFanMode.Max)
+            if (this.DialogFanMode == ConfigurableFanMode.FanModeDefault
+                || this.DialogFanMode == ConfigurableFanMode.FanModeFixed
+                || this.DialogFanMode == ConfigurableFanMode.FanModeMax)
             {
                 return FanChartType.ValueHistory;
             }
@@ -116,16 +116,16 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
             {
                 new ComboboxItemBase<ConfigurableFanMode>(
                     this.AppServices.StringProvider.GetString("FanModeOptions.Default"),
-                    ConfigurableFanMode.Auto),
+                    ConfigurableFanMode.FanModeDefault),
                 new ComboboxItemBase<ConfigurableFanMode>(
                     this.AppServices.StringProvider.GetString("FanModeOptions.Fixed"),
-                    ConfigurableFanMode.Fixed),
+                    ConfigurableFanMode.FanModeFixed),
                 new ComboboxItemBase<ConfigurableFanMode>(
                     this.AppServices.StringProvider.GetString("FanModeOptions.Custom"),
-                    ConfigurableFanMode.Custom),
+                    ConfigurableFanMode.FanModeCustom),
                 new ComboboxItemBase<ConfigurableFanMode>(
                     this.AppServices.StringProvider.GetString("FanModeOptions.Max"),
-                    ConfigurableFanMode.Max)
+                    ConfigurableFanMode.FanModeMax)
             };
         }
     }

@@ -23,7 +23,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
         /// Starts as Connected, so the fan is not treated as unavailable or detecting until a real
         /// state is set.
         /// </summary>
-        private ProDeviceFanStateCode sensorState = ProDeviceFanStateCode.Connected;
+        private ProDeviceFanStateCode sensorState = ProDeviceFanStateCode.FAN_STATE_4PIN;
 
 
         public ProDeviceFanSensorViewModel(ProDeviceSensorID sensorId, DeviceViewModelBase parent, string sensorName, IAppCommonServices appCommonServices)
@@ -44,15 +44,15 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
             {
                 switch (this.DialogFanMode)
                 {
-                    case ConfigurableFanMode.Cooler:
+                    case ConfigurableFanMode.FanModeDefault:
                         return new FanChartSensorPointsCollection(ProFanDeviceCoolerPoints.Default, this);
-                    case ConfigurableFanMode.Quiet:
+                    case ConfigurableFanMode.FanModeQuiet:
                         return new FanChartSensorPointsCollection(ProFanDeviceCoolerPoints.Quiet, this);
-                    case ConfigurableFanMode.Balanced:
+                    case ConfigurableFanMode.FanModeBalanced:
                         return new FanChartSensorPointsCollection(ProFanDeviceCoolerPoints.Balanced, this);
-                    case ConfigurableFanMode.Performance:
+                    case ConfigurableFanMode.FanModePerformance:
                         return new FanChartSensorPointsCollection(ProFanDeviceCoolerPoints.Performance, this);
-                    case ConfigurableFanMode.Custom:
+                    case ConfigurableFanMode.FanModeCustom:
                         return this.CustomModePointsCollection;
                 }
 
@@ -108,7 +108,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
             get { return CopyConfigurationMode.CustomProfiles; }
         }
 
-        protected override FanPumpType FanPumpType => FanPumpType.ProDevice;
+        protected override FanPumpType FanPumpType => FanPumpType.BarbudaFan;
 
         public ProDeviceFanDetectionType DetectionType
         {
@@ -165,7 +165,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
             get
             {
                 // A detection type of None counts as disconnected.
-                return this.DetectionType == ProDeviceFanDetectionType.None;
+                return this.DetectionType == ProDeviceFanDetectionType.Disconnected;
             }
         }
 
@@ -173,7 +173,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
         {
             get
             {
-                return this.SensorState == ProDeviceFanStateCode.Unavailable;
+                return this.SensorState == ProDeviceFanStateCode.FAN_STATE_UNAVAILABLE;
             }
         }
 
@@ -181,7 +181,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
         {
             get
             {
-                return this.SensorState == ProDeviceFanStateCode.Detecting;
+                return this.SensorState == ProDeviceFanStateCode.FAN_STATE_DETECTING;
             }
         }
     }

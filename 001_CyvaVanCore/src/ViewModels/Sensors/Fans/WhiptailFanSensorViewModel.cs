@@ -26,7 +26,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
 
     public override GroupSupportType GroupSupportType => GroupSupportType.ReadWrite;
 
-    protected override FanPumpType FanPumpType => FanPumpType.Whiptail;
+    protected override FanPumpType FanPumpType => FanPumpType.WhiptailFanPump;
 
     #endregion
     /// <summary>

@@ -65,7 +65,7 @@ namespace CyvaVan.Core.ViewModels.Sensors.Factories.Helpers
             }
             else if (viewModel is LoadSensorViewModel)
             {
-                sensorType = CpuIdDeviceSensorType.Usage;
+                sensorType = CpuIdDeviceSensorType.Load;
             }
 
             return sensorType;
