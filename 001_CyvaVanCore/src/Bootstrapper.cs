@@ -1,4 +1,9 @@
+using CyvaVan.Common.Shared.Logger;
+using CyvaVan.Common.Shared.Settings;
+using CyvaVan.Common.Shared.Settings.CachedSettings;
 using CyvaVan.Core.Services;
+using CyvaVan.Core.Services.Devices;
+using CyvaVan.Core.Settings;
 using CyvaVan.Core.ViewModels;
 using CyvaVan.Core.ViewModels.ModalDialog;
 using CyvaVan.Core.ViewModels.Sensors.Charts;
@@ -50,6 +55,15 @@ namespace CyvaVan.Core
             // on demand.
             kernel.Bind<IAppCommonServices>().To<AppCommonServices>().WithConstructorArgument(kernel);
             kernel.Bind<IChartsService>().To<ChartSeriesMonitor>().InSingletonScope();
+
+            // The settings live in the general and per-profile files of 008's store, the same files
+            // the service reads.
+            kernel.Bind<IKeyValueStoreFactory>().ToMethod(c => new KeyValueStoreFactory(new AppSettingsCollection(), new AppSettingsCollection())).InSingletonScope();
+            kernel.Bind<IAppSettings>().To<AppSettings>().InSingletonScope();
+            kernel.Bind<NLogConfigurator>().ToMethod(c => new ClientNLogConfigurator(c.Kernel.Get<IAppSettings>())).InSingletonScope();
+            kernel.Bind<SoftwareUpdateService>().ToSelf().InSingletonScope();
+            kernel.Bind<DisplayAdapterComponentFactory>().ToSelf().InSingletonScope().WithConstructorArgument("isTestMode", false);
+            kernel.Bind<DeviceMonitoringService>().ToSelf().InSingletonScope();
 
             kernel.Bind<IViewModelFactory>().To<ViewModelFactory>();
             kernel.Bind<MainWindowViewModel>().ToSelf();

@@ -7,15 +7,21 @@ namespace CyvaVan.Core.Utils
 		private const string ProcessName = "elmeteclink";
 
 		/// <summary>
-		/// Looks only at the first process with the matching name; the method returns inside the
-		/// loop on that first one.
+		/// Looks at every other process with the matching name; the first older one found ends the
+		/// search.
 		/// </summary>
 		public static bool IsOlderProcessRunning()
 		{
-			var currentVersion = Process.GetCurrentProcess().MainModule.FileVersionInfo;
+			var currentProcess = Process.GetCurrentProcess();
+			var currentVersion = currentProcess.MainModule.FileVersionInfo;
 
 			foreach (var otherProcess in Process.GetProcessesByName(ProcessName))
 			{
+				if (otherProcess.Id == currentProcess.Id)
+				{
+					continue;
+				}
+
 				bool isOlder;
 				try
 				{
@@ -28,7 +34,10 @@ namespace CyvaVan.Core.Utils
 					isOlder = true;
 				}
 
-				return isOlder;
+				if (isOlder)
+				{
+					return true;
+				}
 			}
 
 			return false;

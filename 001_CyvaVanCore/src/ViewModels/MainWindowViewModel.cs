@@ -63,7 +63,7 @@ namespace CyvaVan.Core.ViewModels
             Profiles = new ObservableCollection<ProfileViewModel>();
 
             // Add Root Profile Directory
-            var profileRoot = new ProfileViewModel(appCommonServices, ProfileType.Root);
+            var profileRoot = new ProfileViewModel(appCommonServices, ProfileType.Root, null, ProfileType.Root);
             // The root item is given the manage and select commands so its children can open the
             // profile manager and switch the current profile.
             profileRoot.FillRootItem(ManageProfiles, SelectProfile);

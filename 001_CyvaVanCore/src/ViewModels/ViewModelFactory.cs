@@ -238,8 +238,8 @@ namespace CyvaVan.Core.ViewModels
         }
 
         /// <summary>
-        /// The device path token is parsed into a CpuIdDeviceType. SystemInformation and AMD share
-        /// one model, and Drives has its own. Any other value gives null unless unsupported-device
+        /// The device path token is parsed into a CpuIdDeviceType. Processor and mainboard share
+        /// the system information model; drives and memory modules have their own. Any other value gives null unless unsupported-device
         /// creation is on.
         /// </summary>
         private DeviceViewModelBase CreateCpuIdDeviceViewModel(DeviceCommunicationData communicationData)
@@ -258,6 +258,9 @@ namespace CyvaVan.Core.ViewModels
 
                 case CpuIdDeviceType.Drive:
                     return new DrivesTileViewModel(this.commonServices, this.sensorFactory);
+
+                case CpuIdDeviceType.MemoryModule:
+                    return new MemoryModulesTileViewModel(this.commonServices, this.sensorFactory);
 
                 default:
                     if (this.doCreateUnsupportedDevice)

@@ -2,6 +2,7 @@ namespace CyvaVan.Core.ViewModels
 {
     using CyvaVan.Common.Shared.Logger;
     using CyvaVan.Core.Services;
+    using CyvaVan.Core.Services.Devices;
     using CyvaVan.Core.ViewModels.ModalDialog;
     using CyvaVan.Core.ViewModels.Sensors.SensorCollectionViews;
     using GalaSoft.MvvmLight;
@@ -92,12 +93,15 @@ namespace CyvaVan.Core.ViewModels
         }
 
         /// <summary>
-        /// Resolving the service only for its construction side effects forces it to exist at
-        /// startup. The local variable is otherwise unused.
+        /// Resolving the services only for their construction side effects forces them to exist at
+        /// startup (service messages, profile switching, the client-side device queries). The local
+        /// variables are otherwise unused.
         /// </summary>
         public static void Startup()
         {
             var s = Container.Get<ServiceMessageDisplayService>();
+            var profiles = Container.Get<ProfileService>();
+            var deviceMonitoring = Container.Get<DeviceMonitoringService>();
         }
         #endregion Methods
     }

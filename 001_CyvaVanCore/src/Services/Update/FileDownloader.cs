@@ -14,7 +14,7 @@ namespace CyvaVan.Core.Services.Update
 {
     public class FileDownloader
     {
-        private const string BaseAddress = "https://www3.vendor.example/software/CLINK/";
+        private const string DefaultBaseAddress = "https://www3.vendor.example/software/CLINK/";
         private readonly WebClient client;
         private readonly Action<FileDownloaderStatus> onStatusChanged;
         private readonly Action<int> onPercentageChanged;
@@ -24,6 +24,13 @@ namespace CyvaVan.Core.Services.Update
         private readonly string downloadFolder;
         private bool isCanceled;
         private FileDownloaderStatus status;
+
+        /// <summary>
+        /// The update server. The host's configuration can name another one
+        /// (appSettings "UpdateServerAddress"), e.g. a server on this machine for a run here.
+        /// </summary>
+        public static string BaseAddress { get; set; } =
+            System.Configuration.ConfigurationManager.AppSettings["UpdateServerAddress"] ?? DefaultBaseAddress;
 
         public FileDownloader(FileType type, string fileName, string versionName, string checksumName, Action<int> onPercentageChanged = null, Action<FileDownloaderStatus> onStatusChanged = null)
         {

@@ -40,7 +40,13 @@ namespace CyvaVan.Core.Services.Update.Devices
       // the result without a null check.
       DeviceUpdateStrategyBase strategy = DeviceUpdateStrategyBase.Empty;
         
-        if (devicesItem.Device is BarbudaDeviceViewModel)
+        // A memory-module row stands for one LED sensor of the DRAM device, so it is matched on
+        // the row before the device.
+        if (devicesItem is DramLedSensorDevicesItemViewModel dramLedItem)
+        {
+            strategy = new DramRgbProUpdateStrategy(this.devicesPool, dramLedItem.Sensor, statusCallback, progressCallback, this.cancellationToken);
+        }
+        else if (devicesItem.Device is BarbudaDeviceViewModel)
         {
             strategy = new BarbudaUpdateStrategy(this.devicesPool, devicesItem.Device as BarbudaDeviceViewModel, statusCallback, progressCallback, this.cancellationToken);
         }

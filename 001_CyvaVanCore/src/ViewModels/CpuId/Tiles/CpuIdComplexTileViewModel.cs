@@ -86,6 +86,8 @@ namespace CyvaVan.Core.ViewModels.CpuId.Tiles
                     return new DriveViewModel(sn, this.commonServices, this.factory);
                 case CpuIdDeviceType.MainBoard:
                     return new MainBoardViewModel(sn, this.commonServices, this.factory);
+                case CpuIdDeviceType.MemoryModule:
+                    return new MemoryModuleViewModel(sn, this.commonServices, this.factory);
                 default:
                     return null;
             }

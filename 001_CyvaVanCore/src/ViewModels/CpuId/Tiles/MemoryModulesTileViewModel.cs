@@ -15,11 +15,11 @@ namespace CyvaVan.Core.ViewModels.CpuId.Tiles
         }
 
         /// <summary>
-        /// Accepts no data, so this tile never gets any components.
+        /// Accepts only memory module data.
         /// </summary>
         public override bool IsThisDeviceData(DeviceCommunicationData data)
         {
-            return false;
+            return this.CheckThisDeviceinfo(data, CpuIdDeviceType.MemoryModule);
         }
     }
 }

@@ -19,7 +19,7 @@ namespace CyvaVan.Core.ViewModels.CpuId.Tiles
 
         public override bool IsThisDeviceData(DeviceCommunicationData data)
         {
-            // Accepts data only for the UniformSkyriver device of type SystemInformation.
+            // Accepts processor and mainboard data.
             return CheckThisDeviceinfo(data, CpuIdDeviceType.MainBoard, CpuIdDeviceType.Processor);
         }
     }

@@ -144,6 +144,10 @@ namespace CyvaVan.Core.ViewModels.Sensors.Factories
             {
                 return CpuIdDeviceType.Drive;
             }
+            if (device is MemoryModuleViewModel)
+            {
+                return CpuIdDeviceType.MemoryModule;
+            }
             return 0;
         }
 
