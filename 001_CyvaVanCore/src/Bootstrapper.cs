@@ -61,6 +61,7 @@ namespace CyvaVan.Core
             kernel.Bind<IKeyValueStoreFactory>().ToMethod(c => new KeyValueStoreFactory(new AppSettingsCollection(), new AppSettingsCollection())).InSingletonScope();
             kernel.Bind<IAppSettings>().To<AppSettings>().InSingletonScope();
             kernel.Bind<NLogConfigurator>().ToMethod(c => new ClientNLogConfigurator(c.Kernel.Get<IAppSettings>())).InSingletonScope();
+            kernel.Bind<ILoggingService>().To<SensorLoggingService>().InSingletonScope();
             kernel.Bind<SoftwareUpdateService>().ToSelf().InSingletonScope();
             kernel.Bind<DisplayAdapterComponentFactory>().ToSelf().InSingletonScope().WithConstructorArgument("isTestMode", false);
             kernel.Bind<DeviceMonitoringService>().ToSelf().InSingletonScope();

@@ -17,6 +17,7 @@ using CyvaVan.Common.Shared.DevicesData;
 using CyvaVan.Common.Shared.Settings;
 using CyvaVan.Common.Shared.Settings.CachedSettings;
 using CyvaVan.Core;
+using CyvaVan.Core.Data;
 using CyvaVan.Core.Services;
 using CyvaVan.Core.Services.Update;
 using CyvaVan.Core.Services.Update.Devices;
@@ -170,6 +171,28 @@ namespace CyvaVan.Tests
             Assert.False(alerts.ResetAlertStateTile.IsAlertStateOn);
             Assert.Equal(new List<AlertStateService.ApplicationState> { AlertStateService.ApplicationState.Normal }, states);
             Assert.Equal(kernel.Get<IAppSettings>().CurrentProfile, link.AlertResets.Single());
+        }
+
+        [Fact]
+        public void GraphedSensorsAreLoggedToTheSettingsFile()
+        {
+            var kernel = Compose(link);
+            var pool = kernel.Get<DeviceViewModelsPool>();
+            pool.ProcessServiceData(Ixsavo("log-1", 1400));
+            var fan = ((IxsavoPsuViewModel)pool.Devices.Single()).Fan;
+            var settings = kernel.Get<IAppSettings>();
+            Directory.CreateDirectory(folder);
+            settings.LogFilePath = Path.Combine(folder, "sensors.csv");
+            settings.GraphingSensors = new List<SensorSettingsForLogging> { new SensorSettingsForLogging { UniqueId = fan.GetUniqueIdentifier(), Title = fan.Name } };
+
+            var logging = kernel.Get<ILoggingService>();
+            logging.TurnOn();
+            Thread.Sleep(300);
+            logging.TurnOff();
+
+            var lines = File.ReadAllLines(settings.LogFilePath);
+            Assert.Equal($"Time,\"{fan.Name}\"", lines[0]);
+            Assert.EndsWith(",1400", lines[1]);
         }
 
         /// <summary>A local HTTP server standing for the update server; answers GETs from a file table.</summary>
