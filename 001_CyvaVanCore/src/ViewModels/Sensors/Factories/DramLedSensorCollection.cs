@@ -87,7 +87,13 @@ namespace CyvaVan.Core.ViewModels.Sensors.Factories
                     return new DramLedColorSensorViewModel(device, name, index, services);
 
                 case DramLedType.Rgb:
+                case DramLedType.Vengeance4RGB:
                     return new DramLedRgbColorSensorViewModel(device, name, index, services);
+
+                // The RGB Pro modules report their own LED family.
+                case DramLedType.Falcata:
+                case DramLedType.Kopis:
+                    return new DramLedRgbProColorSensorViewModel(device, name, index, services);
 
                 // Unknown lighting types produce no sensor and return null, which callers must
                 // handle.
