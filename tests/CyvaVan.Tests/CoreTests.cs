@@ -35,7 +35,7 @@ namespace CyvaVan.Tests
     /// The desktop client's core (001) as its host composes it: Bootstrapper's kernel plus the
     /// host's bindings, with the link to the service doubled and the settings in the test's folder.
     /// </summary>
-    public class CoreTests
+    public class CoreTests : IDisposable
     {
         /// <summary>The service end of the SignalR link: streams the test pushes, calls it records.</summary>
         private class ServiceLink : IServiceApi
@@ -88,6 +88,16 @@ namespace CyvaVan.Tests
 
         private readonly ServiceLink link = new ServiceLink();
         private readonly string folder = Path.Combine(Path.GetTempPath(), "cyvavan-core-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            if (Directory.Exists(folder))
+            {
+                Directory.Delete(folder, true);
+            }
+
+            File.Delete(Path.Combine(CyvaVan.Common.Shared.Utils.UtilFunctions.GetFirmwareUpdateFolderPath(), "CommanderPRO-1.2.zip"));
+        }
 
         private IKernel Compose(ServiceLink serviceLink)
         {
