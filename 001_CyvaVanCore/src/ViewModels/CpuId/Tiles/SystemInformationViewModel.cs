@@ -19,8 +19,8 @@ namespace CyvaVan.Core.ViewModels.CpuId.Tiles
 
         public override bool IsThisDeviceData(DeviceCommunicationData data)
         {
-            // Accepts data only for the UniformSkyriver device of type SystemInformation.
-            return CheckThisDeviceinfo(data, CpuIdDeviceType.UniformSkyriver, CpuIdDeviceType.SystemInformation);
+            // Accepts processor and mainboard data.
+            return CheckThisDeviceinfo(data, CpuIdDeviceType.MainBoard, CpuIdDeviceType.Processor);
         }
     }
 }
