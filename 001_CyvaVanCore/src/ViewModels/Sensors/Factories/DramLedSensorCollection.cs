@@ -83,11 +83,17 @@ namespace CyvaVan.Core.ViewModels.Sensors.Factories
             var type = DramPathTokenParser.Instance.GetEnumValue<DramLedType>(data.DevicePathToken);
             switch (type)
             {
-                case DramLedType.Color:
+                case DramLedType.SingleColor:
                     return new DramLedColorSensorViewModel(device, name, index, services);
 
                 case DramLedType.Rgb:
+                case DramLedType.Vengeance4RGB:
                     return new DramLedRgbColorSensorViewModel(device, name, index, services);
+
+                // The RGB Pro modules report their own LED family.
+                case DramLedType.Falcata:
+                case DramLedType.Kopis:
+                    return new DramLedRgbProColorSensorViewModel(device, name, index, services);
 
                 // Unknown lighting types produce no sensor and return null, which callers must
                 // handle.
