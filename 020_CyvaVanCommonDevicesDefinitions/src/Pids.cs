@@ -103,6 +103,15 @@ namespace CyvaVan.Common.DevicesDefinitions
         Borealis = 0x00000c1e,
         BorealisBootloader = 0x00000c1f,
 
+        Revenant = 0x00001d02,
+        RevenantBootloader = 0x00001d03,
+        Snark = 0x00001d06,
+        SnarkBootloader = 0x00001d07,
+        Surtur = 0x00001d08,
+        SurturBootloader = 0x00001d09,
+        Crystal = 0x00001d0a,
+        CrystalBootloader = 0x00001d0b,
+
         /// <summary>
         /// The upper digits 0x000c stay part of the value. Dropping them would collide with short
         /// ids such as 0x0437 in the same numbering.
@@ -117,6 +126,17 @@ namespace CyvaVan.Common.DevicesDefinitions
         CoolitH100iGT = 0x000c0440,
         CoolitH110iGT = 0x000c0441,
         CoolitH110i = 0x000c0442,
+        CoolitH80i_V2 = 0x000c0443,
+        CoolitH100i_V2 = 0x000c0444,
+        CoolitCoolingNode16 = 0x000c0445,
+        CoolitCoolingNode32 = 0x000c0446,
+        CoolitEliteAcPump = 0x000c0447,
+        CoolitEliteAcPumpH80i = 0x000c0448,
+        CoolitEliteAcPumpH100 = 0x000c0449,
+        CoolitEliteAcPumpH100i = 0x000c044a,
+        CoolitEliteAcPumpH115 = 0x000c044b,
+        CoolitEliteAcPumpH115i = 0x000c044c,
+        CoolitEliteAcPumpH150i = 0x000c044d,
 
         AsetekProH150iPro = 0x00000c12,
         AsetekProH115iPro = 0x00000c13,

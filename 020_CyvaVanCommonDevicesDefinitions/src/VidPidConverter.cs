@@ -147,6 +147,29 @@ namespace CyvaVan.Common.DevicesDefinitions
                 case "0c1b":
                     return (Int32)Pids.KauaiBootloader;
 
+                case "1d02":
+                case "1d02led":
+                    return (Int32)Pids.Revenant;
+                case "1d03":
+                    return (Int32)Pids.RevenantBootloader;
+
+                case "1d06":
+                    return (Int32)Pids.Snark;
+                case "1d07":
+                    return (Int32)Pids.SnarkBootloader;
+
+                case "1d08":
+                case "1d08led":
+                    return (Int32)Pids.Surtur;
+                case "1d09":
+                    return (Int32)Pids.SurturBootloader;
+
+                case "1d0a":
+                case "1d0aled":
+                    return (Int32)Pids.Crystal;
+                case "1d0b":
+                    return (Int32)Pids.CrystalBootloader;
+
                 // These ids have six digits. For example, "0c0437" is 0x000c0437, which is 787511,
                 // and it needs no special parsing.
                 case "0c0437":
@@ -169,6 +192,28 @@ namespace CyvaVan.Common.DevicesDefinitions
                     return (Int32)Pids.CoolitH110iGT;
                 case "0c0442":
                     return (Int32)Pids.CoolitH110i;
+                case "0c0443":
+                    return (Int32)Pids.CoolitH80i_V2;
+                case "0c0444":
+                    return (Int32)Pids.CoolitH100i_V2;
+                case "0c0445":
+                    return (Int32)Pids.CoolitCoolingNode16;
+                case "0c0446":
+                    return (Int32)Pids.CoolitCoolingNode32;
+                case "0c0447":
+                    return (Int32)Pids.CoolitEliteAcPump;
+                case "0c0448":
+                    return (Int32)Pids.CoolitEliteAcPumpH80i;
+                case "0c0449":
+                    return (Int32)Pids.CoolitEliteAcPumpH100;
+                case "0c044a":
+                    return (Int32)Pids.CoolitEliteAcPumpH100i;
+                case "0c044b":
+                    return (Int32)Pids.CoolitEliteAcPumpH115;
+                case "0c044c":
+                    return (Int32)Pids.CoolitEliteAcPumpH115i;
+                case "0c044d":
+                    return (Int32)Pids.CoolitEliteAcPumpH150i;
 
                 case "0c12":
                     return (Int32)Pids.AsetekProH150iPro;
@@ -367,6 +412,26 @@ namespace CyvaVan.Common.DevicesDefinitions
                 case Pids.KauaiBootloader:
                     return "0c1b";
 
+                case Pids.Revenant:
+                    return "1d02";
+                case Pids.RevenantBootloader:
+                    return "1d03";
+
+                case Pids.Snark:
+                    return "1d06";
+                case Pids.SnarkBootloader:
+                    return "1d07";
+
+                case Pids.Surtur:
+                    return "1d08";
+                case Pids.SurturBootloader:
+                    return "1d09";
+
+                case Pids.Crystal:
+                    return "1d0a";
+                case Pids.CrystalBootloader:
+                    return "1d0b";
+
                 case Pids.CoolitH80:
                     return "0c0437";
                 case Pids.CoolitCoolingNode:
@@ -387,6 +452,28 @@ namespace CyvaVan.Common.DevicesDefinitions
                     return "0c0441";
                 case Pids.CoolitH110i:
                     return "0c0442";
+                case Pids.CoolitH80i_V2:
+                    return "0c0443";
+                case Pids.CoolitH100i_V2:
+                    return "0c0444";
+                case Pids.CoolitCoolingNode16:
+                    return "0c0445";
+                case Pids.CoolitCoolingNode32:
+                    return "0c0446";
+                case Pids.CoolitEliteAcPump:
+                    return "0c0447";
+                case Pids.CoolitEliteAcPumpH80i:
+                    return "0c0448";
+                case Pids.CoolitEliteAcPumpH100:
+                    return "0c0449";
+                case Pids.CoolitEliteAcPumpH100i:
+                    return "0c044a";
+                case Pids.CoolitEliteAcPumpH115:
+                    return "0c044b";
+                case Pids.CoolitEliteAcPumpH115i:
+                    return "0c044c";
+                case Pids.CoolitEliteAcPumpH150i:
+                    return "0c044d";
 
                 case Pids.AsetekProH150iPro:
                     return "0c12";

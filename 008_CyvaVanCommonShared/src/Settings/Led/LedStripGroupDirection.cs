@@ -6,5 +6,9 @@ namespace CyvaVan.Common.Shared.Settings.Led
         Backward,
         Left,
         Right,
+        Clockwise,
+        CounterClockwise,
+        BottomToTop,
+        TopToBottom,
     }
 }

@@ -138,11 +138,15 @@ namespace CyvaVan.Core.ViewModels.Sensors.Factories
             }
             if (device is MainBoardViewModel)
             {
-                return CpuIdDeviceType.MotherBoard;
+                return CpuIdDeviceType.MainBoard;
             }
             if (device is DriveViewModel)
             {
                 return CpuIdDeviceType.Drive;
+            }
+            if (device is MemoryModuleViewModel)
+            {
+                return CpuIdDeviceType.MemoryModule;
             }
             return 0;
         }
