@@ -4,6 +4,9 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using CyvaVan.Common.DevicesDefinitions.DevicesSharing;
+using CyvaVan.Common.DevicesDefinitions.ProDevices;
+using CyvaVan.Module.Common.HID;
+using CyvaVan.Stubs.HidDevices;
 using CyvaVan.DeviceCache;
 using CyvaVan.LinkService.Service;
 using CyvaVan.Service.Common.Interfaces;
@@ -21,6 +24,11 @@ namespace CyvaVan.Tests
     {
         public ServiceFixture()
         {
+            // A Pro controller on the HID stand-in, for the requests only Pro devices take.
+            var list = new StandInDeviceList();
+            list.Add(new StandInProDevice(BarbudaDeviceDefinition.DistinguishInfo, BarbudaDeviceDefinition.BootloaderDistinguishInfo, "SVC0C10"));
+            list.Add(new StandInProDevice(LightsabersDeviceDefinition.DistinguishInfo, LightsabersDeviceDefinition.BootloaderDistinguishInfo, "SVC0C23"));
+            HidDeviceCachedProvider.DeviceList = list;
             new Startup(new[] { "-test", "-pause", "100" }).ConfigureDependencies();
             Monitor = GlobalLocator.Kernel.Get<IDevicesMonitor>();
             Monitor.Start();
@@ -57,8 +65,15 @@ namespace CyvaVan.Tests
                 var payload = Encoding.UTF8.GetBytes(request.ToString());
                 pipe.Write(BitConverter.GetBytes(payload.Length), 0, 4);
                 pipe.Write(payload, 0, payload.Length);
-                var reply = Encoding.UTF8.GetString(Read(pipe, BitConverter.ToInt32(Read(pipe, 4), 0)));
-                return JObject.Parse(reply);
+                while (true)
+                {
+                    // Broadcasts (they carry a method) reach every client, this one too.
+                    var reply = JObject.Parse(Encoding.UTF8.GetString(Read(pipe, BitConverter.ToInt32(Read(pipe, 4), 0))));
+                    if (reply["method"] == null)
+                    {
+                        return reply;
+                    }
+                }
             }
         }
 
@@ -86,6 +101,36 @@ namespace CyvaVan.Tests
 
             Assert.True(done(value));
             return value;
+        }
+
+        /// <summary>
+        /// Listens as a second client while trigger(i) runs every half second, until the service
+        /// sends the method and last() accepts it.
+        /// </summary>
+        private static JObject Broadcast(string method, Func<JObject, bool> last, Action<int> trigger)
+        {
+            using (var listener = new NamedPipeClientStream(".", "CLinkPipeService", PipeDirection.InOut))
+            {
+                listener.Connect(5000);
+                var seen = System.Threading.Tasks.Task.Run(() =>
+                {
+                    while (true)
+                    {
+                        var message = JObject.Parse(Encoding.UTF8.GetString(Read(listener, BitConverter.ToInt32(Read(listener, 4), 0))));
+                        if ((string)message["method"] == method && last(message))
+                        {
+                            return message;
+                        }
+                    }
+                });
+                for (int i = 0; i < 40 && !seen.Wait(500); i++)
+                {
+                    trigger(i);
+                }
+
+                Assert.True(seen.Wait(500), method + " never came");
+                return seen.Result;
+            }
         }
 
         private static void Ok(JObject reply) => Assert.Equal(JTokenType.Null, reply["error"].Type);
@@ -139,21 +184,32 @@ namespace CyvaVan.Tests
             Call("SetVirtualSensor", new JObject { ["sensor-id"] = sensor, ["sensor-value"] = 20 });
             Ok(Call("SetNotifications", new JObject { [sensor] = new JObject { ["leds-action"] = new JObject { ["active"] = true, ["value"] = 50, ["color"] = "#ff0000" } } }));
 
-            using (var listener = new NamedPipeClientStream(".", "CLinkPipeService", PipeDirection.InOut))
-            {
-                listener.Connect(5000);
-                var broadcast = System.Threading.Tasks.Task.Run(() => JObject.Parse(Encoding.UTF8.GetString(Read(listener, BitConverter.ToInt32(Read(listener, 4), 0)))));
-                // The service holds back the first triggers after a start or a suppression.
-                for (int i = 0; i < 30 && !broadcast.Wait(500); i++)
-                {
-                    Call("SetVirtualSensor", new JObject { ["sensor-id"] = sensor, ["sensor-value"] = 60 + i });
-                }
-
-                Assert.Equal("NotificationTriggered", (string)broadcast.Result["method"]);
-                Assert.Equal(sensor, (string)broadcast.Result["parameters"]["sensor-id"]);
-            }
+            // The service holds back the first triggers after a start or a suppression.
+            var broadcast = Broadcast("NotificationTriggered", m => true, i => Call("SetVirtualSensor", new JObject { ["sensor-id"] = sensor, ["sensor-value"] = 60 + i }));
+            Assert.Equal(sensor, (string)broadcast["parameters"]["sensor-id"]);
 
             Ok(Call("SuppressNotification"));
+        }
+
+        [Fact]
+        public void FirmwareUpdateOfAProControllerIsBroadcastUntilDone()
+        {
+            var controller = (string)WaitFor(Devices, d => d.Any(x => (int)x["pid"] == 0x0c10)).First(x => (int)x["pid"] == 0x0c10)["id"];
+            var image = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllBytes(image, Enumerable.Range(1, 100).Select(i => (byte)i).ToArray());
+
+            var done = Broadcast("FirmwareUpdateProgressChanged", m => (string)m["parameters"]["state"] == "done",
+                i => { if (i == 0) Ok(Call("FirmwareUpdate", new JObject { ["device-id"] = controller, ["path"] = image })); });
+            Assert.Equal(controller, (string)done["parameters"]["update-id"]);
+        }
+
+        [Fact]
+        public void AutodetectOfALightsabersControllerIsBroadcast()
+        {
+            var controller = (string)WaitFor(Devices, d => d.Any(x => (int)x["pid"] == 0x0c23)).First(x => (int)x["pid"] == 0x0c23)["id"];
+
+            var result = Broadcast("AutodetectCompleted", m => true, i => { if (i == 0) Ok(Call("Autodetect", controller)); });
+            Assert.Equal(controller, (string)result["parameters"]["device-id"]);
         }
 
         [Fact]
