@@ -167,7 +167,8 @@ namespace CyvaVan.Tests
         [Fact]
         public void FanSettingsDriveTheFanAndDefaultSettingsApplyToo()
         {
-            var fan = WaitFor(() => Devices().SelectMany(d => (JArray)Call("GetSensors", d["id"])["result"][(string)d["id"]])
+            // The AXi power supply of the test module.
+            var fan = WaitFor(() => Devices().Where(d => (int)d["pid"] == 0x1c00).SelectMany(d => (JArray)Call("GetSensors", d["id"])["result"][(string)d["id"]])
                 .Where(s => (string)s["sensor-type"] == "fan").Select(s => (string)s["id"]).FirstOrDefault(), id => id != null);
             Func<float> speed = () => (float)Call("GetSensorValues", fan)["result"][fan];
 
