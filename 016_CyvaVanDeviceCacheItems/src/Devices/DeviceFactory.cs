@@ -134,6 +134,17 @@ namespace CyvaVan.DeviceCache.Items.Devices
                 case Pids.CoolitH100iGT:
                 case Pids.CoolitH110iGT:
                 case Pids.CoolitH110i:
+                case Pids.CoolitH80i_V2:
+                case Pids.CoolitH100i_V2:
+                case Pids.CoolitCoolingNode16:
+                case Pids.CoolitCoolingNode32:
+                case Pids.CoolitEliteAcPump:
+                case Pids.CoolitEliteAcPumpH80i:
+                case Pids.CoolitEliteAcPumpH100:
+                case Pids.CoolitEliteAcPumpH100i:
+                case Pids.CoolitEliteAcPumpH115:
+                case Pids.CoolitEliteAcPumpH115i:
+                case Pids.CoolitEliteAcPumpH150i:
                     return new CoolitDevice(id, communicationProvider);
                 case Pids.CueVirtualDevice:
                     return new CueVirtualDevice(id, communicationProvider);
