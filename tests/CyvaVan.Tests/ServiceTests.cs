@@ -214,6 +214,18 @@ namespace CyvaVan.Tests
         }
 
         [Fact]
+        public void DebugLoggingWritesItsLogsAndRemoveDeletesThem()
+        {
+            var trace = System.IO.Path.Combine(GlobalLocator.NLogConfigurator.DefaultPath, "Service_Trace.log");
+            Ok(Call("DebugLoggingSetup", new JObject { ["enabled"] = true, ["log-folder"] = System.IO.Path.GetTempPath() }));
+            WaitFor(() => System.IO.File.Exists(trace), e => e);
+
+            Ok(Call("DebugLoggingSetup", new JObject { ["enabled"] = false }));
+            Ok(Call("DebugLoggingRemove"));
+            Assert.False(System.IO.File.Exists(trace));
+        }
+
+        [Fact]
         public void CoolingLoggingCanBeTurnedOn()
         {
             Ok(Call("CoolingLoggingSetup", new JObject { ["enabled"] = true }));
