@@ -137,8 +137,12 @@ namespace CyvaVan.Tests
 
         private static JArray Devices() => (JArray)Call("GetDevices")["result"];
 
-        private static string SensorId() =>
-            WaitFor(() => Devices().SelectMany(d => (JArray)Call("GetSensors", d["id"])["result"][(string)d["id"]]).Select(s => (string)s["id"]).FirstOrDefault(), id => id != null);
+        /// <summary>
+        /// A sensor of the test module's AXi power supply, of the given kind.
+        /// </summary>
+        private static string SensorId(string type) =>
+            WaitFor(() => Devices().Where(d => (int)d["pid"] == 0x1c00).SelectMany(d => (JArray)Call("GetSensors", d["id"])["result"][(string)d["id"]])
+                .Where(s => (string)s["sensor-type"] == type).Select(s => (string)s["id"]).FirstOrDefault(), id => id != null);
 
         [Fact]
         public void StartChainPutsTheTestDeviceIntoTheCache()
@@ -159,7 +163,7 @@ namespace CyvaVan.Tests
         [Fact]
         public void GetSensorValuesAndLastValuesReadTheSensor()
         {
-            var id = SensorId();
+            var id = SensorId("temperature");
             Assert.NotNull(Call("GetSensorValues", id)["result"][id]);
             WaitFor(() => (JArray)Call("GetLastSensorValues", id)["result"][id], values => values.Count > 1);
         }
@@ -167,9 +171,7 @@ namespace CyvaVan.Tests
         [Fact]
         public void FanSettingsDriveTheFanAndDefaultSettingsApplyToo()
         {
-            // The AXi power supply of the test module.
-            var fan = WaitFor(() => Devices().Where(d => (int)d["pid"] == 0x1c00).SelectMany(d => (JArray)Call("GetSensors", d["id"])["result"][(string)d["id"]])
-                .Where(s => (string)s["sensor-type"] == "fan").Select(s => (string)s["id"]).FirstOrDefault(), id => id != null);
+            var fan = SensorId("fan");
             Func<float> speed = () => (float)Call("GetSensorValues", fan)["result"][fan];
 
             Ok(Call("SetSensorSettings", new JObject { [fan] = new JObject { ["mode"] = "fixed", ["percents"] = 100 } }));
