@@ -246,7 +246,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
             data[12] = currentIsChanging ? (byte)1 : (byte)0;
             data[15] = warningIsChanging ? (byte)1 : (byte)0;
            
-            // Every LED setting change yields exactly one CustomRgb command.
+            // Every LED setting change yields exactly one Led command.
             yield return new DeviceCommunicationData(GetDeviceInstance(), AsetekCoolerPathTokenParser.Instance.CreateToken(AsetekCoolerControllerType.Led), data);
             yield break;
         }

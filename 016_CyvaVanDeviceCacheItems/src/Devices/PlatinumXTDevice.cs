@@ -37,8 +37,8 @@ namespace CyvaVan.DeviceCache.Items.Devices
         }
 
         /// <summary>
-        /// Builds one SetLedForSingleCooler command from the LED settings. The fan type is always
-        /// SP120 here, whatever the settings hold.
+        /// Builds one HardwareLed command from the LED settings. The fan type is always
+        /// None here, whatever the settings hold.
         /// </summary>
         protected override IEnumerable<DeviceCommunicationData> HandleLed(SensorSettingPair setting)
         {
@@ -46,7 +46,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
             // throw a NullReferenceException.
             var ledSettings = setting.Settings as PlatinumLedSettings;
             // Null colour or temperature lists are treated as empty. With no colours the mode
-            // becomes Dynamic, otherwise Static.
+            // becomes Random, otherwise Alternating.
             var colors = (ledSettings.Colors ?? new List<string>()).Select(RgbColor.ConvertFromStringFormat).ToList();
             var temperatures = (ledSettings.Temperatures ?? new List<int>()).ToList();
             var platinumDeviceLedPreferences = new PlatinumDeviceLedPreferences
