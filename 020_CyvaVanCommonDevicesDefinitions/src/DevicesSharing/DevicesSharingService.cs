@@ -23,9 +23,10 @@ namespace CyvaVan.Common.DevicesDefinitions.DevicesSharing
 
         private DevicesSharingService()
         {
-            // The process-name prefix decides the mode for the lifetime of the singleton;
-            // enumeration rules invert when running as the link service.
-            isLink = Process.GetCurrentProcess().ProcessName.StartsWith(ElmetecLinkServiceName);
+            // The program's own name (its exe, also under a host such as mono-service) decides the
+            // mode for the lifetime of the singleton; enumeration rules invert when running as the
+            // link service.
+            isLink = AppDomain.CurrentDomain.FriendlyName.StartsWith(ElmetecLinkServiceName);
         }
 
         /// <summary>
