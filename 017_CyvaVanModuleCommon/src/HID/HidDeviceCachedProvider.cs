@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
 using System.Threading;
 using HidSharp;
@@ -14,7 +15,7 @@ namespace CyvaVan.Module.Common.HID
     public class HidDeviceCachedProvider
     {
         private static int validityPeriodMs = 900;
-        private static DeviceList deviceList = DeviceList.Local;
+        private static DeviceList deviceList = ConfiguredDeviceList() ?? DeviceList.Local;
         private static List<Tuple<int, int>> supportedDevicesCredentials;
         private static SemaphoreSlim internalSemaphore = new SemaphoreSlim(1);
         private static DateTime timestamp = DateTime.MinValue;
@@ -45,6 +46,16 @@ namespace CyvaVan.Module.Common.HID
                 deviceList = value;
                 timestamp = DateTime.MinValue;
             }
+        }
+
+        /// <summary>
+        /// The device list the program's configuration names ("HidDeviceList": a DeviceList type, such
+        /// as a list of stand-in devices where the devices are missing), or null.
+        /// </summary>
+        private static DeviceList ConfiguredDeviceList()
+        {
+            var typeName = ConfigurationManager.AppSettings["HidDeviceList"];
+            return typeName == null ? null : (DeviceList)Activator.CreateInstance(Type.GetType(typeName, true));
         }
 
         public static IEnumerable<HidDevice> GetDevices(int vid, int pid)
