@@ -24,20 +24,35 @@ namespace HidFamilies
     {
         public static void AddCoolit(CoolitModel model, string serial)
         {
-            StandInDeviceList.Add(new RegisterHidDevice(Convert.ToInt32(CoolitUtils.CoolitPid, 16), serial,
-                new FakeCoolitRegisters(model), typeof(CoolitSensorType), typeof(CoolitControllerType)));
+            StandInDeviceList.Add(Coolit(model, serial));
         }
 
         public static void AddPowerSupplyUnit(Pids pid, string serial)
         {
-            StandInDeviceList.Add(new RegisterHidDevice((int)pid, serial,
-                new FakePowerSupplyUnitRegisters(pid.ToString().Substring(3, 2).ToUpperInvariant() + pid.ToString().Substring(5)), typeof(PowerSupplyUnitSensorType), typeof(PowerSupplyUnitControllerType)));
+            StandInDeviceList.Add(PowerSupplyUnit(pid, serial));
         }
 
         public static void AddIxsavo(string serial)
         {
-            StandInDeviceList.Add(new RegisterHidDevice((int)Pids.PsuRm, serial,
-                new FakeIxsavoPsuRegisters(), typeof(IxsavoPsuSensorType), null));
+            StandInDeviceList.Add(Ixsavo(serial));
+        }
+
+        public static RegisterHidDevice Coolit(CoolitModel model, string serial)
+        {
+            return new RegisterHidDevice(Convert.ToInt32(CoolitUtils.CoolitPid, 16), serial,
+                new FakeCoolitRegisters(model), typeof(CoolitSensorType), typeof(CoolitControllerType));
+        }
+
+        public static RegisterHidDevice PowerSupplyUnit(Pids pid, string serial)
+        {
+            return new RegisterHidDevice((int)pid, serial,
+                new FakePowerSupplyUnitRegisters(pid.ToString().Substring(3, 2).ToUpperInvariant() + pid.ToString().Substring(5)), typeof(PowerSupplyUnitSensorType), typeof(PowerSupplyUnitControllerType));
+        }
+
+        public static RegisterHidDevice Ixsavo(string serial)
+        {
+            return new RegisterHidDevice((int)Pids.PsuRm, serial,
+                new FakeIxsavoPsuRegisters(), typeof(IxsavoPsuSensorType), null);
         }
     }
 

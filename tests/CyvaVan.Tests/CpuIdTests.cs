@@ -67,6 +67,8 @@ namespace CyvaVan.Tests
         }
     }
 
+    // The production service test runs without the helper.
+    [Collection("SiUSBXp")]
     public class CpuIdTests : IClassFixture<CpuIdHelper>
     {
         private readonly CpuIdHelper helper;

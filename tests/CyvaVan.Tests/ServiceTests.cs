@@ -56,7 +56,7 @@ namespace CyvaVan.Tests
     [Collection("SiUSBXp")]
     public class ServiceTests : IClassFixture<ServiceFixture>
     {
-        private static JObject Call(string method, JToken parameters = null)
+        internal static JObject Call(string method, JToken parameters = null)
         {
             using (var pipe = new NamedPipeClientStream(".", "CLinkPipeService", PipeDirection.InOut))
             {
@@ -245,6 +245,52 @@ namespace CyvaVan.Tests
             Assert.Equal("unknown-sensor-id", (string)Call("SetSensorSettings", new JObject { ["nosensor"] = new JObject() })["error"]["code"]);
             var device = (string)WaitFor(Devices, d => d.Count > 0).First()["id"];
             Assert.Equal("incorrect-device", (string)Call("SaveToDevice", device)["error"]["code"]);
+        }
+    }
+    /// <summary>
+    /// The service started without -test, as on this machine: the HID devices of stubs/StandInMachine (named by
+    /// the service's configuration outside Windows), the SiUSBXp and display library stand-ins. CPU and memory
+    /// come through the 004 helper, which CpuIdTests cover; no helper runs here.
+    /// </summary>
+    [Collection("SiUSBXp")]
+    public class ProductionServiceTests
+    {
+        [Fact]
+        public void EveryFamilyIsListedWithAReading()
+        {
+            HidDeviceCachedProvider.DeviceList = new CyvaVan.StandIns.Machine.StandInMachineDeviceList();
+            new Startup(new[] { "-pause", "100" }).ConfigureDependencies();
+            var monitor = GlobalLocator.Kernel.Get<IDevicesMonitor>();
+            monitor.Start();
+            var server = new LinkServer();
+            server.Start();
+            try
+            {
+                // Pro (Barbuda), Platinum, Asetek Pro, Zalvivo AXi, Coolit, HX, GPU.
+                var pids = new[] { 0x0c10, 0x0c18, 0x0c12, 0x1c02, 0x0c043c, 0x1c06, 0x0002 };
+                var missing = pids.ToList();
+                for (int i = 0; i < 60 && missing.Count > 0; i++)
+                {
+                    Thread.Sleep(1000);
+                    foreach (var device in (JArray)ServiceTests.Call("GetDevices")["result"])
+                    {
+                        var sensors = ((JArray)ServiceTests.Call("GetSensors", device["id"])["result"][(string)device["id"]]).Select(s => (string)s["id"]).ToArray();
+                        var values = (JObject)ServiceTests.Call("GetSensorValues", new JArray(sensors))["result"];
+                        if (values != null && values.Properties().Any(v => v.Value.Type != JTokenType.Null))
+                        {
+                            missing.Remove((int)device["pid"]);
+                        }
+                    }
+                }
+
+                Assert.Empty(missing);
+            }
+            finally
+            {
+                server.Stop();
+                monitor.Stop();
+                monitor.Dispose();
+            }
         }
     }
 }
