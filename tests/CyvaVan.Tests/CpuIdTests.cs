@@ -67,8 +67,6 @@ namespace CyvaVan.Tests
         }
     }
 
-    // The production service test runs without the helper.
-    [Collection("SiUSBXp")]
     public class CpuIdTests : IClassFixture<CpuIdHelper>
     {
         private readonly CpuIdHelper helper;

@@ -190,6 +190,14 @@ namespace CyvaVan.Module.PlatinumDevices.Common
                 {
                     DoOnFirmwareUpdateBegin(e.InstanceKey);
                 }
+                else if (e.State == FirmwareUpdateState.Progress)
+                {
+                    // The share of the image taken so far, as the same single payload byte.
+                    communicator.SendVisitData(new DeviceCommunicationData(e.InstanceKey, PlatinumDevicePathTokenParser.Instance.CreateToken(PlatinumDeviceSensorType.FirmwarePercentage), new byte[1]
+                    {
+                        (byte)e.Percent
+                    }));
+                }
                 else if (e.State == FirmwareUpdateState.Success)
                 {
                     DoOnFirmwareUpdateEnd(e.InstanceKey);

@@ -118,15 +118,14 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Firmware
 
             for (int address = 0; address < image.Length; address += BlockSize)
             {
+                // The share written before this block; 100 stands for the finished update.
+                OnStateChanged(instanceKey, FirmwareUpdateState.Progress, address * 100 / image.Length);
                 int count = Math.Min(BlockSize, image.Length - address);
                 frame = NewFrame(BlockTypeProgram);
                 WriteUInt32(frame, 1, (uint)address);
                 frame[5] = (byte)count;
                 Buffer.BlockCopy(image, address, frame, 6, count);
                 Exchange(stream, frame, FirmwareUpdateCodes.Success);
-
-                int percent = (address + count) * 100 / image.Length;
-                OnStateChanged(instanceKey, FirmwareUpdateState.Progress, percent);
             }
 
             frame = NewFrame(BlockTypeRun);
