@@ -47,7 +47,7 @@ namespace CyvaVan.Tests
             var helperDir = Path.Combine(root, "004_CyvaVanServiceCpuIdRemote", "bin", testDir.Parent.Name, "net48");
             var ready = new ManualResetEventSlim();
             process = new Process { StartInfo = new ProcessStartInfo("mono", "Elmetec.Service.CpuIdRemote64.exe") { WorkingDirectory = helperDir, UseShellExecute = false, RedirectStandardOutput = true } };
-            process.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.StartsWith("Using of")) ready.Set(); };
+            process.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.StartsWith("The service is ready")) ready.Set(); };
             process.Start();
             process.BeginOutputReadLine();
             Assert.True(ready.Wait(TimeSpan.FromSeconds(30)), "the helper did not load the SDK");

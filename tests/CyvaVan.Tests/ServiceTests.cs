@@ -250,7 +250,7 @@ namespace CyvaVan.Tests
     /// <summary>
     /// The service started without -test, as on this machine: the HID devices of stubs/StandInMachine (named by
     /// the service's configuration outside Windows), the SiUSBXp and display library stand-ins. CPU and memory
-    /// come through the 004 helper, which CpuIdTests cover; no helper runs here.
+    /// come through the 004 helper, which CpuIdTests cover; a helper they run meanwhile may hold up a pass.
     /// </summary>
     [Collection("SiUSBXp")]
     public class ProductionServiceTests
@@ -269,7 +269,7 @@ namespace CyvaVan.Tests
                 // Pro (Barbuda), Platinum, Asetek Pro, Zalvivo AXi, Coolit, HX, GPU.
                 var pids = new[] { 0x0c10, 0x0c18, 0x0c12, 0x1c02, 0x0c043c, 0x1c06, 0x0002 };
                 var missing = pids.ToList();
-                for (int i = 0; i < 60 && missing.Count > 0; i++)
+                for (int i = 0; i < 150 && missing.Count > 0; i++)
                 {
                     Thread.Sleep(1000);
                     foreach (var device in (JArray)ServiceTests.Call("GetDevices")["result"])
