@@ -259,6 +259,8 @@ namespace CyvaVan.Tests
         public void EveryFamilyIsListedWithAReading()
         {
             HidDeviceCachedProvider.DeviceList = new CyvaVan.StandIns.Machine.StandInMachineDeviceList();
+            // The HID family tests running meanwhile keep their devices in the list.
+            HidFamilies.StandInDeviceList.Install();
             new Startup(new[] { "-pause", "100" }).ConfigureDependencies();
             var monitor = GlobalLocator.Kernel.Get<IDevicesMonitor>();
             monitor.Start();
