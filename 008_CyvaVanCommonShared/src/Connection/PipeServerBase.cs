@@ -63,6 +63,21 @@ namespace CyvaVan.Common.Connection
                 connections.ForEach(c => c.Dispose());
                 connections.Clear();
             }
+
+            // A connection of our own ends the wait for a client. Outside Windows, disposing the waiting
+            // stream would leave the wait on a closed socket, whose descriptor a later server of this
+            // name may get, and that wait would take its clients.
+            try
+            {
+                using (var wake = new NamedPipeClientStream(".", PipeName, PipeDirection.InOut))
+                {
+                    wake.Connect(1000);
+                }
+            }
+            catch (Exception)
+            {
+                // No wait was pending.
+            }
         }
 
         #endregion
@@ -102,16 +117,18 @@ namespace CyvaVan.Common.Connection
                     PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
                 try
                 {
-                    // Disposing the waiting stream is what ends the wait when the server stops.
-                    using (token.Register(stream.Dispose))
-                    {
-                        stream.WaitForConnection();
-                    }
+                    stream.WaitForConnection();
                 }
                 catch (Exception)
                 {
                     stream.Dispose();
                     continue;
+                }
+
+                if (token.IsCancellationRequested)
+                {
+                    stream.Dispose();
+                    break;
                 }
 
                 var connection = new Connection(stream, logger);
