@@ -111,10 +111,12 @@ namespace CyvaVan.Common.Connection
 
         private void AcceptLoop(CancellationToken token)
         {
+            NamedPipeServerStream next = null;
             while (!token.IsCancellationRequested)
             {
-                var stream = new NamedPipeServerStream(PipeName, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances,
+                var stream = next ?? new NamedPipeServerStream(PipeName, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances,
                     PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
+                next = null;
                 try
                 {
                     stream.WaitForConnection();
@@ -131,6 +133,11 @@ namespace CyvaVan.Common.Connection
                     break;
                 }
 
+                // The next stream is made before this client is served. Outside Windows the pipes of one
+                // name share a listening socket that closes with the last of them: a client served and gone
+                // before then closed it, and the clients connecting meanwhile were dropped.
+                next = new NamedPipeServerStream(PipeName, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances,
+                    PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
                 var connection = new Connection(stream, logger);
                 lock (connections)
                 {
@@ -139,6 +146,8 @@ namespace CyvaVan.Common.Connection
 
                 Task.Factory.StartNew(() => ReadLoop(connection), TaskCreationOptions.LongRunning);
             }
+
+            next?.Dispose();
         }
 
         private void ReadLoop(Connection connection)
