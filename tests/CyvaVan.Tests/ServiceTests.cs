@@ -26,7 +26,8 @@ namespace CyvaVan.Tests
         {
             // A Pro controller on the HID stand-in, for the requests only Pro devices take.
             var list = new StandInDeviceList();
-            list.Add(new StandInProDevice(BarbudaDeviceDefinition.DistinguishInfo, BarbudaDeviceDefinition.BootloaderDistinguishInfo, "SVC0C10"));
+            Barbuda = new StandInProDevice(BarbudaDeviceDefinition.DistinguishInfo, BarbudaDeviceDefinition.BootloaderDistinguishInfo, "SVC0C10");
+            list.Add(Barbuda);
             list.Add(new StandInProDevice(LightsabersDeviceDefinition.DistinguishInfo, LightsabersDeviceDefinition.BootloaderDistinguishInfo, "SVC0C23"));
             HidDeviceCachedProvider.DeviceList = list;
             new Startup(new[] { "-test", "-pause", "100" }).ConfigureDependencies();
@@ -37,6 +38,8 @@ namespace CyvaVan.Tests
         }
 
         public IDevicesMonitor Monitor { get; }
+
+        public StandInProDevice Barbuda { get; }
 
         public LinkServer Server { get; }
 
@@ -56,6 +59,13 @@ namespace CyvaVan.Tests
     [Collection("SiUSBXp")]
     public class ServiceTests : IClassFixture<ServiceFixture>
     {
+        private readonly ServiceFixture fixture;
+
+        public ServiceTests(ServiceFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
         internal static JObject Call(string method, JToken parameters = null)
         {
             using (var pipe = new NamedPipeClientStream(".", "CLinkPipeService", PipeDirection.InOut))
@@ -207,6 +217,19 @@ namespace CyvaVan.Tests
         }
 
         [Fact]
+        public void LedSettingOfAProControllerReachesItsStrip()
+        {
+            var controller = (string)WaitFor(Devices, d => d.Any(x => (int)x["pid"] == 0x0c10)).First(x => (int)x["pid"] == 0x0c10)["id"];
+            var led = ((JArray)Call("GetSensors", controller)["result"][controller]).First(s => (string)s["sensor-type"] == "led")["id"];
+            var group = new JObject { ["start-index"] = 0, ["length"] = 4, ["group-mode"] = "static", ["colors"] = new JArray("#ff0000") };
+            var off = new JObject { ["channel-type"] = "disconnected", ["brightness"] = 0, ["groups"] = new JArray() };
+            Ok(Call("SetSensorSettings", new JObject { [(string)led] = new JObject { ["channel-one"] = new JObject { ["channel-type"] = "non-sp-fan", ["brightness"] = 100, ["groups"] = new JArray(group) }, ["channel-two"] = off } }));
+
+            var written = WaitFor(() => fixture.Barbuda.GetLedGroups(0), g => g.Count == 1).Single();
+            Assert.Equal(new byte[] { 255, 0, 0 }, written.Skip(7).Take(3).ToArray());
+        }
+
+        [Fact]
         public void AutodetectOfALightsabersControllerIsBroadcast()
         {
             var controller = (string)WaitFor(Devices, d => d.Any(x => (int)x["pid"] == 0x0c23)).First(x => (int)x["pid"] == 0x0c23)["id"];
@@ -250,7 +273,7 @@ namespace CyvaVan.Tests
     /// <summary>
     /// The service started without -test, as on this machine: the HID devices of stubs/StandInMachine (named by
     /// the service's configuration outside Windows), the SiUSBXp and display library stand-ins. CPU and memory
-    /// come through the 004 helper, which CpuIdTests cover; a helper they run meanwhile may hold up a pass.
+    /// come through the 004 helper, which CpuIdTests cover.
     /// </summary>
     [Collection("SiUSBXp")]
     public class ProductionServiceTests
@@ -259,7 +282,7 @@ namespace CyvaVan.Tests
         public void EveryFamilyIsListedWithAReading()
         {
             HidDeviceCachedProvider.DeviceList = new CyvaVan.StandIns.Machine.StandInMachineDeviceList();
-            // The HID family tests running meanwhile keep their devices in the list.
+            // The HID family tests keep their devices in the list.
             HidFamilies.StandInDeviceList.Install();
             new Startup(new[] { "-pause", "100" }).ConfigureDependencies();
             var monitor = GlobalLocator.Kernel.Get<IDevicesMonitor>();

@@ -178,7 +178,7 @@ namespace CyvaVan.DeviceCache.Items.Devices
             var ledSettings = settings.Settings as ProDeviceLedSettings;
             yield return
                 new DeviceCommunicationData(GetLedDeviceInstance(),
-                    ProDevicePathTokenParser.Instance.CreateToken(ProDeviceControllerType.Led), ledSettings.GetBytes(this));
+                    ProDevicePathTokenParser.Instance.CreateToken(ProDeviceControllerType.NativeLed), ledSettings.GetBytes(this));
         }
 
         private DeviceCommunicationData HandleDirectLight(SensorDirectLightPair settings)
