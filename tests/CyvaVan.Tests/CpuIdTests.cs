@@ -142,8 +142,9 @@ namespace CyvaVan.Tests
             var settings = new DramLedRgbSyncSetSettings(new SensorInstance(new DeviceInstance("dramled", "1b1c", "CMR16GX4M2C3200C16", 0), "DRAM#1")) { Mode = DramLedRgbMode.Cascade, NumberOfColors = 1, Colors = new List<RgbColor> { new RgbColor(200, 10, 20) } };
             await dram.ProcessControlData(DramCommunicationDataHelper.CreateLedCommunicationDataFromSettings(settings, settings.Sensors[0].ParentDevice, DramLedType.Rgb));
 
+            // The write runs on a task of its own, and under Mono each call to the helper takes about 100 ms.
             byte mode = 0, red = 0;
-            for (var i = 0; i < 100 && !(mode == 1 && red == 200); i++)
+            for (var i = 0; i < 300 && !(mode == 1 && red == 200); i++)
             {
                 await Task.Delay(100);
                 CpuIdRemoteProvider.Sdk.ReadSMBus(0, 0x58, 0xA6, ref mode);

@@ -26,6 +26,13 @@ namespace CyvaVan.Tests
         [Fact]
         public void HelperAnswersGetDataOnItsPipeAndStopsOnRelease()
         {
+            // A copy left running by an earlier test would take the pipe: under Mono the helper's single-copy mutex is the process's own.
+            foreach (var running in Process.GetProcesses().Where(p => System.IO.File.Exists($"/proc/{p.Id}/cmdline") && System.IO.File.ReadAllText($"/proc/{p.Id}/cmdline").Contains(DisplayAdapterExternalComponent.ProcessFileName)))
+            {
+                running.Kill();
+                running.WaitForExit();
+            }
+
             // The README's start command, run from the build output.
             var helper = Process.Start(new ProcessStartInfo("mono", DisplayAdapterExternalComponent.ProcessFileName) { UseShellExecute = false, WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory });
             using (var pipe = new NamedPipeClientStream(".", DisplayAdapterExternalComponent.PipeName, PipeDirection.InOut))
