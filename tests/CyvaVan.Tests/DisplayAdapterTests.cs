@@ -23,14 +23,33 @@ namespace CyvaVan.Tests
             return ByteDataDeserializer.ConvertFloatFromBytes(temperature.Data);
         }
 
+        private static string CommandLine(Process process)
+        {
+            try
+            {
+                return System.IO.File.ReadAllText($"/proc/{process.Id}/cmdline");
+            }
+            catch (Exception)
+            {
+                return string.Empty;
+            }
+        }
+
         [Fact]
         public void HelperAnswersGetDataOnItsPipeAndStopsOnRelease()
         {
             // A copy left running by an earlier test would take the pipe: under Mono the helper's single-copy mutex is the process's own.
-            foreach (var running in Process.GetProcesses().Where(p => System.IO.File.Exists($"/proc/{p.Id}/cmdline") && System.IO.File.ReadAllText($"/proc/{p.Id}/cmdline").Contains(DisplayAdapterExternalComponent.ProcessFileName)))
+            foreach (var running in Process.GetProcesses().Where(p => CommandLine(p).Contains(DisplayAdapterExternalComponent.ProcessFileName)))
             {
-                running.Kill();
-                running.WaitForExit();
+                try
+                {
+                    running.Kill();
+                    running.WaitForExit();
+                }
+                catch (InvalidOperationException)
+                {
+                    // It ended meanwhile.
+                }
             }
 
             // The README's start command, run from the build output.
