@@ -83,14 +83,13 @@ namespace HidFamilies
 
         /// <summary>
         /// Puts the stand-in devices into the provider's list again where another list has taken
-        /// its place; the widened list keeps the devices of the list it takes the place of.
+        /// its place; the widened list keeps the devices of the list it takes the place of. Setting
+        /// the list drops the provider's cached scan, so devices added since are seen at once.
         /// </summary>
         public static void Install()
         {
-            if (!(HidDeviceCachedProvider.DeviceList is StandInDeviceList))
-            {
-                HidDeviceCachedProvider.DeviceList = new StandInDeviceList(HidDeviceCachedProvider.DeviceList);
-            }
+            var current = HidDeviceCachedProvider.DeviceList;
+            HidDeviceCachedProvider.DeviceList = current is StandInDeviceList ? current : new StandInDeviceList(current);
         }
 
         public override IEnumerable<Device> GetAllDevices()
