@@ -332,11 +332,11 @@ namespace CyvaVan.Module.AsetekCooler
 
 		protected override void ReleaseGuard()
 		{
-			if (guard != null)
-			{
-				guard.Dispose();
-				guard = null;
-			}
+			// The field is cleared before the lock is released: a thread waiting for it stores its own lock
+			// there as soon as it gets it, and clearing after would drop that lock unreleased.
+			var held = guard;
+			guard = null;
+			held?.Dispose();
 		}
 
 		protected virtual List<DeviceCommunicationData> InternalUpdate()

@@ -104,6 +104,17 @@ namespace CyvaVan.Tests
         }
 
         [Fact]
+        public async Task ReadingsAtOnceLeaveTheDevicesGuardFree()
+        {
+            await Read();
+            // The service reaches one cooler from several threads (its polls, the settings it applies).
+            var readers = Enumerable.Range(0, 4).Select(_ => Task.Run(async () => { for (int i = 0; i < 1500; i++) await Component.Accept(new RecordingVisitor()); })).ToArray();
+            Task.WaitAll(readers, 120000);
+
+            Assert.True(Task.Run(() => new CyvaVan.Common.ElmetecThreadDevicesGuardLock().Dispose()).Wait(5000));
+        }
+
+        [Fact]
         public async Task ProSettingsAreStoredAndTheClientIsTold()
         {
             var seen = await Read();
