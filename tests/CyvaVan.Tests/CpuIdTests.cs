@@ -129,30 +129,33 @@ namespace CyvaVan.Tests
         {
             // The test host stands where the link service runs, which enumerates the memory modules.
             typeof(DevicesSharingService).GetField("isLink", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(DevicesSharingService.Instance, true);
-            var dram = new DramComponent(null);
-            dram.RegisterGroups(new NoGroups());
-            var visitor = new Visitor();
-
-            await dram.Accept(visitor);
-
-            var cas = visitor.Data.Single(d => d.DeviceInfo.DeviceTypeInfo.Pid == "dramtimings" && DramTimingsPathTokenParser.Instance.GetEnumValue<DramTimingsType>(d.DevicePathToken) == DramTimingsType.CasLatency);
-            Assert.Equal(16f, ByteDataDeserializer.ConvertFloatFromBytes(cas.Data));
-            Assert.Equal(2, visitor.Data.Count(d => d.DeviceInfo.DeviceTypeInfo.Pid == "dram" && DramPathTokenParser.Instance.GetEnumValue<DramSensorType>(d.DevicePathToken) == DramSensorType.Temperature));
-
-            var settings = new DramLedRgbSyncSetSettings(new SensorInstance(new DeviceInstance("dramled", "1b1c", "CMR16GX4M2C3200C16", 0), "DRAM#1")) { Mode = DramLedRgbMode.Cascade, NumberOfColors = 1, Colors = new List<RgbColor> { new RgbColor(200, 10, 20) } };
-            await dram.ProcessControlData(DramCommunicationDataHelper.CreateLedCommunicationDataFromSettings(settings, settings.Sensors[0].ParentDevice, DramLedType.Rgb));
-
-            // The write runs on a task of its own, and under Mono each call to the helper takes about 100 ms.
-            byte mode = 0, red = 0;
-            for (var i = 0; i < 300 && !(mode == 1 && red == 200); i++)
+            // Disposed at the end: the cascade's sync would go on writing to the bus after the test.
+            using (var dram = new DramComponent(null))
             {
-                await Task.Delay(100);
-                CpuIdRemoteProvider.Sdk.ReadSMBus(0, 0x58, 0xA6, ref mode);
-                CpuIdRemoteProvider.Sdk.ReadSMBus(0, 0x58, 0xB0, ref red);
-            }
+                dram.RegisterGroups(new NoGroups());
+                var visitor = new Visitor();
 
-            Assert.Equal(1, mode);
-            Assert.Equal(200, red);
+                await dram.Accept(visitor);
+
+                var cas = visitor.Data.Single(d => d.DeviceInfo.DeviceTypeInfo.Pid == "dramtimings" && DramTimingsPathTokenParser.Instance.GetEnumValue<DramTimingsType>(d.DevicePathToken) == DramTimingsType.CasLatency);
+                Assert.Equal(16f, ByteDataDeserializer.ConvertFloatFromBytes(cas.Data));
+                Assert.Equal(2, visitor.Data.Count(d => d.DeviceInfo.DeviceTypeInfo.Pid == "dram" && DramPathTokenParser.Instance.GetEnumValue<DramSensorType>(d.DevicePathToken) == DramSensorType.Temperature));
+
+                var settings = new DramLedRgbSyncSetSettings(new SensorInstance(new DeviceInstance("dramled", "1b1c", "CMR16GX4M2C3200C16", 0), "DRAM#1")) { Mode = DramLedRgbMode.Cascade, NumberOfColors = 1, Colors = new List<RgbColor> { new RgbColor(200, 10, 20) } };
+                await dram.ProcessControlData(DramCommunicationDataHelper.CreateLedCommunicationDataFromSettings(settings, settings.Sensors[0].ParentDevice, DramLedType.Rgb));
+
+                // The write runs on a task of its own, and under Mono each call to the helper takes about 100 ms.
+                byte mode = 0, red = 0;
+                for (var i = 0; i < 300 && !(mode == 1 && red == 200); i++)
+                {
+                    await Task.Delay(100);
+                    CpuIdRemoteProvider.Sdk.ReadSMBus(0, 0x58, 0xA6, ref mode);
+                    CpuIdRemoteProvider.Sdk.ReadSMBus(0, 0x58, 0xB0, ref red);
+                }
+
+                Assert.Equal(1, mode);
+                Assert.Equal(200, red);
+            }
         }
 
         [Fact]
