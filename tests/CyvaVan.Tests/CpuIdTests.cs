@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Threading.Tasks.Schedulers;
 using CyvaVan.Common.DevicesDefinitions.Common;
 using CyvaVan.Common.DevicesDefinitions.CpuId;
 using CyvaVan.Common.DevicesDefinitions.DevicesSharing;
@@ -122,6 +123,25 @@ namespace CyvaVan.Tests
             Assert.Contains("Processor Load", types);
             Assert.Contains("MainBoard Voltage", types);
             Assert.Contains("Drive Temperature", types);
+        }
+
+        [Fact]
+        public async Task CpuAndMemoryComponentsPolledTogetherOnTheMonitorsQueueBothReportWithinOnePass()
+        {
+            // As 013's DevicesMonitor polls: every component's Accept started on one QueuedTaskScheduler, then awaited together.
+            var queue = new QueuedTaskScheduler();
+            var cpu = new Visitor();
+            var dram = new Visitor();
+            var watch = Stopwatch.StartNew();
+
+            await Task.WhenAll(
+                Task.Factory.StartNew(() => new CpuIdAvailabilityStateComponent().Accept(cpu), CancellationToken.None, TaskCreationOptions.None, queue).Unwrap(),
+                Task.Factory.StartNew(() => new DramComponentTimingsOnly(null).Accept(dram), CancellationToken.None, TaskCreationOptions.None, queue).Unwrap());
+
+            Assert.Contains(cpu.Data, d => d.DeviceInfo.DeviceTypeInfo.Pid == "proc");
+            Assert.Contains(dram.Data, d => d.DeviceInfo.DeviceTypeInfo.Pid == "dramtimings");
+            // Well within the client's one-minute timeout.
+            Assert.InRange(watch.ElapsedMilliseconds, 0, 30000);
         }
 
         [Fact]

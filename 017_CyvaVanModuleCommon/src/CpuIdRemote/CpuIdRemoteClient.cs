@@ -1,6 +1,8 @@
 namespace CyvaVan.Module.Common.CpuIdRemote
 {
+    using System;
     using System.ServiceModel;
+    using System.Threading.Tasks;
     using CyvaVan.Module.Common.CpuIdRemoteServiceReference;
 
     /// <summary>
@@ -22,197 +24,154 @@ namespace CyvaVan.Module.Common.CpuIdRemote
         {
         }
 
-        public bool ReadSMBus(int smbController, byte address, uint reg, ref byte pValue) {
+        // Under Mono a channel call waits for its HTTP reply through an await that resumes on the
+        // caller's TaskScheduler.Current. 013's devices monitor polls the components on a queued
+        // scheduler, whose thread is the one waiting, so the reply was never taken and the call
+        // waited out its timeout. The call runs on the thread pool, where the await resumes freely.
+        private T Call<T>(Func<ICpuIdRemoteService, T> call) {
             lock (callLock) {
-                ReadSMBusResponse response = base.Channel.ReadSMBus(new ReadSMBusRequest(smbController, address, reg, pValue));
-                pValue = response.pValue;
-                return response.ReadSMBusResult;
+                return Task.Run(() => call(Channel)).GetAwaiter().GetResult();
             }
+        }
+
+        private void Call(Action<ICpuIdRemoteService> call) {
+            Call(channel => { call(channel); return true; });
+        }
+
+        public bool ReadSMBus(int smbController, byte address, uint reg, ref byte pValue) {
+            var request = new ReadSMBusRequest(smbController, address, reg, pValue);
+            ReadSMBusResponse response = Call(channel => channel.ReadSMBus(request));
+            pValue = response.pValue;
+            return response.ReadSMBusResult;
         }
 
         public void GetMemorySlotsConfig(ref int nbslots, ref int nbusedslots, ref long slotmap, ref int maxmodulesize) {
-            lock (callLock) {
-                GetMemorySlotsConfigResponse response = base.Channel.GetMemorySlotsConfig(new GetMemorySlotsConfigRequest(nbslots, nbusedslots, slotmap, maxmodulesize));
-                nbslots = response.nbslots;
-                nbusedslots = response.nbusedslots;
-                slotmap = response.slotmap;
-                maxmodulesize = response.maxmodulesize;
-            }
+            var request = new GetMemorySlotsConfigRequest(nbslots, nbusedslots, slotmap, maxmodulesize);
+            GetMemorySlotsConfigResponse response = Call(channel => channel.GetMemorySlotsConfig(request));
+            nbslots = response.nbslots;
+            nbusedslots = response.nbusedslots;
+            slotmap = response.slotmap;
+            maxmodulesize = response.maxmodulesize;
         }
 
         public bool GetSensorInfos(int deviceIndex, int sensorIndex, int sensorClass, ref int sensorId, ref string szName, ref int rawValue, ref float value, ref float minValue, ref float maxValue) {
-            lock (callLock) {
-                GetSensorInfosResponse response = base.Channel.GetSensorInfos(new GetSensorInfosRequest(deviceIndex, sensorIndex, sensorClass, sensorId, szName, rawValue, value, minValue, maxValue));
-                sensorId = response.sensorId;
-                szName = response.szName;
-                rawValue = response.rawValue;
-                value = response.value;
-                minValue = response.minValue;
-                maxValue = response.maxValue;
-                return response.GetSensorInfosResult;
-            }
+            var request = new GetSensorInfosRequest(deviceIndex, sensorIndex, sensorClass, sensorId, szName, rawValue, value, minValue, maxValue);
+            GetSensorInfosResponse response = Call(channel => channel.GetSensorInfos(request));
+            sensorId = response.sensorId;
+            szName = response.szName;
+            rawValue = response.rawValue;
+            value = response.value;
+            minValue = response.minValue;
+            maxValue = response.maxValue;
+            return response.GetSensorInfosResult;
         }
 
         public void SetHddMonitoring(bool disable) {
-            lock (callLock) {
-                base.Channel.SetHddMonitoring(disable);
-            }
+            Call(channel => channel.SetHddMonitoring(disable));
         }
 
         public void RefreshInformation() {
-            lock (callLock) {
-                base.Channel.RefreshInformation();
-            }
+            Call(channel => channel.RefreshInformation());
         }
 
         public void Release() {
-            lock (callLock) {
-                base.Channel.Release();
-            }
+            Call(channel => channel.Release());
         }
 
         public bool WriteSMBus(int smbController, byte address, uint reg, byte value) {
-            lock (callLock) {
-                return base.Channel.WriteSMBus(smbController, address, reg, value);
-            }
+            return Call(channel => channel.WriteSMBus(smbController, address, reg, value));
         }
 
         public bool WriteSMBusMixedBytes(int smbController, byte address, byte[] mixedData) {
-            lock (callLock) {
-                return base.Channel.WriteSMBusMixedBytes(smbController, address, mixedData);
-            }
+            return Call(channel => channel.WriteSMBusMixedBytes(smbController, address, mixedData));
         }
 
         public int GetDeviceClass(int deviceIndex) {
-            lock (callLock) {
-                return base.Channel.GetDeviceClass(deviceIndex);
-            }
+            return Call(channel => channel.GetDeviceClass(deviceIndex));
         }
 
         public string GetDeviceName(int deviceIndex) {
-            lock (callLock) {
-                return base.Channel.GetDeviceName(deviceIndex);
-            }
+            return Call(channel => channel.GetDeviceName(deviceIndex));
         }
 
         public int GetDisplayAdapterID(int adapterIndex) {
-            lock (callLock) {
-                return base.Channel.GetDisplayAdapterID(adapterIndex);
-            }
+            return Call(channel => channel.GetDisplayAdapterID(adapterIndex));
         }
 
         public string GetDisplayAdapterName(int adapterIndex) {
-            lock (callLock) {
-                return base.Channel.GetDisplayAdapterName(adapterIndex);
-            }
+            return Call(channel => channel.GetDisplayAdapterName(adapterIndex));
         }
 
         public float GetMemoryCASLatency() {
-            lock (callLock) {
-                return base.Channel.GetMemoryCASLatency();
-            }
+            return Call(channel => channel.GetMemoryCASLatency());
         }
 
         public float GetMemoryClockFrequency() {
-            lock (callLock) {
-                return base.Channel.GetMemoryClockFrequency();
-            }
+            return Call(channel => channel.GetMemoryClockFrequency());
         }
 
         public int GetMemoryCommandRate() {
-            lock (callLock) {
-                return base.Channel.GetMemoryCommandRate();
-            }
+            return Call(channel => channel.GetMemoryCommandRate());
         }
 
         public int GetMemoryRASPrecharge() {
-            lock (callLock) {
-                return base.Channel.GetMemoryRASPrecharge();
-            }
+            return Call(channel => channel.GetMemoryRASPrecharge());
         }
 
         public int GetMemoryRAStoCASDelay() {
-            lock (callLock) {
-                return base.Channel.GetMemoryRAStoCASDelay();
-            }
+            return Call(channel => channel.GetMemoryRAStoCASDelay());
         }
 
         public int GetMemoryTRAS() {
-            lock (callLock) {
-                return base.Channel.GetMemoryTRAS();
-            }
+            return Call(channel => channel.GetMemoryTRAS());
         }
 
         public string GetNorthBridgeModel() {
-            lock (callLock) {
-                return base.Channel.GetNorthBridgeModel();
-            }
+            return Call(channel => channel.GetNorthBridgeModel());
         }
 
         public int GetNumberOfDevices() {
-            lock (callLock) {
-                return base.Channel.GetNumberOfDevices();
-            }
+            return Call(channel => channel.GetNumberOfDevices());
         }
 
         public int GetNumberOfDisplayAdapter() {
-            lock (callLock) {
-                return base.Channel.GetNumberOfDisplayAdapter();
-            }
+            return Call(channel => channel.GetNumberOfDisplayAdapter());
         }
 
         public int GetNumberOfSensors(int deviceIndex, int _sensor_class) {
-            lock (callLock) {
-                return base.Channel.GetNumberOfSensors(deviceIndex, _sensor_class);
-            }
+            return Call(channel => channel.GetNumberOfSensors(deviceIndex, _sensor_class));
         }
 
         public int GetNumberOfSPDModules() {
-            lock (callLock) {
-                return base.Channel.GetNumberOfSPDModules();
-            }
+            return Call(channel => channel.GetNumberOfSPDModules());
         }
 
         public string GetProcessorCodeName(int index) {
-            lock (callLock) {
-                return base.Channel.GetProcessorCodeName(index);
-            }
+            return Call(channel => channel.GetProcessorCodeName(index));
         }
 
         public uint GetProcessorID(int index) {
-            lock (callLock) {
-                return base.Channel.GetProcessorID(index);
-            }
+            return Call(channel => channel.GetProcessorID(index));
         }
 
         public string GetSouthBridgeModel() {
-            lock (callLock) {
-                return base.Channel.GetSouthBridgeModel();
-            }
+            return Call(channel => channel.GetSouthBridgeModel());
         }
 
         public string GetSPDModuleManufacturer(int spdIndex) {
-            lock (callLock) {
-                return base.Channel.GetSPDModuleManufacturer(spdIndex);
-            }
+            return Call(channel => channel.GetSPDModuleManufacturer(spdIndex));
         }
 
         public string GetSPDModulePartNumber(int spdIndex) {
-            lock (callLock) {
-                return base.Channel.GetSPDModulePartNumber(spdIndex);
-            }
+            return Call(channel => channel.GetSPDModulePartNumber(spdIndex));
         }
 
         public string GetSPDModuleSerialNumber(int spdIndex) {
-            lock (callLock) {
-                return base.Channel.GetSPDModuleSerialNumber(spdIndex);
-            }
+            return Call(channel => channel.GetSPDModuleSerialNumber(spdIndex));
         }
 
         public bool WriteSMBusWithRetries(int smbController, byte address, uint reg, byte[] value, int retries, int delay) {
-            lock (callLock) {
-                return base.Channel.WriteSMBusWithRetries(smbController, address, reg, value, retries, delay);
-            }
+            return Call(channel => channel.WriteSMBusWithRetries(smbController, address, reg, value, retries, delay));
         }
     }
 }
