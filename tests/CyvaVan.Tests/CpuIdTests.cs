@@ -24,6 +24,7 @@ using CyvaVan.Module.Common;
 using CyvaVan.Module.CpuId.Mocks;
 using CyvaVan.Module.CpuIdDevice;
 using CyvaVan.Module.Dram;
+using CyvaVan.Module.Dram.Mocks;
 using Xunit;
 
 namespace CyvaVan.Tests
@@ -179,16 +180,23 @@ namespace CyvaVan.Tests
         }
 
         [Fact]
-        public async Task CpuIdComponentMockReportsItsTestDevicesWhenEnabled()
+        public async Task CpuIdAndDramComponentMocksReportTheirTestDevicesWhenEnabled()
         {
             var visitor = new Visitor();
 
             await new CpuIdComponentMock().Accept(visitor);
+            await new DramComponentMock().Accept(visitor);
             Assert.Empty(visitor.Data);
 
             await new CpuIdComponentMock { Enabled = true }.Accept(visitor);
             Assert.Equal(4, visitor.Data.Select(d => d.DeviceInfo).Distinct().Count());
             Assert.Equal(1 + 12 * 2, visitor.Data.Count(d => CpuIdDevicePathTokenParser.Instance.GetEnumValue<CpuIdDeviceType>(d.DevicePathToken) == CpuIdDeviceType.Processor));
+
+            var dram = new Visitor();
+            await new DramComponentMock { Enabled = true }.Accept(dram);
+            var temperatures = dram.Data.Where(d => DramPathTokenParser.Instance.GetEnumValue<DramSensorType>(d.DevicePathToken) == DramSensorType.Temperature).ToList();
+            Assert.Equal(2, temperatures.Select(d => d.DeviceInfo.SerialNumber).Distinct().Count());
+            Assert.Equal(2, dram.Data.Count(d => d.DeviceInfo.DeviceTypeInfo.Pid == "dramled"));
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 namespace CyvaVan.Module.Dram.Mocks
 {
     using System.Collections.Generic;
+    using System.Linq;
     using System.Reactive.Linq;
     using System.Threading.Tasks;
     using CyvaVan.Common.Shared.DevicesData;
@@ -16,6 +17,11 @@ namespace CyvaVan.Module.Dram.Mocks
     public class DramComponentMock : IDramComponent
     {
         /// <summary>
+        /// Two modules, as in the memory slots of the CPUID stand-in; each is a device and its LED.
+        /// </summary>
+        private const int ModulesCount = 2;
+
+        /// <summary>
         /// Gets or sets a value indicating whether dram component enabled or not.
         /// </summary>
         public bool Enabled { get; set; }
@@ -25,9 +31,20 @@ namespace CyvaVan.Module.Dram.Mocks
         /// </summary>
         /// <param name="visitor">Visitor instance.</param>
         /// <returns>Ongoing operation.</returns>
-        public Task Accept(ISensorVisitor visitor)
+        public async Task Accept(ISensorVisitor visitor)
         {
-            return CompletedTask.Empty;
+            if (this.Enabled)
+            {
+                foreach (var device in this.GetDevices())
+                {
+                    await device.Accept(visitor);
+                }
+
+                foreach (var ledDevice in this.GetLedDevices())
+                {
+                    await ledDevice.Accept(visitor);
+                }
+            }
         }
 
         /// <summary>
@@ -36,7 +53,7 @@ namespace CyvaVan.Module.Dram.Mocks
         /// <returns>Available led dram devices.</returns>
         private IEnumerable<DramLedDeviceMock> GetLedDevices()
         {
-            return new List<DramLedDeviceMock>();
+            return Enumerable.Range(0, ModulesCount).Select(i => new DramLedDeviceMock(i, i));
         }
 
         /// <summary>
@@ -45,7 +62,7 @@ namespace CyvaVan.Module.Dram.Mocks
         /// <returns>Available dram devices.</returns>
         private IEnumerable<DramDeviceMock> GetDevices()
         {
-            return new List<DramDeviceMock>();
+            return Enumerable.Range(0, ModulesCount).Select(i => new DramDeviceMock(i, i));
         }
 
         /// <summary>
