@@ -1,5 +1,6 @@
 // Stand-in for the machine's HID device list (HidSharp's DeviceList.Local), which finds no devices here:
-// it lists the stand-in devices added to it. Set it as 017's HidDeviceCachedProvider.DeviceList.
+// it lists the stand-in devices added to it, and tells of a change when a Pro device switches between its
+// application and its bootloader. Set it as 017's HidDeviceCachedProvider.DeviceList.
 namespace CyvaVan.Stubs.HidDevices
 {
     using System.Collections.Generic;
@@ -21,6 +22,8 @@ namespace CyvaVan.Stubs.HidDevices
             {
                 this.proDevices.Add(device);
             }
+
+            device.Reenumerated += (sender, e) => this.RaiseChanged();
         }
 
         /// <summary>

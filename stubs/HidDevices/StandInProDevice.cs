@@ -87,15 +87,29 @@ namespace CyvaVan.Stubs.HidDevices
             lock (this.sync) { return this.strips[strip].Groups.ToList(); }
         }
 
+        /// <summary>
+        /// Raised when the device leaves for its bootloader or comes back from it, as a USB device
+        /// re-enumerates under the other product id.
+        /// </summary>
+        public event EventHandler Reenumerated;
+
         public byte[] Answer(byte[] report)
         {
+            var answer = new byte[StandInHidDevice.ReportLength];
+            bool switched;
             lock (this.sync)
             {
-                var answer = new byte[StandInHidDevice.ReportLength];
-                var status = this.inBootloader ? this.AnswerBootloader(report, answer) : this.AnswerApplication(report, answer);
-                answer[1] = status;
-                return answer;
+                var wasInBootloader = this.inBootloader;
+                answer[1] = this.inBootloader ? this.AnswerBootloader(report, answer) : this.AnswerApplication(report, answer);
+                switched = wasInBootloader != this.inBootloader;
             }
+
+            if (switched)
+            {
+                this.Reenumerated?.Invoke(this, EventArgs.Empty);
+            }
+
+            return answer;
         }
 
         private byte AnswerApplication(byte[] r, byte[] a)

@@ -17,8 +17,8 @@ using Xunit;
 namespace CyvaVan.Tests
 {
     /// <summary>
-    /// The service's start chain with its test module, and a LinkServer on the pipe (started once:
-    /// the locator is static).
+    /// The service started with its test module as Program.Main starts it in a console, and so with its
+    /// LinkServer on the pipe and its device notifications (started once: the locator is static).
     /// </summary>
     public class ServiceFixture : IDisposable
     {
@@ -30,22 +30,20 @@ namespace CyvaVan.Tests
             list.Add(Barbuda);
             list.Add(new StandInProDevice(LightsabersDeviceDefinition.DistinguishInfo, LightsabersDeviceDefinition.BootloaderDistinguishInfo, "SVC0C23"));
             HidDeviceCachedProvider.DeviceList = list;
-            new Startup(new[] { "-test", "-pause", "100" }).ConfigureDependencies();
+            Service = new WindowsService();
+            typeof(WindowsService).GetMethod("Start", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(Service, new object[] { new[] { "-test", "-pause", "100" } });
             Monitor = GlobalLocator.Kernel.Get<IDevicesMonitor>();
-            Monitor.Start();
-            Server = new LinkServer();
-            Server.Start();
         }
+
+        public WindowsService Service { get; }
 
         public IDevicesMonitor Monitor { get; }
 
         public StandInProDevice Barbuda { get; }
 
-        public LinkServer Server { get; }
-
         public void Dispose()
         {
-            Server.Stop();
+            Service.Stop();
             Monitor.Stop();
             Monitor.Dispose();
             // The monitor read the shared-device list from the registry; the device tests after
@@ -205,7 +203,7 @@ namespace CyvaVan.Tests
         }
 
         [Fact]
-        public void FirmwareUpdateOfAProControllerIsBroadcastUntilDone()
+        public void FirmwareUpdateOfAProControllerIsBroadcastUntilDoneAndTheControllerIsListedAgain()
         {
             var controller = (string)WaitFor(Devices, d => d.Any(x => (int)x["pid"] == 0x0c10)).First(x => (int)x["pid"] == 0x0c10)["id"];
             var image = System.IO.Path.GetTempFileName();
@@ -214,6 +212,11 @@ namespace CyvaVan.Tests
             var done = Broadcast("FirmwareUpdateProgressChanged", m => (string)m["parameters"]["state"] == "done",
                 i => { if (i == 0) Ok(Call("FirmwareUpdate", new JObject { ["device-id"] = controller, ["path"] = image })); });
             Assert.Equal(controller, (string)done["parameters"]["update-id"]);
+
+            // Back from its bootloader, the controller is found again, with the image's version.
+            var listed = WaitFor(Devices, d => d.Any(x => (int)x["pid"] == 0x0c10)).First(x => (int)x["pid"] == 0x0c10);
+            Assert.Equal(controller, (string)listed["id"]);
+            Assert.Equal("1.2.3", (string)listed["firmware-version"]);
         }
 
         [Fact]

@@ -15,7 +15,7 @@ namespace CyvaVan.Module.Common.HID
     public class HidDeviceCachedProvider
     {
         private static int validityPeriodMs = 900;
-        private static DeviceList deviceList = ConfiguredDeviceList() ?? DeviceList.Local;
+        private static DeviceList deviceList = Watched(ConfiguredDeviceList() ?? DeviceList.Local);
         private static List<Tuple<int, int>> supportedDevicesCredentials;
         private static SemaphoreSlim internalSemaphore = new SemaphoreSlim(1);
         private static DateTime timestamp = DateTime.MinValue;
@@ -43,9 +43,19 @@ namespace CyvaVan.Module.Common.HID
 
             set
             {
-                deviceList = value;
+                deviceList = Watched(value);
                 timestamp = DateTime.MinValue;
             }
+        }
+
+        /// <summary>
+        /// A change the list tells of (a device come or gone) drops the cached scan too, so the
+        /// arrival handlers that follow it see the devices as they are now.
+        /// </summary>
+        private static DeviceList Watched(DeviceList list)
+        {
+            list.Changed += (sender, e) => timestamp = DateTime.MinValue;
+            return list;
         }
 
         /// <summary>

@@ -6,6 +6,7 @@ namespace CyvaVan.LinkService.Service.Base
    using System.Runtime.InteropServices;
    using Common.Connection;
    using System.Reactive.Concurrency;
+   using CyvaVan.Module.Common.HID;
 
    /// <summary>
    /// Base Link service class, wrapping logic for listeners reaction.
@@ -120,6 +121,13 @@ namespace CyvaVan.LinkService.Service.Base
       protected override void RegisterDeviceNotification( IntPtr statusHandle )
       {
          base.RegisterDeviceNotification( statusHandle );
+
+         // No device events come outside Windows: the HID device list the modules read tells when
+         // a device comes or goes, and feeds the same subject.
+         if( Environment.OSVersion.Platform != PlatformID.Win32NT )
+         {
+            HidDeviceCachedProvider.DeviceList.Changed += ( sender, e ) => onDeviceArrival.OnNext( null );
+         }
 
          try
          {
