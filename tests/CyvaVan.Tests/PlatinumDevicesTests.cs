@@ -55,7 +55,8 @@ namespace CyvaVan.Tests
 
             Assert.Equal("1.02.03", ByteDataDeserializer.ConvertStringFromBytes(recorder.Last(instance, PlatinumDeviceSensorType.FirmwareVersion)));
             float temperature = ByteDataDeserializer.ConvertFloatFromBytes(recorder.Last(instance, PlatinumDeviceSensorType.Temperature));
-            Assert.Equal(cooler.LiquidTemperature, temperature, 1);
+            // 1/256 degrees on the wire, reported in tenths: within 0.1 of the liquid's own value.
+            Assert.InRange(temperature, cooler.LiquidTemperature - 0.1f, cooler.LiquidTemperature + 0.1f);
             Assert.True(ByteDataDeserializer.ConvertUInt16FromBytes(recorder.Last(instance, PlatinumDeviceSensorType.PumpSpeed)) > 0);
         }
 
