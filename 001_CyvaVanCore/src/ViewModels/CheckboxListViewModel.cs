@@ -112,7 +112,7 @@ namespace CyvaVan.Core.ViewModels
         public void SaveState()
         {
             // Snapshot taken by position; CheckIsChanged compares index by index, so items added
-            // after this call can run past the end of the snapshot.
+            // after this call count as a change.
             checkMaskOriginal = data.Select(d => d.Checked).ToList();
             RaisePropertyChanged(() => IsChanged);
         }
@@ -165,7 +165,7 @@ namespace CyvaVan.Core.ViewModels
         private bool CheckIsChanged()
         {
             // Before the first SaveState, the list always counts as changed.
-            if (checkMaskOriginal.Count == 0)
+            if (checkMaskOriginal.Count == 0 || checkMaskOriginal.Count != data.Count)
             {
                 return true;
             }
