@@ -59,6 +59,10 @@ namespace CyvaVan.Core.ViewModels.Dram
                     sensorModel.DialogTimestamp = new DateTime(ByteDataDeserializer.ConvertLongFromBytes(data.Data));
                 }
             }
+            else
+            {
+                SensorsCollection.ProcessData(data);
+            }
         }
 
         /// <summary>
