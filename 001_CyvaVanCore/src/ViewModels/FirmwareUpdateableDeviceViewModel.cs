@@ -96,6 +96,7 @@ namespace CyvaVan.Core.ViewModels
             devicesItem.PropertyChanged -= DevicesItem_PropertyChanged;
             devicesItem = new DeviceDevicesItemViewModel(device);
             devicesItem.PropertyChanged += DevicesItem_PropertyChanged;
+            RaisePropertyChanged(() => Device);
         }
 
         private void DevicesItem_PropertyChanged(object sender, PropertyChangedEventArgs e)
