@@ -196,6 +196,11 @@ namespace CyvaVan.Core.ViewModels.ModalDialog
 
         private void OnRetry()
         {
+            if (this.ActiveDevice == null)
+            {
+                return;
+            }
+
             // Status is reset before restarting, which lets the same device go through its update
             // again.
             this.activeDevice.UpdateStatus = DeviceUpdateStatus.None;
@@ -204,6 +209,11 @@ namespace CyvaVan.Core.ViewModels.ModalDialog
 
         private void OnSkip()
         {
+            if (this.ActiveDevice == null)
+            {
+                return;
+            }
+
             this.ActiveDevice.Skip();
             this.RunUpdateForCurrent(this.GetNextDevice(), this.path);
         }
@@ -213,7 +223,10 @@ namespace CyvaVan.Core.ViewModels.ModalDialog
             // Cancel the shared token before the active device, so that device's Cancelled status
             // ends the run instead of moving on.
             this.cancellationTokenSource.Cancel();
-            this.ActiveDevice.Cancel();
+            if (this.ActiveDevice != null)
+            {
+                this.ActiveDevice.Cancel();
+            }
         }
     }
 }
