@@ -118,8 +118,8 @@ namespace CyvaVan.Core.ViewModels.Sensors.Fans
 
             DialogFanMode = FanMode;
             DialogPercentage = Percentage;
-            // Writes the field directly, so no property change is raised for DialogRpm here.
-            dialogRpm = Speed;
+            // Goes through the property so a change notice is raised for DialogRpm here.
+            DialogRpm = Speed;
         }
 
         protected override void InternalSaveDialogData()
