@@ -65,6 +65,7 @@ namespace SIUSBXpWrapper
             {
                 throw new USBDeviceCloseException(result);
             }
+            handle.SetHandleAsInvalid();
         }
 
         public static int GetDevicesCount()
