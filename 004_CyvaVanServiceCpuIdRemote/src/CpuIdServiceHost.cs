@@ -55,6 +55,7 @@ namespace CyvaVan.Service.CpuIdRemote
             catch (Exception e)
             {
                 Console.WriteLine(e.ToString());
+                throw;
             }
         }
 
