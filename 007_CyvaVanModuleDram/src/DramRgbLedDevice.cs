@@ -98,6 +98,7 @@ namespace CyvaVan.Module.Dram
             this.slope = slope;
             this.colors = colors;
             this.brightness = brightness;
+            this.nextCheckTimestamp = -1;
             
 
             // Blocks synchronously on the sync delay, which is skipped when the new mode is Off.
