@@ -86,11 +86,11 @@ namespace CyvaVan.Module.Dram
             DramRgbProDeviceInfo deviceInfo = await res.GetDeviceInfo();
             // A module in bootloader mode still gets the correct LED type from its bootloader PID.
             // A PID that matches neither family leaves the type at its default.
-            if (deviceInfo.PID == FalcataApplicationPid || deviceInfo.PID == FalcataBootloaderPid)
+            if (deviceInfo?.PID == FalcataApplicationPid || deviceInfo?.PID == FalcataBootloaderPid)
             {
                 res.ledType = DramLedType.Falcata;
             }
-            else if (deviceInfo.PID == KopisApplicationPid || deviceInfo.PID == KopisBootloaderPid)
+            else if (deviceInfo?.PID == KopisApplicationPid || deviceInfo?.PID == KopisBootloaderPid)
             {
                 res.ledType = DramLedType.Kopis;
             }
@@ -456,7 +456,7 @@ namespace CyvaVan.Module.Dram
                             Speed = settings.Speed,
                             Color1 = (settings.Colors.Length > 0) ? settings.Colors[0] : new RgbColor(),
                             Color2 = (settings.Colors.Length > 1) ? settings.Colors[1] : new RgbColor(),
-                            Option = settings.Geometries.First(a => a.SlotIndex == this.OrderIndex).ModeOption
+                            Option = (settings.Geometries?.FirstOrDefault(a => a.SlotIndex == this.OrderIndex)?.ModeOption).GetValueOrDefault()
                         };
                         sel = effectSelectorData;
                         break;
