@@ -191,7 +191,14 @@ namespace CyvaVan.Module.Dram.Sync
 					Monitor.Exit(this.locker);
 				}
 			}
-			await Task.WhenAll(array);
+			try
+			{
+				await Task.WhenAll(array);
+			}
+			catch (Exception ex)
+			{
+				System.Diagnostics.Debug.WriteLine(ex);
+			}
 		}
 
 		public void Dispose()
