@@ -70,11 +70,11 @@ namespace CyvaVan.Common.Shared.DataSerialization
 
         /// <summary>
         /// Reads the name that ConvertWithName appended after the value. This assumes the value
-        /// took exactly the marshalled size of T.
+        /// took exactly the marshalled size of T, or one byte for bool.
         /// </summary>
         public static string ConvertNameFromBytes<T>(this byte[] data)
         {
-            var size = Marshal.SizeOf(typeof(T));
+            var size = typeof(T) == typeof(bool) ? sizeof(bool) : Marshal.SizeOf(typeof(T));
             var stringData = data.Skip(size);
             return ConvertStringFromBytes(stringData.ToArray());
         }
