@@ -74,8 +74,8 @@ namespace CyvaVan.Common.Shared.DataSerialization
             var size = Marshal.SizeOf(value);
             var data = new byte[size];
             IntPtr hglobal = Marshal.AllocHGlobal(size);
-            // Passing true calls DestroyStructure on the fresh block before writing to it.
-            Marshal.StructureToPtr(value, hglobal, true);
+            // Passing false skips DestroyStructure, since the fresh block holds no earlier structure.
+            Marshal.StructureToPtr(value, hglobal, false);
             Marshal.Copy(hglobal, data, 0, size);
             Marshal.FreeHGlobal(hglobal);
             return data;
