@@ -12,7 +12,7 @@ namespace CyvaVan.Common.Shared.DevicesData
         /// </summary>
         /// <param name="ex">The ex.</param>
         public ComponentException(Exception ex)
-            : base("Component crashes. Error: " + ex.Message, ex.InnerException)
+            : base("Component crashes. Error: " + ex.Message, ex)
         {
         }
     }
