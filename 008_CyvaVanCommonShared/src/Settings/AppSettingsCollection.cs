@@ -121,8 +121,8 @@ namespace CyvaVan.Common.Shared.Settings
             {
                 using (namedLock.AcquireLock())
                 {
-                    // Unlike the setter and Add, this removes from the snapshot without reloading
-                    // it first.
+                    // Like the setter and Add, this reloads the snapshot before removing.
+                    UpdateConfig();
                     config.AppSettings.Settings.Remove(key);
                     config.Save();
                 }
