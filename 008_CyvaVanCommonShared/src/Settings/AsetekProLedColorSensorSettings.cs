@@ -40,9 +40,9 @@ namespace CyvaVan.Common.Shared.Settings
             Sensor = sensor;
             // Matches the seven rainbow entries.
             NumberOfColors = 7;
-            // Assigns the shared list, not a copy; adding to Colors alters RainbowColors for every
-            // instance.
-            Colors = RainbowColors;
+            // Copies the shared list, so changes to Colors do not alter RainbowColors or other
+            // instances.
+            Colors = new List<RgbColor>(RainbowColors);
             SingleColor = new RgbColor(Color.Red.ToArgb());
             // Three colors for the three temperature points below.
             TempModeColors = new List<RgbColor>
