@@ -15,6 +15,7 @@ namespace CyvaVan.Common.Shared.Utils
         public delegate void TimerEventHandler(uint id, uint msg, ref uint userCtx, uint rsv1, uint rsv2);
         internal static ManualResetEvent resetEvent = new ManualResetEvent(false);
         static TimerEventHandler timerEventHandler;
+        private static readonly object timerLock = new object();
 
         public static void Wait(int delay)
         {
@@ -26,6 +27,8 @@ namespace CyvaVan.Common.Shared.Utils
 
         public static void WaitMultimediaTimer(uint delay)
         {
+            lock (timerLock)
+            {
             uint userCtx = 0;
             uint msResolution = delay;
             uint eventType = delay;
@@ -40,6 +43,7 @@ namespace CyvaVan.Common.Shared.Utils
             resetEvent.WaitOne((int)delay * 2);
             timeKillEvent(timerId);
             resetEvent.Reset();
+            }
         }
 
         static void TimeProc(uint id, uint msg, ref uint userCtx, uint rsv1, uint rsv2)
