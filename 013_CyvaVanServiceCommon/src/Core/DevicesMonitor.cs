@@ -181,6 +181,11 @@ namespace CyvaVan.Service.Common.Core
 
         public async void RestoreAllFansFromAlert()
         {
+            if (this.deviceComponents == null)
+            {
+                return;
+            }
+
             foreach (var control in this.deviceComponents.OfType<IRestoreControlFansComponent>())
             {
                 var component = control;
@@ -196,6 +201,11 @@ namespace CyvaVan.Service.Common.Core
 
         public async void OnControllerData(DeviceCommunicationData data)
         {
+            if (this.deviceComponents == null)
+            {
+                return;
+            }
+
             foreach (var controlComponent in FindDeviceControl(data.DeviceInfo))
             {
                 Func<Task> function = () => controlComponent.ProcessDeviceRequest(data);
