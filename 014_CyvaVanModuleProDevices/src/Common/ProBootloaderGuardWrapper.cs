@@ -29,12 +29,17 @@ namespace CyvaVan.Module.ProDevices.Common
         public void Dispose()
         {
             // The bootloader is closed before the lock is released.
-            if (Bootloader != null)
+            try
             {
-                Bootloader.Close();
+                if (Bootloader != null)
+                {
+                    Bootloader.Close();
+                }
             }
-
-            guardLock.Dispose();
+            finally
+            {
+                guardLock.Dispose();
+            }
         }
 
         private readonly ElmetecThreadDevicesGuardLock guardLock;
