@@ -195,10 +195,10 @@ namespace CyvaVan.Module.ProDevices.Crystal
             byte groupsSummary = 0;
             if (isCrystalMode)
             {
-                // The ring takes 5 LEDs starting at offset 0, and the illumination takes 1. The
+                // The ring takes 1 LED starting at offset 0, and the illumination takes 5. The
                 // remaining groups therefore start at offset 6.
-                this.WriteLedGroup(ledStripIndex, ring, 5, ref lenghtSummary, ref groupsSummary);
-                this.WriteLedGroup(ledStripIndex, illumination, 1, ref lenghtSummary, ref groupsSummary);
+                this.WriteLedGroup(ledStripIndex, ring, 1, ref lenghtSummary, ref groupsSummary);
+                this.WriteLedGroup(ledStripIndex, illumination, 5, ref lenghtSummary, ref groupsSummary);
             }
 
             // The crystal groups were already written above, so they are removed from the rest.
