@@ -111,7 +111,7 @@ namespace CyvaVan.Module.ProDevices.ExternalClasses
             {
                 if (bootloader.Bootloader != null)
                 {
-                    bootloader.Bootloader.RunFirmwareUpdate(path, p => Console.WriteLine("   Progress {0}%", p), e => Console.WriteLine("   Error {0}", e));
+                    bootloader.Bootloader.RunFirmwareUpdate(path, p => Console.WriteLine("   Progress {0}%", p), e => Console.WriteLine("   Error {0}", e)).GetAwaiter().GetResult();
                 }
             }
 
