@@ -192,9 +192,8 @@ namespace CyvaVan.Module.ProDevices.Kauai
             // The payload of the request is the firmware file name, stored as bytes.
             string fileName = ByteDataDeserializer.ConvertStringFromBytes(data.Data);
 
-            // The returned task is not awaited; with the bootloader implementation shown the
-            // update runs synchronously inside this call, so it ends before the using block
-            // disposes the bootloader.
+            // The returned task is waited on here, so the update ends before the using block
+            // disposes the bootloader and any failure reaches the caller.
             bootloader.RunFirmwareUpdate(fileName,
                 (int percents) =>
                 {
@@ -207,7 +206,7 @@ namespace CyvaVan.Module.ProDevices.Kauai
                     visitor.Visit(progressDataBuilder.CreateData(
                         errorDescr,
                         ProDeviceFirmwareUpdateProgressType.Error));
-                });
+                }).GetAwaiter().GetResult();
         }
         #endregion Methods
     }
