@@ -160,8 +160,8 @@ namespace CyvaVan.Module.ProDevices.Lightsabers
             DeviceCommunicationDataFactory dataFactory = new DeviceCommunicationDataFactory(new DeviceInstance(LightsabersDeviceDefinition.BootloaderDistinguishInfo, bootloader.Serial), ProDevicePathTokenParser.Instance);
             // The data payload holds the firmware file name as bytes.
             string fileName = ByteDataDeserializer.ConvertStringFromBytes(data.Data);
-            // The returned task is not awaited, so this method may return before the update
-            // finishes, and a faulted task is not observed here.
+            // The returned task is waited on, so this method returns only after the update
+            // finishes, and a faulted task throws here.
             bootloader.RunFirmwareUpdate(fileName,
                 (p) =>
                 {
@@ -171,7 +171,7 @@ namespace CyvaVan.Module.ProDevices.Lightsabers
                 {
                     visitor.Visit(dataFactory.CreateData(s, ProDeviceFirmwareUpdateProgressType.Error));
                 }
-            );
+            ).GetAwaiter().GetResult();
         }
 
         /// <summary>
