@@ -131,9 +131,8 @@ namespace CyvaVan.Module.ProDevices.Revenant
                         // Only a bootloader whose serial matches the request is flashed.
                         if (bootloaderDevice.Bootloader.Serial == data.DeviceInfo.SerialNumber)
                         {
-                            // The returned task is not awaited, so the bootloader wrapper may be
-                            // disposed before the update's task is observed; the update itself
-                            // runs synchronously within the call.
+                            // The update's task is waited on before the bootloader wrapper is
+                            // disposed.
                             HandleFirmwareUpdate(bootloaderDevice.Bootloader, data, progressDataVisitor);
                         }
                     }
@@ -146,14 +145,22 @@ namespace CyvaVan.Module.ProDevices.Revenant
             DeviceCommunicationDataFactory dataFactory = new DeviceCommunicationDataFactory(new DeviceInstance(RevenantDeviceDefinition.BootloaderDistinguishInfo, bootloader.Serial), ProDevicePathTokenParser.Instance);
             // The payload is the firmware file name in serialized form.
             string fileName = ByteDataDeserializer.ConvertStringFromBytes(data.Data);
-            bootloader.RunFirmwareUpdate(fileName, (p) =>
+            try
             {
-                visitor.Visit(dataFactory.CreateData(p, ProDeviceFirmwareUpdateProgressType.Percents));
-            },
-                 (s) =>
-                 {
-                     visitor.Visit(dataFactory.CreateData(s, ProDeviceFirmwareUpdateProgressType.Error));
-                 });
+                bootloader.RunFirmwareUpdate(fileName, (p) =>
+                {
+                    visitor.Visit(dataFactory.CreateData(p, ProDeviceFirmwareUpdateProgressType.Percents));
+                },
+                     (s) =>
+                     {
+                         visitor.Visit(dataFactory.CreateData(s, ProDeviceFirmwareUpdateProgressType.Error));
+                     }).GetAwaiter().GetResult();
+            }
+            catch (Exception e)
+            {
+                visitor.Visit(dataFactory.CreateData(e.Message, ProDeviceFirmwareUpdateProgressType.Error));
+                throw;
+            }
         }
 
         public Task OnDeviceArrival()
