@@ -159,8 +159,8 @@ namespace CyvaVan.Module.ProDevices.SpecOmega
             // The request payload carries the firmware file name as bytes.
             string fileName = ByteDataDeserializer.ConvertStringFromBytes(data.Data);
             
-            // The returned task is not awaited.
-            bootloader.RunFirmwareUpdate(fileName, p => visitor.Visit(dataFactory.CreateData(p, ProDeviceFirmwareUpdateProgressType.Percents)), s => visitor.Visit(dataFactory.CreateData(s, ProDeviceFirmwareUpdateProgressType.Error)));
+            // The update is waited for, so any failure propagates to the caller.
+            bootloader.RunFirmwareUpdate(fileName, p => visitor.Visit(dataFactory.CreateData(p, ProDeviceFirmwareUpdateProgressType.Percents)), s => visitor.Visit(dataFactory.CreateData(s, ProDeviceFirmwareUpdateProgressType.Error))).GetAwaiter().GetResult();
         }
 
         public Task OnDeviceArrival()
