@@ -70,10 +70,11 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Packets
             CursorTo(22);
             for (Int32 i = 0; i < 6; i++)
             {
+                CursorTo((Byte)(22 + i * 5));
                 mode = GetValue<Byte>();
                 // A mode byte of 0 marks an empty cycle slot, and its four remaining bytes are not
-                // read. The next iteration then reads from inside the unread record, because the
-                // cursor does not move forward.
+                // read. Each iteration moves the cursor to the start of its own record, so the
+                // next record is still read from its own offset.
                 if (mode != 0)
                 {
                     LedCycleSettings cycle = new LedCycleSettings();
