@@ -35,7 +35,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Packets
 			{
 				return false;
 			}
-			if (data.Length < Constants.XMCPayloadLenght)
+			if (data.Length <= Constants.XMCPayloadLenght)
 			{
 				return false;
 			}
@@ -59,7 +59,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Packets
 			{
 				throw new PlatinumDeviceException($"The response to the command 0x{(byte)code:X2} contains an empty buffer.");
 			}
-			if (data.Length < Constants.XMCPayloadLenght)
+			if (data.Length <= Constants.XMCPayloadLenght)
 			{
 				throw new PlatinumDeviceException($"The response to the command 0x{(byte)code:X2} has wrong package length {data.Length}.");
 			}
