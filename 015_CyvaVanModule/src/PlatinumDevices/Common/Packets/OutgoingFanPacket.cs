@@ -112,13 +112,14 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Packets
 
                 if (logger != null)
                 {
-                    // This throws if no fan setting has lastIndex, for example when fan 0 is the
+                    // No fan setting may have lastIndex, for example when fan 0 is the
                     // fallback but is missing from the list.
-                    var lastMode = settings.FanSettings.FirstOrDefault(c => c.Index == lastIndex).Mode;
+                    var lastFanSettings = settings.FanSettings.FirstOrDefault(c => c.Index == lastIndex);
 
-                    DefaultCurveLogger.Debug(logger, "Write performance settings", lastFanCurveSettings, defaultMode);
+                    if (defaultMode != null)
+                        DefaultCurveLogger.Debug(logger, "Write performance settings", lastFanCurveSettings, defaultMode);
 
-                    if (PacketHelper.IsCurveMode(lastMode))
+                    if (lastFanSettings != null && PacketHelper.IsCurveMode(lastFanSettings.Mode))
                         logger.Info("New default curve was stored to device");
 
                     if (settings.PumpMode != Enums.PumpMode.NotSet)
