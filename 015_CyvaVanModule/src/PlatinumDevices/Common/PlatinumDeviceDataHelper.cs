@@ -305,6 +305,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common
             // subject is torn down.
             subscription.Dispose();
             onFanPumpSettingsChanged.Dispose();
+            ReleaseTemperatureTimer();
         }
 
         /// <summary>
