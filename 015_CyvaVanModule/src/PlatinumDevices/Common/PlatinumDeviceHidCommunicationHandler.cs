@@ -251,9 +251,8 @@ namespace CyvaVan.Module.PlatinumDevices.Common
 
                     this.WriteBufferWithRetry(packet, withRetry);
 
-                    // Only the write counters change here. WriteBufferWithRetry logs and swallows
-                    // its own exceptions, so this catch runs mainly when the copy overflows or the
-                    // stream cannot be opened.
+                    // Only the write counters change here. WriteBufferWithRetry logs and rethrows
+                    // its own exceptions, so this catch also runs when the HID write fails.
                     this.efm8Reboot.WritingExceptionCounter = 0;
                 }
             }
@@ -288,6 +287,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common
             {
                 this.sleepMetrics.Stop();
                 this.logger.Error("WriteBufferWithRetry -> " + ex.Message);
+                throw;
             }
         }
 
@@ -306,6 +306,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common
 
                 // This timestamp sets the 1-second reuse window in WriteAndReadStatus.
                 IncomingPacketDateReaded = DateTime.Now;
+                this.incomingPacket = null;
 
                 this.efm8Reboot.ReadingExceptionCounter = 0;
 
