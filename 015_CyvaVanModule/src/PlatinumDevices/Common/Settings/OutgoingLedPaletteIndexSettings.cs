@@ -16,14 +16,13 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Settings {
         #region Public Methods
 
         /// <summary>
-        /// Fills from, from+1 ... from+count-1. For example, from=3 and count=4 gives 3,4,5,6. The
-        /// loop variable is a Byte compared as int, so if from+count is over 255 it wraps back to 0
-        /// and never ends.
+        /// Fills from, from+1 ... from+count-1. For example, from=3 and count=4 gives 3,4,5,6. If
+        /// from+count is over 255, the values past 255 wrap back to 0.
         /// </summary>
         public static OutgoingLedPaletteIndexSettings CreateIncrementalFilling(Byte from, Byte count) {
             var result = new OutgoingLedPaletteIndexSettings();
-            for (Byte i = from; i < from + count; i++) {
-                result.Indexes.Add(i);
+            for (int i = from; i < from + count; i++) {
+                result.Indexes.Add((Byte)i);
             }
             return result;
         }
