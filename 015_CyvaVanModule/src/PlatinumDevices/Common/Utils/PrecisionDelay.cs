@@ -87,7 +87,10 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Utils
 				// match it.
 				callbackId = (uint)new Random().Next(Int32.MaxValue);
 
-				timerId = timeSetEvent(delay, delay, callback, ref callbackId, 0);
+				// The context is passed from a stack local, which the garbage collector does not move
+				// while this method waits for the timer.
+				uint context = callbackId;
+				timerId = timeSetEvent(delay, delay, callback, ref context, 0);
 
 				if (timerId != 0)
 				{
