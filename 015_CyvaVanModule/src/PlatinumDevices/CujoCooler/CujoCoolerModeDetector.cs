@@ -13,9 +13,9 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler
         {
             CujoCoolerMode mode = CujoCoolerMode.Unknown;
             bool isTempFail = PacketStatusExt.CheckBit(settings.Status, PacketStatus.TempFail);
-            // Reads PumpSettings[1] whenever the count is above zero, so a list with exactly one
-            // entry throws here. Speed 0 counts as true.
-            bool isPumpWorking = settings.PumpSettings.Count > 0 && settings.PumpSettings[1].Speed == 0;
+            // Reads PumpSettings[1] only when the list holds at least two
+            // entries. Speed 0 counts as true.
+            bool isPumpWorking = settings.PumpSettings.Count > 1 && settings.PumpSettings[1].Speed == 0;
 
             if (isTempFail)
             {
