@@ -32,9 +32,8 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.DefaultCurves
             }
             set
             {
-                // With &&, the length check is reached only for a null value, so an array of any
-                // other length is stored as given.
-                if (value == null && value.Length != DefaultPointsCount)
+                // A null value, or an array of any other length, is rejected.
+                if (value == null || value.Length != DefaultPointsCount)
                 {
                     throw new ArgumentException();
                 }
@@ -56,7 +55,7 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.DefaultCurves
             }
             set
             {
-                if (value == null && value.Length != DefaultPointsCount)
+                if (value == null || value.Length != DefaultPointsCount)
                 {
                     throw new ArgumentException();
                 }
