@@ -51,14 +51,18 @@ namespace CyvaVan.Module.PlatinumDevices.CujoCooler.DefaultCurves
                 }
 
                 XElement xmlRoot = xmlDoc.Element(CurveFileConstants.RootNodeName);
-                // A file whose root element has another name keeps that content. Because a
-                // document allows only one root element, adding a second one here makes XDocument
-                // throw.
+                // A file whose root element has another name loses that content. Because a
+                // document allows only one root element, the old one is removed before the new
+                // one is added.
                 if (xmlRoot == null)
                 {
                     // rebuild file 
                     //
                     xmlRoot = new XElement(CurveFileConstants.RootNodeName);
+                    if (xmlDoc.Root != null)
+                    {
+                        xmlDoc.Root.Remove();
+                    }
                     xmlDoc.Add(xmlRoot);
                 }
 
