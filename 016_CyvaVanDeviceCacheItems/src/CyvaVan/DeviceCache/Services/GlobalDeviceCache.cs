@@ -62,6 +62,8 @@ namespace CyvaVan.DeviceCache.Services
 
         private IDisposable notificationSubscription;
 
+        private IDisposable bootloaderSubscription;
+
         public int LongRunningTaskCount { get; set; }
 
         public GlobalDeviceCache(ICommunicationProvider communicationProvider, SettingsCache settingsCache, NotificationService notificationService, ExternalTemperatureService externalTemperatureService, DebugLoggingService loggingService)
@@ -208,7 +210,8 @@ namespace CyvaVan.DeviceCache.Services
             {
                 lock (locker)
                 {
-                    (from d in (from d in OnDeviceAppearance
+                    bootloaderSubscription?.Dispose();
+                    bootloaderSubscription = (from d in (from d in OnDeviceAppearance
                                 where d is BaseProDeviceBootloader
                                 select d).Take(1)
                      select d).Subscribe(delegate (BaseDevice d)
@@ -309,6 +312,7 @@ namespace CyvaVan.DeviceCache.Services
         {
             communicationSubscription.Dispose();
             notificationSubscription.Dispose();
+            bootloaderSubscription?.Dispose();
             notificationService.Dispose();
             settingsCache.Dispose();
         }
