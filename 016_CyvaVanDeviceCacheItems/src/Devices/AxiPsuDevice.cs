@@ -245,14 +245,14 @@ namespace CyvaVan.DeviceCache.Items.Devices
                 yield return currentControl;
             }
 
-            // The enable command is sent on every call and always carries false, whatever
-            // OverCurrentProtectionEnabled holds.
+            // The enable command is sent on every call and carries
+            // OverCurrentProtectionEnabled.
             var currentOffControl = new DeviceCommunicationData(
                                         GetDeviceInstance(),
                                         FlextronicsPathTokenParser.Instance.CreateToken(
                                             FlextronicsControllerType.Output12VOverCurrentPotectionEnabled,
                                             indexType),
-                                        ByteDataSerializer.ConvertToBytes(false));
+                                        ByteDataSerializer.ConvertToBytes(axiItemSettings.OverCurrentProtectionEnabled));
             yield return currentOffControl;
         }
 
