@@ -86,7 +86,14 @@ namespace CyvaVan.Module.Common
             // disposed flag.
             if (disposing && client != null)
             {
-                client.Close();
+                if (client.State == CommunicationState.Faulted)
+                {
+                    client.Abort();
+                }
+                else
+                {
+                    client.Close();
+                }
                 client = null;
             }
 
