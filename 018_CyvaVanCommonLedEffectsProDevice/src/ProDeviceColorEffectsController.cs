@@ -22,6 +22,7 @@ namespace CyvaVan.Common.LedEffects.ProDevices
         /// </summary>
         private bool isSuspended = true;
         private Thread thread;
+        private CancellationTokenSource cancellation;
 
         public ProDeviceColorEffectsController()
         {
@@ -71,8 +72,8 @@ namespace CyvaVan.Common.LedEffects.ProDevices
         {
             if (thread != null && thread.IsAlive)
             {
-                // This aborts the thread Task.Run ran on.
-                thread.Abort();
+                // This ends the frame loop on the thread Task.Run ran on at its next tick.
+                cancellation?.Cancel();
             }
 
             thread = null;
@@ -91,6 +92,8 @@ namespace CyvaVan.Common.LedEffects.ProDevices
         {
             if (thread == null)
             {
+                cancellation = new CancellationTokenSource();
+                var token = cancellation.Token;
                 Task.Run(() =>
                 {
                     // With Scheduler.Immediate, the interval blocks this pool thread and ticks on
@@ -103,9 +106,16 @@ namespace CyvaVan.Common.LedEffects.ProDevices
                         .Subscribe(
                             t =>
                             {
-                                Update();
+                                token.ThrowIfCancellationRequested();
+                                try
+                                {
+                                    Update();
+                                }
+                                catch (Exception)
+                                {
+                                }
                             });
-                });
+                }, token);
             }
         }
     }
