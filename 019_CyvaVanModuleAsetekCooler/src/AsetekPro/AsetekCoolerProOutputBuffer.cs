@@ -164,10 +164,16 @@ namespace CyvaVan.Module.AsetekCooler.AsetekPro
             // signed byte, then the tenths digit. For 25.46 that gives 0x19 then round(0.46 × 10)
             // = 5; for -3.5 it gives 0xFD then 5. The whole part must lie between -128 and 127 to
             // fit in the byte.
-            Add((sbyte)value);
             // Math.Abs keeps the digit positive, because the reader takes the sign from the whole
             // part.
-            Add((byte)Math.Round(Math.Abs(value - Math.Truncate(value)) * 10));
+            double tenths = Math.Round(Math.Abs(value - Math.Truncate(value)) * 10);
+            if (tenths >= 10)
+            {
+                value += Math.Sign(value);
+                tenths = 0;
+            }
+            Add((sbyte)value);
+            Add((byte)tenths);
         }
 
         /// <summary>
