@@ -319,7 +319,7 @@ namespace CyvaVan.Module.AsetekCooler.AsetekPro.Settings
 
     /// <summary>
     /// The safety profile always uses index 0 when built through its parameterless or six-argument
-    /// constructor, and Clone keeps that index.
+    /// constructor, and Clone keeps the index of the profile it copies.
     /// </summary>
     internal class AsetekCoolerProFanSafetyProfileSettings : AsetekCoolerProFanSettings
     {
@@ -352,7 +352,9 @@ namespace CyvaVan.Module.AsetekCooler.AsetekPro.Settings
 
         public override AsetekCoolerProFanSettingsBase Clone()
         {
-            return new AsetekCoolerProFanSafetyProfileSettings(this.TMax, this.TRampStart, this.TActivate, this.TDeactivate, this.Temps, this.Powers);
+            var clone = new AsetekCoolerProFanSafetyProfileSettings(this.TMax, this.TRampStart, this.TActivate, this.TDeactivate, this.Temps, this.Powers);
+            clone.Index = this.Index;
+            return clone;
         }
 
         /// <summary>
