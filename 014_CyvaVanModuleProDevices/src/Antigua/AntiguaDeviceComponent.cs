@@ -154,7 +154,7 @@ namespace CyvaVan.Module.ProDevices.Antigua
             // identity, not the device's.
             bootloader.RunFirmwareUpdate(firmwarePath, 
                 p => visitor.Visit(factory.CreateData(p, ProDeviceFirmwareUpdateProgressType.Percents)),
-                s => visitor.Visit(factory.CreateData(s, ProDeviceFirmwareUpdateProgressType.Error)));
+                s => visitor.Visit(factory.CreateData(s, ProDeviceFirmwareUpdateProgressType.Error))).GetAwaiter().GetResult();
         }
 
 

@@ -168,7 +168,7 @@ namespace CyvaVan.Module.ProDevices.Barbuda
 						this.devicesProvider.IgnoreWithTimeout(bootloader.DevicePath);
 					}
 				},
-				_progress => visitor.Visit(factory.CreateData(_progress, ProDeviceFirmwareUpdateProgressType.Error)));
+				_progress => visitor.Visit(factory.CreateData(_progress, ProDeviceFirmwareUpdateProgressType.Error))).GetAwaiter().GetResult();
 		}
 
 		public Task OnDeviceArrival()

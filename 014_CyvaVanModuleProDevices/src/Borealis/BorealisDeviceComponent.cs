@@ -170,7 +170,7 @@ namespace CyvaVan.Module.ProDevices.Borealis
                 s =>
                 {
                     visitor.Visit(dataFactory.CreateData(s, ProDeviceFirmwareUpdateProgressType.Error));
-                });
+                }).GetAwaiter().GetResult();
         }
 
         /// <summary>

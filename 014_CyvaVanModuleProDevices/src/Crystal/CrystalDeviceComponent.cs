@@ -165,7 +165,7 @@ namespace CyvaVan.Module.ProDevices.Crystal
             bootloader.RunFirmwareUpdate(
                 firmwareUpdatePath,
                 progress => visitor.Visit(factory.CreateData(progress, ProDeviceFirmwareUpdateProgressType.Percents)),
-                slip => visitor.Visit(factory.CreateData(slip, ProDeviceFirmwareUpdateProgressType.Error)));
+                slip => visitor.Visit(factory.CreateData(slip, ProDeviceFirmwareUpdateProgressType.Error))).GetAwaiter().GetResult();
         }
 
         public Task OnDeviceArrival()

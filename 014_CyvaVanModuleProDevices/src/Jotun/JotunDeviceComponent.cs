@@ -176,7 +176,7 @@ namespace CyvaVan.Module.ProDevices.Jotun
                 {
                     visitor.Visit( factory.CreateData( s,
                         ProDeviceFirmwareUpdateProgressType.Error ) );
-                } );
+                } ).GetAwaiter().GetResult();
         }
 
         /// <summary>

@@ -132,8 +132,8 @@ namespace CyvaVan.Module.ProDevices.Snark
 
             //Firmware update progress
             var fileName = ByteDataDeserializer.ConvertStringFromBytes(data.Data);
-            // The returned task is not awaited, so progress and error callbacks may reach the
-            // visitor after this method returns.
+            // The returned task is waited on, so progress and error callbacks reach the visitor
+            // before this method returns, and a faulted task throws here.
             bootloader.RunFirmwareUpdate(fileName,
                 (progress) =>
                 {
@@ -146,7 +146,7 @@ namespace CyvaVan.Module.ProDevices.Snark
                 {
                     visitor.Visit(factory.CreateData(s, ProDeviceFirmwareUpdateProgressType.Error));
                 })
-            );
+            ).GetAwaiter().GetResult();
         }
 
         /// <inheritdoc />

@@ -148,12 +148,12 @@ namespace CyvaVan.Module.ProDevices.Surtur
             ProDevicePathTokenParser.Instance);
             // The payload bytes carry the firmware file name.
             string message = ByteDataDeserializer.ConvertStringFromBytes(data.Data);
-            // The returned task is not awaited, so this runs synchronously before the wrapper
-            // disposes the bootloader, and only because RunFirmwareUpdate blocks.
+            // The returned task is waited on, so the update ends before the wrapper disposes the
+            // bootloader, and a faulted task throws here.
             bootloader.RunFirmwareUpdate(
             message,
             (p) => visitor.Visit(factory.CreateData(p, ProDeviceFirmwareUpdateProgressType.Percents)),
-            (s) => visitor.Visit(factory.CreateData(s, ProDeviceFirmwareUpdateProgressType.Error)));
+            (s) => visitor.Visit(factory.CreateData(s, ProDeviceFirmwareUpdateProgressType.Error))).GetAwaiter().GetResult();
         }
     }
 }
