@@ -10,6 +10,7 @@ using CyvaVan.Common.Shared.DevicesData;
 using CyvaVan.Devices.Zalvivo;
 using CyvaVan.Devices.Zalvivo.Factories;
 using CyvaVan.Module.AsetekCooler;
+using CyvaVan.Module.AsetekCooler.AsetekPro;
 using CyvaVan.Module.AsetekCooler.Mocks;
 using Xunit;
 
@@ -141,6 +142,15 @@ namespace CyvaVan.Tests
             Assert.Equal(new byte[] { 100 }, Communicator.Value(Pro, pro, AsetekCoolerProSensorType.FirmwarePercentage));
             seen = await Read();
             Assert.Equal(new byte[] { 2, 1, 0, 3 }, seen.Value(Pro, seen.Device("0c12"), AsetekCoolerProSensorType.FirmwareVersion));
+        }
+
+        [Fact]
+        public void ATemperatureWhoseTenthsRoundUpIsSentAsTheNextWhole()
+        {
+            var buffer = new AsetekCoolerProOutputBuffer(AsetekCoolerProCommand.SetExternalTemperature);
+            buffer.Add(25.96);
+
+            Assert.Equal(26f, new AsetekCoolerProInputBuffer(buffer.Data).GetSingle(1));
         }
 
         [Fact]

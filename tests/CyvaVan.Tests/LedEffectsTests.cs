@@ -41,5 +41,22 @@ namespace CyvaVan.Tests
                 Assert.Contains(strobes, c => c.IsEmpty);
             }
         }
+
+        [Fact]
+        public void FramesFollowASetupThatComesAfterResume()
+        {
+            var red = new RgbColor(200, 0, 0);
+            using (var controller = new ProDeviceColorEffectsController())
+            {
+                controller.Resume();
+                // The frames asked for before Setup fail; the frame loop goes on after them.
+                System.Threading.Thread.Sleep(200);
+                controller.Setup(Channel(LedStripGroupMode.Static, red, red, 100), Channel(LedStripGroupMode.Static, red, red, 100));
+                var frames = controller.OnNextFrame.Take(5).ToList().Timeout(TimeSpan.FromSeconds(10)).Wait();
+                controller.Stop();
+
+                Assert.Equal(5, frames.Count);
+            }
+        }
     }
 }

@@ -90,6 +90,28 @@ namespace CyvaVan.Tests
         }
 
         [Fact]
+        public async Task CrystalRingAndIlluminationTakeOneAndFiveLeds()
+        {
+            var crystal = new StandInProDevice(CrystalDeviceDefinition.DistinguishInfo, CrystalDeviceDefinition.BootloaderDistinguishInfo, "SN0C1A");
+            var list = new StandInDeviceList();
+            list.Add(crystal);
+            HidDeviceCachedProvider.DeviceList = list;
+            await this.component.OnDeviceArrival();
+            await this.component.Accept(this.visitor);
+            var instance = this.visitor.All(ProDeviceSensorType.FirmwareVersion).First(d => d.DeviceInfo.DeviceTypeInfo.Equals(CrystalDeviceDefinition.DistinguishInfo)).DeviceInfo;
+            var ring = new LedStripGroup { Type = LedStripGroupType.CrystalLogoLed, Mode = LedStripGroupMode.Static, ColorFirst = new RgbColor(255, 0, 0) };
+            var illumination = new LedStripGroup { Type = LedStripGroupType.CrystalIoLed, Mode = LedStripGroupMode.Static, ColorFirst = new RgbColor(0, 0, 255) };
+            var data = ProDeviceCommunicationDataHelper.CreateLedCommunicationDataFromSettings(new LedStripGeneralSettings { LedStripMode = LedStripMode.RGBLedFan, Brightness = 100 }, new List<LedStripGroup> { ring, illumination })
+                .Concat(ProDeviceCommunicationDataHelper.CreateLedCommunicationDataFromSettings(new LedStripGeneralSettings { LedStripMode = LedStripMode.Off }, new List<LedStripGroup>()));
+
+            await this.component.ProcessControlData(new DeviceCommunicationData(instance, ProDevicePathTokenParser.Instance.CreateToken(ProDeviceControllerType.Led), data.ToArray()));
+
+            var groups = crystal.GetLedGroups(0);
+            Assert.Equal(new byte[] { 0, 1 }, groups[0].Take(2).ToArray());
+            Assert.Equal(new byte[] { 1, 5 }, groups[1].Take(2).ToArray());
+        }
+
+        [Fact]
         public async Task FirmwareUpdateOfTheBootloaderReportsProgressTo100()
         {
             var image = Path.GetTempFileName();

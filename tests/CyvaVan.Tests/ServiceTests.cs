@@ -3,8 +3,11 @@ using System.IO.Pipes;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using CyvaVan.Common.DevicesDefinitions.Common;
 using CyvaVan.Common.DevicesDefinitions.DevicesSharing;
 using CyvaVan.Common.DevicesDefinitions.ProDevices;
+using CyvaVan.Common.DevicesDefinitions.Zalvivo;
+using CyvaVan.Devices.Zalvivo.Mocks;
 using CyvaVan.Module.Common.HID;
 using CyvaVan.Stubs.HidDevices;
 using CyvaVan.DeviceCache;
@@ -186,6 +189,20 @@ namespace CyvaVan.Tests
             var full = WaitFor(speed, v => v > 1500);
             Ok(Call("SetSensorDefaultSettings", new JObject { [fan] = new JObject { ["mode"] = "fixed", ["percents"] = 30 } }));
             WaitFor(speed, v => v < full - 300);
+        }
+
+        [Fact]
+        public void OverCurrentProtectionSetOnAnOutputIsEnabledOnTheSupply()
+        {
+            var output = SensorId("current-item-12");
+            var index = byte.Parse(System.Text.RegularExpressions.Regex.Match(output, "sensindex<(\\d+)>").Groups[1].Value);
+            var supply = new ZalvivoDeviceMock(new DeviceInstance(FlextronicsDeviceDefinition.DefaultDistinguishInfo, "FakeZalvivo0"));
+            Func<bool> enabled = () => supply.Get12VOutputOverCurrentPotectionEnabled(index).Result;
+
+            Ok(Call("SetSensorSettings", new JObject { [output] = new JObject { ["ocp-enabled"] = false, ["ocp-limit"] = 30 } }));
+            WaitFor(enabled, on => !on);
+            Ok(Call("SetSensorSettings", new JObject { [output] = new JObject { ["ocp-enabled"] = true, ["ocp-limit"] = 30 } }));
+            WaitFor(enabled, on => on);
         }
 
         [Fact]

@@ -89,5 +89,32 @@ namespace CyvaVan.Tests
                 Directory.Delete(folder, true);
             }
         }
+
+        [Fact]
+        public void RemovingAKeyKeepsWhatAnotherStoreSavedSince()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "cyvavan-settings-" + Guid.NewGuid().ToString("N"));
+            var path = Path.Combine(folder, "CLink4App.config");
+            try
+            {
+                var first = new AppSettingsCollection();
+                first.Initialize(path);
+                first.Add("old", "1");
+                var second = new AppSettingsCollection();
+                second.Initialize(path);
+                first.Add("new", "2");
+
+                second.Remove("old");
+
+                var reread = new AppSettingsCollection();
+                reread.Initialize(path);
+                Assert.True(reread.ContainsKey("new"));
+                Assert.False(reread.ContainsKey("old"));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
     }
 }
