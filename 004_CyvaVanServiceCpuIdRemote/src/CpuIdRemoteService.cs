@@ -14,7 +14,7 @@ namespace CyvaVan.Service.CpuIdRemote
 
         private ManualResetEvent cancelEvent;
 
-        public ManualResetEvent СancelEvent
+        public ManualResetEvent CancelEvent
         {
             get
             {

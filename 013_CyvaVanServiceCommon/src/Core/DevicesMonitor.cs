@@ -52,10 +52,10 @@ namespace CyvaVan.Service.Common.Core
         private readonly SensorValueProvider sensorValueProvider;
         private readonly NotificationService notificationService;
 
-        private readonly ThreadTaskScheduler devicesProcessingTaskSсheduler;
-        private readonly QueuedTaskScheduler platinumDevicesTaskSсheduler;
-        private readonly QueuedTaskScheduler directDevicesProcessingTaskSсheduler;
-        private readonly QueuedTaskScheduler updateDevicesTaskSсheduler;
+        private readonly ThreadTaskScheduler devicesProcessingTaskScheduler;
+        private readonly QueuedTaskScheduler platinumDevicesTaskScheduler;
+        private readonly QueuedTaskScheduler directDevicesProcessingTaskScheduler;
+        private readonly QueuedTaskScheduler updateDevicesTaskScheduler;
 
         private readonly MonitoringStatistics stats;
         private readonly int pause;
@@ -80,10 +80,10 @@ namespace CyvaVan.Service.Common.Core
             this.resolver = dependencyResolver;
             this.dataHandler = communication;
 
-            this.updateDevicesTaskSсheduler = new QueuedTaskScheduler();
-            this.directDevicesProcessingTaskSсheduler = new QueuedTaskScheduler();
-            this.devicesProcessingTaskSсheduler = new ThreadTaskScheduler();
-            this.platinumDevicesTaskSсheduler = new QueuedTaskScheduler();
+            this.updateDevicesTaskScheduler = new QueuedTaskScheduler();
+            this.directDevicesProcessingTaskScheduler = new QueuedTaskScheduler();
+            this.devicesProcessingTaskScheduler = new ThreadTaskScheduler();
+            this.platinumDevicesTaskScheduler = new QueuedTaskScheduler();
 
             subscriptions.AddRange(this.SubscribeComponents());
 
@@ -139,10 +139,10 @@ namespace CyvaVan.Service.Common.Core
 
             if (disposing)
             {
-                this.devicesProcessingTaskSсheduler.Dispose();
-                this.platinumDevicesTaskSсheduler.Dispose();
-                this.directDevicesProcessingTaskSсheduler.Dispose();
-                this.updateDevicesTaskSсheduler.Dispose();
+                this.devicesProcessingTaskScheduler.Dispose();
+                this.platinumDevicesTaskScheduler.Dispose();
+                this.directDevicesProcessingTaskScheduler.Dispose();
+                this.updateDevicesTaskScheduler.Dispose();
 
                 this.subscriptions.ForEach(s => s.Dispose());
                 this.subscriptions.Clear();
@@ -232,7 +232,7 @@ namespace CyvaVan.Service.Common.Core
                     // First() throws when no pro-devices component also does firmware updates.
                     // RunTask catches that and logs it, so the request is dropped.
                     Func<Task> function = () => ((IFirmwareUpdateComponent)firmwareUpdateComponents.OfType<IProDevicesComponent>().First()).UpdateFirmware(data, dataHandler);
-                    await RunTask(function, directDevicesProcessingTaskSсheduler);
+                    await RunTask(function, directDevicesProcessingTaskScheduler);
                     break;
             }
         }
@@ -244,14 +244,14 @@ namespace CyvaVan.Service.Common.Core
             // general thread scheduler.
             if (deviceComponent is IProDevicesComponent || deviceComponent is IDramComponent)
             {
-                return directDevicesProcessingTaskSсheduler;
+                return directDevicesProcessingTaskScheduler;
             }
             if (deviceComponent is IPlatinumDeviceComponent)
             {
-                return platinumDevicesTaskSсheduler;
+                return platinumDevicesTaskScheduler;
             }
 
-            return this.devicesProcessingTaskSсheduler;
+            return this.devicesProcessingTaskScheduler;
         }
 
         /// <summary>
@@ -374,7 +374,7 @@ namespace CyvaVan.Service.Common.Core
         private async void OnResetAlertState(string profileKey)
         {
             Func<Task> function = () => this.notificationService.ResetAlertState(profileKey);
-            await RunTask(function, this.devicesProcessingTaskSсheduler);
+            await RunTask(function, this.devicesProcessingTaskScheduler);
         }
 
         private IEnumerable<IDeviceControl> FindDeviceControl(DeviceInstance instance)
@@ -568,7 +568,7 @@ namespace CyvaVan.Service.Common.Core
                     var componentName = deviceComponent.GetType().Name.Replace("Component", string.Empty);
 
                     Func<Task> function = () => deviceComponent.Accept(visitor);
-                    await this.RunTask(function, this.updateDevicesTaskSсheduler);
+                    await this.RunTask(function, this.updateDevicesTaskScheduler);
 
                     watch.Stop();
                     this.logger.Debug("{0}: {1} ms", componentName, watch.ElapsedMilliseconds);

@@ -410,7 +410,7 @@ namespace CyvaVan.Core.ViewModels.BarbudaAntigua
     /// Verifies the protokol compatibility.
     /// </summary>
     /// <returns>The protocol compatibility state. (true, if the all devices are compatible, otherwise false)</returns>
-    public bool VerifyProtocolСompatibility()
+    public bool VerifyProtocolCompatibility()
     {
       // The list is sorted by protocol and includes this device whenever any peer differs, so the
       // warning comes from the lowest-protocol device.

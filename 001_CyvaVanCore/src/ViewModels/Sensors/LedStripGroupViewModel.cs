@@ -1304,7 +1304,7 @@ namespace CyvaVan.Core.ViewModels.Sensors
         {
             // Copying proceeds only for BarbudaAntiguaLedDeviceViewModelBase parents whose
             // protocol compatibility check passes.
-            if (this.ParentDevice is BarbudaAntiguaLedDeviceViewModelBase && ((BarbudaAntiguaLedDeviceViewModelBase)this.ParentDevice).VerifyProtocolСompatibility())
+            if (this.ParentDevice is BarbudaAntiguaLedDeviceViewModelBase && ((BarbudaAntiguaLedDeviceViewModelBase)this.ParentDevice).VerifyProtocolCompatibility())
             {
                 base.OnCopyTo();
             }

@@ -29,7 +29,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common
     {
         private readonly PlatinumDeviceProvider devicesProvider;
         private readonly IPlatinumDeviceCommunicator communicator;
-        private XMСFirmwareUpdate firmwareUpdate;
+        private XMCFirmwareUpdate firmwareUpdate;
         private readonly CoolingLogger logger;
         private readonly CoolingLogger fwLogger;
         private Action<string> sendMessageToClient;
@@ -46,7 +46,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common
             fwLogger = new CoolingLogger("Firmware update");
             // The firmware updater shares the device provider so it sees the same device list as
             // ordinary commands.
-            firmwareUpdate = new XMСFirmwareUpdate(devicesProvider, NotifyDebug, NotifyException);
+            firmwareUpdate = new XMCFirmwareUpdate(devicesProvider, NotifyDebug, NotifyException);
             firmwareUpdate.StateChanged += FirmwareUpdate_StateChanged;
         }
 

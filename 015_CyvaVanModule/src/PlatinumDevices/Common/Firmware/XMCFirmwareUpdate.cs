@@ -19,7 +19,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Firmware
     /// re-reads its protocol and writes its settings back (PostUpdate), and Success or Fail ends
     /// the update.
     /// </summary>
-    internal class XMСFirmwareUpdate
+    internal class XMCFirmwareUpdate
     {
         internal const byte BlockTypeEnter = 0x01;
         internal const byte BlockTypeErase = 0x02;
@@ -40,7 +40,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Firmware
         private readonly Action<string, string> notifyDebug;
         private readonly Action<Exception> notifyException;
 
-        public XMСFirmwareUpdate(PlatinumDeviceProvider devicesProvider, Action<string, string> notifyDebug, Action<Exception> notifyException)
+        public XMCFirmwareUpdate(PlatinumDeviceProvider devicesProvider, Action<string, string> notifyDebug, Action<Exception> notifyException)
         {
             this.devicesProvider = devicesProvider;
             this.notifyDebug = notifyDebug;
