@@ -121,7 +121,7 @@ namespace CyvaVan.Module.ProDevices.Crystal
                 yield return new ProDeviceGroupLedCommand(LedStripGroupMode.RainbowCycle)
                     {
                         Index = 0,
-                        Length = 1,
+                        Length = LedStripModeHelper.CrystalLogoLedCount,
                         Speed = LedStripGroupSpeed.Middle,
                         Direction = LedStripGroupDirection.Clockwise
                     };
@@ -129,7 +129,7 @@ namespace CyvaVan.Module.ProDevices.Crystal
                 yield return new ProDeviceGroupLedCommand(LedStripGroupMode.RainbowCycle)
                     {
                         Index = 1,
-                        Length = 5,
+                        Length = LedStripModeHelper.CrystalIoPanelLedCount,
                         Speed = LedStripGroupSpeed.Middle,
                         Direction = LedStripGroupDirection.Clockwise
                     };
@@ -197,8 +197,8 @@ namespace CyvaVan.Module.ProDevices.Crystal
             {
                 // The ring takes 1 LED starting at offset 0, and the illumination takes 5. The
                 // remaining groups therefore start at offset 6.
-                this.WriteLedGroup(ledStripIndex, ring, 1, ref lenghtSummary, ref groupsSummary);
-                this.WriteLedGroup(ledStripIndex, illumination, 5, ref lenghtSummary, ref groupsSummary);
+                this.WriteLedGroup(ledStripIndex, ring, LedStripModeHelper.CrystalLogoLedCount, ref lenghtSummary, ref groupsSummary);
+                this.WriteLedGroup(ledStripIndex, illumination, LedStripModeHelper.CrystalIoPanelLedCount, ref lenghtSummary, ref groupsSummary);
             }
 
             // The crystal groups were already written above, so they are removed from the rest.

@@ -82,14 +82,14 @@ namespace CyvaVan.Module.ProDevices.Jotun
                 yield return new ProDeviceGroupLedCommand(LedStripGroupMode.RainbowWave)
                 {
                     Index = 0,
-                    Length = 4,
+                    Length = LedStripModeHelper.JotunLogoLedCount,
                     Speed = LedStripGroupSpeed.Slow,
                     Direction = LedStripGroupDirection.Forward
                 };
                 yield return new ProDeviceGroupLedCommand(LedStripGroupMode.RainbowWave)
                 {
                     Index = 4,
-                    Length = 18,
+                    Length = LedStripModeHelper.JotunIoPanelLedCount,
                     Speed = LedStripGroupSpeed.Slow,
                     Direction = LedStripGroupDirection.Forward
                 };
@@ -139,8 +139,8 @@ namespace CyvaVan.Module.ProDevices.Jotun
                 // The 4-LED front zone is written before the 18-LED zone, so they occupy LEDs 0–3
                 // and 4–21, the same layout as the default preset, whatever order the groups
                 // arrive in.
-                WriteLedGroup(ledStripIndex, ext2, 4, ref ledIndex, ref ledGroupIndex);
-                WriteLedGroup(ledStripIndex, ext, 18, ref ledIndex, ref ledGroupIndex);
+                WriteLedGroup(ledStripIndex, ext2, LedStripModeHelper.JotunLogoLedCount, ref ledIndex, ref ledGroupIndex);
+                WriteLedGroup(ledStripIndex, ext, LedStripModeHelper.JotunIoPanelLedCount, ref ledIndex, ref ledGroupIndex);
             }
             // The fixed front zones are written separately above, so they are removed here before
             // the user groups are laid out.
