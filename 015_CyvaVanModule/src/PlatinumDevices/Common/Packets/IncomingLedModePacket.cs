@@ -52,7 +52,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Packets
                 OutgoingLedTemperatureSettings tempSettings = new OutgoingLedTemperatureSettings(true);
                 tempSettings.Temps.Add((SByte)GetValue<Byte>());
 
-                // mantis #11480 - settings must have a value for each temp
+                // settings must have a value for each temp
                 Byte blue = GetValue<Byte>();
                 Byte green = GetValue<Byte>();
                 Byte red = GetValue<Byte>();
