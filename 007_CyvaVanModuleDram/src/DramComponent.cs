@@ -316,7 +316,7 @@ namespace CyvaVan.Module.Dram
                 int slots = -1, devices = -1;
                 long slotmap = -1;
                 int INFbufbytes = -1;
-                var num = this.Sdk.GetNumberOfSPDModules();
+                var spdModuleCount = this.Sdk.GetNumberOfSPDModules();
                 this.Sdk.GetMemorySlotsConfig(ref slots, ref devices, ref slotmap, ref INFbufbytes);
 
                 var numberOfHardwareDevices = this.Sdk.GetNumberOfDevices();
@@ -331,19 +331,19 @@ namespace CyvaVan.Module.Dram
                 // the SPD module count, because indexes[spdIndex] relies on the two lists lining
                 // up. If they differ, the cache stays empty and enumeration is retried on the next
                 // call.
-                if (indexes.Count == num)
+                if (indexes.Count == spdModuleCount)
                 {
                     var dmi = 0;
                     // This caps modules at the slot config's device count. If GetMemorySlotsConfig
                     // leaves devices at -1, Math.Min gives -1, and Enumerable.Range would throw on
                     // a negative count.
-                    num = Math.Min(devices, num);
+                    spdModuleCount = Math.Min(devices, spdModuleCount);
                     // Pass one adds modules whose LED type is resolved from the part number and
                     // pass two adds the rest. The same dmi counter is passed to both, but the
                     // local slotIndex and orderIndex restart at zero in each pass, so order
                     // indexes in the cache can repeat across the two groups.
-                    this.devicesCache.AddRange(this.GetDevices(false, num, slotmap, chipset, indexes, ref dmi)); // First add modules with LED type resolved from part number
-                    this.devicesCache.AddRange(this.GetDevices(true, num, slotmap, chipset, indexes, ref dmi)); // Then add modules with LED type not resolved from part number
+                    this.devicesCache.AddRange(this.GetDevices(false, spdModuleCount, slotmap, chipset, indexes, ref dmi)); // First add modules with LED type resolved from part number
+                    this.devicesCache.AddRange(this.GetDevices(true, spdModuleCount, slotmap, chipset, indexes, ref dmi)); // Then add modules with LED type not resolved from part number
                 }
             }
 

@@ -46,24 +46,24 @@ namespace CyvaVan.Module.Dram.Sync
 		private async Task StartEffect(long offset)
 		{
 			this.stopwatch.SetSyncOffset(offset);
-			bool flag = false;
-			Task[] array;
+			bool lockTaken = false;
+			Task[] tasks;
 			try
 			{
-				Monitor.Enter(this.locker, ref flag);
+				Monitor.Enter(this.locker, ref lockTaken);
 				// The task list is built under the lock, but the tasks are awaited after it is
 				// released, so slow device calls never hold the lock.
-				array = (from m in this.modules.Except(this.pausedModules)
+				tasks = (from m in this.modules.Except(this.pausedModules)
 				select this.StartModule(m)).ToArray<Task>();
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this.locker);
 				}
 			}
-			await Task.WhenAll(array);
+			await Task.WhenAll(tasks);
 		}
 
 		public void SetupTemperature(DramRgbProSettings settings)
@@ -77,17 +77,17 @@ namespace CyvaVan.Module.Dram.Sync
 
 		public void PauseModule(DramRgbProLedDevice module)
 		{
-			bool flag = false;
+			bool lockTaken = false;
 			try
 			{
-				Monitor.Enter(this.locker, ref flag);
+				Monitor.Enter(this.locker, ref lockTaken);
 				// Paused modules stay in the modules list but are skipped by start, resync,
 				// trigger and temperature updates.
 				this.pausedModules.Add(module);
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this.locker);
 				}
@@ -97,17 +97,17 @@ namespace CyvaVan.Module.Dram.Sync
 		public async Task StartModule(DramRgbProLedDevice module)
 		{
 			await module.StartSync(() => this.stopwatch.ElapsedMilliseconds);
-			bool flag = false;
+			bool lockTaken = false;
 			try
 			{
-				Monitor.Enter(this.locker, ref flag);
+				Monitor.Enter(this.locker, ref lockTaken);
 				// A started module is taken off the paused list only after StartSync completes, so
 				// the periodic resync skips it until then.
 				this.pausedModules.Remove(module);
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this.locker);
 				}
@@ -123,15 +123,15 @@ namespace CyvaVan.Module.Dram.Sync
 		{
 			foreach (DramRgbProLedDevice dramRgbProLedDevice in anotherModules)
 			{
-				bool flag = false;
+				bool lockTaken = false;
 				try
 				{
-					Monitor.Enter(this.locker, ref flag);
+					Monitor.Enter(this.locker, ref lockTaken);
 					this.modules.Remove(dramRgbProLedDevice);
 				}
 				finally
 				{
-					if (flag)
+					if (lockTaken)
 					{
 						Monitor.Exit(this.locker);
 					}
@@ -144,16 +144,16 @@ namespace CyvaVan.Module.Dram.Sync
 
 		public bool ContainsModule(DramRgbProLedDevice module)
 		{
-			bool flag = false;
+			bool lockTaken = false;
 			bool result;
 			try
 			{
-				Monitor.Enter(this.locker, ref flag);
+				Monitor.Enter(this.locker, ref lockTaken);
 				result = this.modules.Contains(module);
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this.locker);
 				}
@@ -176,24 +176,24 @@ namespace CyvaVan.Module.Dram.Sync
 
 		internal async void TriggerAction(byte[] data)
 		{
-			bool flag = false;
-			Task[] array;
+			bool lockTaken = false;
+			Task[] tasks;
 			try
 			{
-				Monitor.Enter(this.locker, ref flag);
-				array = (from m in this.modules.Except(this.pausedModules)
+				Monitor.Enter(this.locker, ref lockTaken);
+				tasks = (from m in this.modules.Except(this.pausedModules)
 				select this.TriggerActionModule(m, data)).ToArray<Task>();
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this.locker);
 				}
 			}
 			try
 			{
-				await Task.WhenAll(array);
+				await Task.WhenAll(tasks);
 			}
 			catch (Exception ex)
 			{
@@ -205,16 +205,16 @@ namespace CyvaVan.Module.Dram.Sync
 		{
 			// Set before taking the lock so that pending ticks and colour updates return early.
 			this.isDisposed = true;
-			bool flag = false;
+			bool lockTaken = false;
 			try
 			{
-				Monitor.Enter(this.locker, ref flag);
+				Monitor.Enter(this.locker, ref lockTaken);
 				this.modules.Clear();
 				this.StopPreviousEffectSupport();
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this.locker);
 				}
@@ -227,11 +227,11 @@ namespace CyvaVan.Module.Dram.Sync
 		/// </summary>
 		private async void SyncAction(long t)
 		{
-			bool flag = false;
-			Task[] array;
+			bool lockTaken = false;
+			Task[] tasks;
 			try
 			{
-				Monitor.Enter(this.locker, ref flag);
+				Monitor.Enter(this.locker, ref lockTaken);
 				// isDisposed is checked under the lock, so a tick that arrives after Dispose
 				// cleared the modules sends nothing.
 				List<DramRgbProLedDevice> items = this.modules.Except(this.pausedModules).ToList<DramRgbProLedDevice>();
@@ -239,42 +239,42 @@ namespace CyvaVan.Module.Dram.Sync
 				{
 					return;
 				}
-				array = (from d in items
+				tasks = (from d in items
 				select this.SyncModule(d)).ToArray<Task>();
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this.locker);
 				}
 			}
-			await Task.WhenAll(array);
+			await Task.WhenAll(tasks);
 		}
 
 		private async void UpdateTemperatureColor(RgbColor color)
 		{
-			bool flag = false;
-			Task[] array;
+			bool lockTaken = false;
+			Task[] tasks;
 			try
 			{
-				Monitor.Enter(this.locker, ref flag);
+				Monitor.Enter(this.locker, ref lockTaken);
 				List<DramRgbProLedDevice> items = this.modules.Except(this.pausedModules).ToList<DramRgbProLedDevice>();
 				if (this.isDisposed)
 				{
 					return;
 				}
-				array = (from d in items
+				tasks = (from d in items
 				select d.SetDirectColor(color)).ToArray<Task>();
 			}
 			finally
 			{
-				if (flag)
+				if (lockTaken)
 				{
 					Monitor.Exit(this.locker);
 				}
 			}
-			await Task.WhenAll(array);
+			await Task.WhenAll(tasks);
 		}
 
 		private void StopPreviousEffectSupport()
