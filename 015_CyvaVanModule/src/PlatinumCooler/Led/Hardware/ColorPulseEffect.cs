@@ -25,20 +25,20 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
         private static OutgoingLedSettings GetAlternatingSettings(PlatinumDeviceLedPreferences preferences)
         {
             OutgoingLedSettings outgoingLedSettings = new OutgoingLedSettings();
-            byte num = (byte)preferences.Colors.Length;
+            byte colorCount = (byte)preferences.Colors.Length;
             OutgoingLedPaletteColorSettings paletteColorSettings = new OutgoingLedPaletteColorSettings();
             // Going backwards puts the last colour first. Each colour is followed by a transparent
             // slot, so the effect fades through dark between colours. For example, 3 colours give
             // the 6 slots C2, dark, C1, dark, C0, dark.
-            for (int index = (int)num - 1; index >= 0; --index)
+            for (int index = colorCount - 1; index >= 0; --index)
             {
-                paletteColorSettings.Colors.Add(preferences.GetColor((int)(byte)index));
+                paletteColorSettings.Colors.Add(preferences.GetColor(index));
                 paletteColorSettings.Colors.Add(new RgbColor());
             }
             outgoingLedSettings.PaletteSettings = paletteColorSettings;
             // Two palette slots per colour. With no colours, the byte cast of -1 makes the cycle
             // end index 255.
-            int num1 = (int)num * 2;
+            int paletteLength = colorCount * 2;
             // Every LED is pointed at slot 0, and the shift cycle moves colours through that slot.
             outgoingLedSettings.IndexSettings = new OutgoingLedPaletteIndexSettings((byte)0, HardwareLedHelper.GetMaxLedCount(preferences.FanType));
             OutgoingLedModeSettings mode = new OutgoingLedModeSettings(preferences.Brightness)
@@ -52,7 +52,7 @@ namespace CyvaVan.Module.PlatinumCooler.Led.Hardware
                 Mode = LedCycleMode.BlendShiftUp,
                 Rate = GetLFO1(preferences.Speed),
                 FirstIndex = 0,
-                LastIndex = (byte)((int)(byte)(num1 - 1))
+                LastIndex = (byte)(paletteLength - 1)
             });
             outgoingLedSettings.ModeSettings = mode;
             return outgoingLedSettings;

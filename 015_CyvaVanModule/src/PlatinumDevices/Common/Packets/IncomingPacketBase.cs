@@ -30,7 +30,6 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Packets
 		/// </summary>
 		public static bool VerifySilent(byte[] data)
 		{
-			byte xMCPayloadLenght = Constants.XMCPayloadLenght;
 			if (data == null || data.Length == 0)
 			{
 				return false;
@@ -39,9 +38,9 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Packets
 			{
 				return false;
 			}
-			byte b = data[xMCPayloadLenght];
-			byte b2 = Crc8Ccitt.Checksum(data, 1, xMCPayloadLenght - 1);
-			if (b != b2)
+			byte receivedCrc = data[Constants.XMCPayloadLenght];
+			byte computedCrc = Crc8Ccitt.Checksum(data, 1, Constants.XMCPayloadLenght - 1);
+			if (receivedCrc != computedCrc)
 			{
 				return false;
 			}
@@ -69,11 +68,11 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Packets
 			}
 			// Byte 0 is excluded from the CRC; the sum runs from byte 1 for packetLenght - 1 bytes
 			// and is stored at index packetLenght.
-			byte b = data[packetLenght];
-			byte b2 = Crc8Ccitt.Checksum(data, 1, packetLenght - 1);
-			if (b != b2)
+			byte receivedCrc = data[packetLenght];
+			byte computedCrc = Crc8Ccitt.Checksum(data, 1, packetLenght - 1);
+			if (receivedCrc != computedCrc)
 			{
-				throw new PlatinumDeviceChecksumException($"The response to the command 0x{(byte)code:X2} contains wrong CRC8 checksum 0x{b:X2} <> 0x{b2:X2}.");
+				throw new PlatinumDeviceChecksumException($"The response to the command 0x{(byte)code:X2} contains wrong CRC8 checksum 0x{receivedCrc:X2} <> 0x{computedCrc:X2}.");
 			}
 			return this;
 		}

@@ -24,29 +24,29 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Packets
 
 		private byte[] PrepareFrame(byte sequenceId, OutgoingPumpFanSettings settings)
 		{
-			byte[] array = new byte[Constants.PacketLenght];
+			byte[] frame = new byte[Constants.PacketLenght];
 			// Filling with 0xFF first leaves every field not written below at 0xFF.
-			PacketHelper.Fill(array, byte.MaxValue);
-			array[0] = Constants.XMCPayloadLenght;
-			array[1] = sequenceId;
-			array[2] = settings.CountdownTimer;
+			PacketHelper.Fill(frame, byte.MaxValue);
+			frame[0] = Constants.XMCPayloadLenght;
+			frame[1] = sequenceId;
+			frame[2] = settings.CountdownTimer;
 			// 85 asks the device to persist; 0 does not.
-			array[3] = (byte)(settings.StoreInEEPROM ? 85 : 0);
-			array[4] = byte.MaxValue;
-			array[5] = 5;
+			frame[3] = (byte)(settings.StoreInEEPROM ? 85 : 0);
+			frame[4] = byte.MaxValue;
+			frame[5] = 5;
 			// Safety limits are written only when requested and not empty. Otherwise bytes 6–10
 			// stay 0xFF.
 			if (settings.Type.BitwiseEquals(OutgoingSettingsType.FanSafetyProfile) && !settings.FanSafetyProfileSettings.IsEmpty)
 			{
-				int num = 6;
-				array[num++] = 0;
-				array[num++] = settings.FanSafetyProfileSettings.Tdeactivate;
-				array[num++] = settings.FanSafetyProfileSettings.Tactivate;
-				array[num++] = settings.FanSafetyProfileSettings.Trampstart;
-				array[num++] = settings.FanSafetyProfileSettings.Tmax;
+				int offset = 6;
+				frame[offset++] = 0;
+				frame[offset++] = settings.FanSafetyProfileSettings.Tdeactivate;
+				frame[offset++] = settings.FanSafetyProfileSettings.Tactivate;
+				frame[offset++] = settings.FanSafetyProfileSettings.Trampstart;
+				frame[offset++] = settings.FanSafetyProfileSettings.Tmax;
 			}
-			array[11] = byte.MaxValue;
-			array[17] = byte.MaxValue;
+			frame[11] = byte.MaxValue;
+			frame[17] = byte.MaxValue;
 			if (settings.Type.BitwiseEquals(OutgoingSettingsType.Fan))
 			{
 				// Only fans 0 and 1 have slots, at 11 and 17. Higher indices are dropped.
@@ -54,21 +54,21 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Packets
 					where (byte)s.Index <= 1
 					select s)
 				{
-					SetFanSettings(array, item, (item.Index == FanIndexType.Index0) ? 11 : 17);
+					SetFanSettings(frame, item, (item.Index == FanIndexType.Index0) ? 11 : 17);
 				}
 			}
-			array[23] = byte.MaxValue;
+			frame[23] = byte.MaxValue;
 			if (settings.Type.BitwiseEquals(OutgoingSettingsType.Pump))
 			{
-				array[23] = (byte)settings.PumpMode;
+				frame[23] = (byte)settings.PumpMode;
 				ushort value = (ushort)(Convert.ToDouble(settings.PumpExternalTemperature) * 256.0);
-				array[26] = GetLowerByte(value);
-				array[27] = GetUpperByte(value);
+				frame[26] = GetLowerByte(value);
+				frame[27] = GetUpperByte(value);
 			}
-			array[29] = byte.MaxValue;
+			frame[29] = byte.MaxValue;
 			if (settings.Type.BitwiseEquals(OutgoingSettingsType.Fan))
 			{
-				array[29] = (byte)FanCurveSettings.DefaultPointsCount;
+				frame[29] = (byte)FanCurveSettings.DefaultPointsCount;
 				foreach (FanCurveSettings item2 in from s in settings.FanCurveSettings
 					where (byte)s.Index <= 1
 					select s)
@@ -77,7 +77,7 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Packets
 					// get written.
 					CorrectDefaultCurve(settings, item2.Index);
 					// Each curve takes 2 × DefaultPointsCount bytes, starting at offset 30 or 44.
-					SetFanCurveSettings(array, item2, (item2.Index == FanIndexType.Index0) ? 30 : 44);
+					SetFanCurveSettings(frame, item2, (item2.Index == FanIndexType.Index0) ? 30 : 44);
 				}
 				if (logger != null)
 				{
@@ -97,8 +97,8 @@ namespace CyvaVan.Module.PlatinumDevices.Common.Packets
 				logger.Info("New performance and lighting settings were stored to EEPROM");
 			}
 			// The CRC covers bytes 1–62 and goes in the last byte.
-			array[array.Length - 1] = Crc8Ccitt.Checksum(array, 1, 62);
-			return array;
+			frame[frame.Length - 1] = Crc8Ccitt.Checksum(frame, 1, 62);
+			return frame;
 		}
 	}
 }

@@ -28,22 +28,22 @@ namespace CyvaVan.Module.PlatinumDevices.PlatinumXTH150iCooler.Packets
 
         private byte[] PrepareFrame(byte sequenceId, OutgoingPumpFanSettings settings)
         {
-            byte[] array = new byte[Constants.PacketLenght];
+            byte[] frame = new byte[Constants.PacketLenght];
             // Unused bytes are filled with 255 by default; the fixed values below set the frame's
             // header fields.
-            PacketHelper.Fill(array, 255);
-            array[0] = Constants.XMCPayloadLenght;
+            PacketHelper.Fill(frame, 255);
+            frame[0] = Constants.XMCPayloadLenght;
             // The sequence id has its low three bits clear, so the command code fits in them
             // without a collision.
-            array[1] = (byte)(sequenceId | commandCode);
-            array[2] = settings.CountdownTimer;
-            array[3] = 0;
-            array[4] = 255;
-            array[5] = 5;
-            array[11] = 255;
-            array[17] = 255;
-            array[23] = 255;
-            array[29] = 255;
+            frame[1] = (byte)(sequenceId | commandCode);
+            frame[2] = settings.CountdownTimer;
+            frame[3] = 0;
+            frame[4] = 255;
+            frame[5] = 5;
+            frame[11] = 255;
+            frame[17] = 255;
+            frame[23] = 255;
+            frame[29] = 255;
             if (OutgoingSettingsTypeExt.BitwiseEquals(settings.Type, OutgoingSettingsType.Fan))
             {
                 FanOutgoingSettings fanOutgoingSettings = (from s in settings.FanSettings
@@ -52,27 +52,27 @@ namespace CyvaVan.Module.PlatinumDevices.PlatinumXTH150iCooler.Packets
                 if (fanOutgoingSettings != null)
                 {
                     // The third fan's settings go in the first fan slot, at offset 11.
-                    SetFanSettings(array, fanOutgoingSettings, 11);
+                    SetFanSettings(frame, fanOutgoingSettings, 11);
                     if (settings.HaveCustomCurve)
                     {
                         // The point count is written once a custom curve is requested, even if no
                         // Index2 curve is found to fill it.
-                        array[29] = (byte)FanCurveSettings.DefaultPointsCount;
+                        frame[29] = (byte)FanCurveSettings.DefaultPointsCount;
                         FanCurveSettings fanCurveSettings = (from s in settings.FanCurveSettings
                                                              where s.Index == FanIndexType.Index2
                                                              select s).FirstOrDefault<FanCurveSettings>();
                         if (fanCurveSettings != null)
                         {
                             CorrectDefaultCurve(settings, fanCurveSettings.Index);
-                            SetFanCurveSettings(array, fanCurveSettings, 30);
+                            SetFanCurveSettings(frame, fanCurveSettings, 30);
                         }
                     }
                 }
             }
             // The CRC covers bytes 1 through 62 and goes in the last byte, so it is computed after
             // every field is set.
-            array[array.Length - 1] = Crc8Ccitt.Checksum(array, 1, 62);
-            return array;
+            frame[frame.Length - 1] = Crc8Ccitt.Checksum(frame, 1, 62);
+            return frame;
         }
     }
 }
