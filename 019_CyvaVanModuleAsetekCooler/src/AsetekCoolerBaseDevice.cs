@@ -191,10 +191,10 @@ namespace CyvaVan.Module.AsetekCooler
 				LUID = luid
 			};
 			byte[] byteArray = asetekLUID.ToByteArray();
-			int num = 30;
-			// Post-decrement: after a success on the last pass num is 0, so the result is false
+			int attemptsLeft = 30;
+			// Post-decrement: after a success on the last pass attemptsLeft is 0, so the result is false
 			// even though the write was confirmed.
-			while (num-- > 0)
+			while (attemptsLeft-- > 0)
 			{
 				try
 				{
@@ -214,7 +214,7 @@ namespace CyvaVan.Module.AsetekCooler
 					Luid = 0;
 				}
 			}
-			return num > 0;
+			return attemptsLeft > 0;
 		}
 
 		public bool ReadLUID(int retry = 10)

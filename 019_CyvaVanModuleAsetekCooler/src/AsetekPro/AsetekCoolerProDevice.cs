@@ -160,30 +160,30 @@ namespace CyvaVan.Module.AsetekCooler.AsetekPro
                     {
                         // Byte 0 is the colour count, followed by three bytes per colour. For
                         // example, a count of 2 needs 7 bytes, with colours at 1-3 and 4-6.
-                        RgbColor[] array = new RgbColor[data[0]];
-                        int num = 0;
-                        for (int j = 1; num < array.Length; num++, j += 3)
+                        RgbColor[] colors = new RgbColor[data[0]];
+                        int colorIndex = 0;
+                        for (int j = 1; colorIndex < colors.Length; colorIndex++, j += 3)
                         {
-                            array[num] = new RgbColor(data[j], data[j + 1], data[j + 2]);
+                            colors[colorIndex] = new RgbColor(data[j], data[j + 1], data[j + 2]);
                         }
 
-                        return SetLedColorShift(array);
+                        return SetLedColorShift(colors);
                     }
                 case AsetekCoolerProCommandType.SetTemperatureColors:
                     {
-                        float[] array2 = new float[3];
-                        RgbColor[] array3 = new RgbColor[3];
+                        float[] temperatures = new float[3];
+                        RgbColor[] colors = new RgbColor[3];
                         int j = 0;
-                        int num = 0;
+                        int offset = 0;
                         // The payload holds three 4-byte floats at offsets 0, 4 and 8, then three
                         // RGB triples at 12, 15 and 18, which is 21 bytes in all.
-                        for (int j2 = 12; j < 3; j++, j2 += 3, num += 4)
+                        for (int colorOffset = 12; j < 3; j++, colorOffset += 3, offset += 4)
                         {
-                            array2[j] = BitConverter.ToSingle(data, num);
-                            array3[j] = new RgbColor(data[j2], data[j2 + 1], data[j2 + 2]);
+                            temperatures[j] = BitConverter.ToSingle(data, offset);
+                            colors[j] = new RgbColor(data[colorOffset], data[colorOffset + 1], data[colorOffset + 2]);
                         }
 
-                        return SetLedTempMode(array2, array3);
+                        return SetLedTempMode(temperatures, colors);
                     }
                 case AsetekCoolerProCommandType.SetColorAlteringSpeed:
                     return SetLedBreathing(data[0]);
@@ -216,16 +216,16 @@ namespace CyvaVan.Module.AsetekCooler.AsetekPro
             if (force || SettingsCache.IsShouldBeStored())
             {
                 // A store counts as successful when the reply echoes this device's LUID.
-                bool flag = GetData(AsetekCoolerProCommand.StoreInEEPROM).Luid == Luid;
-                sendMessageToClient((!flag) ? "FailAsetekStore" : "SuccessAsetekStore");
-                if (flag)
+                bool stored = GetData(AsetekCoolerProCommand.StoreInEEPROM).Luid == Luid;
+                sendMessageToClient((!stored) ? "FailAsetekStore" : "SuccessAsetekStore");
+                if (stored)
                 {
                     Console.WriteLine("AsetekCoolerProDevice: Settings have been stored in EEPROM");
                     // After a successful store the cache goes back to pre-caching mode.
                     SettingsCache.SwitchToPreCachingMode();
                 }
 
-                return flag;
+                return stored;
             }
 
             return true;
@@ -538,8 +538,8 @@ namespace CyvaVan.Module.AsetekCooler.AsetekPro
         {
             // Temperatures and colours must pair one to one; a length mismatch writes nothing and
             // returns false.
-            bool flag = temp.Length == intensity.Length;
-            if (flag)
+            bool result = temp.Length == intensity.Length;
+            if (result)
             {
                 SettingsCache.LedSettings.TempSettings = new CyvaVan.Module.AsetekCooler.AsetekPro.Settings.AsetekCoolerProLedTempSettings(temp, intensity);
                 AsetekCoolerProOutputBuffer buffer = new AsetekCoolerProOutputBuffer(AsetekCoolerProCommand.SetLedTempModeSettings);
@@ -551,10 +551,10 @@ namespace CyvaVan.Module.AsetekCooler.AsetekPro
                 {
                     buffer.Add(item.ToByteArray());
                 });
-                flag = Write(buffer);
+                result = Write(buffer);
             }
 
-            return flag;
+            return result;
         }
 
         private bool SetDirectLightEnabled(bool value)
@@ -701,28 +701,28 @@ namespace CyvaVan.Module.AsetekCooler.AsetekPro
 
         private bool EnterBootloaderMode()
         {
-            bool flag = false;
+            bool entered = false;
             try
             {
                 AsetekCoolerProOutputBuffer asetekCoolerProOutputBuffer = new AsetekCoolerProOutputBuffer(AsetekCoolerProCommand.EnterBootloaderMode);
                 asetekCoolerProOutputBuffer.Add((ushort)165);
                 asetekCoolerProOutputBuffer.Add((ushort)60);
                 // Entry counts as successful when the reply carries this device's LUID.
-                flag = (GetData(asetekCoolerProOutputBuffer).Luid == Luid);
+                entered = (GetData(asetekCoolerProOutputBuffer).Luid == Luid);
             }
             catch (USBDeviceReadException)
             {
                 // A USB read failure here is treated as successful entry; any other exception
                 // leaves the result false.
-                flag = true;
+                entered = true;
             }
             catch (Exception)
             {
             }
 
             // Restart is disabled after a successful entry and enabled otherwise.
-            base.RestartEnabled = !flag;
-            return flag;
+            base.RestartEnabled = !entered;
+            return entered;
         }
 
         private RgbColor GetColorByExternalTemperature(IReadableSettings settings)
@@ -770,12 +770,12 @@ namespace CyvaVan.Module.AsetekCooler.AsetekPro
         {
             try
             {
-                int num = 0;
+                int offset = 0;
                 // A frame starts with an 8-byte tick deadline. Frames whose deadline has already
                 // passed are skipped, and the colour is read from bytes 8, 9 and 10.
-                long num2 = BitConverter.ToInt64(bytes, 0);
-                num += 8;
-                if (num2 > DateTime.Now.Ticks)
+                long deadline = BitConverter.ToInt64(bytes, 0);
+                offset += 8;
+                if (deadline > DateTime.Now.Ticks)
                 {
                     // Counts frames per wall-clock second and prints the previous second's count
                     // when the second changes.
@@ -789,7 +789,7 @@ namespace CyvaVan.Module.AsetekCooler.AsetekPro
 
                     frames++;
                     // Direct mode is switched on again for every frame before its colour is sent.
-                    return SetDirectLightEnabled(value: true) && SetDirectLight(bytes[num++], bytes[num++], bytes[num++]);
+                    return SetDirectLightEnabled(value: true) && SetDirectLight(bytes[offset++], bytes[offset++], bytes[offset++]);
                 }
             }
             catch (Exception ex)
