@@ -177,20 +177,20 @@ namespace CyvaVan.Module.ProDevices.Jotun
             var ledStripGeneralSettings = groupsService.Settings.GetLedStripGeneralSettings(key);
             if (ledStripGeneralSettings != null)
             {
-                byte b = 0;
+                byte groupCount = 0;
                 // On channel 1 the two front zones are updated first, named "Front" 1 and 2 with
                 // identifiers "1" and "2". The same names are looked up in
                 // GetColorContainerDataForJotun.
                 if (ledIndex == ProDeviceLedStripIndexType.Index0)
                 {
-                    b = UpdateExternalTemperatureLedGroup(groupsService, ledIndex, b, LedStripNamingRule.GetName("Front", 1), "1", ledStripGeneralSettings.LedStripMode);
-                    b = UpdateExternalTemperatureLedGroup(groupsService, ledIndex, b, LedStripNamingRule.GetName("Front", 2), "2", ledStripGeneralSettings.LedStripMode);
+                    groupCount = UpdateExternalTemperatureLedGroup(groupsService, ledIndex, groupCount, LedStripNamingRule.GetName("Front", 1), "1", ledStripGeneralSettings.LedStripMode);
+                    groupCount = UpdateExternalTemperatureLedGroup(groupsService, ledIndex, groupCount, LedStripNamingRule.GetName("Front", 2), "2", ledStripGeneralSettings.LedStripMode);
                 }
                 // The returned value from each call is passed into the next one, so the user strip
                 // groups carry on from where the front zones ended.
                 for (int i = 0; i < ledStripGeneralSettings.StripGroupIdentifiers.Count; i++)
                 {
-                    b = UpdateExternalTemperatureLedGroup(groupsService, ledIndex, b, LedStripNamingRule.GetName(ProDeviceUtils.GetSensorName(ProDeviceSensorType.LedStrip, ProDeviceFanIndexType.Index0, ProDeviceTempIndexType.Index0, ProDeviceVoltageIndexType.Voltage12V, ledIndex, 0), i + 1), ledStripGeneralSettings.StripGroupIdentifiers[i], ledStripGeneralSettings.LedStripMode);
+                    groupCount = UpdateExternalTemperatureLedGroup(groupsService, ledIndex, groupCount, LedStripNamingRule.GetName(ProDeviceUtils.GetSensorName(ProDeviceSensorType.LedStrip, ProDeviceFanIndexType.Index0, ProDeviceTempIndexType.Index0, ProDeviceVoltageIndexType.Voltage12V, ledIndex, 0), i + 1), ledStripGeneralSettings.StripGroupIdentifiers[i], ledStripGeneralSettings.LedStripMode);
                 }
             }
         }
@@ -241,8 +241,8 @@ namespace CyvaVan.Module.ProDevices.Jotun
         {
             // The 4-LED zone maps to "Front" 1 and the 18-LED zone to "Front" 2, matching
             // UpdateExternalTemperatureLed.
-            int num = (type == ProDeviceLedGroupIndexType.Logo) ? 1 : 2;
-            var key = new SensorInstance(LedInstanceKey, LedStripNamingRule.GetName("Front", num), num.ToString());
+            int tempValue = (type == ProDeviceLedGroupIndexType.Logo) ? 1 : 2;
+            var key = new SensorInstance(LedInstanceKey, LedStripNamingRule.GetName("Front", tempValue), tempValue.ToString());
             var ledStripGroupSettings = groupsService.Settings.GetLedStripGroupSettings(key);
             // A colour is produced only for a zone in TempGradient mode whose group setting
             // exists. In every other case this returns null and the zone is left out.

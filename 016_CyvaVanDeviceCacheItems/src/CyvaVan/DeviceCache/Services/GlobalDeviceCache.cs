@@ -418,21 +418,19 @@ namespace CyvaVan.DeviceCache.Services
         /// </summary>
         private BaseDevice GetDeviceOrCreate(DeviceInstance instance)
         {
-            string text = IdGererator.GenerateDeviceId(instance);
-            BaseDevice device = GetDevice(text);
+            string id = IdGererator.GenerateDeviceId(instance);
+            BaseDevice device = GetDevice(id);
             if (device != null)
             {
                 return device;
             }
             DeviceDistinguishInfo deviceTypeInfo = instance.DeviceTypeInfo;
             int pid = VidPidConverter.ConvertPidFromStringToInt(deviceTypeInfo.Pid);
-            device = DeviceFactory.CreateDevice(text, (Pids)pid, communicationProvider);
+            device = DeviceFactory.CreateDevice(id, (Pids)pid, communicationProvider);
             if (device != null)
             {
                 device.Pid = pid;
-                BaseDevice baseDevice = device;
-                deviceTypeInfo = instance.DeviceTypeInfo;
-                baseDevice.Vid = VidPidConverter.ConvertVidFromStringToInt(deviceTypeInfo.Vid);
+                device.Vid = VidPidConverter.ConvertVidFromStringToInt(deviceTypeInfo.Vid);
                 device.Serial = instance.SerialNumber;
                 device.Index = instance.Index;
                 lock (locker)
