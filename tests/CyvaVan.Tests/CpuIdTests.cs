@@ -180,6 +180,62 @@ namespace CyvaVan.Tests
         }
 
         [Fact]
+        public async Task AnOverheatedModuleIsDimmedAgainAfterABrightModeIsSet()
+        {
+            typeof(DevicesSharingService).GetField("isLink", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(DevicesSharingService.Instance, true);
+            using (var dram = new DramComponent(null))
+            {
+                dram.RegisterGroups(new HotGroups());
+                await dram.Accept(new Visitor());
+
+                await SetStatic(dram, 200);
+                await dram.Accept(new Visitor());
+                await ExpectRegister(0xA9, 5);
+
+                await SetStatic(dram, 150);
+                await dram.Accept(new Visitor());
+                await ExpectRegister(0xA9, 5);
+            }
+        }
+
+        /// <summary>A static colour at full brightness, once the module holds it.</summary>
+        private static async Task SetStatic(DramComponent dram, byte red)
+        {
+            var settings = new DramLedRgbSyncSetSettings(new SensorInstance(new DeviceInstance("dramled", "1b1c", "CMR16GX4M2C3200C16", 0), "DRAM#1")) { Mode = DramLedRgbMode.Static, NumberOfColors = 1, Colors = new List<RgbColor> { new RgbColor(red, 10, 20) } };
+            await dram.ProcessControlData(DramCommunicationDataHelper.CreateLedCommunicationDataFromSettings(settings, settings.Sensors[0].ParentDevice, DramLedType.Rgb));
+            await ExpectRegister(0xB0, red);
+            await ExpectRegister(0xA9, 100);
+        }
+
+        private static async Task ExpectRegister(byte register, byte expected)
+        {
+            byte value = 0;
+            for (var i = 0; i < 300 && value != expected; i++)
+            {
+                await Task.Delay(100);
+                CpuIdRemoteProvider.Sdk.ReadSMBus(0, 0x58, register, ref value);
+            }
+
+            Assert.Equal(expected, value);
+        }
+
+        /// <summary>Every device has one temperature sensor, at 80 degrees.</summary>
+        private class HotGroups : IGroupsService
+        {
+            public IReadableSettings Settings => null;
+
+            public GroupSetting GetGroupSetting(SensorInstance sensor) => null;
+
+            public double GetGroupTemperature(SensorInstance tempSource) => 80;
+
+            public IEnumerable<SensorInstance> GetTempSensorsForParent(DeviceInstance device) => new[] { new SensorInstance(device, "Temperature") };
+
+            public void SetOrUpdateGroupTemperature(SensorInstance tempSource, double tempValue)
+            {
+            }
+        }
+
+        [Fact]
         public async Task CpuIdAndDramComponentMocksReportTheirTestDevicesWhenEnabled()
         {
             var visitor = new Visitor();
