@@ -21,6 +21,7 @@ using CyvaVan.Core.Data;
 using CyvaVan.Core.Services;
 using CyvaVan.Core.Services.Update;
 using CyvaVan.Core.Services.Update.Devices;
+using CyvaVan.Core.Utils;
 using CyvaVan.Core.ViewModels;
 using CyvaVan.Core.ViewModels.IxsavoPSU;
 using CyvaVan.Core.ViewModels.ModalDialog;
@@ -138,6 +139,13 @@ namespace CyvaVan.Tests
 
             var psu = Assert.IsType<IxsavoPsuViewModel>(Assert.Single(pool.Devices));
             Assert.Equal(1250, psu.Fan.Value);
+
+            // A devices collection publishes each device it takes.
+            var collection = new CyvaVanDevicesCollection<DeviceViewModelBase>();
+            var published = new List<DeviceViewModelBase>();
+            collection.OnData.Subscribe(published.Add);
+            collection.Add(psu);
+            Assert.Same(psu, Assert.Single(published));
         }
 
         [Fact]

@@ -30,6 +30,8 @@ namespace CyvaVan.Core.Utils
                     dev.DeviceNumber = i + 1;
                 }
             }
+
+            base.OnItemAdd(item);
         }
     }
 }
