@@ -68,6 +68,21 @@ namespace CyvaVan.Tests
         }
 
         [Fact]
+        public async Task FullSpeedIsKeptWhileAFanCurveTemperatureArrives()
+        {
+            await Read();
+            await component.SetAllFans100Percents();
+            // Temperature 35 on the curve 30..80 C -> 40..90 %.
+            var curve = new byte[] { 0, 1, 35, 30, 40, 50, 60, 70, 80, 40, 50, 60, 70, 80, 90 };
+            await component.ProcessControlData(new DeviceCommunicationData(Ax1500i, Parser.CreateToken(ExternalTemperatureSetting.Fan), curve));
+            await Read();
+            var seen = await Read();
+            await Control(Ax1500i, FlextronicsNativeFanModeType.Normal, FlextronicsControllerType.FanMode);
+
+            Assert.Equal(2000, ByteDataDeserializer.ConvertDoubleFromBytes(seen.Value(Parser, Ax1500i, FlextronicsSensorType.FanSpeed)));
+        }
+
+        [Fact]
         public async Task AnOutputTheSupplyLacksIsRefusedWithAnErrorAck()
         {
             await Read();

@@ -145,7 +145,8 @@ namespace CyvaVan.Devices.Zalvivo.Zalvivo
             }
 
             int value = fanValueQueue.GetOrAdd(instance, DefaultEmptyValue);
-            if (value != DefaultEmptyValue)
+            // Forced full speed takes priority: the queued value waits until a fan mode ends it.
+            if (value != DefaultEmptyValue && !flags.Get(instance, defaultValue: false))
             {
                 int cachedValue = fanValueCache.GetOrAdd(instance, DefaultEmptyValue);
                 // Fan writes happen only on a real change, e.g. queue 40 with cache 40 sends

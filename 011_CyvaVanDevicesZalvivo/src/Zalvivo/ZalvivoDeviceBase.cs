@@ -66,8 +66,8 @@ namespace CyvaVan.Devices.Zalvivo.Zalvivo
 		public async Task ProcessExternalTemperatureData(DeviceCommunicationData data)
 		{
 			// Only tokens whose external-temperature setting is Fan drive the fan from received data;
-			// others are ignored.
-			if (FlextronicsPathTokenParser.Instance.GetEnumValue<ExternalTemperatureSetting>(data.DevicePathToken) != ExternalTemperatureSetting.Fan)
+			// others are ignored, and so is all data while forced full speed holds.
+			if (FlextronicsPathTokenParser.Instance.GetEnumValue<ExternalTemperatureSetting>(data.DevicePathToken) != ExternalTemperatureSetting.Fan || flags.Get(instance, defaultValue: false))
 			{
 				return;
 			}
