@@ -215,7 +215,10 @@ namespace CyvaVan.Tests
             // The service holds back the first triggers after a start or a suppression.
             var broadcast = Broadcast("NotificationTriggered", m => true, i => Call("SetVirtualSensor", new JObject { ["sensor-id"] = sensor, ["sensor-value"] = 60 + i }));
             Assert.Equal(sensor, (string)broadcast["parameters"]["sensor-id"]);
+            Ok(Call("SuppressNotification"));
 
+            // A single crossing after the suppression is held back, then broadcast all the same.
+            Broadcast("NotificationTriggered", m => (float)m["parameters"]["sensor-value"] == 90, i => { if (i == 0) Call("SetVirtualSensor", new JObject { ["sensor-id"] = sensor, ["sensor-value"] = 90 }); });
             Ok(Call("SuppressNotification"));
         }
 

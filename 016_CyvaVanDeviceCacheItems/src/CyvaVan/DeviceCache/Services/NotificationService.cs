@@ -28,7 +28,7 @@ namespace CyvaVan.DeviceCache.Services
             private const int MaxValue = 1;
             /// <summary>
             /// Counts updates that found cached items; the helper is done once this passes
-            /// MaxValue, so the third such update releases the cache.
+            /// MaxValue, so the second such update releases the cache.
             /// </summary>
             private int i = MinValue;
 
@@ -54,11 +54,12 @@ namespace CyvaVan.DeviceCache.Services
                 bool haveItems;
                 List<NotificationTriggeredInfo> items = null;
 
-                // The cache is copied and emptied under the same lock that OnNotification takes,
-                // so no trigger is lost between the two.
+                // The cache is copied and emptied, once it is released, under the same lock that
+                // OnNotification takes, so no trigger is lost between the two. Only updates that
+                // found items advance the counter; empty updates leave it unchanged.
                 lock (NotificationInfoCache)
                 {
-                    haveItems = NotificationInfoCache.Count > 0;
+                    haveItems = NotificationInfoCache.Count > 0 && Interlocked.Increment(ref i) > MaxValue;
 
                     if (haveItems)
                     {
@@ -67,9 +68,7 @@ namespace CyvaVan.DeviceCache.Services
                     }
                 }
 
-                // Only updates that found items advance the counter; empty updates leave it
-                // unchanged.
-                if (haveItems && Interlocked.Increment(ref i) > MaxValue)
+                if (haveItems)
                 {
                     // All but the last item run without their main action, so only the newest one
                     // drives fans, lights or shutdown.
