@@ -42,9 +42,9 @@ namespace CyvaVan.Common.LedEffects.ProDevices
                     Type = first.Type
                 };
 
-                // The merged length counts the groups that were merged, not the sum of their
-                // lengths. Three channel-mode groups give a length of 3.
-                combinedGroup.Length = (byte)ledGroups.Count;
+                // The merged length is the sum of the merged groups' lengths, as the device's own
+                // preset spans them.
+                combinedGroup.Length = (byte)ledGroups.Sum(g => g.Length);
 
                 // The merged group goes last. Only groups typed Channel are dropped, which is a
                 // different filter from the mode test used to find the groups.
@@ -101,14 +101,15 @@ namespace CyvaVan.Common.LedEffects.ProDevices
                 var firstGroup = groups.First(g => g.Type != ioLed && g.Type != logoLed);
                 if (firstGroup.Mode == LedStripGroupMode.Off || firstGroup.Mode == LedStripGroupMode.Static)
                 {
-                    // First throws if only one of the two types is present.
-                    var ioGroup = groups.First(g => g.Type == ioLed);
-                    var logoGroup = groups.First(g => g.Type == logoLed);
+                    // Only one of the two types may be present; the missing one is a default group of
+                    // another type.
+                    var ioGroup = groups.FirstOrDefault(g => g.Type == ioLed);
+                    var logoGroup = groups.FirstOrDefault(g => g.Type == logoLed);
                     // Indexes are taken before any removal, so each new group goes back into its
                     // old slot.
                     var ioIndex = groups.FindIndex(item => item.Equals(ioGroup));
                     var logoIndex = groups.FindIndex(item => item.Equals(logoGroup));
-                    if (ioGroup.Mode == LedStripGroupMode.Off || ioGroup.Mode == LedStripGroupMode.Static)
+                    if (ioGroup.Type == ioLed && (ioGroup.Mode == LedStripGroupMode.Off || ioGroup.Mode == LedStripGroupMode.Static))
                     {
                         groups.Remove(ioGroup);
                         groups.Insert(ioIndex, new LedStripGroup
@@ -120,7 +121,7 @@ namespace CyvaVan.Common.LedEffects.ProDevices
                         });
                     }
 
-                    if (logoGroup.Mode == LedStripGroupMode.Off || logoGroup.Mode == LedStripGroupMode.Static)
+                    if (logoGroup.Type == logoLed && (logoGroup.Mode == LedStripGroupMode.Off || logoGroup.Mode == LedStripGroupMode.Static))
                     {
                         groups.Remove(logoGroup);
                         groups.Insert(logoIndex, new LedStripGroup

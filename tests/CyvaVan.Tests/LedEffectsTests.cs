@@ -43,6 +43,25 @@ namespace CyvaVan.Tests
         }
 
         [Fact]
+        public void ChannelGroupsMergeOverAllTheirLedsAndAnIoGroupNeedsNoLogoGroup()
+        {
+            var red = new RgbColor(200, 0, 0);
+            var channel = Enumerable.Range(0, 2).Select(i => new LedStripGroup { Mode = LedStripGroupMode.RearColorRotate, Type = LedStripGroupType.Channel, ColorFirst = red, ColorType = LedStripColorType.Static, Length = 10 }).ToList();
+            var io = new List<LedStripGroup> { new LedStripGroup { Mode = LedStripGroupMode.Static, Length = 10 }, new LedStripGroup { Mode = LedStripGroupMode.Off, Type = LedStripGroupType.CrystalIoLed } };
+            Assert.Equal(2, new ProDeviceChannelColorSettings(io, LedStripMode.RGBLedStrip, 100).GroupsSettings.Count);
+            using (var controller = new ProDeviceColorEffectsController())
+            {
+                controller.Setup(new ProDeviceChannelColorSettings(channel, LedStripMode.RGBLedStrip, 100), Channel(LedStripGroupMode.Static, red, red, 100));
+                var frame = controller.OnNextFrame.Take(1).Timeout(TimeSpan.FromSeconds(10)).ToList();
+                controller.Resume();
+                var first = frame.Wait()[0];
+                controller.Stop();
+
+                Assert.Equal(20, first.FirstChannel.Count(c => !c.IsEmpty));
+            }
+        }
+
+        [Fact]
         public void FramesFollowASetupThatComesAfterResume()
         {
             var red = new RgbColor(200, 0, 0);
