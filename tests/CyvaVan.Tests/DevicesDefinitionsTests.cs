@@ -1,4 +1,6 @@
 using CyvaVan.Common.DevicesDefinitions.AsetekCooler;
+using CyvaVan.Common.DevicesDefinitions.ProDevices;
+using CyvaVan.Common.DevicesDefinitions.ProDevices.Enums;
 using Xunit;
 
 namespace CyvaVan.Tests
@@ -12,6 +14,13 @@ namespace CyvaVan.Tests
             Assert.Equal(30, points.Interpolate(35.9));
             Assert.Equal(20, points.Interpolate(10));
             Assert.Equal(100, points.Interpolate(70));
+        }
+
+        [Fact]
+        public void ProFanPowerAndSpeedSensorsAreNamedByTheirFan()
+        {
+            Assert.Equal("Fan #2", ProDeviceUtils.GetSensorName(ProDeviceSensorType.FanPower, ProDeviceFanIndexType.Index1));
+            Assert.Equal("Fan #2", ProDeviceUtils.GetSensorName(ProDeviceSensorType.FanSpeed, ProDeviceFanIndexType.Index1));
         }
     }
 }

@@ -25,6 +25,7 @@ namespace CyvaVan.Common.DevicesDefinitions.ProDevices
                     return string.Empty;
                 case ProDeviceSensorType.BootloaderVersion:
                     return string.Empty;
+                case ProDeviceSensorType.FanPower:
                 case ProDeviceSensorType.FanSpeed:
                     result = string.Format("{0} #{1}", "Fan", (int)fanIndex + 1);
                     break;
