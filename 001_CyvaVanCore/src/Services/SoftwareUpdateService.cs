@@ -129,7 +129,7 @@ namespace CyvaVan.Core.Services
                 var latestVersion = await this.GetLatestVersionAsync();
                 this.LatestVersion = latestVersion;
                 // An update is offered only when the local version is strictly lower. An equal or
-                // newer local version gives NotAvailable.
+                // newer local version gives LatestVersion.
                 this.Status = this.CurrentVersion != null && this.CurrentVersion < this.LatestVersion ? SoftwareUpdateStatus.Available : SoftwareUpdateStatus.LatestVersion;
             }
             catch (WebException)

@@ -188,7 +188,7 @@ namespace CyvaVan.Core.ViewModels
                 case AsetekCoolerProSensorType.Led:
                     UpdateLedColor(data);
                     break;
-                // A FirmwareLoaded token raises FirmwareUpdateError, not FirmwareLoaded.
+                // A finished update comes as FirmwarePercentage 100 (below); this token is a failed one.
                 case AsetekCoolerProSensorType.FirmwareError:
                     if (FirmwareUpdateError != null) FirmwareUpdateError(this, null);
                     break;

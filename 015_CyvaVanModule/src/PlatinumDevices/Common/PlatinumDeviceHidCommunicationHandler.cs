@@ -612,7 +612,8 @@ namespace CyvaVan.Module.PlatinumDevices.Common
                 }
 
                 // Once the loops finish without throwing, result is true even when every step
-                // failed verification. Only an exception leaves it false.
+                // failed verification: steps 3 and 4 have reset the chips all the same, and the
+                // event below must have the settings sent again. Only an exception leaves it false.
                 result = true;
             }
             catch (Exception e)
